@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BottleableSource : MonoBehaviour {
+    public Collider2D collider;
+    public ItemDefinition itemDefinition;
+    public Sprite filledEquipSprite;
+}

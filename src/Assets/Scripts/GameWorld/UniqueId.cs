@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class UniqueId : MonoBehaviour {
+	public string uId;
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public struct RaveDanceFloorWBDanceInfo
+{
+    public RaveDanceFloorWBDanceStepInfo[] steps;
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public struct RaveDanceFloorWBDanceStepInfo
+{
+    public int[] tiles;
+}

@@ -1,0 +1,7 @@
+public enum CutsceneProceedType
+{
+    AUTOMATIC,
+    INSTANT,
+    WAIT,
+    BRANCHES
+}

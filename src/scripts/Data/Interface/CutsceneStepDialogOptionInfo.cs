@@ -1,0 +1,6 @@
+[System.Serializable]
+public struct CutsceneStepDialogOptionInfo
+{
+    public string textContent;
+    public Cutscene branch;
+}

@@ -1,0 +1,7 @@
+public enum CutsceneTargetType
+{
+    PLAYER,
+    CHARACTER,
+    TRANSFORM,
+    POSITION
+}

@@ -1,0 +1,6 @@
+public enum EquipType
+{
+  SHOVEL,
+  BOTTLE,
+  TORCH
+}

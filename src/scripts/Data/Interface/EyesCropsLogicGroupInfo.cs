@@ -1,0 +1,6 @@
+[System.Serializable]
+public struct EyesCropsLogicGroupInfo
+{
+    public EyesCropWB[] crops;
+    public int sum;
+}

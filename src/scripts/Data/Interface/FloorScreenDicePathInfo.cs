@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct FloorScreenDicePathInfo
+{
+    public FloorScreenDiceWB[] pathDice;
+    public int[] mathOperations;
+    public int mathResult;
+}

@@ -1,0 +1,5 @@
+public enum InventoryModeType
+{
+    NORMAL,
+    GIFT
+}

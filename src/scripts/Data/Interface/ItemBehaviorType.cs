@@ -1,0 +1,5 @@
+public enum ItemBehaviorType
+{
+  TOOT,
+  SPRINKLE
+}

@@ -1,0 +1,9 @@
+public enum ItemRealmType
+{
+  NONE,
+  VOID,
+  FOREST,
+  GRAVEYARD,
+  STRANGE,
+  NON_VOID
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct ItemRecipientWBItemInfo
+{
+    public ItemDefinition itemDefinition;
+
+    public int count;
+}

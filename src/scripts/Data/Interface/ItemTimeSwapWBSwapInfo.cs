@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct ItemTimeSwapWBSwapInfo
+{
+    public ItemDefinition itemDefinition;
+
+    public int clockMins;
+}

@@ -1,0 +1,8 @@
+public enum ItemUseType
+{
+  NONE,
+  EQUIP,
+  VIEW,
+  DEVOLVE,
+  BEHAVIOR
+}

@@ -1,0 +1,6 @@
+public enum ItemViewType
+{
+  CHART,
+  SIMPLE,
+  PAGE
+}

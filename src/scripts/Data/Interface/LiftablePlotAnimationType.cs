@@ -1,0 +1,5 @@
+public enum LiftablePlotAnimationType
+{
+    NONE,
+    BOUNCE
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public struct ReadWBTextList
+{
+    public List<string> textList;
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct SolTowerSwitchGridWBGroupInfo
+{
+    public SolTowerFloorSwitchWB[] onSwitches;
+
+    public SolTowerFloorSwitchWB[] offSwitches;
+}

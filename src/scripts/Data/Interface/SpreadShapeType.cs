@@ -1,0 +1,6 @@
+public enum SpreadShapeType
+{
+    NONE,
+    CIRCULAR,
+    RECTANGULAR
+}

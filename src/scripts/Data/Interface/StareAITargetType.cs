@@ -1,0 +1,6 @@
+public enum StareAITargetType
+{
+    PLAYER,
+    CHARACTER,
+    TRANSFORM
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct StatueGardenLogicGroup
+{
+    public LiftablePlotWB[] soilPlots;
+
+    public LiftableDefinition[] liftableDefs;
+}

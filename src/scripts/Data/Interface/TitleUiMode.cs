@@ -1,0 +1,7 @@
+public enum TitleUiMode
+{
+    MENU,
+    OPTIONS,
+    LOADGAME,
+    CONFIRM
+}

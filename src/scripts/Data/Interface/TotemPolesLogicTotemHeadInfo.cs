@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct TotemPolesLogicTotemHeadInfo
+{
+    public ItemDefinition totemItemDefinition;
+
+    public Sprite totemSprite;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct UiDialogBoxStyleInfo
+{
+    public UiDialogBoxStyleType type;
+
+    public Sprite backgroundSprite;
+
+    public Color textColor;
+}

@@ -1,0 +1,9 @@
+public enum UiDialogBoxStyleType
+{
+    PAPER,
+    NARRATOR,
+    WOOD,
+    STONE,
+    WHITE_STONE,
+    PLAQUE
+}

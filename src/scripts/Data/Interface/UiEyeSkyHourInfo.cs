@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct UiEyeSkyHourInfo
+{
+    public int hour;
+
+    public bool eyeOpen;
+}

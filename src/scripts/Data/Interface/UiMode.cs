@@ -1,0 +1,11 @@
+public enum UiMode
+{
+  INACTIVE,
+  DIALOG,
+  INVENTORY,
+  SPECIAL,
+  BADGES,
+  OPTIONS,
+  CONFIRM,
+  EXITGAME
+}

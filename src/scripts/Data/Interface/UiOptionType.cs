@@ -1,0 +1,7 @@
+public enum UiOptionType
+{
+    MUSIC,
+    SOUND,
+    RESOLUTION,
+    FULLSCREEN
+}

@@ -1,0 +1,5 @@
+public enum WaterAnimationType
+{
+  NONE,
+  SCROLL
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct WitchsCauldronWBRecipeInfo
+{
+    public ItemDefinition[] ingredients;
+
+    public ItemDefinition resultItem;
+
+    public Sprite[] emitterSprites;
+}

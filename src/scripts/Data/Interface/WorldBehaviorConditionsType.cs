@@ -1,0 +1,6 @@
+public enum WorldBehaviorConditionsType
+{
+    ALL,
+    PLAYER,
+    CHARACTERS
+}

@@ -1,0 +1,7 @@
+public enum WorldDirection
+{
+  NORTH,
+  EAST,
+  SOUTH,
+  WEST
+}

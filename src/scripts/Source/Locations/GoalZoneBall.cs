@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GoalZoneBall : MonoBehaviour
+{
+    void Awake()
+    {
+        gameObject.layer = 12;
+    }
+}
