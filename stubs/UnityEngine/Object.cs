@@ -1,0 +1,140 @@
+// Stand-in for UnityEngine's object model: Object, GameObject, Component, Behaviour, MonoBehaviour, ScriptableObject.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int nextId;
+		readonly int id = ++nextId;
+		[NonSerialized] internal bool destroyed;
+		string _name = "";
+		public virtual string name { get => _name; set => _name = value; }
+		public int GetInstanceID() => id;
+		public override string ToString() => name + " (" + GetType().Name + ")";
+		static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed;
+		public static implicit operator bool(Object o) => !Dead(o);
+		public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
+		public static bool operator !=(Object a, Object b) => !(a == b);
+		public override bool Equals(object o) => o == null ? Dead(this) : o is Object u && this == u;
+		public override int GetHashCode() => id;
+
+		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, null, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, position, rotation);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, position, rotation);
+		public static Object Instantiate(Object original) => Engine.Clone(original, null, null, null);
+		public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
+		public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
+		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
+		public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+		public static Object FindObjectOfType(Type type) => Engine.Find(type).FirstOrDefault();
+		public static Object[] FindObjectsOfType(Type type) => Engine.Find(type).ToArray();
+	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool active = true, prefab;
+		internal Scene scene;
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public Transform transform { get; internal set; }
+		public GameObject gameObject => this;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, new Type[0]) { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			Engine.Register(this, components);
+		}
+
+		public bool activeSelf => active;
+		public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+		public void SetActive(bool value) => Engine.SetActive(this, value);
+		public bool CompareTag(string t) => tag == t;
+
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+		public Component AddComponent(Type type) => Engine.AddComponent(this, type);
+		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+		public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+		public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
+		public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+		public Component GetComponentInChildren(Type type, bool includeInactive = false) => (Component)InChildren(type, includeInactive).FirstOrDefault();
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => InChildren(type, includeInactive).Cast<Component>().ToArray();
+		public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			var r = new List<T>();
+			for (var t = transform; t != null; t = t.parent)
+				if (includeInactive || t.gameObject.activeInHierarchy) r.AddRange(t.gameObject.GetComponents<T>());
+			return r.ToArray();
+		}
+		IEnumerable<object> InChildren(Type type, bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy) yield break;
+			foreach (var c in GetComponents(type)) yield return c;
+			foreach (var child in transform.children.ToArray())
+				foreach (var c in child.gameObject.InChildren(type, includeInactive)) yield return c;
+		}
+
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			foreach (var b in components.OfType<MonoBehaviour>().ToArray()) Engine.Send(b, methodName, value);
+		}
+		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+
+		public static GameObject Find(string name) => Engine.FindGameObject(name);
+	}
+
+	public class Component : Object
+	{
+		[field: NonSerialized] public GameObject gameObject { get; internal set; }
+		public Transform transform => gameObject.transform;
+		public override string name { get => gameObject.name; set => gameObject.name = value; }
+		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+		public T GetComponent<T>() => gameObject.GetComponent<T>();
+		public Component GetComponent(Type type) => gameObject.GetComponent(type);
+		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
+		public bool CompareTag(string t) => gameObject.tag == t;
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(methodName, value, options);
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool _enabled = true;
+		public bool enabled { get => _enabled; set => Engine.SetEnabled(this, value); }
+		public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		[NonSerialized] internal bool awoken, started, onEnabled;
+		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
+		public void CancelInvoke() => Engine.CancelInvoke(this, null);
+		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
+		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject, new() => new T { name = typeof(T).Name };
+		public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type);
+	}
+}
