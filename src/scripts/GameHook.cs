@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+// The persistent root of the boot scene: the session's objects are its children; it builds the session and drives the managers
+public class GameHook : MonoBehaviour
+{
+    public bool isSteamBuild;
+
+    public InitScene initScene;
+    public DebugProfileDefinition debugProfile;
+
+    public GameCanvas gameCanvas;
+    public EventSystem eventSystem;
+    public GameCamera gameCamera;
+    public PlayerAvatar playerAvatar;
+    public PrefabLibrary prefabLibrary;
+    public SoundLibrary soundLibrary;
+
+    public List<ItemDefinition> items = new List<ItemDefinition>();
+    public List<CharacterDefinition> characters = new List<CharacterDefinition>();
+    public List<BadgeDefinition> badges = new List<BadgeDefinition>();
+    public List<InputDefinition> inputs = new List<InputDefinition>();
+
+    string _bootSceneName;
+
+    #region Unity callbacks
+
+    void Awake()
+    {
+        _bootSceneName = SceneManager.GetActiveScene().name;
+
+        DontDestroyOnLoad(gameObject);
+
+        // the boot screen stays up until the first scene is in
+        DontDestroyOnLoad(initScene.gameObject);
+        DontDestroyOnLoad(initScene.initCanvas.gameObject);
+        DontDestroyOnLoad(initScene.initCamera.gameObject);
+
+        Game.Data = new GameData(items, characters, badges, inputs);
+
+        Game.Persistence = new GamePersistence();
+        Game.Persistence.Init(debugProfile);
+
+        Game.Session = new GameSession();
+        Game.Session.hook = this;
+        Game.Session.gameCanvas = gameCanvas;
+        Game.Session.eventSystem = eventSystem;
+        Game.Session.gameCamera = gameCamera;
+        Game.Session.playerAvatar = playerAvatar;
+        Game.Session.prefabLibrary = prefabLibrary;
+        Game.Session.soundLibrary = soundLibrary;
+
+        // the play objects wait for the first world
+        gameCanvas.gameObject.SetActive(false);
+        playerAvatar.gameObject.SetActive(false);
+
+        SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    void Update()
+    {
+        GameSession session = Game.Session;
+        if (session == null || session.hook != this)
+            return;
+
+        session.Audio.Update();
+        session.Localization.Update();
+
+        if (!session.gameplayInited)
+            return;
+
+        session.Player.Update();
+        session.World.Update();
+        session.Cutscenes.Update();
+
+        if (session.World.current != null)
+            session.Clock.Update();
+    }
+
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
+    #endregion
+
+    #region Methods
+
+    void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        if (Game.Session == null || Game.Session.hook != this || scene.name == _bootSceneName)
+            return;
+
+        if (initScene != null)
+        {
+            initScene.Clear();
+            initScene = null;
+        }
+
+        if (!Game.Session.gameplayInited)
+        {
+            // play begins before the world's Start reads the player data
+            if (FindObjectOfType<World>() != null)
+            {
+                Game.Session.InitGameplay(Game.Persistence.ActiveSaveFile());
+
+                gameCanvas.gameObject.SetActive(true);
+                playerAvatar.gameObject.SetActive(true);
+            }
+        }
+        else if (FindObjectOfType<TitleCanvas>() != null)
+        {
+            ExitToTitle();
+        }
+    }
+
+    // play has exited to the title: the session and its objects go, and the boot scene builds them anew
+    void ExitToTitle()
+    {
+        Game.Session.Destructor();
+
+        if (gameCanvas != null) Destroy(gameCanvas.gameObject);
+        if (playerAvatar != null) Destroy(playerAvatar.gameObject);
+        if (prefabLibrary != null) Destroy(prefabLibrary.gameObject);
+        Destroy(gameObject);
+
+        SceneManager.LoadScene(_bootSceneName);
+    }
+
+    #endregion
+}

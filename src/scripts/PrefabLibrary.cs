@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PrefabLibrary : MonoBehaviour
+{
+    public CollectableWB collectable;
+    public WorldInfoDefinition defaultWorldInfoDefinition;
+
+    public Particle2D particle;
+    public Particle2D particleAlt;
+    public Material particlesMaterial;
+}
