@@ -1,0 +1,4 @@
+public static class GameLayer
+{
+	public const int INTERACTIVE = 8;
+}

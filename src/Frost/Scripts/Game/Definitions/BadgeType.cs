@@ -1,0 +1,5 @@
+public enum BadgeType
+{
+	BADGE,
+	TROPHY
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class DebugProfileSaveFileGlobalFlag
+{
+	public string flagName;
+	public int flagValue;
+}

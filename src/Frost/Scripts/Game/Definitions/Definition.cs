@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Definition : ScriptableObject
+{
+	public int id;
+}

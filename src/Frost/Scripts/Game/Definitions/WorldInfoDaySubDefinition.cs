@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class WorldInfoDaySubDefinition : SubDefinition
+{
+	public List<WorldInfoTimeSubDefinition> times = new List<WorldInfoTimeSubDefinition>();
+}

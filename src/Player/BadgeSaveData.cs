@@ -1,0 +1,7 @@
+[System.Serializable]
+public class BadgeSaveData
+{
+	public int badgeId;
+	public int badgeStatus;
+	public bool fullyEarned;
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class InventorySlotSaveData
+{
+	public int slotIndex;
+	public int itemId;
+	public int itemCount;
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class ItemHistorySaveData
+{
+	public int itemId;
+	public int totalAdded;
+	public int totalRemoved;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class GlobalFlagSaveData
+{
+	public string flagName;
+	public int flagValue;
+}

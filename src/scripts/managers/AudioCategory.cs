@@ -1,0 +1,5 @@
+public enum AudioCategory
+{
+	SOUND,
+	MUSIC
+}
