@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 public class CharacterDefinition : Definition
 {
@@ -9,6 +10,7 @@ public class CharacterDefinition : Definition
 	public bool cantDismiss;
 	public AudioClipVolPit sfxVoice;
 	public AudioClipVolPit sfxFollow;
+	public List<Sprite> portraitSprites = new List<Sprite>(); // dialog portrait by expression index
 	public List<GameConditionsActions> preInteractions = new List<GameConditionsActions>();
 	public List<GameConditionsActions> postInteractions = new List<GameConditionsActions>();
 }
