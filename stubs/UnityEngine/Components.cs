@@ -19,10 +19,26 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
+		public float pixelsPerUnit { get; set; } = 100f;
+		public Rect textureRect => new Rect(0f, 0f, bounds.size.x * pixelsPerUnit, bounds.size.y * pixelsPerUnit);
 	}
 	public class Material : Object
 	{
-		public Color color { get; set; } = Color.white;
+		readonly System.Collections.Generic.Dictionary<string, Color> colors = new System.Collections.Generic.Dictionary<string, Color>();
+		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+		public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
+		public void SetColor(string name, Color value) => colors[name] = value;
+	}
+
+	public struct Resolution { public int width, height; }
+	// Screen as data: the resolutions offered and the one last set.
+	public static class Screen
+	{
+		public static Resolution[] resolutions = { new Resolution { width = 1280, height = 720 }, new Resolution { width = 1920, height = 1080 } };
+		public static int width { get; private set; } = 1920;
+		public static int height { get; private set; } = 1080;
+		public static bool fullScreen { get; set; }
+		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
 	}
 
 	public class Renderer : Component

@@ -36,6 +36,7 @@ namespace UnityEngine.SceneManagement
 		// Stand-in only: the builder creates the scene's objects when the scene is loaded.
 		public static void RegisterScene(string name, Action build) => builders[name] = build;
 
+		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static int sceneCount => loaded.Count;
 		public static Scene GetActiveScene() => active;
 		public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; active = scene; return true; }
@@ -75,6 +76,7 @@ namespace UnityEngine.SceneManagement
 			try { builders[name](); }
 			finally { Engine.building--; building = outer; }
 			if (Engine.building == 0) Engine.Flush();
+			sceneLoaded?.Invoke(scene, mode);
 		}
 
 		internal static void Reset()

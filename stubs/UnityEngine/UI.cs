@@ -20,10 +20,12 @@ namespace UnityEngine
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 
-namespace UnityEngine.Audio { }
-namespace UnityEngine.Assertions { }
+// Imported by src files though no type of them is used: the namespaces only have to exist.
+namespace UnityEngine.Audio { internal class Namespace { } }
+namespace UnityEngine.Assertions { internal class Namespace { } }
 
 namespace UnityEngine.EventSystems
 {
@@ -45,6 +47,7 @@ namespace UnityEngine.EventSystems
 	{
 		public static EventSystem current { get; set; }
 		public GameObject currentSelectedGameObject { get; private set; }
+		public bool sendNavigationEvents = true;
 		// The input module's settings (Unity keeps them on StandaloneInputModule): axes read from UnityEngine.Input.
 		public string horizontalAxis = "Horizontal", verticalAxis = "Vertical";
 		public float repeatDelay = 0.5f, inputActionsPerSecond = 10f;
@@ -68,6 +71,7 @@ namespace UnityEngine.EventSystems
 		// Moves the selection to the nearest interactable Selectable in the direction held, with key repeat.
 		void Update()
 		{
+			if (!sendNavigationEvents) return;
 			var move = new Vector2(Input.GetAxis(horizontalAxis), Input.GetAxis(verticalAxis));
 			if (Math.Abs(move.x) < 0.5f) move.x = 0f;
 			if (Math.Abs(move.y) < 0.5f) move.y = 0f;
@@ -100,8 +104,7 @@ namespace UnityEngine.UI
 		public Sprite sprite;
 		public float fillAmount = 1f;
 		public bool preserveAspect;
-		// Pixels per unit 100, as Unity's sprite import default.
-		public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.bounds.size.x, sprite.bounds.size.y) * 100f; }
+		public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.textureRect.size; }
 	}
 
 	public class Text : Graphic
