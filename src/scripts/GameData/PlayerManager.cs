@@ -453,7 +453,7 @@ public class PlayerManager {
     if(worldObjects.ContainsKey(uId)) {
       return worldObjects[uId];
     }
-    return new WorldObjectPlayerData();
+    return worldObjects[uId] = new WorldObjectPlayerData();
   }
 
   //===========================

@@ -1,0 +1,5 @@
+public enum CharacterViewType
+{
+	FRONT,
+	BACK
+}
