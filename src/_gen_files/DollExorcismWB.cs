@@ -76,7 +76,7 @@ public class DollExorcismWB : WorldBehavior {
 		// remove the doll
 		Game.Session.Characters.RemoveCharacter(possessedLilyNpc.characterDefinition);
 		// move Lily in
-		lilyNpc.Activate();
+		lilyNpc.Activate(false);
 		lilyNpc.character.transform.position = pos;
 		lilyNpc.character.FaceTowards(Game.Session.playerAvatar.transform.position, true, true, -1f, -1f, true);
 

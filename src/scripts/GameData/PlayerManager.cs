@@ -492,7 +492,7 @@ public class PlayerManager {
     litterData.clockTimestamp = clockMinutesElapsed;
     litterData.position = position;
     switch(type) {
-      case SceneLitterType.ITEM: {
+      case SceneLitterType.COLLECTABLE: {
         litterData.itemDefinition = Game.Data.Items.Get(definitionId);
       } break;
     }
@@ -585,7 +585,7 @@ public class PlayerManager {
       }
     }
   }
-  public void ClearFollowCharacters(bool soft) {
+  public void ClearFollowCharacters(bool soft = false) {
     if(soft) {
       for(int i = 0; i < followCharacterDefinitions.Count; i++) {
         if(!followCharacterDefinitions[i].cantDismiss) {

@@ -493,7 +493,7 @@ public class WorldManager
         }
     }
 
-    public void KillBackgroundMusic(float fadeDuration)
+    public void KillBackgroundMusic(float fadeDuration = MUSIC_FADE_DURATION)
     {
         if (_musicWorldInfo == null) { return; }
 

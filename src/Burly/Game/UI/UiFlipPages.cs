@@ -51,12 +51,12 @@ public class UiFlipPages : UiSpecial
         Game.Session.gameCanvas.statusContainer.FadeInputPrompts(
             _pageIndex >= pageSprites.Length - 1, _pageIndex <= 0);
 
-        if ((Game.Input.GetButtonDown("UIInteract") || Game.Input.GetAxis("Horizontal") > 0.5f) &&
+        if ((Game.Input.GetButtonDown("UiInteract") || Game.Input.GetAxis("Horizontal") > 0.5f) &&
             _pageIndex < pageSprites.Length - 1)
         {
             FlipPage(true);
         }
-        else if ((Game.Input.GetButtonDown("UIAltInteract") || Game.Input.GetAxis("Horizontal") < -0.5f) &&
+        else if ((Game.Input.GetButtonDown("UiAltInteract") || Game.Input.GetAxis("Horizontal") < -0.5f) &&
             _pageIndex > 0)
         {
             FlipPage(false);

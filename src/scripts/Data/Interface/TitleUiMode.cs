@@ -3,5 +3,6 @@ public enum TitleUiMode
     MENU,
     OPTIONS,
     LOADGAME,
-    CONFIRM
+    CONFIRM,
+    NONE
 }

@@ -175,7 +175,7 @@ public class CutsceneBranch
 
 						if (!character.movementFrozen)
 						{
-							Building building = step.building;
+							BuildingWB building = step.building;
 
 							if (building == null || building.canInteract)
 							{

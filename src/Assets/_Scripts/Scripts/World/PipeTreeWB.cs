@@ -422,7 +422,7 @@ public class PipeTreeWB : WorldBehavior
         {
             for (int i = 0; i < _insertedItems.Count; i++)
             {
-                Game.Session.Player.AddInventoryItem(_insertedItems[i], onAddSfx: false);
+                Game.Session.Player.AddInventoryItem(_insertedItems[i]);
             }
         }
 

@@ -37,7 +37,7 @@ public class FloorSwapperLogicWB : WorldBehavior
             for (int i = 0; i < swapperSwitches.Length; i++)
             {
                 swapperSwitches[i].worldObject.playerData.UpdateState(1, swapperSwitches[i].transform.position);
-                canInteract = false;
+                swapperSwitches[i].canInteract = false;
             }
 
             Game.Session.Player.SetSceneFlag(null, SCENE_FLAG_SWAPPERS_SOLVED);

@@ -48,7 +48,7 @@ public class TimeMachineWB : WorldBehavior
 		glowPulseGroup.Deactivate( 0f );
 		glowPulseGroup.pulseDuration = 1f;
 		glowPulseGroup.minAlpha = 0.32f;
-		glowPulseGroup.minAlpha = 0.64f;
+		glowPulseGroup.maxAlpha = 0.64f;
 		glowPulseGroup.Activate( 0f );
 
 		// Activate emitter

@@ -1,7 +1,0 @@
-[System.Serializable]
-public struct ItemRecipientWBItemInfo
-{
-    public ItemDefinition itemDefinition;
-
-    public int count;
-}

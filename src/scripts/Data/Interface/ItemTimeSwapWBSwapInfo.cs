@@ -1,7 +1,0 @@
-[System.Serializable]
-public struct ItemTimeSwapWBSwapInfo
-{
-    public ItemDefinition itemDefinition;
-
-    public int clockMins;
-}

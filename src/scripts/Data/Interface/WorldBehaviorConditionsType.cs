@@ -1,6 +1,0 @@
-public enum WorldBehaviorConditionsType
-{
-    ALL,
-    PLAYER,
-    CHARACTERS
-}
