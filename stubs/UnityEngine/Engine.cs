@@ -42,6 +42,9 @@ namespace UnityEngine
 				}
 				Broadcast("Update");
 				RunInvokes();
+				foreach (var c in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToArray())
+					if (c is Animator a && a.enabled) a.Advance(Time.deltaTime);
+					else if (c is AudioSource s && s.enabled) s.Advance(FrameTime);
 				Broadcast("LateUpdate");
 				for (int i = destroyQueue.Count - 1; i >= 0; i--)
 				{
@@ -58,10 +61,12 @@ namespace UnityEngine
 		// Drops every object, scene, registration and input state.
 		public static void Reset()
 		{
+			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			objects.Clear(); behaviours.Clear(); pending.Clear(); destroyQueue.Clear(); invokes.Clear();
 			inFrame = false; building = 0; frameCount = 0;
 			Time.Reset(); Input.Reset(); SceneManager.Reset(); Resources.Reset(); Physics2D.Reset();
 			Application.Reset();
+			EventSystems.EventSystem.current = null;
 			OnReset?.Invoke();
 		}
 
@@ -118,13 +123,15 @@ namespace UnityEngine
 				if (type == typeof(RectTransform) && !(go.transform is RectTransform)) ReplaceTransform(go);
 				return go.transform;
 			}
+			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null) return null;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = go;
 			go.components.Add(c);
-			if (c is MonoBehaviour m && !go.prefab) { behaviours.Add(m); Activate(go, false); }
+			if (c is MonoBehaviour m && !go.prefab) behaviours.Add(m);
+			if (c is MonoBehaviour || c is AudioSource) Activate(go, false);
 			return c;
 		}
 		static void ReplaceTransform(GameObject go)
@@ -149,6 +156,7 @@ namespace UnityEngine
 			foreach (var g in hierarchy ? Hierarchy(go).ToArray() : new[] { go })
 			{
 				if (!g.activeInHierarchy) continue;
+				foreach (var s in g.components.OfType<AudioSource>()) if (!s.awoken) { s.awoken = true; if (s.playOnAwake && s.enabled) s.Play(); }
 				foreach (var m in g.components.OfType<MonoBehaviour>().ToArray())
 				{
 					if (m.destroyed || !g.activeInHierarchy) continue;
@@ -319,10 +327,15 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-					if (!f.IsPublic && t.Assembly != stubs && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (t.Assembly != stubs && ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || !Serializable(f.FieldType))) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
 				}
 		}
+		// The field types Unity serializes: the others keep the clone's own initial value.
+		static bool Serializable(Type t) => t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+			|| (t.IsArray && t.GetArrayRank() == 1 && Serializable(t.GetElementType()))
+			|| (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]))
+			|| (t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t));
 		static object CopyValue(object v, Dictionary<object, object> map, int depth)
 		{
 			if (v == null || v is string || v.GetType().IsValueType) return v;

@@ -18,7 +18,7 @@ namespace UnityEngine
 		public void AddClipEvent(string stateOrTrigger, float time, string method, object arg = null) =>
 			clipEvents.Add(new ClipEvent { state = stateOrTrigger, time = time, method = method, arg = arg });
 		// Stand-in only: the last state, trigger or bool that started.
-		public string currentState { get; private set; }
+		[field: NonSerialized] public string currentState { get; private set; }
 
 		public void SetTrigger(string name) => Begin(name);
 		public void ResetTrigger(string name) { }
@@ -58,9 +58,10 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool loop, mute, playOnAwake = true;
-		public float time { get; set; }
-		public bool isPlaying { get; private set; }
+		[field: NonSerialized] public float time { get; set; }
+		[field: NonSerialized] public bool isPlaying { get; private set; }
 		[NonSerialized] bool paused;
+		[NonSerialized] internal bool awoken;
 
 		public void Play() { isPlaying = clip != null; paused = false; }
 		public void Stop() { isPlaying = false; paused = false; time = 0f; }

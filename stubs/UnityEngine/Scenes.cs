@@ -82,6 +82,7 @@ namespace UnityEngine.SceneManagement
 		internal static void Reset()
 		{
 			builders.Clear(); queued.Clear(); loaded.Clear();
+			sceneLoaded = null;
 			nextHandle = 0;
 			building = default;
 			active = new Scene { handle = ++nextHandle, name = "" };

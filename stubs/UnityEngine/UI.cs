@@ -46,7 +46,7 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current { get; set; }
-		public GameObject currentSelectedGameObject { get; private set; }
+		[field: NonSerialized] public GameObject currentSelectedGameObject { get; private set; }
 		public bool sendNavigationEvents = true;
 		// The input module's settings (Unity keeps them on StandaloneInputModule): axes read from UnityEngine.Input.
 		public string horizontalAxis = "Horizontal", verticalAxis = "Vertical";
