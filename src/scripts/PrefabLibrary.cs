@@ -3,6 +3,7 @@ using UnityEngine;
 public class PrefabLibrary : MonoBehaviour
 {
     public CollectableWB collectable;
+    public DigPileWB digPile;
     public WorldInfoDefinition defaultWorldInfoDefinition;
 
     public Particle2D particle;

@@ -10,6 +10,7 @@ public class ItemDefinition : Definition
 	public Sprite useSprite;
 	public ItemUseType useType;
 	public EquipType equipType;
+	public ItemBehaviorType behaviorType;
 	public ItemViewType viewType;
 	public ItemRealmType exclusiveRealmType;
 	public bool stackable;
