@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (stand-in only: Engine.Step/Reset), with Time, Debug and Application.
+// Stand-in for Unity's player loop (stand-in only: Engine.Step/Reset), with Time and Application.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<GameObject> pending = new List<GameObject>();
 		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
-		static readonly List<(MonoBehaviour b, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static bool inFrame;
 		internal static int building;
@@ -41,7 +40,6 @@ namespace UnityEngine
 					Physics2D.Simulate(Time.deltaTime);
 				}
 				Broadcast("Update");
-				RunInvokes();
 				foreach (var c in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToArray())
 					if (c is Animator a && a.enabled) a.Advance(Time.deltaTime);
 					else if (c is AudioSource s && s.enabled) s.Advance(FrameTime);
@@ -62,7 +60,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
-			objects.Clear(); behaviours.Clear(); pending.Clear(); destroyQueue.Clear(); invokes.Clear();
+			objects.Clear(); behaviours.Clear(); pending.Clear(); destroyQueue.Clear();
 			inFrame = false; building = 0; frameCount = 0;
 			Time.Reset(); Input.Reset(); SceneManager.Reset(); Resources.Reset(); Physics2D.Reset();
 			Application.Reset();
@@ -257,22 +255,6 @@ namespace UnityEngine
 			return objects.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
 		}
 
-		internal static void AddInvoke(MonoBehaviour b, string method, float time) => invokes.Add((b, method, time));
-		internal static void CancelInvoke(MonoBehaviour b, string method) => invokes.RemoveAll(i => i.b == b && (method == null || i.method == method));
-		internal static bool IsInvoking(MonoBehaviour b, string method) => invokes.Any(i => i.b == b && i.method == method);
-		static void RunInvokes()
-		{
-			var due = new List<(MonoBehaviour b, string method)>();
-			for (int i = 0; i < invokes.Count; i++)
-			{
-				var v = invokes[i];
-				v.time -= Time.deltaTime;
-				if (v.time <= 0f) { due.Add((v.b, v.method)); invokes.RemoveAt(i--); }
-				else invokes[i] = v;
-			}
-			foreach (var (b, method) in due) if (b) Send(b, method);
-		}
-
 		// Instantiate: clones a hierarchy (serialized fields copied, references inside it pointed at the clones).
 		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
 		{
@@ -367,17 +349,8 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float fixedDeltaTime => deltaTime;
-		public static float unscaledDeltaTime => Engine.FrameTime;
 		public static int frameCount => Engine.frameCount;
 		internal static void Reset() { timeScale = 1f; deltaTime = 0f; time = 0f; unscaledTime = 0f; }
-	}
-
-	public static class Debug
-	{
-		public static void Log(object message) => Console.Error.WriteLine(message);
-		public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
-		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
 	}
 
 	public static class Application

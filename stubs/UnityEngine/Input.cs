@@ -23,8 +23,6 @@ namespace UnityEngine
 		public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
 		public static bool GetKey(KeyCode key) => GetButton("key:" + key);
 		public static bool GetKeyDown(KeyCode key) => GetButtonDown("key:" + key);
-		public static bool GetKeyUp(KeyCode key) => GetButtonUp("key:" + key);
-		public static bool anyKey => held.Count > 0;
 		public static bool anyKeyDown => held.Any(n => !before.Contains(n));
 
 		internal static void NextFrame()

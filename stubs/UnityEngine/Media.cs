@@ -22,8 +22,7 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) => Begin(name);
 		public void ResetTrigger(string name) { }
-		public void SetBool(string name, bool value) { bool was = GetBool(name); bools[name] = value; if (value && !was) Begin(name); }
-		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
+		public void SetBool(string name, bool value) { bool was = bools.TryGetValue(name, out var v) && v; bools[name] = value; if (value && !was) Begin(name); }
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Begin(stateName);
 
 		void Begin(string name)
@@ -57,7 +56,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop, playOnAwake = true;
 		[field: NonSerialized] public float time { get; set; }
 		[field: NonSerialized] public bool isPlaying { get; private set; }
 		[NonSerialized] bool paused;

@@ -94,7 +94,6 @@ namespace UnityEngine
 		{
 			foreach (var b in components.OfType<MonoBehaviour>().ToArray()) Engine.Send(b, methodName, value);
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
 		public static GameObject Find(string name) => Engine.FindGameObject(name);
 	}
@@ -113,7 +112,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
 		public bool CompareTag(string t) => gameObject.tag == t;
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component
@@ -126,10 +124,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal bool awoken, started, onEnabled;
-		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
-		public void CancelInvoke() => Engine.CancelInvoke(this, null);
-		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 	}
 
 	public class ScriptableObject : Object

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Vector2 velocity;
 		public RigidbodyConstraints2D constraints;
 		public float mass = 1f, gravityScale = 1f, drag, angularDrag = 0.05f;
-		public bool isKinematic;
 		public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
 	}
 
@@ -94,9 +93,6 @@ namespace UnityEngine
 		public Collider2D collider;
 		public Vector2 point;
 		public float distance, fraction;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public static class Physics2D

@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
 		internal int handle;
 		public string name { get; internal set; }
 		public bool isLoaded { get { int h = handle; return SceneManager.loaded.Any(s => s.handle == h); } }
-		public bool IsValid() => handle != 0;
 		public GameObject[] GetRootGameObjects() { var me = this; return Engine.objects.Where(g => !g.destroyed && g.transform.parent == null && g.scene == me).ToArray(); }
 		public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
 		public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
@@ -39,8 +38,6 @@ namespace UnityEngine.SceneManagement
 		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static int sceneCount => loaded.Count;
 		public static Scene GetActiveScene() => active;
-		public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; active = scene; return true; }
-		public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
 		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -49,7 +46,6 @@ namespace UnityEngine.SceneManagement
 			if (Engine.inFrame) queued.Add((sceneName, mode));
 			else Load(sceneName, mode);
 		}
-		public static bool UnloadScene(string sceneName) => UnloadScene(GetSceneByName(sceneName));
 		public static bool UnloadScene(Scene scene)
 		{
 			if (!scene.isLoaded) return false;

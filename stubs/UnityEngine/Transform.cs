@@ -18,19 +18,17 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-		public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
-		public void SetSiblingIndex(int i) { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Insert(System.Math.Clamp(i, 0, _parent.children.Count), this); }
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
 			bool wasActive = gameObject.activeInHierarchy;
+			var scene = root.gameObject.scene;
 			_parent?.children.Remove(this);
 			_parent = p;
 			p?.children.Add(this);
+			gameObject.scene = p != null ? p.root.gameObject.scene : scene;
 			if (worldPositionStays)
 			{
 				position = pos; rotation = rot;
@@ -53,7 +51,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
 		public Vector3 position
 		{
@@ -88,10 +85,7 @@ namespace UnityEngine
 			Vector3 r = localRotation * Vector3.Scale(localScale, v);
 			return _parent == null ? r : _parent.TransformVector(r);
 		}
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public void Translate(Vector3 d) => position += d;
 		public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 	}
 
 	public class RectTransform : Transform
@@ -100,10 +94,6 @@ namespace UnityEngine
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 		public void SetSizeWithCurrentAnchors(Axis axis, float size) => sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
 	}
 }

@@ -13,7 +13,7 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-		public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+		public bool interactable = true;
 	}
 }
 
@@ -36,9 +36,7 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		public EventSystem currentInputModule { get; }
-		public GameObject selectedObject { get; }
-		public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; selectedObject = eventSystem?.currentSelectedGameObject; }
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class UIBehaviour : MonoBehaviour { }
@@ -95,15 +93,12 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public RectTransform rectTransform => transform as RectTransform;
 	}
 
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
-		public bool preserveAspect;
 		public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.textureRect.size; }
 	}
 
@@ -118,7 +113,6 @@ namespace UnityEngine.UI
 	public class Shadow : UIBehaviour
 	{
 		public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-		public Vector2 effectDistance = new Vector2(1f, -1f);
 	}
 	public class Outline : Shadow { }
 
@@ -131,7 +125,7 @@ namespace UnityEngine.UI
 			for (var t = transform; t != null; t = t.parent)
 			{
 				var g = t.GetComponent<CanvasGroup>();
-				if (g != null && g.enabled) { if (!g.interactable) return false; if (g.ignoreParentGroups) break; }
+				if (g != null && g.enabled && !g.interactable) return false;
 			}
 			return true;
 		}
