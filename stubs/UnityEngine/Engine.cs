@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (stand-in only: Engine.Step/Reset), with Time, Debug and Application.
+// Stand-in for Unity's player loop (stand-in only: Engine.Step/Reset), with Time and Application.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<GameObject> pending = new List<GameObject>();
 		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
-		static readonly List<(MonoBehaviour b, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static bool inFrame;
 		internal static int building;
@@ -41,7 +40,9 @@ namespace UnityEngine
 					Physics2D.Simulate(Time.deltaTime);
 				}
 				Broadcast("Update");
-				RunInvokes();
+				foreach (var c in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToArray())
+					if (c is Animator a && a.enabled) a.Advance(Time.deltaTime);
+					else if (c is AudioSource s && s.enabled) s.Advance(FrameTime);
 				Broadcast("LateUpdate");
 				for (int i = destroyQueue.Count - 1; i >= 0; i--)
 				{
@@ -58,10 +59,12 @@ namespace UnityEngine
 		// Drops every object, scene, registration and input state.
 		public static void Reset()
 		{
-			objects.Clear(); behaviours.Clear(); pending.Clear(); destroyQueue.Clear(); invokes.Clear();
+			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
+			objects.Clear(); behaviours.Clear(); pending.Clear(); destroyQueue.Clear();
 			inFrame = false; building = 0; frameCount = 0;
 			Time.Reset(); Input.Reset(); SceneManager.Reset(); Resources.Reset(); Physics2D.Reset();
 			Application.Reset();
+			EventSystems.EventSystem.current = null;
 			OnReset?.Invoke();
 		}
 
@@ -118,13 +121,15 @@ namespace UnityEngine
 				if (type == typeof(RectTransform) && !(go.transform is RectTransform)) ReplaceTransform(go);
 				return go.transform;
 			}
+			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null) return null;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = go;
 			go.components.Add(c);
-			if (c is MonoBehaviour m && !go.prefab) { behaviours.Add(m); Activate(go, false); }
+			if (c is MonoBehaviour m && !go.prefab) behaviours.Add(m);
+			if (c is MonoBehaviour || c is AudioSource) Activate(go, false);
 			return c;
 		}
 		static void ReplaceTransform(GameObject go)
@@ -149,6 +154,7 @@ namespace UnityEngine
 			foreach (var g in hierarchy ? Hierarchy(go).ToArray() : new[] { go })
 			{
 				if (!g.activeInHierarchy) continue;
+				foreach (var s in g.components.OfType<AudioSource>()) if (!s.awoken) { s.awoken = true; if (s.playOnAwake && s.enabled) s.Play(); }
 				foreach (var m in g.components.OfType<MonoBehaviour>().ToArray())
 				{
 					if (m.destroyed || !g.activeInHierarchy) continue;
@@ -249,22 +255,6 @@ namespace UnityEngine
 			return objects.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
 		}
 
-		internal static void AddInvoke(MonoBehaviour b, string method, float time) => invokes.Add((b, method, time));
-		internal static void CancelInvoke(MonoBehaviour b, string method) => invokes.RemoveAll(i => i.b == b && (method == null || i.method == method));
-		internal static bool IsInvoking(MonoBehaviour b, string method) => invokes.Any(i => i.b == b && i.method == method);
-		static void RunInvokes()
-		{
-			var due = new List<(MonoBehaviour b, string method)>();
-			for (int i = 0; i < invokes.Count; i++)
-			{
-				var v = invokes[i];
-				v.time -= Time.deltaTime;
-				if (v.time <= 0f) { due.Add((v.b, v.method)); invokes.RemoveAt(i--); }
-				else invokes[i] = v;
-			}
-			foreach (var (b, method) in due) if (b) Send(b, method);
-		}
-
 		// Instantiate: clones a hierarchy (serialized fields copied, references inside it pointed at the clones).
 		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
 		{
@@ -319,10 +309,15 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-					if (!f.IsPublic && t.Assembly != stubs && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (t.Assembly != stubs && ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || !Serializable(f.FieldType))) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
 				}
 		}
+		// The field types Unity serializes: the others keep the clone's own initial value.
+		static bool Serializable(Type t) => t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+			|| (t.IsArray && t.GetArrayRank() == 1 && Serializable(t.GetElementType()))
+			|| (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]))
+			|| (t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t));
 		static object CopyValue(object v, Dictionary<object, object> map, int depth)
 		{
 			if (v == null || v is string || v.GetType().IsValueType) return v;
@@ -354,17 +349,8 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float fixedDeltaTime => deltaTime;
-		public static float unscaledDeltaTime => Engine.FrameTime;
 		public static int frameCount => Engine.frameCount;
 		internal static void Reset() { timeScale = 1f; deltaTime = 0f; time = 0f; unscaledTime = 0f; }
-	}
-
-	public static class Debug
-	{
-		public static void Log(object message) => Console.Error.WriteLine(message);
-		public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
-		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
 	}
 
 	public static class Application

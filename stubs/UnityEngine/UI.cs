@@ -13,17 +13,19 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-		public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+		public bool interactable = true;
 	}
 }
 
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 
-namespace UnityEngine.Audio { }
-namespace UnityEngine.Assertions { }
+// Imported by src files though no type of them is used: the namespaces only have to exist.
+namespace UnityEngine.Audio { internal class Namespace { } }
+namespace UnityEngine.Assertions { internal class Namespace { } }
 
 namespace UnityEngine.EventSystems
 {
@@ -34,9 +36,7 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		public EventSystem currentInputModule { get; }
-		public GameObject selectedObject { get; }
-		public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; selectedObject = eventSystem?.currentSelectedGameObject; }
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class UIBehaviour : MonoBehaviour { }
@@ -44,7 +44,8 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current { get; set; }
-		public GameObject currentSelectedGameObject { get; private set; }
+		[field: NonSerialized] public GameObject currentSelectedGameObject { get; private set; }
+		public bool sendNavigationEvents = true;
 		// The input module's settings (Unity keeps them on StandaloneInputModule): axes read from UnityEngine.Input.
 		public string horizontalAxis = "Horizontal", verticalAxis = "Vertical";
 		public float repeatDelay = 0.5f, inputActionsPerSecond = 10f;
@@ -68,6 +69,7 @@ namespace UnityEngine.EventSystems
 		// Moves the selection to the nearest interactable Selectable in the direction held, with key repeat.
 		void Update()
 		{
+			if (!sendNavigationEvents) return;
 			var move = new Vector2(Input.GetAxis(horizontalAxis), Input.GetAxis(verticalAxis));
 			if (Math.Abs(move.x) < 0.5f) move.x = 0f;
 			if (Math.Abs(move.y) < 0.5f) move.y = 0f;
@@ -91,17 +93,13 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public RectTransform rectTransform => transform as RectTransform;
 	}
 
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
-		public bool preserveAspect;
-		// Pixels per unit 100, as Unity's sprite import default.
-		public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.bounds.size.x, sprite.bounds.size.y) * 100f; }
+		public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.textureRect.size; }
 	}
 
 	public class Text : Graphic
@@ -115,7 +113,6 @@ namespace UnityEngine.UI
 	public class Shadow : UIBehaviour
 	{
 		public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-		public Vector2 effectDistance = new Vector2(1f, -1f);
 	}
 	public class Outline : Shadow { }
 
@@ -128,7 +125,7 @@ namespace UnityEngine.UI
 			for (var t = transform; t != null; t = t.parent)
 			{
 				var g = t.GetComponent<CanvasGroup>();
-				if (g != null && g.enabled) { if (!g.interactable) return false; if (g.ignoreParentGroups) break; }
+				if (g != null && g.enabled && !g.interactable) return false;
 			}
 			return true;
 		}
