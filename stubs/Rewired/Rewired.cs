@@ -35,7 +35,6 @@ namespace Rewired
 
 		internal Player() { Engine.OnReset += () => { axesFrame = -1; axes[0] = axes[1] = 0f; }; }
 
-		public bool GetButton(string actionName) => Input.GetButton(actionName);
 		public bool GetButtonDown(string actionName) => Input.GetButtonDown(actionName);
 		public bool GetButtonUp(string actionName) => Input.GetButtonUp(actionName);
 		public float GetAxis(string actionName) => Input.GetAxis(actionName);
