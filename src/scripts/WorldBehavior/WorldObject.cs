@@ -80,9 +80,8 @@ public class WorldObject : MonoBehaviour
 			defaultAlpha = spriteRenderer.color.a;
 
 		// Nested under another world object?
-		WorldObject parent = transform.parent != null ? transform.parent.GetComponentInParent<WorldObject>() : null;
-		isChild = parent != null;
-		rootParent = isChild ? parent.GetRoot() : this;
+		rootParent = GetRoot();
+		isChild = rootParent != this;
 	}
 
 	private void Start()
