@@ -15,7 +15,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<GameObject> pending = new List<GameObject>();
-		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
+		static readonly List<Object> destroyQueue = new List<Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static bool inFrame;
 		internal static int building;
@@ -44,12 +44,7 @@ namespace UnityEngine
 					if (c is Animator a && a.enabled) a.Advance(Time.deltaTime);
 					else if (c is AudioSource s && s.enabled) s.Advance(FrameTime);
 				Broadcast("LateUpdate");
-				for (int i = destroyQueue.Count - 1; i >= 0; i--)
-				{
-					var d = destroyQueue[i];
-					if ((d.time -= Time.deltaTime) <= 0f) { destroyQueue.RemoveAt(i); DestroyNow(d.obj); }
-					else destroyQueue[i] = d;
-				}
+				while (destroyQueue.Count > 0) { var d = destroyQueue[0]; destroyQueue.RemoveAt(0); DestroyNow(d); }
 			}
 			finally { inFrame = false; }
 			SceneManager.RunQueuedLoads();
@@ -206,11 +201,11 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.scene = SceneManager.dontDestroyOnLoad;
 		}
 
-		internal static void Destroy(Object obj, float t)
+		// In a frame Destroy takes effect at its end; outside one, at once.
+		internal static void Destroy(Object obj)
 		{
-			if (ReferenceEquals(obj, null)) return;
-			if (!inFrame && t <= 0f) DestroyNow(obj);
-			else destroyQueue.Add((obj, t));
+			if (inFrame) destroyQueue.Add(obj);
+			else DestroyNow(obj);
 		}
 		internal static void DestroyNow(Object obj)
 		{
@@ -256,7 +251,7 @@ namespace UnityEngine
 		}
 
 		// Instantiate: clones a hierarchy (serialized fields copied, references inside it pointed at the clones).
-		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original)
 		{
 			if (ReferenceEquals(original, null)) throw new ArgumentException("The Object you want to instantiate is null.");
 			var go = original as GameObject ?? (original as Component)?.gameObject;
@@ -274,9 +269,6 @@ namespace UnityEngine
 			root.transform.localPosition = go.transform.localPosition;
 			root.transform.localRotation = go.transform.localRotation;
 			root.transform.localScale = go.transform.localScale;
-			if (parent != null) root.transform.SetParent(parent, position.HasValue);
-			if (position.HasValue) { root.transform.position = position.Value; root.transform.rotation = rotation.Value; }
-			if (parent == null) root.scene = SceneManager.target;
 			foreach (var g in Hierarchy(root)) foreach (var m in g.components.OfType<MonoBehaviour>()) behaviours.Add(m);
 			Activate(root);
 			return (Object)map[original];
@@ -355,11 +347,12 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static string persistentDataPath = DefaultPath();
+		static string dataPath = Environment.GetEnvironmentVariable("TWS_DATA_PATH") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tws-data");
+		// A folder that exists, as in Unity; settable by tests (stand-in only).
+		public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(dataPath); return dataPath; } set => dataPath = value; }
 		// Stand-in only: true once the game called Quit.
 		public static bool quitRequested { get; private set; }
 		public static void Quit() => quitRequested = true;
-		static string DefaultPath() => Environment.GetEnvironmentVariable("TWS_DATA_PATH") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tws-data");
 		internal static void Reset() => quitRequested = false;
 	}
 }

@@ -42,7 +42,7 @@ namespace UnityEngine
 				if (r.left <= 0f) { due.Add(r.e); running.RemoveAt(i--); }
 				else running[i] = r;
 			}
-			foreach (var e in due) if (this && gameObject.activeInHierarchy) gameObject.SendMessage(e.method, e.arg, SendMessageOptions.DontRequireReceiver);
+			foreach (var e in due) if (this && gameObject.activeInHierarchy) gameObject.SendMessage(e.method, e.arg);
 		}
 	}
 

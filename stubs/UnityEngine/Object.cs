@@ -24,22 +24,13 @@ namespace UnityEngine
 		public override bool Equals(object o) => o == null ? Dead(this) : o is Object u && this == u;
 		public override int GetHashCode() => id;
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, position, rotation);
-		public static Object Instantiate(Object original) => Engine.Clone(original, null, null, null);
-		public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-		public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
+		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
+		public static void Destroy(Object obj) => Engine.Destroy(obj);
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object FindObjectOfType(Type type) => Engine.Find(type).FirstOrDefault();
-		public static Object[] FindObjectsOfType(Type type) => Engine.Find(type).ToArray();
+		public static T FindObjectOfType<T>() where T : Object => Engine.Find(typeof(T)).Cast<T>().FirstOrDefault();
+		public static T[] FindObjectsOfType<T>() where T : Object => Engine.Find(typeof(T)).Cast<T>().ToArray();
 	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public sealed class GameObject : Object
 	{
@@ -49,7 +40,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 		public Transform transform { get; internal set; }
-		public GameObject gameObject => this;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
@@ -59,38 +49,29 @@ namespace UnityEngine
 			Engine.Register(this, components);
 		}
 
-		public bool activeSelf => active;
 		public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) => Engine.SetActive(this, value);
-		public bool CompareTag(string t) => tag == t;
-
-		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(Type type) => Engine.AddComponent(this, type);
-		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+		public T AddComponent<T>() where T : Component => (T)Engine.AddComponent(this, typeof(T));
+		public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
+		internal Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 		public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-		public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => (Component)InChildren(type, includeInactive).FirstOrDefault();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => InChildren(type, includeInactive).Cast<Component>().ToArray();
-		public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InChildren<T>(includeInactive).ToArray();
+		public T GetComponentInParent<T>()
 		{
-			var r = new List<T>();
 			for (var t = transform; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) r.AddRange(t.gameObject.GetComponents<T>());
-			return r.ToArray();
+				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c) return c;
+			return default;
 		}
-		IEnumerable<object> InChildren(Type type, bool includeInactive)
+		IEnumerable<T> InChildren<T>(bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) yield break;
-			foreach (var c in GetComponents(type)) yield return c;
+			foreach (var c in GetComponents<T>()) yield return c;
 			foreach (var child in transform.children.ToArray())
-				foreach (var c in child.gameObject.InChildren(type, includeInactive)) yield return c;
+				foreach (var c in child.gameObject.InChildren<T>(includeInactive)) yield return c;
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		public void SendMessage(string methodName, object value)
 		{
 			foreach (var b in components.OfType<MonoBehaviour>().ToArray()) Engine.Send(b, methodName, value);
 		}
@@ -105,13 +86,10 @@ namespace UnityEngine
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
-		public bool CompareTag(string t) => gameObject.tag == t;
 	}
 
 	public class Behaviour : Component
@@ -129,6 +107,5 @@ namespace UnityEngine
 	public class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject, new() => new T { name = typeof(T).Name };
-		public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type);
 	}
 }

@@ -134,7 +134,7 @@ namespace UnityEngine.UI
 		public Selectable FindSelectable(Vector3 dir)
 		{
 			Selectable best = null; float bestScore = 0f;
-			foreach (Selectable s in FindObjectsOfType(typeof(Selectable)))
+			foreach (var s in FindObjectsOfType<Selectable>())
 			{
 				if (s == this || !s.IsInteractable()) continue;
 				Vector3 v = s.transform.position - transform.position;
