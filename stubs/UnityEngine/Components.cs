@@ -25,7 +25,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly System.Collections.Generic.Dictionary<string, Color> colors = new System.Collections.Generic.Dictionary<string, Color>();
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
 		public void SetColor(string name, Color value) => colors[name] = value;
 	}
@@ -48,7 +47,6 @@ namespace UnityEngine
 		public string sortingLayerName = "Default";
 		public Material material { get; set; }
 		public Material sharedMaterial { get => material; set => material = value; }
-		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
 	public class SpriteRenderer : Renderer
@@ -56,7 +54,7 @@ namespace UnityEngine
 		public Sprite sprite;
 		public Color color = Color.white;
 		public bool flipX;
-		public override Bounds bounds => sprite == null ? base.bounds :
+		public Bounds bounds => sprite == null ? new Bounds(transform.position, Vector3.zero) :
 			new Bounds(transform.TransformPoint(sprite.bounds.center), Vector3.Scale(sprite.bounds.size, new Vector3(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y), Math.Abs(transform.lossyScale.z))));
 	}
 

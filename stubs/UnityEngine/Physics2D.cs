@@ -67,7 +67,6 @@ namespace UnityEngine
 		public List<Vector2[]> paths = new List<Vector2[]> { new Vector2[0] };
 		public Vector2[] points { get => paths[0]; set => paths[0] = value; }
 		public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(new Vector2[0]); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
-		public Vector2[] GetPath(int index) => paths[index];
 		public void SetPath(int index, Vector2[] points) { if (index >= pathCount) pathCount = index + 1; paths[index] = points; }
 		internal override Physics2D.Geometry Shape()
 		{

@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.Transform and RectTransform: parent/child tree with local and world position, rotation, scale.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		[System.NonSerialized] Transform _parent;
@@ -15,9 +14,7 @@ namespace UnityEngine
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
 		public Transform root => _parent == null ? this : _parent.root;
-		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -39,7 +36,7 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) => b == 0f ? a : a / b;
 
-		public Transform Find(string n)
+		internal Transform Find(string n)
 		{
 			Transform t = this;
 			foreach (var part in n.Split('/'))
@@ -65,9 +62,6 @@ namespace UnityEngine
 		public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-		public Vector3 right { get => rotation * Vector3.right; }
-		public Vector3 up { get => rotation * Vector3.up; }
-		public Vector3 forward { get => rotation * Vector3.forward; }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
