@@ -27,9 +27,13 @@ public static class Scenes
 		SceneManager.RegisterScene(WORLD, BuildWorld);
 	}
 
+	static DebugProfileDefinition _debugProfile;
+
 	// Starts the game as the player would: the boot scene loads, and its InitScene loads the title on the first frame.
-	public static void Start()
+	// With a debug profile the game runs on a temporary save made from it (no file is written).
+	public static void Start(DebugProfileDefinition debugProfile = null)
 	{
+		_debugProfile = debugProfile;
 		Register();
 		SceneManager.LoadScene(BOOT);
 	}
@@ -147,6 +151,7 @@ public static class Scenes
 		init.initCanvas = Obj("InitCanvas", null, typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
 		init.initCamera = Obj("InitCamera", null, typeof(Camera)).GetComponent<Camera>();
 		hook.initScene = init;
+		hook.debugProfile = _debugProfile;
 
 		hook.items.AddRange(new[] { apple, shovel });
 		hook.characters.Add(hero);
