@@ -8,7 +8,7 @@ public class UiCharacterPortrait : MonoBehaviour
 
     public Image image;
     public Vector3 hiddenOffset = new Vector3(-600f, 0f, 0f);
-    public Vector3 forwardOffset = new Vector3(50f, 0f, 0f);
+    public float forwardDistance = 50f; // Toward the screen's centre, away from hiddenOffset
     public Color backwardColor = Color.gray;
 
     public bool isShowing { get { return _isShowing; } }
@@ -64,7 +64,7 @@ public class UiCharacterPortrait : MonoBehaviour
 
         SetExpression(expressionIndex);
 
-        sequence.Insert(0.0f, transform.DOLocalMove(_origPos + forwardOffset, SLIDE_DURATION).SetEase(Ease.OutSine));
+        sequence.Insert(0.0f, transform.DOLocalMove(_origPos - hiddenOffset.normalized * forwardDistance, SLIDE_DURATION).SetEase(Ease.OutSine));
         sequence.Insert(0.0f, image.DOColor(Color.white, SLIDE_DURATION).SetEase(Ease.Linear));
     }
 
