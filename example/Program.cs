@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public static class Program
 {
 	const string HELP = "commands: press NAME | hold NAME [value] | release NAME | wait [frames] | look | quit\n" +
-		"  buttons: UiInteract UiCancel UiAltInteract UiStart UiSelect Interact AltInteract Menu Select Start; axes: Horizontal Vertical (and UiHorizontal UiVertical); keys: any KeyCode";
+		"  NAME: an action (UiInteract UiCancel UiAltInteract UiStart UiSelect UiMenu Interact AltInteract Menu Select Start), an axis (Horizontal Vertical) or a KeyCode";
 
 	public static int Main(string[] args)
 	{
@@ -54,12 +54,15 @@ public static class Program
 		return 0;
 	}
 
-	// A key name sets the key; an axis name (or a value) sets the axis; any other name is a button (Rewired's actions read these).
+	static readonly string[] AXES = { "Horizontal", "Vertical", "UiHorizontal", "UiVertical" };
+	static readonly string[] ACTIONS = { "UiInteract", "UiCancel", "UiAltInteract", "UiStart", "UiSelect", "UiMenu", "Interact", "AltInteract", "Menu", "Select", "Start" };
+
+	// An axis name sets the axis, an action name the button (Rewired's actions read these), a KeyCode name the key.
 	static void Set(string name, bool held, float value)
 	{
-		if (Enum.TryParse(name, true, out KeyCode key) && !char.IsDigit(name[0])) { Input.SetKey(key, held); return; }
-		if (name == "Horizontal" || name == "Vertical" || name == "UiHorizontal" || name == "UiVertical") { Input.SetAxis(name, held ? value : 0f); return; }
-		Input.SetButton(name, held);
+		if (AXES.Contains(name)) Input.SetAxis(name, held ? value : 0f);
+		else if (!ACTIONS.Contains(name) && Enum.TryParse(name, true, out KeyCode key) && !char.IsDigit(name[0])) Input.SetKey(key, held);
+		else Input.SetButton(name, held);
 	}
 
 	static void Run(int frames)
