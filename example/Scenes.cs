@@ -17,6 +17,7 @@ public static class Scenes
 	public static ItemDefinition apple, shovel;
 	public static BadgeDefinition firstBadge;
 	public static WorldInfoDefinition lobbyInfo;
+	public static Action<Transform> worldExtras; // what a test adds to the world scene's objects
 
 	// Registers the three scenes (and makes the definitions); a test calls this after Engine.Reset().
 	public static void Register()
@@ -90,7 +91,7 @@ public static class Scenes
 		lobbyInfo.days.Add(day);
 	}
 
-	static T Def<T>(int id, string name) where T : Definition, new()
+	public static T Def<T>(int id, string name) where T : Definition, new()
 	{
 		var def = ScriptableObject.CreateInstance<T>();
 		def.id = id;
@@ -98,33 +99,33 @@ public static class Scenes
 		return def;
 	}
 
-	static AudioClipVol Sfx(string name) { return new AudioClipVol { clip = new AudioClip { name = name }, volume = 1f }; }
-	static AudioClipVolPit SfxPit(string name) { return new AudioClipVolPit { clip = new AudioClip { name = name }, volume = 1f, pitch = 1f }; }
+	public static AudioClipVol Sfx(string name) { return new AudioClipVol { clip = new AudioClip { name = name }, volume = 1f }; }
+	public static AudioClipVolPit SfxPit(string name) { return new AudioClipVolPit { clip = new AudioClip { name = name }, volume = 1f, pitch = 1f }; }
 
 	// ---- object helpers
 
-	static GameObject Obj(string name, Transform parent, params Type[] types)
+	public static GameObject Obj(string name, Transform parent, params Type[] types)
 	{
 		var go = new GameObject(name, types);
 		if (parent != null) go.transform.SetParent(parent, false);
 		return go;
 	}
 
-	static T Ui<T>(string name, Transform parent, params Type[] more) where T : Component
+	public static T Ui<T>(string name, Transform parent, params Type[] more) where T : Component
 	{
 		var types = new List<Type> { typeof(RectTransform), typeof(T) };
 		types.AddRange(more);
 		return Obj(name, parent, types.ToArray()).GetComponent<T>();
 	}
 
-	static Image Img(string name, Transform parent, Color color)
+	public static Image Img(string name, Transform parent, Color color)
 	{
 		var image = Ui<Image>(name, parent);
 		image.color = color;
 		return image;
 	}
 
-	static Text Label(string name, Transform parent, string text = "")
+	public static Text Label(string name, Transform parent, string text = "")
 	{
 		var label = Ui<Text>(name, parent);
 		label.text = text;
@@ -132,7 +133,7 @@ public static class Scenes
 		return label;
 	}
 
-	static Button Btn(string name, Transform parent, string text)
+	public static Button Btn(string name, Transform parent, string text)
 	{
 		var button = Ui<Button>(name, parent, typeof(Image));
 		Label("Label", button.transform, text);
@@ -480,10 +481,11 @@ public static class Scenes
 
 		SavePoint("SavePoint", objects).transform.position = new Vector3(-3f, 0f, 0f);
 		Collectable("Apple", objects, apple).transform.position = new Vector3(3f, -2f, 0f);
+		if (worldExtras != null) worldExtras(objects);
 	}
 
 	// a save point: the player saves here (its cutscenes are left empty)
-	static GameObject SavePoint(string name, Transform parent)
+	public static GameObject SavePoint(string name, Transform parent)
 	{
 		var go = Obj(name, parent, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject), typeof(SavePointWB));
 		go.GetComponent<CircleCollider2D>().isTrigger = true;
@@ -506,7 +508,7 @@ public static class Scenes
 	}
 
 	// a short burst of a dozen particles
-	static ParticleEmitter2D Burst(string name, Transform parent)
+	public static ParticleEmitter2D Burst(string name, Transform parent)
 	{
 		var emitter = Obj(name, parent, typeof(ParticleEmitter2D)).GetComponent<ParticleEmitter2D>();
 		emitter.sprites.Add(new Sprite { name = "particle" });
@@ -518,7 +520,7 @@ public static class Scenes
 		return emitter;
 	}
 
-	static GameObject Collectable(string name, Transform parent, ItemDefinition item)
+	public static GameObject Collectable(string name, Transform parent, ItemDefinition item)
 	{
 		var go = Obj(name, parent, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject), typeof(CollectableWB));
 		go.GetComponent<CircleCollider2D>().isTrigger = true;

@@ -1,38 +1,11 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 // J01 boot, J02 new game, J03 continue, J05 exit to the title and quit: the example's scenes driven by simulated input.
-[Collection("Engine")]
-public class StartTests
+public class StartTests : Play
 {
-	static void Boot(string dataPath = null)
-	{
-		Engine.Reset();
-		if (dataPath == null)
-		{
-			dataPath = Path.Combine(Path.GetTempPath(), "tws-start-" + System.Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dataPath);
-		}
-		Application.persistentDataPath = dataPath;
-		Scenes.Start();
-		Engine.Step(120);
-	}
-
-	static void Press(string button, int frames = 1)
-	{
-		Input.SetButton(button, true); Engine.Step();
-		Input.SetButton(button, false); Engine.Step(frames);
-	}
-
-	static void Move(string axis, float value, int frames = 1)
-	{
-		Input.SetAxis(axis, value); Engine.Step(frames);
-		Input.SetAxis(axis, 0f); Engine.Step();
-	}
-
 	static string Music() => Game.Session.gameCamera.GetComponents<AudioSource>().Where(s => s.isPlaying && s.loop).Select(s => s.clip.name).FirstOrDefault();
 
 	[Fact]
@@ -71,17 +44,16 @@ public class StartTests
 	public void ContinueLoadsTheSavedGame()
 	{
 		Boot();
-		string dataPath = Application.persistentDataPath;
 		Press("UiInteract", 240);
-		Move("Horizontal", 1f, 130);
-		Move("Vertical", -1f, 30);
+		Hold("Horizontal", 1f, 130);
+		Hold("Vertical", -1f, 30);
 		Press("Interact", 60); // pick up the apple
-		Move("Horizontal", -1f, 130);
-		Move("Vertical", 1f, 30);
+		Hold("Horizontal", -1f, 130);
+		Hold("Vertical", 1f, 30);
 		Press("Interact", 60); // save at the save point
 		int savedMinutes = Game.Persistence.ActiveSaveFile().clockMinutesElapsed;
 
-		Boot(dataPath);
+		Boot();
 		Assert.Equal("CONTINUE", Game.Session.eventSystem.currentSelectedGameObject.name);
 		Press("UiInteract", 240);
 
@@ -98,7 +70,7 @@ public class StartTests
 		Press("UiInteract", 240);
 		Press("Start", 60);
 		Press("UiAltInteract", 60);
-		Move("Horizontal", -1f);
+		Hold("Horizontal", -1f);
 		Press("UiInteract", 200);
 
 		Assert.Equal(Scenes.TITLE, SceneManager.GetActiveScene().name);
@@ -106,8 +78,8 @@ public class StartTests
 		Assert.Equal("title_theme", Music());
 		Assert.Single(Object.FindObjectsOfType<GameHook>());
 
-		Move("Vertical", -1f);
-		Move("Vertical", -1f);
+		Hold("Vertical", -1f);
+		Hold("Vertical", -1f);
 		Assert.Equal("QUIT", Game.Session.eventSystem.currentSelectedGameObject.name);
 		Press("UiInteract");
 		Assert.True(Application.quitRequested);
