@@ -45,6 +45,45 @@ public class PuzzleTests1 : Play
 		Press(button, after);
 	}
 
+	// an item the puzzle reads by id (the hook's item list holds it)
+	static ItemDefinition Item(int id, string name)
+	{
+		var item = Scenes.Def<ItemDefinition>(id, name);
+		item.itemName = name;
+		item.giftable = true;
+		item.uiSprite = item.worldSprite = new Sprite { name = name };
+		return item;
+	}
+
+	static void Register(params ItemDefinition[] items)
+	{
+		var data = Game.Data;
+		Game.Data = new GameData(data.Items.GetAll().Concat(items).ToList(), data.Characters.GetAll(), data.Badges.GetAll(), data.Input.GetAll());
+	}
+
+	static ItemRecipientWB Recipient(GameObject go, string alt, int maxSlots = 1)
+	{
+		var recipient = go.AddComponent<ItemRecipientWB>();
+		recipient.requiredItems = new ItemRecipientWBItemInfo[0];
+		recipient.maxSlotCount = maxSlots;
+		go.GetComponent<WorldObject>().altInteractionName = alt;
+		return recipient;
+	}
+
+	// gives items from the inventory: the slots are picked by moving right from the selected one
+	static void Give(float x, float y, params int[] moves)
+	{
+		foreach (var slot in Game.Session.gameCanvas.inventoryContainer.inventory.inventorySlots) slot.transform.localPosition = new Vector3(92f * (slot.slotIndex % 9), -92f * (slot.slotIndex / 9), 0f);
+		WalkTo(new Vector2(x, y));
+		Press("AltInteract");
+		foreach (int move in moves)
+		{
+			for (int i = 0; i < move; i++) Hold("Horizontal", 1f);
+			Press("UiAltInteract");
+		}
+		Press("UiInteract", 60);
+	}
+
 	static bool Flag(string name) => Player.IsSceneFlagSet(null, name);
 	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
@@ -80,5 +119,55 @@ public class PuzzleTests1 : Play
 		Assert.Equal(1, Get<WorldObject>("GearLever").playerData.state);
 		Assert.All(gears, g => Assert.Equal(1, g.playerData.state));
 		Assert.False(Get<WorldObject>("GearLever").canInteract);
+	}
+
+	[Fact]
+	public void TotemPolesSolveWhenTheHeadsStandInOrder()
+	{
+		ItemDefinition owl = Item(3, "Owl"), bear = Item(4, "Bear");
+		NewGame(objects =>
+		{
+			Register(owl, bear);
+			var logic = Scenes.Obj("TotemLogic", objects, typeof(TotemPolesLogic)).GetComponent<TotemPolesLogic>();
+			logic.totemHeadInfos = new[] { owl, bear }.Select(i => new TotemPolesLogicTotemHeadInfo { totemItemDefinition = i, totemSprite = new Sprite { name = "totem_" + i.name } }).ToArray();
+			logic.solvedCutscene = Scene(logic.transform, "totems_cutscene");
+			var go = Thing("Totem", objects, 0f, 3f, null, typeof(TotemPoleWB));
+			var pole = go.GetComponent<TotemPoleWB>();
+			pole.totemPolesLogic = logic;
+			pole.itemRecipient = Recipient(go, null);
+			pole.totemItemOrder = new[] { owl, bear };
+			pole.totemHeads = new[] { 0, 1 }.Select(i =>
+			{
+				var head = Part("Head" + i, go.transform, typeof(TotemHeadWB)).GetComponent<TotemHeadWB>();
+				head.totemPole = pole;
+				head.initialTotemId = i == 0 ? bear.id : 0;
+				return head;
+			}).ToArray();
+			logic.totemPoles = new[] { pole };
+		});
+		Player.AddInventoryItem(owl);
+		var totem = Get<WorldObject>("Totem");
+		Assert.Equal("totem_Bear", Get<SpriteRenderer>("Head0").sprite.name);
+		Assert.Equal("Place", totem.altInteractionName);
+
+		Give(0f, 2.6f, 0); // the owl on the bear: the wrong order
+		Assert.Equal(owl.id, Get<WorldObject>("Head1").playerData.secondaryState);
+		Assert.Equal(0, Player.GetInventoryItemCount(owl));
+		Assert.False(Flag("totems_complete"));
+		Assert.Equal("", totem.altInteractionName);
+
+		Press("Interact", 60); // take both heads off
+		Press("Interact", 60);
+		Assert.Equal(1, Player.GetInventoryItemCount(owl));
+		Assert.Equal(1, Player.GetInventoryItemCount(bear));
+		Assert.Null(Get<SpriteRenderer>("Head0").sprite);
+
+		Give(0f, 2.6f, 0); // owl below, bear on top
+		Give(0f, 2.6f, 1);
+		Assert.True(Flag("totems_complete"));
+		Assert.True(Flag("totems_cutscene"));
+		Assert.Equal(1, totem.playerData.state);
+		Assert.Equal(new[] { "totem_Owl", "totem_Bear" }, new[] { "Head0", "Head1" }.Select(h => Get<SpriteRenderer>(h).sprite.name));
+		Assert.Equal("", totem.interactionName);
 	}
 }
