@@ -170,4 +170,43 @@ public class PuzzleTests1 : Play
 		Assert.Equal(new[] { "totem_Owl", "totem_Bear" }, new[] { "Head0", "Head1" }.Select(h => Get<SpriteRenderer>(h).sprite.name));
 		Assert.Equal("", totem.interactionName);
 	}
+
+	[Fact]
+	public void TrophyStandHoldsOnlyATrophyAndGivesItBack()
+	{
+		ItemDefinition medal = Item(3, "Medal"), cup = Item(4, "Cup");
+		NewGame(objects =>
+		{
+			Register(medal, cup);
+			var go = Thing("Stand", objects, 0f, 3f, null, typeof(TrophyStandWB));
+			var stand = go.GetComponent<TrophyStandWB>();
+			stand.itemRecipient = Recipient(go, null);
+			stand.itemRecipient.requiredItems = new[] { medal, cup }.Select(i => new ItemRecipientWBItemInfo { itemDefinition = i, count = 1 }).ToArray();
+			stand.itemRecipient.doNotCheckRequired = true;
+			stand.trophyItemDefs.AddRange(new[] { medal, cup });
+			stand.trophy = Part("Trophy", go.transform);
+			stand.statueSprites = new[] { new Sprite { name = "statue_medal" }, new Sprite { name = "statue_cup" } };
+			stand.sfxPlace = Scenes.SfxPit("trophy_place");
+		});
+		Player.AddInventoryItem(Scenes.apple);
+		Player.AddInventoryItem(cup);
+		var stand = Get<WorldObject>("Stand");
+
+		Give(0f, 2.6f, 0); // the apple is no trophy: nothing is picked, the screen stays
+		Assert.True(Game.Session.gameCanvas.inventoryContainer.inventory.isActive);
+		Hold("Horizontal", 1f);
+		Press("UiAltInteract");
+		Press("UiInteract", 60);
+		Assert.Equal(1, stand.playerData.state);
+		Assert.Equal(cup.id, stand.playerData.secondaryState);
+		Assert.Equal("statue_cup", Get<SpriteRenderer>("Trophy").sprite.name);
+		Assert.Equal(0, Player.GetInventoryItemCount(cup));
+		Assert.Equal(1, Player.GetInventoryItemCount(Scenes.apple));
+		Assert.Equal("Take", stand.interactionName);
+
+		Press("Interact", 60);
+		Assert.Equal(0, stand.playerData.state);
+		Assert.Null(Get<SpriteRenderer>("Trophy").sprite);
+		Assert.Equal(1, Player.GetInventoryItemCount(cup));
+	}
 }
