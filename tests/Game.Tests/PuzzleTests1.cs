@@ -70,15 +70,16 @@ public class PuzzleTests1 : Play
 		return recipient;
 	}
 
-	// gives items from the inventory: the slots are picked by moving right from the selected one
-	static void Give(float x, float y, params int[] moves)
+	// gives the items in these inventory slots (the screen's selection moves to each)
+	static void Give(float x, float y, params int[] slots)
 	{
-		foreach (var slot in Game.Session.gameCanvas.inventoryContainer.inventory.inventorySlots) slot.transform.localPosition = new Vector3(92f * (slot.slotIndex % 9), -92f * (slot.slotIndex / 9), 0f);
+		var inventory = Game.Session.gameCanvas.inventoryContainer.inventory;
+		foreach (var slot in inventory.inventorySlots) slot.transform.localPosition = new Vector3(92f * (slot.slotIndex % 9), -92f * (slot.slotIndex / 9), 0f);
 		WalkTo(new Vector2(x, y));
 		Press("AltInteract");
-		foreach (int move in moves)
+		foreach (int slot in slots)
 		{
-			for (int i = 0; i < move; i++) Hold("Horizontal", 1f);
+			for (int i = 0; i < 9 && inventory.activeSlot.slotIndex != slot; i++) Hold("Horizontal", Math.Sign(slot - inventory.activeSlot.slotIndex));
 			Press("UiAltInteract");
 		}
 		Press("UiInteract", 60);
@@ -208,5 +209,81 @@ public class PuzzleTests1 : Play
 		Assert.Equal(0, stand.playerData.state);
 		Assert.Null(Get<SpriteRenderer>("Trophy").sprite);
 		Assert.Equal(1, Player.GetInventoryItemCount(cup));
+	}
+
+	[Fact]
+	public void AlchemyMachineMakesTheRecipeOnlyWithTheRightWaves()
+	{
+		ItemDefinition herb = Item(3, "Herb"), salt = Item(4, "Salt"), elixir = Item(5, "Elixir");
+		NewGame(objects =>
+		{
+			Register(herb, salt, elixir);
+			var go = Thing("Machine", objects, 0f, 2f, null, typeof(AlchemyMachineWB));
+			var machine = go.GetComponent<AlchemyMachineWB>();
+			machine.itemRecipient = Recipient(go, "INSERT", 2);
+			machine.resultMachine = Part("ResultMachine", go.transform);
+			machine.resultMachine.transform.localPosition = new Vector3(2.5f, 0f, 0f);
+			machine.resultLift = Part("ResultLift", go.transform);
+			machine.resultEmitter = Scenes.Burst("Steam", go.transform);
+			machine.resultCollectablePrefab = Engine.MakePrefab(Scenes.Collectable("Result", null, null)).GetComponent<CollectableWB>();
+			machine.waves = new AudioGroup { clips = { new AudioClip { name = "wave0" }, new AudioClip { name = "wave1" }, new AudioClip { name = "wave2" } } };
+			machine.failureCutscene = Scene(go.transform, "alchemy_failed");
+			machine.recipes = new[] { new AlchemyMachineWBRecipe { itemDefs = new[] { herb, salt }, waveSignature = new[] { 1, 0, 2 }, resultItemDefinition = elixir, resultSceneFlag = "elixir_made" } };
+			machine.levers = new List<AlchemyLeverWB>();
+			machine.lights = new List<SpriteRenderer>();
+			machine.sfxResultMove = machine.sfxMachineRunning = machine.sfxSteam = Scenes.SfxPit("machine");
+			for (int i = 0; i < 3; i++)
+			{
+				var lever = Thing("AlchemyLever" + i, objects, 1.5f * (i - 1), 4.5f, "PULL", typeof(AlchemyLeverWB)).GetComponent<AlchemyLeverWB>();
+				lever.lever = Part("AlchemyHandle" + i, lever.transform);
+				machine.levers.Add(lever);
+				machine.lights.Add(Scenes.Obj("Light" + i, go.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+			}
+			var pump = Part("Pump", objects, typeof(AlchemyPumpWB)).GetComponent<AlchemyPumpWB>();
+			pump.transform.position = new Vector3(-5f, 4f, 0f);
+			pump.tube = Part("PumpTube", pump.transform);
+			pump.press = Part("PumpPress", pump.transform);
+			pump.pipes = Part("PumpPipes", pump.transform);
+			pump.loopDuration = 2f;
+			pump.soundEmitter = pump.gameObject.AddComponent<SoundEmitter>();
+			pump.soundEmitter.sfx = Scenes.SfxPit("pump");
+			var release = Part("PumpRelease", objects, typeof(AlchemyPumpReleaseWB)).GetComponent<AlchemyPumpReleaseWB>();
+			release.alchemyPump = pump;
+			release.tube = Part("ReleaseTube", release.transform);
+			release.pipe = Part("ReleasePipe", release.transform);
+			release.angle = 1;
+		});
+		var pumping = new List<(float press, float tube)>(); // a loop: the pump presses down, the release swells
+		for (int i = 0; i < 120; i++) { Frames(1); pumping.Add((Get<Transform>("PumpPress").localPosition.y, Get<Transform>("ReleaseTube").localScale.y)); }
+		Assert.Equal(-0.39f, pumping.Min(p => p.press), 2);
+		Assert.Equal(0f, pumping.Max(p => p.press), 2);
+		Assert.Equal(0.5f, pumping.Min(p => p.tube), 2);
+		Assert.Equal(1f, pumping.Max(p => p.tube), 2);
+		Player.AddInventoryItem(herb);
+		Player.AddInventoryItem(salt);
+		var machine = Get<WorldObject>("Machine");
+
+		Give(0f, 1.6f, 0, 1); // levers all down: the machine runs and gives the items back
+		Assert.Equal(0, Player.GetInventoryItemCount(herb));
+		Frames(780);
+		Assert.True(Flag("alchemy_failed"));
+		Assert.False(Flag("elixir_made"));
+		Assert.Equal(1, Player.GetInventoryItemCount(herb));
+		Assert.Equal(1, Player.GetInventoryItemCount(salt));
+		Assert.Equal(-1, machine.playerData.secondaryState);
+
+		Use(-1.5f, 4.1f); // waves 1, 0, 2
+		Use(1.5f, 4.1f);
+		Press("Interact", 90);
+		Assert.Equal(new[] { 1, 0, 2 }, new[] { 0, 1, 2 }.Select(i => Get<WorldObject>("AlchemyLever" + i).playerData.state));
+
+		Give(0f, 1.6f, 0, 1);
+		Frames(780);
+		Assert.True(Flag("elixir_made"));
+		Assert.Equal(0, Player.GetInventoryItemCount(herb) + Player.GetInventoryItemCount(salt));
+		Assert.Equal(elixir.id, machine.playerData.secondaryState);
+		Use(2.5f, 1.6f);
+		Assert.Equal(1, Player.GetInventoryItemCount(elixir));
+		Assert.Equal(-1, machine.playerData.secondaryState);
 	}
 }
