@@ -286,4 +286,51 @@ public class PuzzleTests1 : Play
 		Assert.Equal(1, Player.GetInventoryItemCount(elixir));
 		Assert.Equal(-1, machine.playerData.secondaryState);
 	}
+
+	[Fact]
+	public void WitchsCauldronCooksTheRecipeTheCutsceneChose()
+	{
+		ItemDefinition frog = Item(3, "Frog"), herb = Item(4, "Herb"), stew = Item(5, "Stew");
+		NewGame(objects =>
+		{
+			var go = Thing("Cauldron", objects, 0f, 3f, "COOK", typeof(WitchsCauldronWB), typeof(StartCutsceneWB), typeof(LocalState));
+			var cauldron = go.GetComponent<WitchsCauldronWB>();
+			cauldron.pot = Part("Pot", go.transform);
+			cauldron.fireEmitter = Scenes.Burst("Fire", go.transform);
+			cauldron.bubbleEmitter = Scenes.Burst("Bubbles", go.transform);
+			cauldron.magicEmitter = Scenes.Burst("Magic", go.transform);
+			cauldron.poofEmitter = Scenes.Burst("Poof", go.transform);
+			cauldron.lightGlow = Scenes.Obj("Glow", go.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
+			cauldron.lightSpread = Scenes.Obj("Spread", go.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
+			cauldron.itemIngredients = new[] { Part("Ingredient0", go.transform), Part("Ingredient1", go.transform) };
+			cauldron.itemResult = Part("CookResult", go.transform);
+			cauldron.localStateRecipe = go.GetComponent<LocalState>();
+			cauldron.recipes = new[] { new WitchsCauldronWBRecipeInfo { ingredients = new[] { frog }, resultItem = herb, emitterSprites = new Sprite[0] },
+				new WitchsCauldronWBRecipeInfo { ingredients = new[] { frog, herb }, resultItem = stew, emitterSprites = new[] { new Sprite { name = "stew_sparkle" } } } };
+			cauldron.musicEmitterFire = Scenes.Obj("FireMusic", go.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			cauldron.musicEmitterFire.musicClip = new AudioClip { name = "fire_crackle" };
+			cauldron.musicEmitterFire.ignoreClock = true;
+			cauldron.sfxWaterDrop = cauldron.sfxBoil = Scenes.SfxPit("boil");
+			go.GetComponent<StartCutsceneWB>().cutscene = Scene(go.transform, "cauldron_cooked",
+				new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_LOCAL_STATE, localState = cauldron.localStateRecipe, intValue = 1 }, proceedType = CutsceneProceedType.INSTANT },
+				Action(cauldron, "cook"));
+		});
+		var cauldron = Get<WitchsCauldronWB>("Cauldron");
+
+		Use(0f, 2.6f, after: 60);
+		Assert.True(cauldron.isExecutingAction);
+		Assert.Equal(new[] { "Frog", "Herb" }, cauldron.itemIngredients.Select(i => i.spriteRenderer.sprite.name));
+		Assert.Equal("Stew", cauldron.itemResult.spriteRenderer.sprite.name);
+		Assert.Equal("Stew", Game.Session.Localization.Localize("[hot.string]"));
+		Assert.Equal("stew_sparkle", cauldron.magicEmitter.sprites.Single().name);
+		Assert.True(cauldron.lightGlow.lightOn);
+		Assert.False(Flag("cauldron_cooked"));
+
+		Frames(900);
+		Assert.False(cauldron.isExecutingAction);
+		Assert.True(Flag("cauldron_cooked"));
+		Assert.All(cauldron.itemIngredients, i => Assert.Null(i.spriteRenderer.sprite));
+		Assert.False(cauldron.lightGlow.lightOn);
+		Assert.Equal(0f, cauldron.lightGlow.spriteRenderer.color.a);
+	}
 }
