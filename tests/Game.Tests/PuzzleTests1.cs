@@ -333,4 +333,78 @@ public class PuzzleTests1 : Play
 		Assert.False(cauldron.lightGlow.lightOn);
 		Assert.Equal(0f, cauldron.lightGlow.spriteRenderer.color.a);
 	}
+
+	[Fact]
+	public void PipeTreeTurnsTheRightItemsIntoItsResultOnceThePistonsAreSet()
+	{
+		ItemDefinition herb = Item(3, "Herb"), salt = Item(4, "Salt"), pipe = Item(5, "Pipe");
+		NewGame(objects =>
+		{
+			Register(herb, salt, pipe);
+			var go = Thing("PipeTree", objects, 0f, 2.5f, null, typeof(PipeTreeWB));
+			var tree = go.GetComponent<PipeTreeWB>();
+			tree.itemRecipient = Recipient(go, "INSERT", 2);
+			tree.insertedItemObjs = new[] { Part("Inserted0", go.transform), Part("Inserted1", go.transform) };
+			foreach (var f in new[] { "eye", "innerEye", "mouthOpen", "mouthClosed", "pipeLeft", "pipeRight", "pipeGroundLeft", "pipeGroundRight" })
+				typeof(PipeTreeWB).GetField(f).SetValue(tree, Part("Tree_" + f, go.transform));
+			tree.pipeLeftEmitter = Scenes.Burst("PipeL", go.transform);
+			tree.pipeRightEmitter = Scenes.Burst("PipeR", go.transform);
+			tree.pipeGroundLeftEmitter = Scenes.Burst("GroundL", go.transform);
+			tree.pipeGroundRightEmitter = Scenes.Burst("GroundR", go.transform);
+			tree.leftHotspot = Scenes.Obj("HotspotL", go.transform, typeof(Hotspot)).GetComponent<Hotspot>();
+			tree.rightHotspot = Scenes.Obj("HotspotR", go.transform, typeof(Hotspot)).GetComponent<Hotspot>();
+			tree.failureCutscene = Scene(go.transform, "tree_failed", Action(tree, "tree_failure"));
+			tree.successCutscene = Scene(go.transform, "tree_succeeded", Action(tree, "tree_success"));
+			tree.cancelCutscene = Scene(go.transform, "tree_cancelled", Action(tree, "tree_cancel"));
+			tree.recipes = new[] { new PipeTreeWBRecipe { itemDefs = new[] { herb, salt }, resultItemDefinition = pipe, leftPistons = new[] { 1, 0, 0 }, rightPistons = new[] { 0, 0, 1 } } };
+			tree.sfxPistonMove = tree.sfxMouthOpen = tree.sfxMouthClose = Scenes.SfxPit("tree");
+			tree.musicEmitterSqueaks = Scenes.Obj("Squeaks", go.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			tree.musicEmitterSqueaks.musicClip = new AudioClip { name = "squeaks" };
+			tree.pistons = new List<PipeTreePistonWB>();
+			for (int i = 0; i < 6; i++)
+			{
+				var piston = Thing("Piston" + i, objects, i - 2.5f, 5f, "PUSH", typeof(PipeTreePistonWB)).GetComponent<PipeTreePistonWB>();
+				piston.piston = Part("PistonRod" + i, piston.transform);
+				piston.sfxMove = Scenes.SfxPit("piston");
+				tree.pistons.Add(piston);
+			}
+		});
+		Assert.False(Get<WorldObject>("PipeTree").canInteract); // asleep until the DJ is met in the other scene
+		Player.SetSceneFlag("TheHole", "rave_dj_met");
+		Game.Session.World.TravelToScene(Scenes.WORLD, "Spawn");
+		Frames(240);
+		Player.AddInventoryItem(herb);
+		Player.AddInventoryItem(Scenes.apple);
+		var tree = Get<WorldObject>("PipeTree");
+
+		Give(0f, 2.1f, 0, 1); // no recipe: the tree spits the items back
+		Frames(120);
+		Assert.True(Flag("tree_failed"));
+		Assert.Equal(0, tree.playerData.state);
+		Assert.Equal(1, Player.GetInventoryItemCount(herb));
+		Assert.Equal(1, Player.GetInventoryItemCount(Scenes.apple));
+
+		Player.RemoveInventoryItem(Scenes.apple);
+		Player.AddInventoryItem(salt);
+		Give(0f, 2.1f, 0, 1); // the recipe's items, but the pistons are down: the eye looks left
+		Frames(60);
+		Assert.Equal(1, tree.playerData.state);
+		Assert.Equal("OPEN", tree.interactionName);
+		Assert.Equal(new[] { herb.id, salt.id }, new[] { 0, 1 }.Select(i => Get<WorldObject>("Inserted" + i).playerData.secondaryState));
+		Assert.Equal(-0.2f, Get<Transform>("Tree_eye").localPosition.x, 2);
+		Assert.False(Flag("tree_succeeded"));
+
+		Use(-2.5f, 4.6f); // the left pistons are right: the eye looks right
+		Assert.Equal(1, Get<WorldObject>("Piston0").playerData.state);
+		Assert.Equal(0.2f, Get<Transform>("Tree_eye").localPosition.x, 2);
+		Use(2.5f, 4.6f, after: 900);
+		Assert.True(Flag("tree_succeeded"));
+		Assert.Equal(0, tree.playerData.state);
+		var result = GameObject.Find("ResultCollectable").GetComponent<CollectableWB>();
+		Assert.Equal(pipe, result.itemDefinition);
+		Use(result.transform.position.x, result.transform.position.y - 0.3f);
+		Assert.Equal(1, Player.GetInventoryItemCount(pipe));
+		Assert.Equal(0, Player.GetInventoryItemCount(herb) + Player.GetInventoryItemCount(salt));
+		Assert.Equal(-1, tree.playerData.secondaryState);
+	}
 }
