@@ -62,4 +62,66 @@ public class PlayTests : Play
 		Press("UiCancel", 60);
 		Assert.False(Game.Session.gameCanvas.uiActive);
 	}
+
+	static CutsceneStep Act(WorldBehavior behavior, string action) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behavior, stringValue = action };
+
+	// a second save point (warp index 1) up north, and the lobby's save point warps through a pad to it
+	static void WarpSetup(Transform objects)
+	{
+		var lobby = GameObject.Find("SavePoint").GetComponent<SavePointWB>();
+		var north = Scenes.SavePoint("SavePoint2", objects).GetComponent<SavePointWB>();
+		north.transform.position = new Vector3(3f, 3f, 0f);
+		north.warpIndex = 1;
+		lobby.warpScenes = north.warpScenes = new[] { Scenes.WORLD, Scenes.WORLD };
+		lobby.warpDisplayNames = north.warpDisplayNames = new[] { "Lobby", "North" };
+		north.cutsceneActivateTutorial.steps.Add(new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_GLOBAL_FLAG, stringValue = "tutorial_complete", intValue = 1 } });
+
+		var pad = Scenes.Obj("WarpPad", objects, typeof(CircleCollider2D), typeof(WorldObject), typeof(MusicEmitter), typeof(WarpPadWB)).GetComponent<WarpPadWB>();
+		pad.transform.position = new Vector3(-5f, 0f, 0f);
+		pad.GetComponent<CircleCollider2D>().isTrigger = true;
+		pad.GetComponent<CircleCollider2D>().radius = 0.5f;
+		pad.GetComponent<WorldObject>().interactionName = "WARP";
+		pad.glow = Scenes.Obj("Glow", pad.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		pad.ringEmitter = Scenes.Burst("Ring", pad.transform);
+		pad.ballEmitter = Scenes.Burst("Balls", pad.transform);
+		pad.musicEmitter = pad.GetComponent<MusicEmitter>();
+		pad.musicEmitter.musicClip = new AudioClip { name = "pad_hum" };
+		pad.destinationTargetName = "SavePoint2";
+		lobby.warpPad = pad;
+		lobby.cutsceneWarp.steps.Add(Act(lobby, "warp_options"));
+		lobby.cutsceneWarpConfirm.steps.Add(Act(pad, "activate_pad"));
+	}
+
+	[Fact]
+	public void SaveAtASavePointAndWarpFromIt()
+	{
+		NewGame(WarpSetup);
+		WalkTo(new Vector2(3f, -2f));
+		Press("Interact", 60); // the apple
+		WalkTo(new Vector2(3f, 2.6f));
+		Assert.Contains("ACTIVATE", ShownTexts());
+		Press("Interact", 120);
+		Assert.Equal(1, Player.GetGlobalFlag("tutorial_complete"));
+		WalkTo(new Vector2(-3f, -0.4f));
+		Press("Interact", 60);
+
+		SaveFile file;
+		using (var stream = File.OpenRead(SaveFilePath))
+			file = ((SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream)).saveFiles[0];
+		Assert.Equal(Scenes.WORLD, file.saveScene);
+		Assert.InRange(file.clockMinutesElapsed, Player.clockMinutesElapsed - 4, Player.clockMinutesElapsed);
+		Assert.Contains(file.inventory, slot => slot.itemId == Scenes.apple.id && slot.itemCount == 1);
+		Assert.Contains(file.worldObjects, o => o.uId == Scenes.WORLD + "/Apple" && o.state == -1);
+		Assert.Equal(new[] { 1, 0 }, file.warpIndexes);
+
+		Assert.Contains("SAVE", ShownTexts());
+		Assert.Contains("WARP", ShownTexts());
+		Press("AltInteract", 60);
+		Assert.Contains("North", ShownTexts());
+		Press("UiInteract", 120);
+		WalkTo(new Vector2(-5f, 0f));
+		Press("Interact", 600);
+		Assert.Equal(Scenes.WORLD, SceneName);
+		Assert.Equal(new Vector3(2.5f, 2.5f, 0f), PlayerPosition);
+	}
 }
