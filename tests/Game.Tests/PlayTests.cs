@@ -124,4 +124,39 @@ public class PlayTests : Play
 		Assert.Equal(Scenes.WORLD, SceneName);
 		Assert.Equal(new Vector3(2.5f, 2.5f, 0f), PlayerPosition);
 	}
+
+	[Fact]
+	public void DebugProfileStartsOnATemporarySave()
+	{
+		var profile = Scenes.Def<DebugProfileDefinition>(1, "Debug");
+		profile.musicVol = 0.5f;
+		var file = new DebugProfileSaveFileSubDefinition { day = 1, hour = 20, min = 30, saveScene = Scenes.WORLD };
+		file.warpIndexes.Add(0);
+		file.inventory.Add(new DebugProfileSaveFileInventorySlot { itemDefinition = Scenes.Def<ItemDefinition>(1, "Apple"), itemCount = 3 });
+		file.worldObjects.Add(new DebugProfileSaveFileWorldObject { uId = Scenes.WORLD + "/Apple", state = -1 });
+		file.globalFlags.Add(new DebugProfileSaveFileGlobalFlag { flagName = "tutorial_complete", flagValue = 1 });
+		file.scenes.Add(new DebugProfileSaveFileScene { sceneName = Scenes.WORLD, flags = { "lit" } });
+		profile.saveFiles.Add(file);
+
+		Engine.Reset();
+		Application.persistentDataPath = dataPath;
+		Scenes.worldExtras = objects => objects.parent.gameObject.AddComponent<WorldDebug>().freezeGameClock = true;
+		Scenes.Start(profile);
+		Frames(120);
+		Assert.Equal("CONTINUE", Selected());
+		Assert.Equal(0.5f, Saved.musicVol);
+		Press("UiInteract", 240);
+
+		Assert.Equal(Scenes.WORLD, SceneName);
+		Assert.Equal(3, Player.GetInventoryItemCount(Scenes.apple));
+		Assert.Null(GameObject.Find("Apple"));
+		Assert.Equal(1, Player.GetGlobalFlag("tutorial_complete"));
+		Assert.True(Player.IsSceneFlagSet(Scenes.WORLD, "lit"));
+		Assert.Equal((24 + 20) * 60 + 30, Player.clockMinutesElapsed); // frozen by the world's debug settings
+		Assert.Contains("SAVE", ShownTexts());
+		var before = Game.Persistence.ActiveSaveFile();
+		Press("Interact", 60);
+		Assert.NotSame(before, Game.Persistence.ActiveSaveFile()); // saved, in memory only
+		Assert.Empty(Directory.GetFiles(dataPath));
+	}
 }
