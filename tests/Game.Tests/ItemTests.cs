@@ -77,4 +77,85 @@ public class ItemTests : Play
 		Assert.Equal(1, Count(Scenes.shovel));
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<CollectableWB>());
 	}
+
+	static UiInventory Inventory => Game.Session.gameCanvas.inventoryContainer.inventory;
+
+	[Fact]
+	public void InventoryEquipsMovesViewsUsesAndGivesItems()
+	{
+		var map = Scenes.Def<ItemDefinition>(3, "Map");
+		map.itemName = "Map"; map.useType = ItemUseType.VIEW; map.viewType = ItemViewType.CHART; map.useSprite = new Sprite { name = "map_chart" };
+		var horn = Scenes.Def<ItemDefinition>(4, "Horn");
+		horn.itemName = "Horn"; horn.useType = ItemUseType.BEHAVIOR; horn.behaviorType = ItemBehaviorType.TOOT;
+		ItemRecipientWB recipient = null;
+		NewGame(objects =>
+		{
+			Scenes.lobbyInfo.digableGround = true;
+			recipient = Thing("Basket", objects, 3f, 2f, null, typeof(ItemRecipientWB)).GetComponent<ItemRecipientWB>();
+			recipient.GetComponent<WorldObject>().altInteractionName = "GIVE";
+			recipient.requiredItems = new[] { new ItemRecipientWBItemInfo { itemDefinition = Scenes.apple, count = 2 } };
+			recipient.removeRequired = true;
+		});
+		int received = 0;
+		recipient.ItemsReceivedEvent += () => received++;
+		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
+		animator.AddClipEvent("toot", 0.5f, "EndItemBehavior");
+		animator.AddClipEvent("toot", 0.5f, "UnfreezeMovement");
+		foreach (var slot in Inventory.inventorySlots) slot.transform.localPosition = new Vector3(92f * (slot.slotIndex % 9), -92f * (slot.slotIndex / 9), 0f);
+		Player.AddInventoryItem(Scenes.shovel);
+		Player.AddInventoryItem(Scenes.apple, 3);
+		Player.AddInventoryItem(map);
+		Player.AddInventoryItem(horn);
+		var hero = Game.Session.playerAvatar.character;
+
+		Press("Menu");
+		Assert.True(Inventory.isActive);
+		Assert.Contains("Shovel", ShownTexts());
+		Press("UiInteract"); // equip
+		Assert.Equal(0, Player.equippedSlotIndex);
+		Assert.NotNull(hero.GetComponent<EquipShovel>());
+		Assert.Equal("E", Inventory.inventorySlots[0].countLabel.text);
+
+		Hold("Horizontal", 1f);
+		Assert.Contains("A red apple.", ShownTexts());
+		Press("UiAltInteract"); // move the apples onto the map's slot
+		Hold("Horizontal", 1f);
+		Press("UiAltInteract");
+		Assert.Equal(Scenes.apple, Player.GetInventorySlotByIndex(2).itemDefinition);
+		Assert.Equal(map, Player.GetInventorySlotByIndex(1).itemDefinition);
+		Assert.Equal("3", Inventory.inventorySlots[2].countLabel.text);
+
+		Hold("Horizontal", -1f);
+		Press("UiInteract"); // view the map
+		Assert.Equal(map, Game.Session.gameCanvas.inventoryContainer.viewingItem);
+		Assert.Equal(1f, Game.Session.gameCanvas.inventoryContainer.viewChartCanvasGroup.alpha);
+		Press("UiCancel");
+		Assert.False(Game.Session.gameCanvas.inventoryContainer.isViewingItem);
+
+		Hold("Horizontal", -1f);
+		Press("UiInteract"); // unequip
+		Assert.Equal(-1, Player.equippedSlotIndex);
+		Assert.Null(hero.GetComponent<EquipShovel>());
+
+		for (int i = 0; i < 3; i++) Hold("Horizontal", 1f);
+		Press("UiInteract", 20); // toot the horn: the screen closes, the hero plays it
+		Assert.False(Inventory.isActive);
+		Assert.NotNull(hero.GetComponent<ItemBehavior>());
+		Frames(60);
+		Assert.Null(hero.GetComponent<ItemBehavior>());
+
+		WalkTo(new Vector2(3f, 2f));
+		Press("AltInteract");
+		Assert.True(Inventory.isActive);
+		Assert.Equal(InventoryModeType.GIFT, Game.Session.Inventory.modeType);
+		Press("UiAltInteract"); // the horn is not giftable
+		Press("UiInteract");
+		Assert.True(Inventory.isActive);
+		Hold("Horizontal", -1f);
+		Press("UiAltInteract");
+		Press("UiInteract", 60);
+		Assert.False(Inventory.isActive);
+		Assert.Equal(1, received);
+		Assert.Equal(1, Count(Scenes.apple));
+	}
 }
