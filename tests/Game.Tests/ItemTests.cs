@@ -158,4 +158,61 @@ public class ItemTests : Play
 		Assert.Equal(1, received);
 		Assert.Equal(1, Count(Scenes.apple));
 	}
+
+	static CutsceneStep Act(GameAction action) => new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = action, proceedType = CutsceneProceedType.INSTANT };
+
+	[Fact]
+	public void EarnABadgeAndSeeItOnTheSash()
+	{
+		var trophy = Scenes.Def<BadgeDefinition>(2, "Trophy");
+		trophy.achievementName = "ACH_TROPHY";
+		NewGame(objects =>
+		{
+			Scenes.firstBadge.achievementName = "ACH_FIRST";
+			var getter = Scenes.Obj("BadgeGetter", null, typeof(SpriteRenderer), typeof(WorldObject), typeof(BadgeGetterWB));
+			var badge = getter.GetComponent<BadgeGetterWB>();
+			badge.badge = Scenes.Obj("Badge", getter.transform, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>();
+			badge.badgeInner = Scenes.Obj("Inner", badge.badge.transform, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>();
+			badge.badgeInner.GetComponent<SpriteRenderer>().color = Color.clear;
+			var activator = Scenes.Obj("BadgeActivator", objects, typeof(CutsceneBranchActivator)).GetComponent<CutsceneBranchActivator>();
+			activator.cutscene = Scene(activator.transform,
+				Act(new GameAction { type = GameActionType.SPAWN_WORLDOBJECT, worldObject = Engine.MakePrefab(getter).GetComponent<WorldObject>() }),
+				new CutsceneStep { type = CutsceneStepType.CHARACTER_ANIMATION, mainCharacterDefinition = Scenes.hero, animationTrigger = "badge" });
+			foreach (var (name, x, def) in new[] { ("Statue", 3f, Scenes.firstBadge), ("Cup", 0f, trophy) })
+				Thing(name, objects, x, 3f, "TOUCH", typeof(StartCutsceneWB)).GetComponent<StartCutsceneWB>().cutscene =
+					Scene(objects, Act(new GameAction { type = GameActionType.EARN_BADGE, badgeDefinition = def, boolValue = true }));
+		});
+		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
+		animator.AddClipEvent("badge", 0.25f, "AnimationStep");
+		animator.AddClipEvent("badge", 1f, "UnfreezeMovement");
+		var container = Game.Session.gameCanvas.badgeContainer;
+
+		Press("Select", 60); // nothing earned yet
+		Assert.True(container.isActive);
+		Assert.DoesNotContain("First Steps", ShownTexts());
+		Press("UiCancel", 60);
+
+		Use(3f, 3f, after: 20);
+		Assert.True(Player.GetBadgePlayerData(Scenes.firstBadge).fullyEarned);
+		var inner = GameObject.Find("Inner").GetComponent<SpriteRenderer>();
+		Assert.Equal("badge_first", inner.sprite.name);
+		Frames(30);
+		Assert.Equal(1f, inner.color.a);
+		Frames(120);
+		Assert.Null(GameObject.Find("BadgeGetter(Clone)"));
+		Assert.Empty(SteamUtils.unlockedAchievements);
+
+		Press("Select", 60);
+		Assert.Contains("First Steps", ShownTexts());
+		Assert.Contains("You walked.", ShownTexts());
+		Assert.Equal("badge_first", container.badges[0].badge.sprite.name);
+		Assert.Equal(1f, container.badgeSashes[0].transform.localScale.y);
+		Press("UiCancel", 60);
+		Assert.False(container.isActive);
+
+		Game.Session.hook.isSteamBuild = true; // a Steam build tells the platform
+		Use(0f, 3f, after: 240);
+		Assert.True(Player.GetBadgePlayerData(trophy).fullyEarned);
+		Assert.Equal(new[] { "ACH_TROPHY" }, SteamUtils.unlockedAchievements);
+	}
 }

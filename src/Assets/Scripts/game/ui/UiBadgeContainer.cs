@@ -37,7 +37,7 @@ public class UiBadgeContainer : MonoBehaviour
 		if (!_isActive)
 			 return;
 
-		if (_activeBadge != null)
+		if (_activeBadge != null && _activeBadge.badgePlayerData != null)
 		{
 			Game.Session.gameCanvas.inventoryContainer.ShowInputTargetName (
 					_activeBadge.badgePlayerData.fullyEarned ? _activeBadge.badgeDefinition.badgeName : _activeBadge.badgeDefinition.questName,
