@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Scenes;
+
+// J38-J49: puzzles driven by walking, interacting and handing items, as a player would.
+public class PuzzleTests2 : Play
+{
+	// ---- builders
+
+	// a saved world object at a place, with the given behaviours (and a trigger when it is interactable)
+	static GameObject WO(string name, Transform parent, float x, float y, string interaction, params Type[] types)
+	{
+		var list = new List<Type> { typeof(SpriteRenderer), typeof(UniqueId), typeof(WorldObject) };
+		if (interaction != null) list.Add(typeof(CircleCollider2D));
+		list.AddRange(types);
+		var go = Obj(name, parent, list.ToArray());
+		go.transform.position = new Vector3(x, y, 0f);
+		go.GetComponent<UniqueId>().uId = WORLD + "/" + name;
+		go.GetComponent<WorldObject>().interactionName = interaction;
+		if (interaction != null) { var c = go.GetComponent<CircleCollider2D>(); c.isTrigger = true; c.radius = 0.5f; }
+		return go;
+	}
+
+	// a plain visual part (an unsaved world object)
+	static WorldObject Part(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>(); }
+	static SpriteRenderer Sr(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); }
+	static Sprite[] Sprites(string name, int n) { return Enumerable.Range(0, n).Select(i => new Sprite { name = name + i }).ToArray(); }
+
+	// a one-step cutscene with an id: the player's data records it once it has run
+	static Cutscene Cut(string name, Transform parent)
+	{
+		var go = Obj(name, parent, typeof(UniqueId), typeof(Cutscene));
+		go.GetComponent<UniqueId>().uId = WORLD + "/" + name;
+		var cutscene = go.GetComponent<Cutscene>();
+		cutscene.steps.Add(new CutsceneStep { type = CutsceneStepType.NOTHING });
+		return cutscene;
+	}
+	static bool Ran(string cutscene) { return Player.cutscenesComplete.Contains(WORLD + "/" + cutscene); }
+	static bool Flag(string flag) { return Player.IsSceneFlagSet(null, flag); }
+	static int State(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.state; }
+
+	// walks up to an object from below and presses Interact
+	static void Use(string name, int after = 120)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
+		Press("Interact", after);
+	}
+
+	// ---- J38 glyph tablets: each tablet flips to its next glyph; the base is solved when all show the code
+
+	static GlyphComboTabletWB Tablet(string name, Transform parent, float x, GlyphComboTabletsBaseWB b)
+	{
+		var t = WO(name, parent, x, 2f, "PRESS", typeof(GlyphComboTabletWB)).GetComponent<GlyphComboTabletWB>();
+		t.tabletsBase = b;
+		t.tabletWheel = Part("Wheel", t.transform);
+		t.currentTablet = Part("Current", t.transform); t.nextTablet = Part("Next", t.transform);
+		t.currentGlyph = Sr("CurGlyph", t.transform); t.currentGlow = Sr("CurGlow", t.transform);
+		t.nextGlyph = Sr("NextGlyph", t.transform); t.nextGlow = Sr("NextGlow", t.transform);
+		t.tabletButton = Sr("Button", t.transform);
+		t.tabletButtonDownSprite = new Sprite { name = "button_down" };
+		b.tablets.Add(t);
+		return t;
+	}
+
+	[Fact]
+	public void J38_GlyphTabletsSolveWhenEveryTabletShowsTheCode()
+	{
+		NewGame(p =>
+		{
+			var b = WO("TabletBase", p, 1f, 4f, null, typeof(GlyphComboTabletsBaseWB)).GetComponent<GlyphComboTabletsBaseWB>();
+			b.tablets = new List<GlyphComboTabletWB>();
+			b.glyphSprites = Sprites("glyph", 3); b.glowSprites = Sprites("glow", 3);
+			b.initialCombo = new[] { 0, 0 }; b.codeCombo = new[] { 1, 2 };
+			b.fadePulseGroup = Obj("Pulse", b.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			b.fadePulseGroup.spriteRenderers = new SpriteRenderer[0];
+			b.musicEmitterPulse = Obj("Music", b.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			b.musicEmitterPulse.musicClip = new AudioClip { name = "pulse" };
+			b.musicEmitterPulse.ignoreClock = b.musicEmitterPulse.inactiveByDefault = true;
+			b.torches = new TorchWB[0];
+			b.sfxPress = b.sfxTurn = b.sfxActivate = SfxPit("tablet");
+			Tablet("TabletA", p, 0f, b); Tablet("TabletB", p, 2f, b);
+			var logic = Obj("TabletLogic", p, typeof(GlyphComboTabletGroupLogic)).GetComponent<GlyphComboTabletGroupLogic>();
+			logic.tabletBases = new[] { b };
+			logic.solvedCutscene = Cut("TabletsSolved", p);
+		});
+
+		Use("TabletA");
+		Use("TabletB");
+		Assert.Equal(1, Find<GlyphComboTabletWB>("TabletA").currentCodeIndex);
+		Assert.Equal(0, State("TabletBase")); // one tablet still wrong
+		Assert.False(Flag("tablets_solved"));
+
+		Use("TabletB");
+		Assert.Equal(1, State("TabletBase"));
+		Assert.True(Flag("tablets_solved"));
+		Assert.True(Ran("TabletsSolved"));
+		Assert.False(Find<GlyphComboTabletWB>("TabletA").worldObject.canInteract);
+	}
+}
