@@ -29,13 +29,13 @@ public class PuzzleTests2 : Play
 	static SpriteRenderer Sr(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); }
 	static Sprite[] Sprites(string name, int n) { return Enumerable.Range(0, n).Select(i => new Sprite { name = name + i }).ToArray(); }
 
-	// a one-step cutscene with an id: the player's data records it once it has run
-	static Cutscene Cut(string name, Transform parent)
+	// a cutscene with an id (the player's data records it once it has run): one step, or a behaviour's action
+	static Cutscene Cut(string name, Transform parent, WorldBehavior actor = null, string action = null)
 	{
 		var go = Obj(name, parent, typeof(UniqueId), typeof(Cutscene));
 		go.GetComponent<UniqueId>().uId = WORLD + "/" + name;
 		var cutscene = go.GetComponent<Cutscene>();
-		cutscene.steps.Add(new CutsceneStep { type = CutsceneStepType.NOTHING });
+		cutscene.steps.Add(actor == null ? new CutsceneStep { type = CutsceneStepType.NOTHING } : new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = actor, stringValue = action });
 		return cutscene;
 	}
 	static bool Ran(string cutscene) { return Player.cutscenesComplete.Contains(WORLD + "/" + cutscene); }
@@ -98,5 +98,44 @@ public class PuzzleTests2 : Play
 		Assert.True(Flag("tablets_solved"));
 		Assert.True(Ran("TabletsSolved"));
 		Assert.False(Find<GlyphComboTabletWB>("TabletA").worldObject.canInteract);
+	}
+
+	// ---- J39 ratio plate wall: stepping off one plate and onto the next in the wall's order opens its door
+
+	[Fact]
+	public void J39_RatioPlateWallOpensForThePlatesInOrder()
+	{
+		NewGame(p =>
+		{
+			var wall = WO("RatioWall", p, 0f, 5.5f, null, typeof(BoxCollider2D), typeof(RatioPlateWallWB)).GetComponent<RatioPlateWallWB>();
+			wall.doorCollider = wall.GetComponent<BoxCollider2D>();
+			wall.doorLeft = Part("DoorLeft", wall.transform); wall.doorRight = Part("DoorRight", wall.transform);
+			wall.plateOrder = new[] { 1, 2 };
+			wall.sfxDoorSlide = SfxPit("door_slide");
+			float[,] at = { { -3f, 5f }, { -1f, 3f }, { 1f, 3f }, { -1f, 1f } };
+			for (int i = 0; i < 4; i++)
+			{
+				var plate = WO("Plate" + i, p, at[i, 0], at[i, 1], "", typeof(FloorSwitchWB)).GetComponent<FloorSwitchWB>();
+				plate.pressedSprite = new Sprite { name = "plate_down" };
+				plate.sfxWalkOn = plate.sfxWalkOff = SfxPit("plate");
+				wall.floorSwitches.Add(plate);
+			}
+			wall.solvedCutscene = Cut("WallSolved", p, wall, "open_door");
+		});
+
+		WalkTo(new Vector2(-1f, 3f));
+		WalkTo(new Vector2(-1f, 1f)); // plate 3, not the next one
+		Assert.True(Find<FloorSwitchWB>("Plate3").isPressed);
+		Assert.Equal(0, State("RatioWall"));
+		WalkTo(new Vector2(-1f, 3f));
+		WalkTo(new Vector2(1f, 3f));
+		Frames(240);
+
+		Assert.Equal(1, State("RatioWall"));
+		Assert.True(Ran("WallSolved"));
+		Assert.True(Find<BoxCollider2D>("RatioWall").isTrigger);
+		Assert.Equal(1.35f, GameObject.Find("DoorRight").transform.localPosition.x, 3);
+		WalkTo(new Vector2(1f, 1.5f));
+		Assert.True(Find<FloorSwitchWB>("Plate2").isPressed); // locked down
 	}
 }
