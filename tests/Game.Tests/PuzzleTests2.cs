@@ -138,4 +138,54 @@ public class PuzzleTests2 : Play
 		WalkTo(new Vector2(1f, 1.5f));
 		Assert.True(Find<FloorSwitchWB>("Plate2").isPressed); // locked down
 	}
+
+	// ---- J40 floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
+
+	static int Light(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
+
+	[Fact]
+	public void J40_FloorSwappersSolveWhenAllFloorsAreLit()
+	{
+		NewGame(p =>
+		{
+			var logic = WO("SwapperLogic", p, 0f, 5.5f, null, typeof(FloorSwapperLogicWB)).GetComponent<FloorSwapperLogicWB>();
+			var floors = new FloorSwapperWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var f = floors[i] = WO("Floor" + i, p, i * 2f - 1f, 5f, null, typeof(FloorSwapperWB)).GetComponent<FloorSwapperWB>();
+				f.lightInner = Part("Inner", f.transform); f.lightOuter = Part("Outer", f.transform); f.glow = Part("Glow", f.transform);
+				f.ringEmitter = Burst("Ring", f.transform); f.sparkEmitter = Burst("Spark", f.transform);
+				f.initialState = 2 - i;
+				f.sfxPop = SfxPit("pop");
+			}
+			logic.swappers = floors;
+			logic.swapperSwitches = new FloorSwapperSwitchWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var s = logic.swapperSwitches[i] = WO("Switch" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorSwapperSwitchWB)).GetComponent<FloorSwapperSwitchWB>();
+				s.logic = logic;
+				s.shadow = Part("Shadow", s.transform); s.crystal = Part("Crystal", s.transform);
+				s.light = Part("Light", s.transform); s.glow = Part("Glow", s.transform);
+				s.glowAlpha = 0.5f;
+				s.floorSwappers = i == 0 ? floors : new[] { floors[1] };
+				s.sfxTouch = SfxPit("touch");
+			}
+			logic.solvedCutscene = Cut("SwappersSolved", p);
+		});
+
+		Use("Switch0");
+		Assert.Equal(0, Light("Floor0"));
+		Assert.Equal(2, Light("Floor1"));
+		Assert.False(Flag("swappers_solved"));
+
+		Use("Switch1");
+		Assert.Equal(0, Light("Floor1"));
+		Assert.True(Flag("swappers_solved"));
+		Assert.True(Ran("SwappersSolved"));
+		Assert.Equal(1, State("Switch0"));
+
+		Use("Switch0"); // solved: the switches can't be used any more
+		Assert.Equal(0, Light("Floor0"));
+		Assert.False(Find<WorldObject>("Switch0").canInteract);
+	}
 }
