@@ -188,4 +188,45 @@ public class PuzzleTests2 : Play
 		Assert.Equal(0, Light("Floor0"));
 		Assert.False(Find<WorldObject>("Switch0").canInteract);
 	}
+
+	// ---- J41 floor dice: touching a die turns it up by one; the hint stone's sums over paths solve the puzzle
+
+	[Fact]
+	public void J41_FloorDiceSolveWhenEveryPathAddsUp()
+	{
+		NewGame(p =>
+		{
+			var dice = new FloorScreenDiceWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var d = dice[i] = WO("Die" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorScreenDiceWB)).GetComponent<FloorScreenDiceWB>();
+				d.flash = Part("Flash", d.transform); d.dots = Part("Dots", d.transform);
+				d.diceSprites = Sprites("dice", 3);
+				d.sfxTouch = SfxPit("touch");
+			}
+			var stone = WO("HintStone", p, 0f, 5f, null, typeof(FloorScreenDiceHintStoneWB)).GetComponent<FloorScreenDiceHintStoneWB>();
+			stone.glowFadePulse = Obj("Pulse", stone.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			stone.glowFadePulse.spriteRenderers = new SpriteRenderer[0];
+			stone.musicEmitterPulse = Obj("Music", stone.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			stone.musicEmitterPulse.musicClip = new AudioClip { name = "pulse" };
+			stone.allDice = dice;
+			// die0 + die1 = 5 and die0 - die1 = -1 (a die counts its face index plus one)
+			stone.pathInfos = new[] {
+				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 0 }, mathResult = 5 },
+				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 1 }, mathResult = -1 } };
+			stone.solvedCutscene = Cut("DiceSolved", p);
+			stone.sfxActivate = SfxPit("activate");
+		});
+
+		Use("Die0", 60); Use("Die0", 60); Use("Die1", 60); // 3 and 2: the sum holds, the difference not
+		Assert.Equal(2, Light("Die0"));
+		Assert.Equal("dice1", Find<FloorScreenDiceWB>("Die1").dots.spriteRenderer.sprite.name);
+		Assert.False(Flag("dice_complete"));
+
+		Use("Die0", 60); Use("Die0", 60); Use("Die1", 60); // 2 and 3
+		Assert.True(Flag("dice_complete"));
+		Assert.True(Ran("DiceSolved"));
+		Assert.Equal(2, State("Die1"));
+		Assert.False(Find<WorldObject>("Die1").canInteract);
+	}
 }
