@@ -229,4 +229,62 @@ public class PuzzleTests2 : Play
 		Assert.Equal(2, State("Die1"));
 		Assert.False(Find<WorldObject>("Die1").canInteract);
 	}
+
+	// ---- J42 broken statue: each piece handed over puts one back; the last one mends it
+
+	// alt-interacts with an object and hands it the item in the first slot
+	static void Give(string name)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
+		Press("AltInteract", 60);
+		Press("UiAltInteract", 20);
+		Press("UiInteract", 120);
+	}
+
+	static ItemDefinition Item(int id, string name)
+	{
+		var item = Def<ItemDefinition>(id, name);
+		item.itemName = name;
+		item.giftable = item.stackable = true;
+		item.stackLimit = 9;
+		item.uiSprite = item.worldSprite = new Sprite { name = name };
+		return item;
+	}
+
+	[Fact]
+	public void J42_BrokenStatueIsMendedPieceByPiece()
+	{
+		var piece = Item(10, "StatuePiece");
+		NewGame(p =>
+		{
+			var go = WO("Statue", p, 0f, 4f, "", typeof(ItemRecipientWB), typeof(BrokenStatueWB));
+			go.GetComponent<WorldObject>().altInteractionName = "GIVE";
+			var recipient = go.GetComponent<ItemRecipientWB>();
+			recipient.requiredItems = new[] { new ItemRecipientWBItemInfo { itemDefinition = piece, count = 1 } };
+			recipient.removeRequired = true;
+			var statue = go.GetComponent<BrokenStatueWB>();
+			statue.itemRecipient = recipient;
+			statue.statueSprites = Sprites("statue", 3);
+			statue.animFactor = 0.1f;
+			statue.sceneFlag = "statue_mended";
+			statue.solvedCutscene = Cut("StatueMended", p);
+			statue.sfxPlace = SfxPit("place");
+			Collectable("Piece1", p, piece).transform.position = new Vector3(-2f, 2f, 0f);
+			Collectable("Piece2", p, piece).transform.position = new Vector3(2f, 2f, 0f);
+		});
+
+		Use("Piece1", 60);
+		Give("Statue");
+		Assert.Equal(1, State("Statue"));
+		Assert.Equal(0, Player.GetInventoryItemCount(piece));
+		Assert.Equal("statue1", Find<WorldObject>("Statue").spriteRenderer.sprite.name);
+		Assert.False(Flag("statue_mended")); // one piece still missing
+
+		Use("Piece2", 60);
+		Give("Statue");
+		Assert.Equal(2, State("Statue"));
+		Assert.True(Flag("statue_mended"));
+		Assert.True(Ran("StatueMended"));
+		Assert.False(Find<WorldObject>("Statue").canInteract);
+	}
 }
