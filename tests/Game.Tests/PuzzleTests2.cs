@@ -287,4 +287,80 @@ public class PuzzleTests2 : Play
 		Assert.True(Ran("StatueMended"));
 		Assert.False(Find<WorldObject>("Statue").canInteract);
 	}
+
+	// ---- J43 bees and bulb flowers: shaking a flower sends its bee on to the next free flower, which blooms a step
+
+	// a character prefab for a definition (the character manager instantiates it when an Npc asks)
+	static void CharacterPrefab(CharacterDefinition def)
+	{
+		var go = Obj(def.name, null, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character));
+		go.GetComponent<CircleCollider2D>().radius = 0.2f;
+		go.GetComponent<Rigidbody2D>().gravityScale = 0f;
+		var c = go.GetComponent<Character>();
+		c.definition = def;
+		c.viewFront = Obj("ViewFront", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewBack = Obj("ViewBack", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewFront.character = c.viewBack.character = c;
+		def.characterPrefab = Engine.MakePrefab(go).GetComponent<Character>();
+	}
+
+	static void ClipEvents(string clip)
+	{
+		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
+		animator.AddClipEvent(clip, 0.25f, "AnimationStep");
+		animator.AddClipEvent(clip, 0.5f, "UnfreezeMovement");
+	}
+
+	[Fact]
+	public void J43_BeesBloomTheBulbFlowers()
+	{
+		var beeDef = Def<CharacterDefinition>(20, "Bee");
+		beeDef.characterName = "Bee";
+		beeDef.movementSpeed = 2f;
+		NewGame(p =>
+		{
+			CharacterPrefab(beeDef);
+			var big = WO("BigFlower", p, 0f, 5.5f, null, typeof(BigBulbFlowerWB)).GetComponent<BigBulbFlowerWB>();
+			big.flower = Part("Flower", big.transform); big.flowerInner = Part("Inner", big.transform);
+			big.pollinateEmitter = Burst("Pollinate", big.transform);
+			var bee = Obj("BeeNpc", p, typeof(Npc)).GetComponent<Npc>();
+			bee.characterDefinition = beeDef;
+			big.beeNpcs = new[] { bee };
+			big.bloomedSprite = new Sprite { name = "bloomed" };
+			big.sfxBloom = SfxPit("bloom");
+			big.solvedCutscene = Cut("BulbsSolved", p, big, "pollinate");
+			int[] states = { 4, 3, 3 };
+			for (int i = 0; i < 3; i++)
+			{
+				var f = WO("Bulb" + i, p, i * 2.5f - 2.5f, 3f, "SHAKE", typeof(BulbFlowerWB)).GetComponent<BulbFlowerWB>();
+				f.bigBulbFlower = big;
+				f.stem = Part("Stem", f.transform);
+				f.bulbs = new[] { Part("B0", f.transform), Part("B1", f.transform), Part("B2", f.transform) };
+				f.pollenEmitter = Burst("Pollen", f.transform);
+				f.bulbSpriteClosed = new Sprite { name = "closed" }; f.bulbSpriteOpen = new Sprite { name = "open" };
+				f.shakeDegrees = 10f; f.shakeDuration = 1f;
+				f.initialState = states[i];
+				f.initialBee = i == 0 ? 0 : -1;
+				f.sfxShake = SfxPit("shake");
+				f.soundEmitterChange = Obj("Change", f.transform, typeof(SoundEmitter)).GetComponent<SoundEmitter>();
+				f.soundEmitterChange.sfx = SfxPit("change");
+				big.bulbFlowers.Add(f);
+			}
+		});
+		ClipEvents("shake");
+
+		Use("Bulb0", 240); // the bee flies to Bulb1: it blooms fully, but Bulb2 is still a step short
+		Assert.Equal(-1, Light("Bulb0"));
+		Assert.Equal(0, Light("Bulb1"));
+		Assert.Equal(4, State("Bulb1"));
+		Assert.False(Flag("bulb_flowers_complete"));
+
+		Use("Bulb1", 400);
+		Assert.Equal(0, Light("Bulb2"));
+		Assert.True(Flag("bulb_flowers_complete"));
+		Assert.Equal(5, State("Bulb2"));
+		Assert.True(Ran("BulbsSolved"));
+		Assert.Equal(1, State("BigFlower"));
+		Assert.Equal("bloomed", Find<BigBulbFlowerWB>("BigFlower").flowerInner.spriteRenderer.sprite.name);
+	}
 }
