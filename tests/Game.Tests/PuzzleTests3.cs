@@ -109,4 +109,78 @@ public class PuzzleTests3 : Play
 		piece.arrangementSprites = Enumerable.Range(0, arrangements).Select(i => new Sprite { name = name + i }).ToArray();
 		return piece;
 	}
+	static GameCondition Has(ItemDefinition item) => new GameCondition { type = GameConditionType.ITEM_IN_INVENTORY, itemDefinition = item, comparison = NumberComparisonType.GREATER_THAN };
+
+	static StartCutsceneWB Starter(string name, Transform parent, float x, float y, params CutsceneStep[] steps)
+	{
+		var starter = Thing(name, parent, x, y, "USE", typeof(StartCutsceneWB)).GetComponent<StartCutsceneWB>();
+		starter.cutscene = Cut(name + "Cutscene", starter.transform, steps);
+		return starter;
+	}
+
+	[Fact]
+	public void MainGateOpensFromItsCutsceneOnlyWithTheKey()
+	{
+		NewGame(objects =>
+		{
+			var gate = Thing("MainGate", objects, 1f, 4f, null, typeof(MainGateWB)).GetComponent<MainGateWB>();
+			gate.leftGate = Thing("LeftGate", gate.transform, -1f, 4f, null).GetComponent<WorldObject>();
+			gate.rightGate = Thing("RightGate", gate.transform, 3f, 4f, null).GetComponent<WorldObject>();
+			gate.wallCollider = Box("Wall", gate.transform, 1f, 4.5f, 4f, 0.2f).GetComponent<BoxCollider2D>();
+			gate.wallCollider.isTrigger = false;
+			gate.sfxOpenGate = Scenes.SfxPit("gate_open");
+			Starter("Keyhole", objects, 1f, 2f, Act(gate, "open_gate")).conditions.Add(Has(Scenes.apple));
+		});
+
+		Use(1f, 2f);
+		Assert.False(Ran("KeyholeCutscene"));
+		Assert.Equal(0, State("MainGate"));
+
+		Use(3f, -2f); // the apple is the key
+		Use(1f, 2f, after: 240);
+		Assert.True(Ran("KeyholeCutscene"));
+		Assert.Equal(1, State("MainGate"));
+		Assert.True(GameObject.Find("Wall").GetComponent<BoxCollider2D>().isTrigger);
+		Assert.Equal(-0.85f, GameObject.Find("LeftGate").transform.localScale.x, 3);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
+
+	[Fact]
+	public void TimeMachineFadesThePlayerOutAndThePortalBackIn()
+	{
+		NewGame(objects =>
+		{
+			var machine = Thing("TimeMachine", objects, 1f, 4f, null, typeof(TimeMachineWB)).GetComponent<TimeMachineWB>();
+			machine.minuteHand = Thing("MinuteHand", machine.transform, 1f, 4f, null).GetComponent<WorldObject>();
+			machine.hourHand = Thing("HourHand", machine.transform, 1f, 4f, null).GetComponent<WorldObject>();
+			machine.glowPulseGroup = Pulse(machine.transform);
+			machine.emitter = Scenes.Burst("Emitter", machine.transform);
+			machine.sfxTimeTravel = Scenes.SfxPit("time_travel");
+			var portal = Thing("TimePortal", objects, 4f, 4f, null, typeof(TimePortalWB)).GetComponent<TimePortalWB>();
+			portal.glowPulseGroup = Pulse(portal.transform);
+			portal.emitter = Scenes.Burst("Emitter", portal.transform);
+			portal.sfxTimeTravel = Scenes.SfxPit("portal_travel");
+			Starter("Dial", objects, 1f, 2f, Act(machine, "turn_on"), Act(machine, "time_travel"), Act(portal, "arrive"), Act(portal, "time_travel"), Act(machine, "arrive"));
+		});
+		var overlay = Game.Session.gameCanvas.altHighOverlay;
+
+		Use(1f, 2f, after: 60 * 9 + 45);
+		Assert.NotEqual(0f, GameObject.Find("MinuteHand").transform.localEulerAngles.z);
+		Assert.True(overlay.color.a > 0.9f);
+		Frames(60 * 3);
+		Assert.True(overlay.color.a < 0.1f);
+		Frames(60 * 10);
+		Assert.True(overlay.color.a > 0.9f);
+		Frames(60 * 4);
+		Assert.Equal(0f, overlay.color.a, 3);
+		Assert.True(Ran("DialCutscene"));
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
+
+	static FadePulseGroupFX Pulse(Transform parent)
+	{
+		var pulse = Scenes.Obj("Glow", parent, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+		pulse.spriteRenderers = new SpriteRenderer[0];
+		return pulse;
+	}
 }
