@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J50-J61: puzzles played through the example's world scene; each tries a wrong move, then the right ones.
+public class PuzzleTests3 : Play
+{
+	static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
+	{
+		var types = new List<Type> { typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject) };
+		types.AddRange(more);
+		var go = Scenes.Obj(name, parent, types.ToArray());
+		go.transform.position = new Vector3(x, y, 0f);
+		go.GetComponent<CircleCollider2D>().isTrigger = true;
+		go.GetComponent<CircleCollider2D>().radius = 0.6f;
+		go.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
+		go.GetComponent<WorldObject>().interactionName = interaction;
+		return go;
+	}
+
+	static GameObject Box(string name, Transform parent, float x, float y, float w, float h, params Type[] types)
+	{
+		var go = Scenes.Obj(name, parent, new[] { typeof(BoxCollider2D) }.Concat(types).ToArray());
+		go.transform.position = new Vector3(x, y, 0f);
+		go.GetComponent<BoxCollider2D>().size = new Vector2(w, h);
+		go.GetComponent<BoxCollider2D>().isTrigger = true;
+		return go;
+	}
+
+	// a cutscene (saved as complete once it runs) of the given steps, or of one empty step
+	static Cutscene Cut(string name, Transform parent, params CutsceneStep[] steps)
+	{
+		var cutscene = Scenes.Obj(name, parent, typeof(UniqueId), typeof(Cutscene)).GetComponent<Cutscene>();
+		cutscene.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
+		cutscene.steps.AddRange(steps.Length > 0 ? steps : new[] { new CutsceneStep { proceedType = CutsceneProceedType.INSTANT } });
+		return cutscene;
+	}
+
+	static CutsceneStep Act(WorldBehavior behavior, string action) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behavior, stringValue = action };
+
+	static bool Ran(string cutscene) => Player.cutscenesComplete.Contains(Scenes.WORLD + "/" + cutscene);
+	static bool Flag(string flag) => Player.IsSceneFlagSet(null, flag);
+	static int State(string name) => GameObject.Find(name).GetComponent<WorldObject>().playerData.state;
+
+	static void Use(float x, float y, string button = "Interact", int after = 90)
+	{
+		WalkTo(new Vector2(x, y));
+		Press(button, after);
+	}
+
+	[Fact]
+	public void HiddenPathIsWalkedFromItsStartToItsEnd()
+	{
+		NewGame(objects =>
+		{
+			var logic = Scenes.Obj("HiddenPath", objects, typeof(HiddenPathLogic)).GetComponent<HiddenPathLogic>();
+			logic.hotspotPath = Box("Path", objects, 1f, 3f, 6f, 1f, typeof(Hotspot)).GetComponent<Hotspot>();
+			logic.hotspotPath.onExit = true;
+			logic.hotspotStart = Box("Start", objects, -1.5f, 3f, 1f, 1f, typeof(Hotspot)).GetComponent<Hotspot>();
+			logic.hotspotEnd = Box("End", objects, 3.5f, 3f, 1f, 1f, typeof(Hotspot)).GetComponent<Hotspot>();
+			logic.solvedCutscene = Cut("PathWalked", objects);
+		});
+
+		WalkTo(new Vector2(-1.5f, 3f)); // on the path, then off it, and into the end from outside
+		WalkTo(new Vector2(-1.5f, 5f));
+		WalkTo(new Vector2(3.5f, 5f));
+		WalkTo(new Vector2(3.5f, 3f));
+		Assert.False(Flag(HiddenPathLogic.SCENE_FLAG_PATH_WALKED));
+
+		WalkTo(new Vector2(3.5f, 5f));
+		WalkTo(new Vector2(-1.5f, 5f));
+		WalkTo(new Vector2(-1.5f, 3f));
+		WalkTo(new Vector2(3.5f, 3f), 600);
+		Frames(60);
+		Assert.True(Flag(HiddenPathLogic.SCENE_FLAG_PATH_WALKED));
+		Assert.True(Ran("PathWalked"));
+	}
+
+	[Fact]
+	public void RearrangingTheRoomInItsOrderSolvesIt()
+	{
+		NewGame(objects =>
+		{
+			var logic = Scenes.Obj("Room", objects, typeof(RearrangeRoomLogic)).GetComponent<RearrangeRoomLogic>();
+			logic.rearrangeObjects = new[] { Piece("Chair", objects, 1f, 2f, 2), Piece("Table", objects, 3f, 2f, 3) };
+			logic.rearrangeOrder = new[] { 1, 2 };
+			logic.solvedCutscene = Cut("Rearranged", objects);
+			logic.sfxRearrange = Scenes.SfxPit("rearrange");
+		});
+
+		Use(1f, 2f);
+		Use(3f, 2f);
+		Assert.Equal(1, State("Table"));
+		Assert.Equal("Table1", GameObject.Find("Table").GetComponent<SpriteRenderer>().sprite.name);
+		Assert.False(Flag(RearrangeRoomLogic.SCENE_FLAG_REARRANGE_COMPLETE));
+
+		Use(3f, 2f);
+		Assert.True(Flag(RearrangeRoomLogic.SCENE_FLAG_REARRANGE_COMPLETE));
+		Assert.True(Ran("Rearranged"));
+		Use(1f, 2f); // locked once solved
+		Assert.Equal(1, State("Chair"));
+	}
+
+	static RearrangeWB Piece(string name, Transform parent, float x, float y, int arrangements)
+	{
+		var piece = Thing(name, parent, x, y, "MOVE", typeof(RearrangeWB)).GetComponent<RearrangeWB>();
+		piece.arrangementSprites = Enumerable.Range(0, arrangements).Select(i => new Sprite { name = name + i }).ToArray();
+		return piece;
+	}
+	static GameCondition Has(ItemDefinition item) => new GameCondition { type = GameConditionType.ITEM_IN_INVENTORY, itemDefinition = item, comparison = NumberComparisonType.GREATER_THAN };
+
+	static StartCutsceneWB Starter(string name, Transform parent, float x, float y, params CutsceneStep[] steps)
+	{
+		var starter = Thing(name, parent, x, y, "USE", typeof(StartCutsceneWB)).GetComponent<StartCutsceneWB>();
+		starter.cutscene = Cut(name + "Cutscene", starter.transform, steps);
+		return starter;
+	}
+
+	[Fact]
+	public void MainGateOpensFromItsCutsceneOnlyWithTheKey()
+	{
+		NewGame(objects =>
+		{
+			var gate = Thing("MainGate", objects, 1f, 4f, null, typeof(MainGateWB)).GetComponent<MainGateWB>();
+			gate.leftGate = Thing("LeftGate", gate.transform, -1f, 4f, null).GetComponent<WorldObject>();
+			gate.rightGate = Thing("RightGate", gate.transform, 3f, 4f, null).GetComponent<WorldObject>();
+			gate.wallCollider = Box("Wall", gate.transform, 1f, 4.5f, 4f, 0.2f).GetComponent<BoxCollider2D>();
+			gate.wallCollider.isTrigger = false;
+			gate.sfxOpenGate = Scenes.SfxPit("gate_open");
+			Starter("Keyhole", objects, 1f, 2f, Act(gate, "open_gate")).conditions.Add(Has(Scenes.apple));
+		});
+
+		Use(1f, 2f);
+		Assert.False(Ran("KeyholeCutscene"));
+		Assert.Equal(0, State("MainGate"));
+
+		Use(3f, -2f); // the apple is the key
+		Use(1f, 2f, after: 240);
+		Assert.True(Ran("KeyholeCutscene"));
+		Assert.Equal(1, State("MainGate"));
+		Assert.True(GameObject.Find("Wall").GetComponent<BoxCollider2D>().isTrigger);
+		Assert.Equal(-0.85f, GameObject.Find("LeftGate").transform.localScale.x, 3);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
+
+	[Fact]
+	public void TimeMachineFadesThePlayerOutAndThePortalBackIn()
+	{
+		NewGame(objects =>
+		{
+			var machine = Thing("TimeMachine", objects, 1f, 4f, null, typeof(TimeMachineWB)).GetComponent<TimeMachineWB>();
+			machine.minuteHand = Thing("MinuteHand", machine.transform, 1f, 4f, null).GetComponent<WorldObject>();
+			machine.hourHand = Thing("HourHand", machine.transform, 1f, 4f, null).GetComponent<WorldObject>();
+			machine.glowPulseGroup = Pulse(machine.transform);
+			machine.emitter = Scenes.Burst("Emitter", machine.transform);
+			machine.sfxTimeTravel = Scenes.SfxPit("time_travel");
+			var portal = Thing("TimePortal", objects, 4f, 4f, null, typeof(TimePortalWB)).GetComponent<TimePortalWB>();
+			portal.glowPulseGroup = Pulse(portal.transform);
+			portal.emitter = Scenes.Burst("Emitter", portal.transform);
+			portal.sfxTimeTravel = Scenes.SfxPit("portal_travel");
+			Starter("Dial", objects, 1f, 2f, Act(machine, "turn_on"), Act(machine, "time_travel"), Act(portal, "arrive"), Act(portal, "time_travel"), Act(machine, "arrive"));
+		});
+		var overlay = Game.Session.gameCanvas.altHighOverlay;
+
+		Use(1f, 2f, after: 60 * 9 + 45);
+		Assert.NotEqual(0f, GameObject.Find("MinuteHand").transform.localEulerAngles.z);
+		Assert.True(overlay.color.a > 0.9f);
+		Frames(60 * 3);
+		Assert.True(overlay.color.a < 0.1f);
+		Frames(60 * 10);
+		Assert.True(overlay.color.a > 0.9f);
+		Frames(60 * 4);
+		Assert.Equal(0f, overlay.color.a, 3);
+		Assert.True(Ran("DialCutscene"));
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
+
+	static FadePulseGroupFX Pulse(Transform parent)
+	{
+		var pulse = Scenes.Obj("Glow", parent, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+		pulse.spriteRenderers = new SpriteRenderer[0];
+		return pulse;
+	}
+}
