@@ -159,4 +159,67 @@ public class PlayTests : Play
 		Assert.NotSame(before, Game.Persistence.ActiveSaveFile()); // saved, in memory only
 		Assert.Empty(Directory.GetFiles(dataPath));
 	}
+
+	// a pal standing in the lobby, made to follow the player by the world's boot actions
+	static void Pal(Transform objects)
+	{
+		var pal = Scenes.Def<CharacterDefinition>(2, "Pal");
+		pal.movementSpeed = 3f;
+		var go = Scenes.Obj("Pal", objects, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character));
+		go.transform.position = new Vector3(-5f, -3f, 0f);
+		go.GetComponent<CircleCollider2D>().radius = 0.25f;
+		go.GetComponent<Rigidbody2D>().gravityScale = 0f;
+		var character = go.GetComponent<Character>();
+		character.definition = pal;
+		character.viewFront = Scenes.Obj("ViewFront", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		character.viewBack = Scenes.Obj("ViewBack", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		character.viewFront.character = character.viewBack.character = character;
+		var follow = new GameConditionsActions();
+		follow.actions.Add(new GameAction { type = GameActionType.CHARACTER_FOLLOW, leftCharacterDefinition = pal, rightCharacterDefinition = Scenes.hero });
+		objects.parent.GetComponent<World>().conditionsActionsList.Add(follow);
+	}
+
+	[Fact]
+	public void WalkFacesMovesTheCameraAndTheFollowersAndKeepsToTheEdges()
+	{
+		NewGame(Pal);
+		var avatar = Game.Session.playerAvatar;
+		var hero = avatar.character;
+		var camera = Game.Session.gameCamera;
+		Vector3 start = PlayerPosition;
+
+		Hold("Horizontal", -1f, 60);
+		Assert.Equal(WorldDirection.WEST, hero.horizontalDirection);
+		Assert.Equal(-1f, hero.transform.localScale.x);
+		Assert.Equal("walk", hero.GetComponent<Animator>().currentState);
+		Assert.Equal(Vector2.zero, hero.rigidBody.velocity);
+		Assert.InRange(start.x - PlayerPosition.x, 2.8f, 3.05f);
+		Assert.Equal(start.y, PlayerPosition.y, 3);
+		Assert.Equal(PlayerPosition, camera.transform.position + camera.offsetVector);
+
+		Hold("Vertical", 1f, 20);
+		Assert.Equal(WorldDirection.NORTH, hero.verticalDirection);
+		Assert.True(hero.viewBack.gameObject.activeInHierarchy);
+
+		avatar.moveDirectionLock = 1; // set by push and pull
+		Vector3 before = PlayerPosition;
+		Input.SetAxis("Vertical", 1f);
+		Hold("Horizontal", 1f, 30);
+		Assert.Equal(before.y, PlayerPosition.y, 3);
+		Assert.True(PlayerPosition.x > before.x + 1f);
+		avatar.moveDirectionLock = -1;
+		before = PlayerPosition;
+		Input.SetAxis("Vertical", 1f);
+		Hold("Horizontal", 1f, 30);
+		Assert.Equal(before.x, PlayerPosition.x, 3);
+		Assert.True(PlayerPosition.y > before.y + 1f);
+		avatar.moveDirectionLock = 0;
+		Input.SetAxis("Vertical", 0f);
+
+		Hold("Horizontal", 1f, 360);
+		Hold("Vertical", -1f, 360);
+		Assert.Equal(new Vector3(8f, -6f, 0f), PlayerPosition);
+		Frames(120);
+		Assert.InRange(Vector2.Distance(GameObject.Find("Pal").transform.position, PlayerPosition), 0.5f, 1.5f); // trails a step behind
+	}
 }
