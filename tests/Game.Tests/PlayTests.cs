@@ -222,4 +222,50 @@ public class PlayTests : Play
 		Frames(120);
 		Assert.InRange(Vector2.Distance(GameObject.Find("Pal").transform.position, PlayerPosition), 0.5f, 1.5f); // trails a step behind
 	}
+
+	// a lever: PULL sets a flag once the player holds an apple, READ shows its sign
+	static void Lever(Transform objects)
+	{
+		var go = Scenes.Obj("Lever", objects, typeof(CircleCollider2D), typeof(WorldObject), typeof(ConditionsActionsWB), typeof(ReadWB));
+		go.transform.position = new Vector3(0f, 2f, 0f);
+		go.GetComponent<CircleCollider2D>().isTrigger = true;
+		go.GetComponent<CircleCollider2D>().radius = 0.75f;
+		var lever = go.GetComponent<WorldObject>();
+		lever.displayName = "Lever";
+		lever.interactionName = "PULL";
+		lever.altInteractionName = "READ";
+		var pull = go.GetComponent<ConditionsActionsWB>();
+		pull.conditions.Add(new GameCondition { type = GameConditionType.ITEM_IN_INVENTORY, itemDefinition = Scenes.apple, comparison = NumberComparisonType.GREATER_THAN_OR_EQUAL_TO, intValue = 1 });
+		pull.conditionsActionsList.Add(new GameConditionsActions { actions = { new GameAction { type = GameActionType.SET_GLOBAL_FLAG, stringValue = "lever", intValue = 1 } } });
+		var read = go.GetComponent<ReadWB>();
+		read.altInteract = true;
+		read.textContent = new System.Collections.Generic.List<ReadWBTextList> { new ReadWBTextList { textList = new System.Collections.Generic.List<string> { "Pull me with an apple." } } };
+	}
+
+	[Fact]
+	public void InteractAndAltInteractRunTheBehaviourWhenItsConditionsAreMet()
+	{
+		NewGame(Lever);
+		var status = Game.Session.gameCanvas.statusContainer;
+		WalkTo(new Vector2(0f, 0.5f));
+		Frames(20);
+		Assert.Equal(0f, status.inputPromptsCanvasGroup.alpha);
+		WalkTo(new Vector2(0f, 1.6f));
+		Frames(20);
+		Assert.Equal(1f, status.inputPromptsCanvasGroup.alpha);
+		Assert.Equal(new[] { "PULL", "READ" }, status.inputPrompts.Take(2).Select(p => p.label.text));
+
+		Press("Interact");
+		Assert.Equal(-1, Player.GetGlobalFlag("lever")); // no apple yet
+		Press("AltInteract", 60);
+		Assert.Contains("Pull me with an apple.", ShownTexts());
+		Press("UiInteract", 60);
+		Assert.False(Game.Session.gameCanvas.uiActive);
+
+		WalkTo(new Vector2(3f, -2f));
+		Press("Interact", 60);
+		WalkTo(new Vector2(0f, 1.6f));
+		Press("Interact");
+		Assert.Equal(1, Player.GetGlobalFlag("lever"));
+	}
 }
