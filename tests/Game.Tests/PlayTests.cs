@@ -63,6 +63,12 @@ public class PlayTests : Play
 		Assert.False(Game.Session.gameCanvas.uiActive);
 	}
 
+	SaveFile OnDisk()
+	{
+		using (var stream = File.OpenRead(SaveFilePath))
+			return ((SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream)).saveFiles[0];
+	}
+
 	static CutsceneStep Act(WorldBehavior behavior, string action) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behavior, stringValue = action };
 
 	// a second save point (warp index 1) up north, and the lobby's save point warps through a pad to it
@@ -105,9 +111,7 @@ public class PlayTests : Play
 		WalkTo(new Vector2(-3f, -0.4f));
 		Press("Interact", 60);
 
-		SaveFile file;
-		using (var stream = File.OpenRead(SaveFilePath))
-			file = ((SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream)).saveFiles[0];
+		SaveFile file = OnDisk();
 		Assert.Equal(Scenes.WORLD, file.saveScene);
 		Assert.InRange(file.clockMinutesElapsed, Player.clockMinutesElapsed - 4, Player.clockMinutesElapsed);
 		Assert.Contains(file.inventory, slot => slot.itemId == Scenes.apple.id && slot.itemCount == 1);
@@ -116,6 +120,9 @@ public class PlayTests : Play
 
 		Assert.Contains("SAVE", ShownTexts());
 		Assert.Contains("WARP", ShownTexts());
+		Frames(60);
+		Press("Interact", 60); // saves again
+		Assert.True(OnDisk().clockMinutesElapsed > file.clockMinutesElapsed);
 		Press("AltInteract", 60);
 		Assert.Contains("North", ShownTexts());
 		Press("UiInteract", 120);
