@@ -37,6 +37,21 @@ public class WorldTests : Play
 
 	static CutsceneStep Step(CutsceneStepType type, string text = null, int speaker = 0) => new CutsceneStep { type = type, textContent = text, speaker = speaker };
 
+	// a world object with a trigger the player can interact with
+	static T Thing<T>(string name, Transform parent, Vector2 at, string interaction = "LOOK") where T : Component
+	{
+		var go = Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject), typeof(T));
+		go.transform.position = at;
+		go.GetComponent<CircleCollider2D>().isTrigger = true;
+		go.GetComponent<CircleCollider2D>().radius = 0.75f;
+		go.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
+		go.GetComponent<WorldObject>().interactionName = interaction;
+		return go.GetComponent<T>();
+	}
+
+	static Vector3 CameraFocus => Game.Session.gameCamera.transform.position + Game.Session.gameCamera.offsetVector;
+	static bool Playing(string clip) => Game.Session.gameCamera.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip);
+
 	static GameAction Act(GameActionType type, string value = null, int i = 0) => new GameAction { type = type, stringValue = value, intValue = i };
 
 	static GameConditionsActions When(GameCondition condition, params GameAction[] actions)
@@ -140,5 +155,67 @@ public class WorldTests : Play
 		Assert.Null(character.followCharacter);
 		WalkTo(new Vector2(5f, 3f));
 		Assert.True(Vector2.Distance(PlayerPosition, character.transform.position) > 2f);
+	}
+
+	// ---- J11
+
+	[Fact]
+	public void AStatueCutsceneRunsItsStepsInOrderOnce()
+	{
+		Cutscene intro = null;
+		NewGame(objects =>
+		{
+			var sting = new AudioClip { name = "sting" };
+			var steps = new[]
+			{
+				Step(CutsceneStepType.DIALOG_LINE, "The statue stirs."),
+				new CutsceneStep { type = CutsceneStepType.CAMERA_TARGET, targetType = CutsceneTargetType.POSITION, destinationPos = new Vector2(3f, 2f), animDuration = 0.5f },
+				new CutsceneStep { type = CutsceneStepType.CHARACTER_MOVE, mainCharacterDefinition = Scenes.hero, destinationPos = new Vector2(1f, 1f), movementSpeed = 3f },
+				new CutsceneStep { type = CutsceneStepType.CUTSCENE_MUSIC, audioClip = sting, floatValue = 1f, floatValue2 = 0.2f },
+				new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.EARN_BADGE, badgeDefinition = Scenes.firstBadge, boolValue = true } },
+				new CutsceneStep { type = CutsceneStepType.SHOW_UI, uiMode = UiMode.BADGES },
+				new CutsceneStep { type = CutsceneStepType.CAMERA_TARGET, targetType = CutsceneTargetType.PLAYER, animDuration = 0.3f },
+			};
+			intro = Scene("Intro", objects, steps);
+			var statue = Thing<StartCutsceneWB>("Statue", objects, new Vector2(-1.5f, -1.5f));
+			statue.cutscene = intro;
+			statue.conditions.Add(new GameCondition { type = GameConditionType.CUTSCENE_COMPLETE, uniqueId = intro.GetComponent<UniqueId>(), inverse = true });
+			var note = Scenes.Obj("BadgeNote", objects, typeof(CutsceneBranchActivator)).GetComponent<CutsceneBranchActivator>();
+			note.cutscene = Scene("NoteBranch", objects, Step(CutsceneStepType.DIALOG_LINE, "You earned [badge.last]!"));
+			note.onceCheck = true;
+		});
+		var label = Game.Session.gameCanvas.dialogContainer.dialogBox.dialogLabel;
+		WalkTo(new Vector2(-2f, -1.5f));
+		Vector3 start = PlayerPosition;
+		Press("Interact", 60);
+
+		// the line shows first: nothing else has happened yet
+		Assert.Equal("The statue stirs.", label.text);
+		Assert.Equal(start, PlayerPosition);
+		Assert.InRange(Vector2.Distance(CameraFocus, start), 0f, 0.01f);
+		Assert.False(Playing("sting"));
+
+		// then the camera pans, the player walks, the music starts, the badge is earned and its screen opens
+		Press("UiInteract", 240);
+		Assert.InRange(Vector2.Distance(CameraFocus, new Vector2(3f, 2f)), 0f, 0.01f);
+		Assert.InRange(Vector2.Distance(PlayerPosition, new Vector2(1f, 1f)), 0f, 0.01f);
+		Assert.True(Playing("sting"));
+		Assert.True(Player.GetBadgePlayerData(Scenes.firstBadge).fullyEarned);
+		Assert.Equal(UiMode.BADGES, Game.Session.gameCanvas.uiMode);
+		Assert.Contains("First Steps", ShownTexts());
+
+		// closing it, the camera returns and the badge branch follows; the cutscene is complete
+		Press("UiCancel", 120);
+		Assert.InRange(Vector2.Distance(CameraFocus, PlayerPosition), 0f, 0.01f);
+		Assert.Equal("You earned <color=#EDAA67FF>First Steps</color>!", label.text);
+		Press("UiInteract", 120);
+		Assert.False(Game.Session.gameCanvas.uiActive);
+		Assert.False(Playing("sting"));
+		Assert.Contains(Scenes.WORLD + "/Intro", Player.cutscenesComplete);
+
+		// it does not run again
+		WalkTo(new Vector2(-2f, -1.5f));
+		Press("Interact", 60);
+		Assert.False(Game.Session.gameCanvas.uiActive);
 	}
 }
