@@ -49,6 +49,8 @@ public class WorldTests : Play
 		return go.GetComponent<T>();
 	}
 
+	static void EnterHotspot() { WalkTo(new Vector2(0f, 1.2f)); Hold("Vertical", 1f, 12); }
+
 	static Vector3 CameraFocus => Game.Session.gameCamera.transform.position + Game.Session.gameCamera.offsetVector;
 	static bool Playing(string clip) => Game.Session.gameCamera.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip);
 
@@ -217,5 +219,76 @@ public class WorldTests : Play
 		WalkTo(new Vector2(-2f, -1.5f));
 		Press("Interact", 60);
 		Assert.False(Game.Session.gameCanvas.uiActive);
+	}
+
+	// ---- J12
+
+	[Fact]
+	public void ALeverOpensTheGateUnderItsRulesAndTheWorldBootsOnThem()
+	{
+		GameCondition Open() => new GameCondition { type = GameConditionType.SCENE_FLAG, stringValue = Scenes.WORLD, flagName = "gate_open" };
+		var trophy = Engine.MakePrefab(Scenes.Obj("Trophy", null, typeof(WorldObject))).GetComponent<WorldObject>();
+		ConditionsActionsWB lever = null;
+		NewGame(objects =>
+		{
+			var world = objects.parent.GetComponent<World>();
+			world.conditionsActionsList.Add(When(Open(), new GameAction { type = GameActionType.SPAWN_WORLDOBJECT, worldObject = trophy }));
+			var local = Scenes.Obj("LeverLocal", objects, typeof(LocalState)).GetComponent<LocalState>();
+			lever = Thing<ConditionsActionsWB>("Lever", objects, new Vector2(-1.5f, -1.5f), "PULL");
+			var pull = When(new GameCondition { type = GameConditionType.ITEM_IN_INVENTORY, itemDefinition = Scenes.apple, comparison = NumberComparisonType.GREATER_THAN_OR_EQUAL_TO, intValue = 1 },
+				new GameAction { type = GameActionType.REMOVE_INVENTORY_ITEM, itemDefinition = Scenes.apple, intValue = 1 },
+				new GameAction { type = GameActionType.SET_SCENE_FLAG, stringValue = Scenes.WORLD, flagName = "gate_open" },
+				new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = lever.GetComponent<WorldObject>(), intValue = 1 },
+				new GameAction { type = GameActionType.SET_LOCAL_STATE, localState = local, intValue = LocalState.STATE_ON });
+			var refuse = Act(GameActionType.DIALOG_LINES);
+			refuse.dialogLines.Add(new GameActionDialogLine { textContent = "It wants an apple." });
+			lever.conditionsActionsList.AddRange(new[] { pull, When(null, refuse) });
+			var gate = Thing<ExistConditionsWB>("Gate", objects, new Vector2(5f, 2f));
+			gate.conditions.Add(Open());
+			gate.conditions[0].inverse = true;
+			Scenes.Obj("Reward", objects, typeof(ExistConditions)).GetComponent<ExistConditions>().conditions.Add(Open());
+			var setter = Scenes.Obj("Setter", objects, typeof(WorldObject), typeof(SceneFlagSetterWB)).GetComponent<SceneFlagSetterWB>();
+			setter.sceneName = Scenes.WORLD; setter.flagName = "visited"; setter.setFlag = true;
+			var hotspot = Scenes.Obj("Hotspot", objects, typeof(CircleCollider2D), typeof(Hotspot)).GetComponent<Hotspot>();
+			hotspot.transform.position = new Vector3(0f, 2f, 0f);
+			hotspot.GetComponent<CircleCollider2D>().isTrigger = true;
+			hotspot.conditionsActionsList.Add(When(new GameCondition { type = GameConditionType.LOCAL_STATE, localState = local, comparison = NumberComparisonType.EQUAL_TO, intValue = 1 },
+				new GameAction { type = GameActionType.LOAD_SCENE, stringValue = Scenes.WORLD, stringValue2 = "Spawn" }));
+		});
+		var gateObject = GameObject.Find("Gate");
+		Assert.NotNull(gateObject);
+		Assert.Null(GameObject.Find("Reward"));
+		Assert.Null(GameObject.Find("Trophy(Clone)"));
+		Assert.True(Player.IsSceneFlagSet(Scenes.WORLD, "visited"));
+
+		// without an apple the lever refuses, and the hotspot does nothing
+		WalkTo(new Vector2(-2f, -1.5f));
+		Press("Interact", 60);
+		Assert.Equal("It wants an apple.", Game.Session.gameCanvas.dialogContainer.dialogBox.dialogLabel.text);
+		Press("UiInteract", 90);
+		EnterHotspot();
+		Assert.Same(gateObject, GameObject.Find("Gate"));
+		Assert.False(Player.IsSceneFlagSet(Scenes.WORLD, "gate_open"));
+
+		// with the apple it opens: the flag, the lever's saved state and its local state are set
+		WalkTo(new Vector2(3f, -2f));
+		Press("Interact", 60);
+		Assert.Equal(1, Player.GetInventoryItemCount(Scenes.apple));
+		WalkTo(new Vector2(-2f, -1.5f));
+		Press("Interact", 60);
+		Assert.False(Game.Session.gameCanvas.uiActive);
+		Assert.Equal(0, Player.GetInventoryItemCount(Scenes.apple));
+		Assert.True(Player.IsSceneFlagSet(Scenes.WORLD, "gate_open"));
+		Assert.Equal(1, lever.worldObject.playerData.state);
+		Assert.Equal(1, GameObject.Find("LeverLocal").GetComponent<LocalState>().state);
+
+		// now the hotspot reloads the scene: the gate is gone, the reward exists, the boot rule spawned the trophy
+		EnterHotspot();
+		Frames(60);
+		Assert.Null(GameObject.Find("Gate"));
+		Assert.NotNull(GameObject.Find("Reward"));
+		Assert.NotNull(GameObject.Find("Trophy(Clone)"));
+		Assert.Equal(1, GameObject.Find("Lever").GetComponent<WorldObject>().playerData.state);
+		Assert.Equal(new Vector3(0f, -2f, 0f), PlayerPosition);
 	}
 }
