@@ -38,9 +38,9 @@ public class WorldTests : Play
 	static CutsceneStep Step(CutsceneStepType type, string text = null, int speaker = 0) => new CutsceneStep { type = type, textContent = text, speaker = speaker };
 
 	// a world object with a trigger the player can interact with
-	static T Thing<T>(string name, Transform parent, Vector2 at, string interaction = "LOOK") where T : Component
+	static T Thing<T>(string name, Transform parent, Vector2 at, string interaction = "LOOK", params System.Type[] more) where T : Component
 	{
-		var go = Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject), typeof(T));
+		var go = Scenes.Obj(name, parent, new[] { typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject), typeof(T) }.Concat(more).ToArray());
 		go.transform.position = at;
 		go.GetComponent<CircleCollider2D>().isTrigger = true;
 		go.GetComponent<CircleCollider2D>().radius = 0.75f;
@@ -290,5 +290,177 @@ public class WorldTests : Play
 		Assert.NotNull(GameObject.Find("Trophy(Clone)"));
 		Assert.Equal(1, GameObject.Find("Lever").GetComponent<WorldObject>().playerData.state);
 		Assert.Equal(new Vector3(0f, -2f, 0f), PlayerPosition);
+	}
+
+	// ---- J13
+
+	const string YARD = "Yard";
+
+	static WorldObject Part(string name, Transform parent, bool inner = false)
+	{
+		var part = Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject));
+		if (inner) Scenes.Obj("Inner", part.transform, typeof(WorldObject));
+		return part.GetComponent<WorldObject>();
+	}
+
+	// a building of the given door animation, leading to the scene's target
+	static BuildingWB Building(string name, Transform parent, Vector2 at, System.Type animation, string scene, string target)
+	{
+		var b = Thing<BuildingWB>(name, parent, at, "ENTER", animation);
+		b.destinationSceneName = scene; b.destinationTargetName = target;
+		b.buildingAnimation = b.GetComponent<BuildingWBAni>();
+		b.buildingAnimation.sfxDoorOpen = Scenes.SfxPit("door_open");
+		var t = b.transform;
+		switch (b.buildingAnimation)
+		{
+			case BuildingWBAniDoorSwing a: a.door = Part("Door", t); break;
+			case BuildingWBAniDualDoorSwing a: a.leftDoor = Part("Left", t); a.rightDoor = Part("Right", t); break;
+			case BuildingWBAniDualDoorSlide a: a.leftDoor = Part("Left", t, true); a.rightDoor = Part("Right", t, true); a.stepDuration = 0.5f; a.slideDistance = 0.3f; break;
+			case BuildingWBAniTriDoorSlide a:
+				a.leftDoor = Part("Left", t, true); a.rightDoor = Part("Right", t, true); a.topDoor = Part("Top", t, true);
+				a.doorLight = Part("Light", t).GetComponent<SpriteRenderer>(); a.doorEmitter = Scenes.Burst("Emitter", t);
+				a.fadePulseGroup = Pulse(t); a.stepDuration = 0.5f; a.slideDistance = 0.3f; a.sfxInnerAmb = Scenes.SfxPit("amb");
+				break;
+			case BuildingWBAniSpriteChange a: a.door = Part("Door", t); a.openSprite = new Sprite { name = "open" }; break;
+			case BuildingWBAniStartingArchway a: a.eyeGlow = Pulse(t); a.ringEmitter = Scenes.Burst("Ring", t); a.emitter = Scenes.Burst("Emitter", t); a.sfxInnerAmb = Scenes.SfxPit("amb"); break;
+		}
+		return b;
+	}
+
+	static FadePulseGroupFX Pulse(Transform parent)
+	{
+		var pulse = Scenes.Obj("Pulse", parent, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+		pulse.spriteRenderers = new SpriteRenderer[0];
+		return pulse;
+	}
+
+	static WarpPadWB Pad(string name, Transform parent, Vector2 at, string scene = null, string target = null, bool auto = false)
+	{
+		var pad = Thing<WarpPadWB>(name, parent, at, "WARP");
+		pad.glow = Part("Glow", pad.transform).GetComponent<SpriteRenderer>();
+		pad.ringEmitter = Scenes.Burst("Ring", pad.transform);
+		pad.ballEmitter = Scenes.Burst("Balls", pad.transform);
+		pad.musicEmitter = Scenes.Obj("Music", pad.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+		pad.musicEmitter.musicClip = new AudioClip { name = "pad_hum" };
+		pad.destinationSceneName = scene; pad.destinationTargetName = target; pad.autoActivate = auto;
+		return pad;
+	}
+
+	static void BuildYard()
+	{
+		var world = Scenes.Obj("World", null, typeof(World)).GetComponent<World>();
+		world.worldInfoDefinition = Scenes.lobbyInfo;
+		var objects = Scenes.Obj("WorldObjects", world.transform, typeof(WorldObjects)).transform;
+		for (int k = 0; k < 6; k++) Building("Door" + k, objects, new Vector2(2f * k - 5f, 3f), typeof(BuildingWBAniNone), Scenes.WORLD, "B" + k);
+		var gate = Scenes.Obj("YardGate", objects, typeof(CircleCollider2D), typeof(Waypoint)).GetComponent<Waypoint>();
+		gate.transform.position = new Vector3(0f, -5f, 0f);
+		gate.GetComponent<CircleCollider2D>().isTrigger = true;
+		gate.GetComponent<CircleCollider2D>().radius = 0.5f;
+		gate.spawnOffset = new Vector2(0f, 1.5f);
+		gate.destinationSceneName = Scenes.WORLD; gate.destinationTargetName = "Archway";
+		var pad = Pad("YardPad", objects, new Vector2(-5f, -3f), Scenes.WORLD, "Pad");
+		var statue = Thing<ChainedStatueWB>("Statue", objects, new Vector2(-3f, 0f), "LOOK", typeof(StartCutsceneWB));
+		statue.chain = Part("Chain", statue.transform);
+		statue.emitter = Scenes.Burst("Sparks", statue.transform);
+		statue.torches = new TorchWB[0];
+		statue.warpPad = pad;
+		statue.offPad = Pad("OffPad", objects, new Vector2(-7f, -5f), auto: true);
+		statue.globalFlag = "chain_broken";
+		var sewer = Thing<SewerEntranceWB>("Sewer", objects, new Vector2(4f, -2f), "DESCEND", typeof(WaypointWB));
+		sewer.cover = Part("Cover", sewer.transform);
+		sewer.coverShadow = Part("Shadow", sewer.transform);
+		sewer.openColliders = new Collider2D[0];
+		var down = sewer.GetComponent<WaypointWB>();
+		down.destinationSceneName = YARD; down.destinationTargetName = "YardGate";
+		System.Func<string, WorldBehavior, CutsceneStep> act = (name, wb) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, stringValue = name, worldBehavior = wb };
+		statue.GetComponent<StartCutsceneWB>().cutscene = Scene("Unchain", objects, act("break_chain", statue), act("activate_pad", statue), act("open_cover", sewer));
+		var stone = Thing<WarpPadStoneWB>("Stone", objects, new Vector2(2f, -5f), "TOUCH");
+		stone.glow = Part("Glow", stone.transform).GetComponent<SpriteRenderer>();
+		stone.extraGlow = Part("ExtraGlow", stone.transform).GetComponent<SpriteRenderer>();
+		stone.ballEmitter = Scenes.Burst("Balls", stone.transform);
+		stone.ringEmitter = Scenes.Burst("Ring", stone.transform);
+		stone.sfxTouch = Scenes.SfxPit("stone_touch");
+	}
+
+	[Fact]
+	public void TravelThroughEveryDoorPadGateAndSewerWithAFollower()
+	{
+		var buddy = Person(3, "Buddy");
+		System.Type[] doors = { typeof(BuildingWBAniDoorSwing), typeof(BuildingWBAniDualDoorSwing), typeof(BuildingWBAniDualDoorSlide), typeof(BuildingWBAniTriDoorSlide), typeof(BuildingWBAniSpriteChange), typeof(BuildingWBAniNone) };
+		NewGame(objects =>
+		{
+			var npc = Scenes.Obj("BuddyNpc", objects, typeof(Npc)).GetComponent<Npc>();
+			npc.transform.position = new Vector3(-2f, -1.5f, 0f);
+			npc.characterDefinition = buddy;
+			npc.interactions.Add(When(null, new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = npc, rightCharacterDefinition = Scenes.hero }));
+			for (int k = 0; k < doors.Length; k++) Building("B" + k, objects, new Vector2(2f * k - 5f, 3f), doors[k], YARD, "Door" + k);
+			Building("Archway", objects, new Vector2(6f, -4f), typeof(BuildingWBAniStartingArchway), null, null).GetComponent<WorldObject>().interactionName = null;
+			Pad("Pad", objects, new Vector2(-6f, -4f));
+			var path = Thing<WaypointWB>("Path", objects, new Vector2(6f, 0f), "GO");
+			path.destinationSceneName = YARD; path.destinationTargetName = "YardGate";
+		});
+		UnityEngine.SceneManagement.SceneManager.RegisterScene(YARD, BuildYard);
+		Approach(CharacterOf(buddy));
+		Press("Interact");
+		Assert.Equal(new[] { buddy }, Player.followCharacterDefinitions);
+
+		// arrives where it should, free to walk, the follower with it
+		void Arrived(string scene, Vector2 at, int frames)
+		{
+			Frames(frames);
+			Assert.Equal(scene, Game.Session.World.GetCurrentSceneName());
+			Assert.InRange(Vector2.Distance(PlayerPosition, at), 0f, 0.01f);
+			Assert.False(Game.Session.playerAvatar.character.movementFrozen);
+			Assert.Equal(1f, Game.Session.playerAvatar.character.alpha);
+			Assert.Equal(Game.Session.playerAvatar.character, CharacterOf(buddy).followCharacter);
+			Assert.InRange(Vector2.Distance(PlayerPosition, CharacterOf(buddy).transform.position), 0f, 1.5f);
+		}
+
+		// in through each kind of door, out of the yard's door, back out through the same door
+		for (int k = 0; k < doors.Length; k++)
+		{
+			var front = new Vector2(2f * k - 5f, 2.75f);
+			WalkTo(front);
+			Press("Interact");
+			Arrived(YARD, front, 300);
+			Press("Interact");
+			Arrived(Scenes.WORLD, front, 300);
+			Assert.Equal(Vector3.one, GameObject.Find("B" + k).transform.localScale);
+		}
+
+		// the path leads to the yard's gate; the sewer is shut and the pad dark until the statue is unchained
+		WalkTo(new Vector2(6f, 0f));
+		Press("Interact");
+		Arrived(YARD, new Vector2(0f, -3.5f), 120);
+		WalkTo(new Vector2(4f, -2f));
+		Press("Interact", 60);
+		Assert.InRange(Vector2.Distance(PlayerPosition, new Vector2(4f, -2f)), 0f, 0.2f);
+		Assert.False(GameObject.Find("YardPad").GetComponent<WorldObject>().canInteract);
+		WalkTo(new Vector2(2f, -5f));
+		Press("Interact", 30); // a warp stone: it glows and sounds when touched
+		Assert.True(Playing("stone_touch"));
+		Assert.True(GameObject.Find("Stone").GetComponent<WarpPadStoneWB>().glow.color.a > 0.5f);
+		Frames(60);
+		WalkTo(new Vector2(-3f, 0f));
+		Press("Interact", 120);
+		Assert.Equal(1, GameObject.Find("Statue").GetComponent<WorldObject>().playerData.state);
+		Assert.Equal(0, Player.GetGlobalFlag("chain_broken"));
+		Assert.True(GameObject.Find("YardPad").GetComponent<WorldObject>().canInteract);
+		Assert.False(GameObject.Find("OffPad").GetComponent<WorldObject>().canInteract);
+
+		// now the sewer leads down to the gate again, the gate out to the archway
+		WalkTo(new Vector2(4f, -2f));
+		Press("Interact");
+		Arrived(YARD, new Vector2(0f, -3.5f), 120);
+		Hold("Vertical", -1f, 30);
+		Arrived(Scenes.WORLD, new Vector2(6f, -4f), 1000);
+
+		// and the pad, once back in the yard, warps the player to the world's pad
+		WalkTo(new Vector2(6f, 0f));
+		Press("Interact");
+		Arrived(YARD, new Vector2(0f, -3.5f), 120);
+		WalkTo(new Vector2(-5f, -3f));
+		Press("Interact");
+		Arrived(Scenes.WORLD, new Vector2(-6f, -4f), 900);
 	}
 }
