@@ -34,6 +34,13 @@ public class ItemTests : Play
 		Press(button, after);
 	}
 
+	// reads on through the dialog lines until the dialog closes
+	static void Dismiss()
+	{
+		for (int i = 0; i < 10 && Game.Session.gameCanvas.uiMode == UiMode.DIALOG; i++) Press("UiInteract");
+		Frames(30);
+	}
+
 	static int Count(ItemDefinition item) => Player.GetInventoryItemCount(item);
 
 	[Fact]
@@ -214,5 +221,81 @@ public class ItemTests : Play
 		Use(0f, 3f, after: 240);
 		Assert.True(Player.GetBadgePlayerData(trophy).fullyEarned);
 		Assert.Equal(new[] { "ACH_TROPHY" }, SteamUtils.unlockedAchievements);
+	}
+
+	static int State(string name) => GameObject.Find(name).GetComponent<WorldObject>().playerData.state;
+
+	static WorldObject Child(string name, Transform parent) => Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>();
+
+	[Fact]
+	public void OpenTreasureEmptyAndSolTowerChests()
+	{
+		var key = Scenes.Def<ItemDefinition>(5, "Key");
+		key.itemName = "Key";
+		EmptyChestsLogic logic = null;
+		SolTowerTreasureChestWB sol = null;
+		NewGame(objects =>
+		{
+			Scenes.Collectable("KeyItem", objects, key).transform.position = new Vector3(1f, -1f, 0f);
+			var chest = Thing("Chest", objects, 4f, 2f, "OPEN", typeof(TreasureChestWB)).GetComponent<TreasureChestWB>();
+			chest.requiredItem = key;
+			chest.itemDefinition = Scenes.shovel;
+			chest.item = Child("Loot", chest.transform);
+			chest.openSprite = new Sprite { name = "chest_open" };
+
+			logic = Scenes.Obj("ChestsLogic", objects, typeof(EmptyChestsLogic)).GetComponent<EmptyChestsLogic>();
+			logic.chests = new[] { ("ChestA", -1f), ("ChestB", -3f) }.Select(c => Thing(c.Item1, objects, c.Item2, 3.5f, "OPEN", typeof(EmptyChestWB)).GetComponent<EmptyChestWB>()).ToArray();
+			logic.chestOrder = new[] { 1, 0 };
+			logic.solvedCutscene = Scene(logic.transform, Act(new GameAction { type = GameActionType.SET_GLOBAL_FLAG, stringValue = "chests_reward", intValue = 1 }));
+
+			var switches = new[] { ("SwitchOn", -2f), ("SwitchOff", 2f) }.Select(c =>
+			{
+				var tower = Thing(c.Item1, objects, c.Item2, -4f, null, typeof(FloorSwitchWB), typeof(SolTowerFloorSwitchWB)).GetComponent<SolTowerFloorSwitchWB>();
+				tower.floorSwitch = tower.GetComponent<FloorSwitchWB>();
+				tower.glow = Child("Glow", tower.transform);
+				tower.light = Child("Light", tower.transform);
+				return tower;
+			}).ToArray();
+			sol = Thing("SolChest", objects, 0f, -5.5f, null, typeof(SolTowerTreasureChestWB)).GetComponent<SolTowerTreasureChestWB>();
+			sol.onSwitches = new[] { switches[0] };
+			sol.offSwitches = new[] { switches[1] };
+			sol.solvedCutscene = Scene(sol.transform, new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = sol, stringValue = "open_chest" });
+		});
+
+		Use(4f, 2f); // locked
+		Assert.Contains("It's locked...", ShownTexts());
+		Dismiss();
+		Assert.Equal(0, State("Chest"));
+		Use(1f, -1f);
+		Assert.Equal(1, Count(key));
+		Use(4f, 2f, after: 60);
+		Assert.Equal(1, State("Chest"));
+		Assert.Equal(1, Count(Scenes.shovel));
+		Assert.Equal(0, Count(key));
+		Assert.Equal("chest_open", GameObject.Find("Chest").GetComponent<SpriteRenderer>().sprite.name);
+		Assert.Contains(ShownTexts(), t => t.StartsWith("You found a"));
+		Dismiss();
+
+		Use(-3f, 3.5f); // wrong order first
+		Use(-1f, 3.5f);
+		Assert.Equal(new[] { 1, 1 }, new[] { State("ChestA"), State("ChestB") });
+		Assert.False(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_LOGIC));
+		Assert.Equal("CLOSE", GameObject.Find("ChestB").GetComponent<WorldObject>().interactionName);
+		Use(-3f, 3.5f, after: 120);
+		Assert.True(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_LOGIC));
+		Assert.Equal(1, Player.GetGlobalFlag("chests_reward"));
+		Use(-3f, 3.5f); // the solved chests stay
+		Assert.Equal(0, State("ChestB"));
+
+		WalkTo(new Vector2(2f, -4f)); // wrong: the off switch goes on
+		WalkTo(new Vector2(-2f, -4f));
+		Assert.Equal(0, State("SolChest"));
+		WalkTo(new Vector2(2f, -4f));
+		Frames(120);
+		Assert.Equal(1, State("SolChest"));
+		Assert.Equal(0, Player.GetGlobalFlag(SolTowerFloorSwitchWB.GLOBAL_FLAG_SOLS_TOWER_COMPLETE));
+		Assert.True(Player.IsSceneFlagSet("SolsTowerArea", "tower_complete"));
+		Assert.False(sol.isExecutingAction);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
 	}
 }
