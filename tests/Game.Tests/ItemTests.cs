@@ -298,4 +298,117 @@ public class ItemTests : Play
 		Assert.False(sol.isExecutingAction);
 		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
 	}
+
+	static T Special<T>(string name, Action<T, Transform> build) where T : UiSpecial
+	{
+		var special = Scenes.Ui<T>(name, null);
+		build(special, special.transform);
+		return Engine.MakePrefab(special.gameObject).GetComponent<T>();
+	}
+
+	static void Reads(string text)
+	{
+		Assert.Contains(text, ShownTexts());
+		Dismiss();
+	}
+
+	[Fact]
+	public void ReadSignsPlaquesHintStonesBooksAndPictures()
+	{
+		FadePulseGroupFX glow = null;
+		MusicEmitter chime = null;
+		NewGame(objects =>
+		{
+			var sign = Thing("Sign", objects, 3f, 2f, "READ", typeof(ReadWB)).GetComponent<ReadWB>();
+			sign.styleType = UiDialogBoxStyleType.NARRATOR;
+			sign.textContent = new List<ReadWBTextList> { new ReadWBTextList { textList = new List<string> { "Welcome to the lobby." } }, new ReadWBTextList { textList = new List<string> { "Mind the abyss." } } };
+
+			var book = Thing("Book", objects, 0f, 3f, "READ", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>();
+			book.specialUiPrefab = Special<UiFlipPages>("BookUi", (b, t) =>
+			{
+				b.background = Scenes.Img("Background", t, Color.black);
+				b.bookCanvasGroup = Scenes.Ui<CanvasGroup>("Book", t);
+				b.page = Scenes.Img("Page", b.bookCanvasGroup.transform, Color.white);
+				b.pageSprites = new[] { 0, 1, 2 }.Select(i => new Sprite { name = "page" + i }).ToArray();
+			});
+			var painting = Thing("Painting", objects, -3f, 3f, "LOOK", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>();
+			painting.specialUiPrefab = Special<UiSpecialView>("PaintingUi", (v, t) =>
+			{
+				v.background = Scenes.Img("Background", t, Color.black);
+				v.canvasGroup = Scenes.Ui<CanvasGroup>("View", t);
+				v.canvasGroup.alpha = 0f;
+				v.viewImage = Scenes.Img("Picture", v.canvasGroup.transform, Color.white);
+			});
+
+			foreach (var (name, done) in new[] { ("PlaqueDone", true), ("PlaqueEmpty", false) })
+			{
+				var plaque = Thing(name, objects, done ? 5f : 6f, -5f, null, typeof(FishPlaqueWB)).GetComponent<FishPlaqueWB>();
+				plaque.fishItem = Child("Fish", plaque.transform);
+				plaque.fishSprite = new Sprite { name = "fish_trout" };
+				plaque.autoComplete = done;
+			}
+
+			var die = Thing("Die", objects, 2f, -4f, "TOUCH", typeof(FloorScreenDiceWB)).GetComponent<FloorScreenDiceWB>();
+			die.flash = Child("Flash", die.transform);
+			die.dots = Child("Dots", die.transform);
+			die.sfxTouch = Scenes.SfxPit("dice_touch");
+			die.diceSprites = new[] { 1, 2, 3 }.Select(i => new Sprite { name = "dots" + i }).ToArray();
+			var stone = Thing("HintStone", objects, -2f, -4f, "READ", typeof(ReadWB), typeof(FloorScreenDiceHintStoneWB));
+			stone.GetComponent<ReadWB>().textContent = new List<ReadWBTextList> { new ReadWBTextList { textList = new List<string> { "Count to three." } } };
+			var hint = stone.GetComponent<FloorScreenDiceHintStoneWB>();
+			glow = Scenes.Obj("Glow", stone.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			glow.spriteRenderers = new[] { Child("GlowSprite", glow.transform).GetComponent<SpriteRenderer>() };
+			glow.spriteRenderers[0].color = Color.clear;
+			glow.maxAlpha = 1f; glow.minAlpha = 0.5f; glow.pulseDuration = 2f;
+			chime = Scenes.Obj("Chime", stone.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			chime.musicClip = new AudioClip { name = "dice_chime" };
+			chime.maxVolume = 1f; chime.maxDistance = 100f; chime.ignoreClock = true; chime.inactiveByDefault = true;
+			hint.glowFadePulse = glow;
+			hint.musicEmitterPulse = chime;
+			hint.allDice = new[] { die };
+			hint.pathInfos = new[] { new FloorScreenDicePathInfo { pathDice = new[] { die }, mathOperations = new int[0], mathResult = 3 } };
+			hint.solvedCutscene = Scene(stone.transform, new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = hint, stringValue = "start_glow" });
+		});
+
+		Use(3f, 2f);
+		Reads("Welcome to the lobby.");
+		Press("Interact", 90);
+		Reads("Mind the abyss.");
+		Press("Interact", 90);
+		Reads("Mind the abyss.");
+
+		Use(0f, 3f, after: 60);
+		var page = GameObject.Find("Page").GetComponent<UnityEngine.UI.Image>();
+		Assert.Equal("page0", page.sprite.name);
+		Press("UiInteract");
+		Assert.Equal("page1", page.sprite.name);
+		Hold("Horizontal", 1f);
+		Frames(30);
+		Assert.Equal("page2", page.sprite.name);
+		Press("UiInteract"); // the last page
+		Assert.Equal("page2", page.sprite.name);
+		Press("UiAltInteract");
+		Assert.Equal("page1", page.sprite.name);
+		Press("UiCancel", 60);
+		Assert.Equal(UiMode.INACTIVE, Game.Session.gameCanvas.uiMode);
+		Assert.Null(GameObject.Find("Page"));
+
+		Use(-3f, 3f, after: 60);
+		Assert.Equal(1f, GameObject.Find("View").GetComponent<CanvasGroup>().alpha);
+		Press("UiCancel", 60);
+		Assert.Null(GameObject.Find("View"));
+
+		Assert.Equal("fish_trout", GameObject.Find("PlaqueDone").GetComponent<FishPlaqueWB>().fishItem.spriteRenderer.sprite?.name);
+		Assert.Null(GameObject.Find("PlaqueEmpty").GetComponent<FishPlaqueWB>().fishItem.spriteRenderer.sprite);
+
+		Use(-2f, -4f);
+		Reads("Count to three.");
+		Use(2f, -4f); // two: not yet
+		Assert.False(Player.IsSceneFlagSet(null, "dice_complete"));
+		Assert.Equal(0f, glow.spriteRenderers[0].color.a);
+		Press("Interact", 120);
+		Assert.True(Player.IsSceneFlagSet(null, "dice_complete"));
+		Assert.True(glow.spriteRenderers[0].color.a > 0.5f);
+		Assert.True(chime.audioLink.audioSource.volume > 0f);
+	}
 }
