@@ -34,6 +34,13 @@ public class ItemTests : Play
 		Press(button, after);
 	}
 
+	// reads on through the dialog lines until the dialog closes
+	static void Dismiss()
+	{
+		for (int i = 0; i < 10 && Game.Session.gameCanvas.uiMode == UiMode.DIALOG; i++) Press("UiInteract");
+		Frames(30);
+	}
+
 	static int Count(ItemDefinition item) => Player.GetInventoryItemCount(item);
 
 	[Fact]
@@ -214,5 +221,194 @@ public class ItemTests : Play
 		Use(0f, 3f, after: 240);
 		Assert.True(Player.GetBadgePlayerData(trophy).fullyEarned);
 		Assert.Equal(new[] { "ACH_TROPHY" }, SteamUtils.unlockedAchievements);
+	}
+
+	static int State(string name) => GameObject.Find(name).GetComponent<WorldObject>().playerData.state;
+
+	static WorldObject Child(string name, Transform parent) => Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>();
+
+	[Fact]
+	public void OpenTreasureEmptyAndSolTowerChests()
+	{
+		var key = Scenes.Def<ItemDefinition>(5, "Key");
+		key.itemName = "Key";
+		EmptyChestsLogic logic = null;
+		SolTowerTreasureChestWB sol = null;
+		NewGame(objects =>
+		{
+			Scenes.Collectable("KeyItem", objects, key).transform.position = new Vector3(1f, -1f, 0f);
+			var chest = Thing("Chest", objects, 4f, 2f, "OPEN", typeof(TreasureChestWB)).GetComponent<TreasureChestWB>();
+			chest.requiredItem = key;
+			chest.itemDefinition = Scenes.shovel;
+			chest.item = Child("Loot", chest.transform);
+			chest.openSprite = new Sprite { name = "chest_open" };
+
+			logic = Scenes.Obj("ChestsLogic", objects, typeof(EmptyChestsLogic)).GetComponent<EmptyChestsLogic>();
+			logic.chests = new[] { ("ChestA", -1f), ("ChestB", -3f) }.Select(c => Thing(c.Item1, objects, c.Item2, 3.5f, "OPEN", typeof(EmptyChestWB)).GetComponent<EmptyChestWB>()).ToArray();
+			logic.chestOrder = new[] { 1, 0 };
+			logic.solvedCutscene = Scene(logic.transform, Act(new GameAction { type = GameActionType.SET_GLOBAL_FLAG, stringValue = "chests_reward", intValue = 1 }));
+
+			var switches = new[] { ("SwitchOn", -2f), ("SwitchOff", 2f) }.Select(c =>
+			{
+				var tower = Thing(c.Item1, objects, c.Item2, -4f, null, typeof(FloorSwitchWB), typeof(SolTowerFloorSwitchWB)).GetComponent<SolTowerFloorSwitchWB>();
+				tower.floorSwitch = tower.GetComponent<FloorSwitchWB>();
+				tower.glow = Child("Glow", tower.transform);
+				tower.light = Child("Light", tower.transform);
+				return tower;
+			}).ToArray();
+			sol = Thing("SolChest", objects, 0f, -5.5f, null, typeof(SolTowerTreasureChestWB)).GetComponent<SolTowerTreasureChestWB>();
+			sol.onSwitches = new[] { switches[0] };
+			sol.offSwitches = new[] { switches[1] };
+			sol.solvedCutscene = Scene(sol.transform, new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = sol, stringValue = "open_chest" });
+		});
+
+		Use(4f, 2f); // locked
+		Assert.Contains("It's locked...", ShownTexts());
+		Dismiss();
+		Assert.Equal(0, State("Chest"));
+		Use(1f, -1f);
+		Assert.Equal(1, Count(key));
+		Use(4f, 2f, after: 60);
+		Assert.Equal(1, State("Chest"));
+		Assert.Equal(1, Count(Scenes.shovel));
+		Assert.Equal(0, Count(key));
+		Assert.Equal("chest_open", GameObject.Find("Chest").GetComponent<SpriteRenderer>().sprite.name);
+		Assert.Contains(ShownTexts(), t => t.StartsWith("You found a"));
+		Dismiss();
+
+		Use(-3f, 3.5f); // wrong order first
+		Use(-1f, 3.5f);
+		Assert.Equal(new[] { 1, 1 }, new[] { State("ChestA"), State("ChestB") });
+		Assert.False(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_LOGIC));
+		Assert.Equal("CLOSE", GameObject.Find("ChestB").GetComponent<WorldObject>().interactionName);
+		Use(-3f, 3.5f, after: 120);
+		Assert.True(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_LOGIC));
+		Assert.Equal(1, Player.GetGlobalFlag("chests_reward"));
+		Use(-3f, 3.5f); // the solved chests stay
+		Assert.Equal(0, State("ChestB"));
+
+		WalkTo(new Vector2(2f, -4f)); // wrong: the off switch goes on
+		WalkTo(new Vector2(-2f, -4f));
+		Assert.Equal(0, State("SolChest"));
+		WalkTo(new Vector2(2f, -4f));
+		Frames(120);
+		Assert.Equal(1, State("SolChest"));
+		Assert.Equal(0, Player.GetGlobalFlag(SolTowerFloorSwitchWB.GLOBAL_FLAG_SOLS_TOWER_COMPLETE));
+		Assert.True(Player.IsSceneFlagSet("SolsTowerArea", "tower_complete"));
+		Assert.False(sol.isExecutingAction);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
+
+	static T Special<T>(string name, Action<T, Transform> build) where T : UiSpecial
+	{
+		var special = Scenes.Ui<T>(name, null);
+		build(special, special.transform);
+		return Engine.MakePrefab(special.gameObject).GetComponent<T>();
+	}
+
+	static void Reads(string text)
+	{
+		Assert.Contains(text, ShownTexts());
+		Dismiss();
+	}
+
+	[Fact]
+	public void ReadSignsPlaquesHintStonesBooksAndPictures()
+	{
+		FadePulseGroupFX glow = null;
+		MusicEmitter chime = null;
+		NewGame(objects =>
+		{
+			var sign = Thing("Sign", objects, 3f, 2f, "READ", typeof(ReadWB)).GetComponent<ReadWB>();
+			sign.styleType = UiDialogBoxStyleType.NARRATOR;
+			sign.textContent = new List<ReadWBTextList> { new ReadWBTextList { textList = new List<string> { "Welcome to the lobby." } }, new ReadWBTextList { textList = new List<string> { "Mind the abyss." } } };
+
+			var book = Thing("Book", objects, 0f, 3f, "READ", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>();
+			book.specialUiPrefab = Special<UiFlipPages>("BookUi", (b, t) =>
+			{
+				b.background = Scenes.Img("Background", t, Color.black);
+				b.bookCanvasGroup = Scenes.Ui<CanvasGroup>("Book", t);
+				b.page = Scenes.Img("Page", b.bookCanvasGroup.transform, Color.white);
+				b.pageSprites = new[] { 0, 1, 2 }.Select(i => new Sprite { name = "page" + i }).ToArray();
+			});
+			var painting = Thing("Painting", objects, -3f, 3f, "LOOK", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>();
+			painting.specialUiPrefab = Special<UiSpecialView>("PaintingUi", (v, t) =>
+			{
+				v.background = Scenes.Img("Background", t, Color.black);
+				v.canvasGroup = Scenes.Ui<CanvasGroup>("View", t);
+				v.canvasGroup.alpha = 0f;
+				v.viewImage = Scenes.Img("Picture", v.canvasGroup.transform, Color.white);
+			});
+
+			foreach (var (name, done) in new[] { ("PlaqueDone", true), ("PlaqueEmpty", false) })
+			{
+				var plaque = Thing(name, objects, done ? 5f : 6f, -5f, null, typeof(FishPlaqueWB)).GetComponent<FishPlaqueWB>();
+				plaque.fishItem = Child("Fish", plaque.transform);
+				plaque.fishSprite = new Sprite { name = "fish_trout" };
+				plaque.autoComplete = done;
+			}
+
+			var die = Thing("Die", objects, 2f, -4f, "TOUCH", typeof(FloorScreenDiceWB)).GetComponent<FloorScreenDiceWB>();
+			die.flash = Child("Flash", die.transform);
+			die.dots = Child("Dots", die.transform);
+			die.sfxTouch = Scenes.SfxPit("dice_touch");
+			die.diceSprites = new[] { 1, 2, 3 }.Select(i => new Sprite { name = "dots" + i }).ToArray();
+			var stone = Thing("HintStone", objects, -2f, -4f, "READ", typeof(ReadWB), typeof(FloorScreenDiceHintStoneWB));
+			stone.GetComponent<ReadWB>().textContent = new List<ReadWBTextList> { new ReadWBTextList { textList = new List<string> { "Count to three." } } };
+			var hint = stone.GetComponent<FloorScreenDiceHintStoneWB>();
+			glow = Scenes.Obj("Glow", stone.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			glow.spriteRenderers = new[] { Child("GlowSprite", glow.transform).GetComponent<SpriteRenderer>() };
+			glow.spriteRenderers[0].color = Color.clear;
+			glow.maxAlpha = 1f; glow.minAlpha = 0.5f; glow.pulseDuration = 2f;
+			chime = Scenes.Obj("Chime", stone.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			chime.musicClip = new AudioClip { name = "dice_chime" };
+			chime.maxVolume = 1f; chime.maxDistance = 100f; chime.ignoreClock = true; chime.inactiveByDefault = true;
+			hint.glowFadePulse = glow;
+			hint.musicEmitterPulse = chime;
+			hint.allDice = new[] { die };
+			hint.pathInfos = new[] { new FloorScreenDicePathInfo { pathDice = new[] { die }, mathOperations = new int[0], mathResult = 3 } };
+			hint.solvedCutscene = Scene(stone.transform, new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = hint, stringValue = "start_glow" });
+		});
+
+		Use(3f, 2f);
+		Reads("Welcome to the lobby.");
+		Press("Interact", 90);
+		Reads("Mind the abyss.");
+		Press("Interact", 90);
+		Reads("Mind the abyss.");
+
+		Use(0f, 3f, after: 60);
+		var page = GameObject.Find("Page").GetComponent<UnityEngine.UI.Image>();
+		Assert.Equal("page0", page.sprite.name);
+		Press("UiInteract");
+		Assert.Equal("page1", page.sprite.name);
+		Hold("Horizontal", 1f);
+		Frames(30);
+		Assert.Equal("page2", page.sprite.name);
+		Press("UiInteract"); // the last page
+		Assert.Equal("page2", page.sprite.name);
+		Press("UiAltInteract");
+		Assert.Equal("page1", page.sprite.name);
+		Press("UiCancel", 60);
+		Assert.Equal(UiMode.INACTIVE, Game.Session.gameCanvas.uiMode);
+		Assert.Null(GameObject.Find("Page"));
+
+		Use(-3f, 3f, after: 60);
+		Assert.Equal(1f, GameObject.Find("View").GetComponent<CanvasGroup>().alpha);
+		Press("UiCancel", 60);
+		Assert.Null(GameObject.Find("View"));
+
+		Assert.Equal("fish_trout", GameObject.Find("PlaqueDone").GetComponent<FishPlaqueWB>().fishItem.spriteRenderer.sprite?.name);
+		Assert.Null(GameObject.Find("PlaqueEmpty").GetComponent<FishPlaqueWB>().fishItem.spriteRenderer.sprite);
+
+		Use(-2f, -4f);
+		Reads("Count to three.");
+		Use(2f, -4f); // two: not yet
+		Assert.False(Player.IsSceneFlagSet(null, "dice_complete"));
+		Assert.Equal(0f, glow.spriteRenderers[0].color.a);
+		Press("Interact", 120);
+		Assert.True(Player.IsSceneFlagSet(null, "dice_complete"));
+		Assert.True(glow.spriteRenderers[0].color.a > 0.5f);
+		Assert.True(chime.audioLink.audioSource.volume > 0f);
 	}
 }
