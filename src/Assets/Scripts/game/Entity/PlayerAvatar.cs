@@ -79,12 +79,10 @@ public class PlayerAvatar : MonoBehaviour
 		// Actions
 		if (Game.Input.GetButtonDown("Interact"))
 		{
-			if (nearbyWorldObject != null)
+			// A world object without an interaction (a dig popper) leaves the tool usable
+			if (nearbyWorldObject != null && !StringUtils.IsEmpty(nearbyWorldObject.interactionName))
 			{
-				if (!StringUtils.IsEmpty(nearbyWorldObject.interactionName))
-				{
-					nearbyWorldObject.CharacterInteract(_character);
-				}
+				nearbyWorldObject.CharacterInteract(_character);
 			}
 			else if (nearbyCharacter != null)
 			{
