@@ -363,4 +363,45 @@ public class PuzzleTests2 : Play
 		Assert.Equal(1, State("BigFlower"));
 		Assert.Equal("bloomed", Find<BigBulbFlowerWB>("BigFlower").flowerInner.spriteRenderer.sprite.name);
 	}
+
+	// ---- J44 lunar shards: lit only at night; touched in the code's order they sprout the golden flower
+
+	[Fact]
+	public void J44_LunarShardsInOrderSproutTheGoldenFlower()
+	{
+		NewGame(p =>
+		{
+			var logic = WO("ShardsLogic", p, 0f, 5.5f, null, typeof(LunarShardsLogicWB)).GetComponent<LunarShardsLogicWB>();
+			logic.allShards = new LunarShardWB[3];
+			for (int i = 0; i < 3; i++)
+			{
+				var s = logic.allShards[i] = WO("Shard" + i, p, i * 2f - 2f, 3f, "TOUCH", typeof(LunarShardWB)).GetComponent<LunarShardWB>();
+				s.glowShard = Sr("GlowShard", s.transform); s.glow = Sr("Glow", s.transform);
+				s.sparkleEmitter = Burst("Sparkle", s.transform);
+				s.sfxTouch = SfxPit("touch");
+			}
+			logic.codeShards = new[] { logic.allShards[1], logic.allShards[0] };
+			logic.prerequisiteSceneFlag = "moon_seen";
+			var flower = WO("GoldenFlower", p, 0f, 4.5f, "PICK", typeof(GoldenFlowerWB)).GetComponent<GoldenFlowerWB>();
+			flower.sfxSprout = SfxPit("sprout");
+			logic.solvedCutscene = Cut("ShardsSolved", p, flower, "sprout");
+		});
+		Player.SetSceneFlag(null, "moon_seen"); // set by the story before this puzzle
+
+		Assert.False(Find<WorldObject>("Shard1").canInteract); // daytime: the shards are dark
+		Assert.Equal(0f, GameObject.Find("GoldenFlower").transform.localScale.y);
+		Time.timeScale = 20f; // wait for nightfall
+		while (Game.Session.Clock.MilitaryHour(0) < 21) Frames(10);
+		Time.timeScale = 1f;
+		Frames(2);
+		Assert.True(Find<WorldObject>("Shard1").canInteract);
+
+		Use("Shard1"); Use("Shard2"); Use("Shard0"); // a wrong shard starts the code over
+		Assert.False(Flag("shards_solved"));
+
+		Use("Shard1"); Use("Shard0", 180);
+		Assert.True(Flag("shards_solved"));
+		Assert.True(Ran("ShardsSolved"));
+		Assert.Equal(1f, GameObject.Find("GoldenFlower").transform.localScale.y, 3);
+	}
 }
