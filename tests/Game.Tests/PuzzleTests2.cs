@@ -233,10 +233,11 @@ public class PuzzleTests2 : Play
 	// ---- J42 broken statue: each piece handed over puts one back; the last one mends it
 
 	// alt-interacts with an object and hands it the item in the first slot
-	static void Give(string name)
+	static void Give(string name, float slotStep = 0f)
 	{
 		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
 		Press("AltInteract", 60);
+		if (slotStep != 0f) Hold("Horizontal", slotStep);
 		Press("UiAltInteract", 20);
 		Press("UiInteract", 120);
 	}
@@ -403,5 +404,64 @@ public class PuzzleTests2 : Play
 		Assert.True(Flag("shards_solved"));
 		Assert.True(Ran("ShardsSolved"));
 		Assert.Equal(1f, GameObject.Find("GoldenFlower").transform.localScale.y, 3);
+	}
+
+	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up
+
+	[Fact]
+	public void J45_DrugMineKeysAndCrops()
+	{
+		var keys = new List<ItemDefinition> { Item(30, "Key0"), Item(31, "Key1") };
+		NewGame(p =>
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				var go = WO("Keyhole" + i, p, i * 3f - 1.5f, 3f, "", typeof(ItemRecipientWB), typeof(MineKeyholeStoneWB));
+				var r = go.GetComponent<ItemRecipientWB>();
+				r.requiredItems = keys.Select(k => new ItemRecipientWBItemInfo { itemDefinition = k, count = 1 }).ToArray();
+				r.doNotCheckRequired = true;
+				var k = go.GetComponent<MineKeyholeStoneWB>();
+				k.itemRecipient = r;
+				k.key = Part("Key", go.transform);
+				k.keyItemDefinitions = keys;
+				k.initialKeyItem = keys[1 - i];
+				k.keySprites = Sprites("key", 2);
+				k.keyholeUniqueIds = new[] { WORLD + "/Keyhole0", WORLD + "/Keyhole1" };
+				k.solvedCutscene = Cut("MineSolved", p);
+				k.sfxInsertKey = SfxPit("insert");
+			}
+			var logic = Obj("CropsLogic", p, typeof(EyesCropsLogic)).GetComponent<EyesCropsLogic>();
+			logic.allCrops = new EyesCropWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var c = logic.allCrops[i] = WO("Crop" + i, p, i * 3f - 1.5f, 5f, "TOUCH", typeof(EyesCropWB)).GetComponent<EyesCropWB>();
+				c.sprites = Sprites("crop", 3);
+				c.colors = new[] { Color.white, Color.black, Color.clear };
+			}
+			logic.groupInfos = new[] { new EyesCropsLogicGroupInfo { crops = logic.allCrops, sum = 4 } };
+			logic.solvedCutscene = Cut("CropsSolved", p);
+			logic.sfxCropsTouched = SfxPit("crop");
+		});
+		var slots = Game.Session.gameCanvas.inventoryContainer.inventory.inventorySlots;
+		for (int i = 0; i < slots.Count; i++) slots[i].transform.localPosition = new Vector3(100f * (i % 9), -100f * (i / 9), 0f);
+
+		Use("Keyhole0"); Use("Keyhole1"); // take Key1, then Key0
+		Assert.Equal(1, State("Keyhole0"));
+		Give("Keyhole0"); // Key1 does not belong here
+		Assert.Equal(2, State("Keyhole0"));
+		Assert.Equal(-1, Player.GetGlobalFlag("drug_mine_complete"));
+		Use("Keyhole0"); // take it back (into the first slot again)
+		Give("Keyhole0", 1f); // Key0
+		Give("Keyhole1", -1f); // Key1
+		Assert.Equal(0, Player.GetGlobalFlag("drug_mine_complete"));
+		Assert.Equal(3, State("Keyhole1"));
+		Assert.True(Ran("MineSolved"));
+
+		Use("Crop0", 60); // 2 + 1: the group wants 4
+		Assert.False(Flag("crops_complete"));
+		Use("Crop1", 60);
+		Assert.True(Flag("crops_complete"));
+		Assert.Equal(2, State("Crop0"));
+		Assert.True(Ran("CropsSolved"));
 	}
 }
