@@ -464,4 +464,59 @@ public class PuzzleTests2 : Play
 		Assert.Equal(2, State("Crop0"));
 		Assert.True(Ran("CropsSolved"));
 	}
+
+	// ---- J46 Sol tower switches: a floor's grid lights when its group's switches are on and the others off
+
+	[Fact]
+	public void J46_SolTowerSwitchGridLightsTheFloor()
+	{
+		NewGame(p =>
+		{
+			var grid = WO("SwitchGrid", p, 0f, 5.5f, null, typeof(SolTowerSwitchGridWB)).GetComponent<SolTowerSwitchGridWB>();
+			grid.globalFlag = "sol_floor0";
+			var sw = new SolTowerFloorSwitchWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var go = WO("TowerSwitch" + i, p, i * 3f - 1.5f, 4f, "", typeof(FloorSwitchWB), typeof(SolTowerFloorSwitchWB));
+				go.GetComponent<FloorSwitchWB>().pressedSprite = new Sprite { name = "down" };
+				go.GetComponent<FloorSwitchWB>().sfxWalkOn = go.GetComponent<FloorSwitchWB>().sfxWalkOff = SfxPit("plate");
+				sw[i] = go.GetComponent<SolTowerFloorSwitchWB>();
+				sw[i].floorSwitch = go.GetComponent<FloorSwitchWB>();
+				sw[i].glow = Part("Glow", go.transform); sw[i].light = Part("Light", go.transform);
+			}
+			grid.allSwitches = sw;
+			grid.groupInfos = new[] { new SolTowerSwitchGridWBGroupInfo { onSwitches = new[] { sw[0] }, offSwitches = new[] { sw[1] } } };
+			grid.floorInfos = new[] { new SolTowerSwitchGridWBFloorInfo { globalFlag = "sol_floor0", glows = new[] { Sr("FloorGlow", grid.transform) }, lights = new[] { Sr("FloorLight", grid.transform) }, floorIndexes = new[] { 0 }, groupIndexes = new[] { 0 } } };
+			grid.badWaypoint = WO("BadWay", p, -4f, 5f, null, typeof(WaypointWB)).GetComponent<WaypointWB>();
+			grid.goodWaypoint = WO("GoodWay", p, 4f, 5f, null, typeof(WaypointWB)).GetComponent<WaypointWB>();
+
+			var ui = Ui<UiSolTowerSwitchGrid>("SwitchGridUi", null);
+			ui.background = Img("Background", ui.transform, Color.clear);
+			ui.canvasGroup = Ui<CanvasGroup>("Group", ui.transform);
+			ui.floorInfos = new[] { new UiSolTowerSwitchGridFloorInfo { globalFlag = "sol_floor0", glowLights = new[] { Img("Light", ui.transform, Color.clear) }, floorIndexes = new[] { 0 }, groupIndexes = new[] { 0 } } };
+			ui.sfxOpen = ui.sfxClose = SfxPit("paper");
+			WO("GridPlaque", p, 0f, 1.5f, "READ", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>().specialUiPrefab = Engine.MakePrefab(ui.gameObject).GetComponent<UiSolTowerSwitchGrid>();
+		});
+
+		WalkTo(new Vector2(1.5f, 4f)); // the wrong switch on
+		Assert.Equal(1, State("TowerSwitch1"));
+		WalkTo(new Vector2(-1.5f, 4f));
+		Assert.Equal(-1, Player.GetGlobalFlag("sol_floor0"));
+		Assert.True(Find<WaypointWB>("BadWay").canInteract);
+
+		WalkTo(new Vector2(1.5f, 4f)); // and off again
+		Frames(90);
+		Assert.Equal(0, State("TowerSwitch1"));
+		Assert.Equal(0, Player.GetGlobalFlag("sol_floor0"));
+		Assert.Equal(0.75f, GameObject.Find("FloorGlow").GetComponent<SpriteRenderer>().color.a, 2);
+		Assert.True(Find<WaypointWB>("GoodWay").canInteract);
+		Assert.False(Find<WaypointWB>("BadWay").canInteract);
+
+		Use("GridPlaque", 60);
+		var shown = UnityEngine.Object.FindObjectOfType<UiSolTowerSwitchGrid>();
+		Assert.True(shown.isShowing);
+		Assert.Equal(1f, shown.floorInfos[0].glowLights[0].color.a);
+		Press("UiCancel", 60);
+		Assert.False(Game.Session.gameCanvas.uiActive);
+	}
 }
