@@ -183,4 +183,120 @@ public class PuzzleTests3 : Play
 		pulse.spriteRenderers = new SpriteRenderer[0];
 		return pulse;
 	}
+	[Fact]
+	public void GraveBellsRungInTheTuneSolveOnceThePianistIsMet()
+	{
+		NewGame(objects =>
+		{
+			var logic = Thing("BellReset", objects, 5f, 1f, "RESET", typeof(GraveBellsLogicWB)).GetComponent<GraveBellsLogicWB>();
+			logic.graveBells = new[] { Bell("BellA", objects, 1f, 3f), Bell("BellB", objects, 3f, 3f) };
+			logic.goalOrder = new[] { "1,0", "1,1", "2,1" };
+			logic.solvedCutscene = Cut("BellsSolved", objects);
+		});
+		Player.SetSceneFlag("GasilsLivingRoom", "pianist_met");
+
+		foreach (float x in new[] { 3f, 1f, 1f }) Use(x, 3f, after: 150); // B, A, A: off the tune
+		Assert.Equal(2, State("BellA"));
+		Assert.False(Flag("grave_bells_solved"));
+
+		Use(5f, 1f);
+		Assert.Equal(0, State("BellA"));
+		foreach (float x in new[] { 1f, 3f, 1f }) Use(x, 3f, after: 150); // A, B, A
+		Assert.True(Flag("grave_bells_solved"));
+		Assert.True(Ran("BellsSolved"));
+		Assert.Equal(3, State("BellA"));
+		Assert.Equal(1, State("BellReset"));
+	}
+
+	static GraveBellWB Bell(string name, Transform parent, float x, float y)
+	{
+		var bell = Thing(name, parent, x, y, "RING", typeof(GraveBellWB)).GetComponent<GraveBellWB>();
+		bell.rope = Scenes.Obj("Rope", bell.transform, typeof(WorldObject)).GetComponent<WorldObject>();
+		bell.bell = Scenes.Obj("Bell", bell.transform, typeof(WorldObject)).GetComponent<WorldObject>();
+		bell.flameEmitters = new ParticleEmitter2D[0];
+		bell.lightGlows = bell.lightSpreads = new WorldLightFX[0];
+		bell.lightMusicEmitters = new MusicEmitter[0];
+		bell.sfxRing = Scenes.SfxPit("bell");
+		return bell;
+	}
+
+	[Fact]
+	public void FoxShrineOpensWhenTheArchwaysAreWalkedInOrder()
+	{
+		NewGame(objects =>
+		{
+			var offering = Scenes.Collectable("Offering", objects, Scenes.shovel); // starts before the shrine, which then locks it
+			offering.transform.position = new Vector3(6f, 1f, 0f);
+			var shrine = Thing("FoxShrine", objects, 6f, 3f, null, typeof(FoxShrineWB)).GetComponent<FoxShrineWB>();
+			shrine.collectable = offering.GetComponent<CollectableWB>();
+			shrine.door = Thing("Door", shrine.transform, 6f, 3f, null).GetComponent<WorldObject>();
+			shrine.doorInner = Thing("DoorInner", shrine.door.transform, 6f, 3f, null).GetComponent<WorldObject>();
+			shrine.archwayOrderGoal = new[] { 0, 1 };
+			shrine.startGlobalFlag = "fox_start";
+			shrine.endGlobalFlag = "fox_end";
+			shrine.openCutscene = Cut("ShrineOpen", objects, Act(shrine, "open_door"));
+			foreach (float x in new[] { 0f, 3f })
+			{
+				var arch = Thing("Archway" + x, objects, x, 3f, null, typeof(WalkUnderArchwayWB)).GetComponent<WalkUnderArchwayWB>();
+				arch.foxShrine = shrine;
+				arch.orbInner = Thing("OrbInner", arch.transform, x, 3f, null).GetComponent<WorldObject>();
+				arch.orbGlow = Thing("OrbGlow", arch.transform, x, 3f, null).GetComponent<WorldObject>();
+				arch.sfxWalkUnder = Scenes.SfxPit("archway");
+				shrine.archways.Add(arch);
+			}
+		});
+		Player.SetGlobalFlag("fox_start", 0);
+
+		foreach (var (x, y) in new[] { (3f, 1.8f), (3f, 4.2f), (3f, 1.8f) }) WalkTo(new Vector2(x, y)); // under the second twice
+		Assert.Equal(-1, Player.GetGlobalFlag("fox_end"));
+		Assert.False(GameObject.Find("Offering").GetComponent<WorldObject>().canInteract);
+
+		foreach (var (x, y) in new[] { (0f, 1.8f), (0f, 4.2f), (3f, 4.2f), (3f, 1.8f) }) WalkTo(new Vector2(x, y));
+		Frames(330);
+		Assert.Equal(0, Player.GetGlobalFlag("fox_end"));
+		Assert.Equal(1, State("FoxShrine"));
+		Assert.True(Ran("ShrineOpen"));
+		Assert.Equal(0.6f, GameObject.Find("Door").transform.localScale.y, 3);
+		Use(6f, 1f);
+		Assert.Equal(1, Player.GetInventoryItemCount(Scenes.shovel));
+	}
+
+	[Fact]
+	public void BasementDoorsEnteredInOrderLeadToTheHiddenRoom()
+	{
+		NewGame(objects =>
+		{
+			var logic = Scenes.Obj("Basement", objects, typeof(BasementDoorsLogic)).GetComponent<BasementDoorsLogic>();
+			logic.doors = new[] { -1f, 1f, 3f }.Select(x => Door("Door" + x, objects, x, 3f)).ToList();
+			logic.waypoint = Box("Reset", objects, 6f, -4f, 1f, 1f, typeof(Waypoint)).GetComponent<Waypoint>();
+			logic.doorOrder = new[] { 2, 1, 3 };
+			logic.sceneName = Scenes.WORLD;
+			logic.targetName = "Hidden";
+			logic.globalFlag = "basement";
+			logic.requiredItemDefinition = Scenes.apple;
+			Scenes.Obj("Hidden", objects, typeof(Waypoint)).transform.position = new Vector3(-5f, 4f, 0f);
+		});
+
+		Use(1f, 3f, after: 240); // without the apple nothing counts
+		Assert.Equal(-1, Player.GetGlobalFlag("basement"));
+		Use(3f, -2f);
+		Use(1f, 3f, after: 240);
+		Assert.Equal(0, Player.GetGlobalFlag("basement"));
+		Use(3f, 3f, after: 240); // wrong door
+		Assert.Equal(-1, Player.GetGlobalFlag("basement"));
+		Assert.Equal(new Vector3(0f, -2f, 0f), PlayerPosition);
+
+		foreach (float x in new[] { 1f, -1f, 3f }) Use(x, 3f, after: 240);
+		Assert.Equal(new Vector3(-5f, 4f, 0f), PlayerPosition);
+		Assert.Equal(-1, Player.GetGlobalFlag("basement"));
+	}
+
+	static BuildingWB Door(string name, Transform parent, float x, float y)
+	{
+		var door = Thing(name, parent, x, y, "ENTER", typeof(BuildingWB), typeof(BuildingWBAniNone)).GetComponent<BuildingWB>();
+		door.buildingAnimation = door.GetComponent<BuildingWBAniNone>();
+		door.destinationSceneName = Scenes.WORLD;
+		door.destinationTargetName = "Spawn";
+		return door;
+	}
 }
