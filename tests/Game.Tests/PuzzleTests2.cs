@@ -1,0 +1,366 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Scenes;
+
+// J38-J49: puzzles driven by walking, interacting and handing items, as a player would.
+public class PuzzleTests2 : Play
+{
+	// ---- builders
+
+	// a saved world object at a place, with the given behaviours (and a trigger when it is interactable)
+	static GameObject WO(string name, Transform parent, float x, float y, string interaction, params Type[] types)
+	{
+		var list = new List<Type> { typeof(SpriteRenderer), typeof(UniqueId), typeof(WorldObject) };
+		if (interaction != null) list.Add(typeof(CircleCollider2D));
+		list.AddRange(types);
+		var go = Obj(name, parent, list.ToArray());
+		go.transform.position = new Vector3(x, y, 0f);
+		go.GetComponent<UniqueId>().uId = WORLD + "/" + name;
+		go.GetComponent<WorldObject>().interactionName = interaction;
+		if (interaction != null) { var c = go.GetComponent<CircleCollider2D>(); c.isTrigger = true; c.radius = 0.5f; }
+		return go;
+	}
+
+	// a plain visual part (an unsaved world object)
+	static WorldObject Part(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>(); }
+	static SpriteRenderer Sr(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); }
+	static Sprite[] Sprites(string name, int n) { return Enumerable.Range(0, n).Select(i => new Sprite { name = name + i }).ToArray(); }
+
+	// a cutscene with an id (the player's data records it once it has run): one step, or a behaviour's action
+	static Cutscene Cut(string name, Transform parent, WorldBehavior actor = null, string action = null)
+	{
+		var go = Obj(name, parent, typeof(UniqueId), typeof(Cutscene));
+		go.GetComponent<UniqueId>().uId = WORLD + "/" + name;
+		var cutscene = go.GetComponent<Cutscene>();
+		cutscene.steps.Add(actor == null ? new CutsceneStep { type = CutsceneStepType.NOTHING } : new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = actor, stringValue = action });
+		return cutscene;
+	}
+	static bool Ran(string cutscene) { return Player.cutscenesComplete.Contains(WORLD + "/" + cutscene); }
+	static bool Flag(string flag) { return Player.IsSceneFlagSet(null, flag); }
+	static int State(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.state; }
+
+	// walks up to an object from below and presses Interact
+	static void Use(string name, int after = 120)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
+		Press("Interact", after);
+	}
+
+	// ---- J38 glyph tablets: each tablet flips to its next glyph; the base is solved when all show the code
+
+	static GlyphComboTabletWB Tablet(string name, Transform parent, float x, GlyphComboTabletsBaseWB b)
+	{
+		var t = WO(name, parent, x, 2f, "PRESS", typeof(GlyphComboTabletWB)).GetComponent<GlyphComboTabletWB>();
+		t.tabletsBase = b;
+		t.tabletWheel = Part("Wheel", t.transform);
+		t.currentTablet = Part("Current", t.transform); t.nextTablet = Part("Next", t.transform);
+		t.currentGlyph = Sr("CurGlyph", t.transform); t.currentGlow = Sr("CurGlow", t.transform);
+		t.nextGlyph = Sr("NextGlyph", t.transform); t.nextGlow = Sr("NextGlow", t.transform);
+		t.tabletButton = Sr("Button", t.transform);
+		t.tabletButtonDownSprite = new Sprite { name = "button_down" };
+		b.tablets.Add(t);
+		return t;
+	}
+
+	[Fact]
+	public void J38_GlyphTabletsSolveWhenEveryTabletShowsTheCode()
+	{
+		NewGame(p =>
+		{
+			var b = WO("TabletBase", p, 1f, 4f, null, typeof(GlyphComboTabletsBaseWB)).GetComponent<GlyphComboTabletsBaseWB>();
+			b.tablets = new List<GlyphComboTabletWB>();
+			b.glyphSprites = Sprites("glyph", 3); b.glowSprites = Sprites("glow", 3);
+			b.initialCombo = new[] { 0, 0 }; b.codeCombo = new[] { 1, 2 };
+			b.fadePulseGroup = Obj("Pulse", b.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			b.fadePulseGroup.spriteRenderers = new SpriteRenderer[0];
+			b.musicEmitterPulse = Obj("Music", b.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			b.musicEmitterPulse.musicClip = new AudioClip { name = "pulse" };
+			b.musicEmitterPulse.ignoreClock = b.musicEmitterPulse.inactiveByDefault = true;
+			b.torches = new TorchWB[0];
+			b.sfxPress = b.sfxTurn = b.sfxActivate = SfxPit("tablet");
+			Tablet("TabletA", p, 0f, b); Tablet("TabletB", p, 2f, b);
+			var logic = Obj("TabletLogic", p, typeof(GlyphComboTabletGroupLogic)).GetComponent<GlyphComboTabletGroupLogic>();
+			logic.tabletBases = new[] { b };
+			logic.solvedCutscene = Cut("TabletsSolved", p);
+		});
+
+		Use("TabletA");
+		Use("TabletB");
+		Assert.Equal(1, Find<GlyphComboTabletWB>("TabletA").currentCodeIndex);
+		Assert.Equal(0, State("TabletBase")); // one tablet still wrong
+		Assert.False(Flag("tablets_solved"));
+
+		Use("TabletB");
+		Assert.Equal(1, State("TabletBase"));
+		Assert.True(Flag("tablets_solved"));
+		Assert.True(Ran("TabletsSolved"));
+		Assert.False(Find<GlyphComboTabletWB>("TabletA").worldObject.canInteract);
+	}
+
+	// ---- J39 ratio plate wall: stepping off one plate and onto the next in the wall's order opens its door
+
+	[Fact]
+	public void J39_RatioPlateWallOpensForThePlatesInOrder()
+	{
+		NewGame(p =>
+		{
+			var wall = WO("RatioWall", p, 0f, 5.5f, null, typeof(BoxCollider2D), typeof(RatioPlateWallWB)).GetComponent<RatioPlateWallWB>();
+			wall.doorCollider = wall.GetComponent<BoxCollider2D>();
+			wall.doorLeft = Part("DoorLeft", wall.transform); wall.doorRight = Part("DoorRight", wall.transform);
+			wall.plateOrder = new[] { 1, 2 };
+			wall.sfxDoorSlide = SfxPit("door_slide");
+			float[,] at = { { -3f, 5f }, { -1f, 3f }, { 1f, 3f }, { -1f, 1f } };
+			for (int i = 0; i < 4; i++)
+			{
+				var plate = WO("Plate" + i, p, at[i, 0], at[i, 1], "", typeof(FloorSwitchWB)).GetComponent<FloorSwitchWB>();
+				plate.pressedSprite = new Sprite { name = "plate_down" };
+				plate.sfxWalkOn = plate.sfxWalkOff = SfxPit("plate");
+				wall.floorSwitches.Add(plate);
+			}
+			wall.solvedCutscene = Cut("WallSolved", p, wall, "open_door");
+		});
+
+		WalkTo(new Vector2(-1f, 3f));
+		WalkTo(new Vector2(-1f, 1f)); // plate 3, not the next one
+		Assert.True(Find<FloorSwitchWB>("Plate3").isPressed);
+		Assert.Equal(0, State("RatioWall"));
+		WalkTo(new Vector2(-1f, 3f));
+		WalkTo(new Vector2(1f, 3f));
+		Frames(240);
+
+		Assert.Equal(1, State("RatioWall"));
+		Assert.True(Ran("WallSolved"));
+		Assert.True(Find<BoxCollider2D>("RatioWall").isTrigger);
+		Assert.Equal(1.35f, GameObject.Find("DoorRight").transform.localPosition.x, 3);
+		WalkTo(new Vector2(1f, 1.5f));
+		Assert.True(Find<FloorSwitchWB>("Plate2").isPressed); // locked down
+	}
+
+	// ---- J40 floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
+
+	static int Light(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
+
+	[Fact]
+	public void J40_FloorSwappersSolveWhenAllFloorsAreLit()
+	{
+		NewGame(p =>
+		{
+			var logic = WO("SwapperLogic", p, 0f, 5.5f, null, typeof(FloorSwapperLogicWB)).GetComponent<FloorSwapperLogicWB>();
+			var floors = new FloorSwapperWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var f = floors[i] = WO("Floor" + i, p, i * 2f - 1f, 5f, null, typeof(FloorSwapperWB)).GetComponent<FloorSwapperWB>();
+				f.lightInner = Part("Inner", f.transform); f.lightOuter = Part("Outer", f.transform); f.glow = Part("Glow", f.transform);
+				f.ringEmitter = Burst("Ring", f.transform); f.sparkEmitter = Burst("Spark", f.transform);
+				f.initialState = 2 - i;
+				f.sfxPop = SfxPit("pop");
+			}
+			logic.swappers = floors;
+			logic.swapperSwitches = new FloorSwapperSwitchWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var s = logic.swapperSwitches[i] = WO("Switch" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorSwapperSwitchWB)).GetComponent<FloorSwapperSwitchWB>();
+				s.logic = logic;
+				s.shadow = Part("Shadow", s.transform); s.crystal = Part("Crystal", s.transform);
+				s.light = Part("Light", s.transform); s.glow = Part("Glow", s.transform);
+				s.glowAlpha = 0.5f;
+				s.floorSwappers = i == 0 ? floors : new[] { floors[1] };
+				s.sfxTouch = SfxPit("touch");
+			}
+			logic.solvedCutscene = Cut("SwappersSolved", p);
+		});
+
+		Use("Switch0");
+		Assert.Equal(0, Light("Floor0"));
+		Assert.Equal(2, Light("Floor1"));
+		Assert.False(Flag("swappers_solved"));
+
+		Use("Switch1");
+		Assert.Equal(0, Light("Floor1"));
+		Assert.True(Flag("swappers_solved"));
+		Assert.True(Ran("SwappersSolved"));
+		Assert.Equal(1, State("Switch0"));
+
+		Use("Switch0"); // solved: the switches can't be used any more
+		Assert.Equal(0, Light("Floor0"));
+		Assert.False(Find<WorldObject>("Switch0").canInteract);
+	}
+
+	// ---- J41 floor dice: touching a die turns it up by one; the hint stone's sums over paths solve the puzzle
+
+	[Fact]
+	public void J41_FloorDiceSolveWhenEveryPathAddsUp()
+	{
+		NewGame(p =>
+		{
+			var dice = new FloorScreenDiceWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var d = dice[i] = WO("Die" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorScreenDiceWB)).GetComponent<FloorScreenDiceWB>();
+				d.flash = Part("Flash", d.transform); d.dots = Part("Dots", d.transform);
+				d.diceSprites = Sprites("dice", 3);
+				d.sfxTouch = SfxPit("touch");
+			}
+			var stone = WO("HintStone", p, 0f, 5f, null, typeof(FloorScreenDiceHintStoneWB)).GetComponent<FloorScreenDiceHintStoneWB>();
+			stone.glowFadePulse = Obj("Pulse", stone.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			stone.glowFadePulse.spriteRenderers = new SpriteRenderer[0];
+			stone.musicEmitterPulse = Obj("Music", stone.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			stone.musicEmitterPulse.musicClip = new AudioClip { name = "pulse" };
+			stone.allDice = dice;
+			// die0 + die1 = 5 and die0 - die1 = -1 (a die counts its face index plus one)
+			stone.pathInfos = new[] {
+				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 0 }, mathResult = 5 },
+				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 1 }, mathResult = -1 } };
+			stone.solvedCutscene = Cut("DiceSolved", p);
+			stone.sfxActivate = SfxPit("activate");
+		});
+
+		Use("Die0", 60); Use("Die0", 60); Use("Die1", 60); // 3 and 2: the sum holds, the difference not
+		Assert.Equal(2, Light("Die0"));
+		Assert.Equal("dice1", Find<FloorScreenDiceWB>("Die1").dots.spriteRenderer.sprite.name);
+		Assert.False(Flag("dice_complete"));
+
+		Use("Die0", 60); Use("Die0", 60); Use("Die1", 60); // 2 and 3
+		Assert.True(Flag("dice_complete"));
+		Assert.True(Ran("DiceSolved"));
+		Assert.Equal(2, State("Die1"));
+		Assert.False(Find<WorldObject>("Die1").canInteract);
+	}
+
+	// ---- J42 broken statue: each piece handed over puts one back; the last one mends it
+
+	// alt-interacts with an object and hands it the item in the first slot
+	static void Give(string name)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
+		Press("AltInteract", 60);
+		Press("UiAltInteract", 20);
+		Press("UiInteract", 120);
+	}
+
+	static ItemDefinition Item(int id, string name)
+	{
+		var item = Def<ItemDefinition>(id, name);
+		item.itemName = name;
+		item.giftable = item.stackable = true;
+		item.stackLimit = 9;
+		item.uiSprite = item.worldSprite = new Sprite { name = name };
+		return item;
+	}
+
+	[Fact]
+	public void J42_BrokenStatueIsMendedPieceByPiece()
+	{
+		var piece = Item(10, "StatuePiece");
+		NewGame(p =>
+		{
+			var go = WO("Statue", p, 0f, 4f, "", typeof(ItemRecipientWB), typeof(BrokenStatueWB));
+			go.GetComponent<WorldObject>().altInteractionName = "GIVE";
+			var recipient = go.GetComponent<ItemRecipientWB>();
+			recipient.requiredItems = new[] { new ItemRecipientWBItemInfo { itemDefinition = piece, count = 1 } };
+			recipient.removeRequired = true;
+			var statue = go.GetComponent<BrokenStatueWB>();
+			statue.itemRecipient = recipient;
+			statue.statueSprites = Sprites("statue", 3);
+			statue.animFactor = 0.1f;
+			statue.sceneFlag = "statue_mended";
+			statue.solvedCutscene = Cut("StatueMended", p);
+			statue.sfxPlace = SfxPit("place");
+			Collectable("Piece1", p, piece).transform.position = new Vector3(-2f, 2f, 0f);
+			Collectable("Piece2", p, piece).transform.position = new Vector3(2f, 2f, 0f);
+		});
+
+		Use("Piece1", 60);
+		Give("Statue");
+		Assert.Equal(1, State("Statue"));
+		Assert.Equal(0, Player.GetInventoryItemCount(piece));
+		Assert.Equal("statue1", Find<WorldObject>("Statue").spriteRenderer.sprite.name);
+		Assert.False(Flag("statue_mended")); // one piece still missing
+
+		Use("Piece2", 60);
+		Give("Statue");
+		Assert.Equal(2, State("Statue"));
+		Assert.True(Flag("statue_mended"));
+		Assert.True(Ran("StatueMended"));
+		Assert.False(Find<WorldObject>("Statue").canInteract);
+	}
+
+	// ---- J43 bees and bulb flowers: shaking a flower sends its bee on to the next free flower, which blooms a step
+
+	// a character prefab for a definition (the character manager instantiates it when an Npc asks)
+	static void CharacterPrefab(CharacterDefinition def)
+	{
+		var go = Obj(def.name, null, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character));
+		go.GetComponent<CircleCollider2D>().radius = 0.2f;
+		go.GetComponent<Rigidbody2D>().gravityScale = 0f;
+		var c = go.GetComponent<Character>();
+		c.definition = def;
+		c.viewFront = Obj("ViewFront", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewBack = Obj("ViewBack", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewFront.character = c.viewBack.character = c;
+		def.characterPrefab = Engine.MakePrefab(go).GetComponent<Character>();
+	}
+
+	static void ClipEvents(string clip)
+	{
+		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
+		animator.AddClipEvent(clip, 0.25f, "AnimationStep");
+		animator.AddClipEvent(clip, 0.5f, "UnfreezeMovement");
+	}
+
+	[Fact]
+	public void J43_BeesBloomTheBulbFlowers()
+	{
+		var beeDef = Def<CharacterDefinition>(20, "Bee");
+		beeDef.characterName = "Bee";
+		beeDef.movementSpeed = 2f;
+		NewGame(p =>
+		{
+			CharacterPrefab(beeDef);
+			var big = WO("BigFlower", p, 0f, 5.5f, null, typeof(BigBulbFlowerWB)).GetComponent<BigBulbFlowerWB>();
+			big.flower = Part("Flower", big.transform); big.flowerInner = Part("Inner", big.transform);
+			big.pollinateEmitter = Burst("Pollinate", big.transform);
+			var bee = Obj("BeeNpc", p, typeof(Npc)).GetComponent<Npc>();
+			bee.characterDefinition = beeDef;
+			big.beeNpcs = new[] { bee };
+			big.bloomedSprite = new Sprite { name = "bloomed" };
+			big.sfxBloom = SfxPit("bloom");
+			big.solvedCutscene = Cut("BulbsSolved", p, big, "pollinate");
+			int[] states = { 4, 3, 3 };
+			for (int i = 0; i < 3; i++)
+			{
+				var f = WO("Bulb" + i, p, i * 2.5f - 2.5f, 3f, "SHAKE", typeof(BulbFlowerWB)).GetComponent<BulbFlowerWB>();
+				f.bigBulbFlower = big;
+				f.stem = Part("Stem", f.transform);
+				f.bulbs = new[] { Part("B0", f.transform), Part("B1", f.transform), Part("B2", f.transform) };
+				f.pollenEmitter = Burst("Pollen", f.transform);
+				f.bulbSpriteClosed = new Sprite { name = "closed" }; f.bulbSpriteOpen = new Sprite { name = "open" };
+				f.shakeDegrees = 10f; f.shakeDuration = 1f;
+				f.initialState = states[i];
+				f.initialBee = i == 0 ? 0 : -1;
+				f.sfxShake = SfxPit("shake");
+				f.soundEmitterChange = Obj("Change", f.transform, typeof(SoundEmitter)).GetComponent<SoundEmitter>();
+				f.soundEmitterChange.sfx = SfxPit("change");
+				big.bulbFlowers.Add(f);
+			}
+		});
+		ClipEvents("shake");
+
+		Use("Bulb0", 240); // the bee flies to Bulb1: it blooms fully, but Bulb2 is still a step short
+		Assert.Equal(-1, Light("Bulb0"));
+		Assert.Equal(0, Light("Bulb1"));
+		Assert.Equal(4, State("Bulb1"));
+		Assert.False(Flag("bulb_flowers_complete"));
+
+		Use("Bulb1", 400);
+		Assert.Equal(0, Light("Bulb2"));
+		Assert.True(Flag("bulb_flowers_complete"));
+		Assert.Equal(5, State("Bulb2"));
+		Assert.True(Ran("BulbsSolved"));
+		Assert.Equal(1, State("BigFlower"));
+		Assert.Equal("bloomed", Find<BigBulbFlowerWB>("BigFlower").flowerInner.spriteRenderer.sprite.name);
+	}
+}
