@@ -299,4 +299,44 @@ public class PuzzleTests3 : Play
 		door.destinationTargetName = "Spawn";
 		return door;
 	}
+	[Fact]
+	public void MobTombOpensOnlyToItsPassword()
+	{
+		NewGame(objects =>
+		{
+			var stone = Thing("TombStone", objects, 2f, 3.75f, "READ", typeof(MobTombStoneWB), typeof(StartCutsceneWB)).GetComponent<MobTombStoneWB>();
+			stone.waypoint = Scenes.Obj("Stairs", objects, typeof(Waypoint)).GetComponent<Waypoint>();
+			stone.groundStairs = Thing("GroundStairs", objects, 2f, 3f, null).GetComponent<WorldObject>();
+			stone.dragDirt = Thing("DragDirt", objects, 2f, 3f, null).GetComponent<WorldObject>();
+			stone.dustEmitter = Scenes.Burst("Dust", stone.transform);
+			stone.dialogSelectionOrder = new[] { 1, 0 };
+			stone.failureCutscene = Cut("TombWrong", objects);
+			// the branch starts while check_password still runs: its first step must not be another action of the stone
+			stone.successCutscene = Cut("TombOpen", objects, new CutsceneStep { proceedType = CutsceneProceedType.WAIT, duration = 0.5f }, Act(stone, "open_tomb"));
+			stone.sfxSlideOpen = Scenes.SfxPit("slide");
+			var word = new CutsceneStep { type = CutsceneStepType.DIALOG_OPTIONS, speaker = -1 };
+			foreach (var w in new[] { "MOB", "TOMB", "BOSS" }) word.dialogOptions.Add(new CutsceneStepDialogOptionInfo { textContent = w });
+			stone.GetComponent<StartCutsceneWB>().cutscene = Cut("Password", objects, word, word, Act(stone, "check_password"));
+		});
+		foreach (var o in Game.Session.gameCanvas.dialogContainer.dialogOptions.dialogOptions) o.transform.localPosition = new Vector3(0f, -75f * o.optionIndex, 0f);
+
+		Use(2f, 3.2f, after: 120); // MOB, MOB
+		Press("UiInteract", 90);
+		Press("UiInteract", 120);
+		Assert.True(Ran("TombWrong"));
+		Assert.False(Ran("TombOpen"));
+		Assert.False(Flag("mob_tomb_opened"));
+		Assert.False(Find<MobTombStoneWB>("TombStone").waypoint.gameObject.activeInHierarchy);
+
+		Use(2f, 3.2f, after: 120); // TOMB, MOB
+		Hold("Vertical", -1f);
+		Press("UiInteract", 90);
+		Press("UiInteract", 400);
+		Assert.True(Ran("TombOpen"));
+		Assert.True(Flag("mob_tomb_opened"));
+		Assert.Equal(1, State("TombStone"));
+		Assert.True(Find<MobTombStoneWB>("TombStone").waypoint.gameObject.activeInHierarchy);
+		Assert.Equal(5.11f, GameObject.Find("TombStone").transform.position.y, 2);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
 }
