@@ -22,13 +22,14 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) => Begin(name);
 		public void ResetTrigger(string name) { }
-		public void SetBool(string name, bool value) { bool was = bools.TryGetValue(name, out var v) && v; bools[name] = value; if (value && !was) Begin(name); }
+		public void SetBool(string name, bool value) { bool was = bools.TryGetValue(name, out var v) && v; bools[name] = value; if (value && !was) Begin(name, false); }
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Begin(stateName);
 
-		void Begin(string name)
+		// a bool's transition leaves a running triggered clip to finish (its events still fire)
+		void Begin(string name, bool interrupt = true)
 		{
 			currentState = name;
-			running.Clear();
+			if (interrupt) running.Clear();
 			foreach (var e in clipEvents) if (e.state == name) running.Add((e, e.time));
 		}
 		internal void Advance(float dt)

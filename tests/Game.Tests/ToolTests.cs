@@ -59,6 +59,32 @@ public class ToolTests : Play
 		return Wo(name, parent, x, y, 0.3f, typeof(FloorSwitchWB)).GetComponent<FloorSwitchWB>();
 	}
 
+	static TorchWB Torch(string name, Transform parent, float x, float y, float radius, bool lit)
+	{
+		var torch = Wo(name, parent, x, y, radius, typeof(TorchWB)).GetComponent<TorchWB>();
+		torch.worldLights = new[] { Scenes.Obj(name + "Light", torch.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>() };
+		torch.particleEmitters = new ParticleEmitter2D[0];
+		torch.onByDefault = lit;
+		return torch;
+	}
+
+	static Hotspot Spot(string name, Transform parent, float x, float y)
+	{
+		var spot = Scenes.Obj(name, parent, typeof(CircleCollider2D), typeof(Hotspot)).GetComponent<Hotspot>();
+		spot.transform.position = new Vector3(x, y, 0f);
+		spot.GetComponent<CircleCollider2D>().isTrigger = true;
+		spot.GetComponent<CircleCollider2D>().radius = 0.4f;
+		return spot;
+	}
+
+	static MusicEmitter Music(Transform parent)
+	{
+		var music = Scenes.Obj("Music", parent, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+		music.musicClip = new AudioClip { name = "flame" };
+		music.ignoreClock = true;
+		return music;
+	}
+
 	[Fact]
 	public void J21_DigWithTheShovel()
 	{
@@ -210,5 +236,111 @@ public class ToolTests : Play
 		Frames(42);
 		WalkTo(new Vector2(7f, -2f));
 		Assert.True(Player.IsSceneFlagSet(null, WaterFountainWB.SCENE_FLAG_FOUNTAIN_SOLVED));
+	}
+
+	[Fact]
+	public void J23_LightAndPutOutTorches()
+	{
+		var red = Scenes.Def<LiftableDefinition>(1, "RedTorch");
+		TorchWB lit = null, unlit = null, lighted = null, gated = null;
+		LocalState maze = null;
+		ColoredCarryTorchWB carry = null;
+		ColoredSkullTorchWB skull = null;
+		NewGame(objects =>
+		{
+			Scenes.lobbyInfo.digableGround = true;
+			lit = Torch("TorchA", objects, -6f, 3f, 0.4f, true);
+			unlit = Torch("TorchB", objects, -3f, 4f, 0.4f, false);
+
+			var watcher = Wo("Watcher", objects, 0f, 5f, 0f, typeof(TombWatcherWB)).GetComponent<TombWatcherWB>();
+			watcher.sightHotspot = Spot("WatcherSight", objects, 0f, 4f);
+			watcher.sfxDetected = watcher.sfxLaugh = Scenes.SfxPit("laugh");
+			watcher.torches = new[] { unlit };
+
+			var reset = Spot("MazeStart", objects, 2f, 4f).gameObject.AddComponent<HeadMazeResetLogic>();
+			reset.hotspot = reset.GetComponent<Hotspot>();
+			reset.localState = maze = reset.gameObject.AddComponent<LocalState>();
+			maze.state = 1;
+			reset.sceneFlag = "maze";
+			reset.torches = new[] { unlit };
+
+			var lighter = Wo("Lighter", objects, 4f, 5.5f, 0f, typeof(TorchHotspotLighterWB)).GetComponent<TorchHotspotLighterWB>();
+			lighter.hotspot = Spot("LighterSpot", objects, 4f, 4f);
+			lighter.hotspot.onBoth = true;
+			lighter.temporary = true;
+			lighter.torches = new[] { lighted = Torch("TorchC", objects, 4f, 5.5f, 0f, false) };
+
+			var gate = Wo("Gate", objects, 5f, 0f, 0f, typeof(OriginGateTorchesWB)).GetComponent<OriginGateTorchesWB>();
+			gate.torches = new[] { gated = Torch("TorchD", objects, 5f, 0.5f, 0f, false) };
+			var altar = Wo("Altar", objects, 4f, 0f, 0.5f, typeof(StartCutsceneWB)).GetComponent<StartCutsceneWB>();
+			altar.GetComponent<WorldObject>().interactionName = "PRAY";
+			altar.cutscene = Scene(altar.transform, new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = gate, stringValue = "activate_torches" });
+
+			var plot = Wo("Plot", objects, 6f, -3f, 0.5f, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
+			plot.GetComponent<WorldObject>().altInteractionName = "PLACE";
+			carry = Wo("CarryTorch", objects, 6f, -3f, 0.5f, typeof(LiftableWB), typeof(ColoredCarryTorchWB)).GetComponent<ColoredCarryTorchWB>();
+			carry.GetComponent<WorldObject>().altInteractionName = "LIFT";
+			carry.GetComponent<LiftableWB>().definition = red;
+			carry.liftablePlot = plot;
+			carry.innerTorch = Wo("Inner", carry.transform, 6f, -3f, 0f).GetComponent<WorldObject>();
+			carry.lightSpread = Wo("Spread", carry.transform, 6f, -3f, 0f).GetComponent<WorldObject>();
+			carry.emitter = Scenes.Burst("Flame", carry.transform);
+			carry.emitterSprites = new Sprite[0];
+
+			var logic = Scenes.Obj("SkullLogic", objects, typeof(ColoredSkullTorchLogic)).GetComponent<ColoredSkullTorchLogic>();
+			logic.colorInfos = new[] { new ColoredSkullTorchLogicColorInfo { liftableDefinitionOne = red, emitterSprites = new[] { new Sprite { name = "red_flame" } }, glowColor = Color.white, spreadColor = Color.white } };
+			skull = Wo("Skull", objects, 6f, 2f, 0.5f, typeof(ColoredSkullTorchWB)).GetComponent<ColoredSkullTorchWB>();
+			logic.skullTorches = new[] { skull };
+			skull.skullTorchLogic = logic;
+			skull.emitter = Scenes.Burst("SkullFlame", skull.transform);
+			skull.lightGlow = Scenes.Obj("Glow", skull.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
+			skull.lightSpread = Scenes.Obj("Spread", skull.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
+			skull.musicEmitterFlame = Music(skull.transform);
+		});
+		ToolClips("torch", 0.2f);
+		Player.SetSceneFlag(null, "maze");
+		Player.AddInventoryItem(Tool(24, "Torch", EquipType.TORCH));
+		EquipFirstSlot();
+
+		// the carried torch takes fire from a lit one and lights an unlit one
+		WalkTo(new Vector2(-6f, 3f));
+		Press("Interact", 60);
+		WalkTo(new Vector2(-3f, 4f));
+		Press("Interact", 60);
+		Assert.True(unlit.lightsOn);
+
+		// the tomb watcher's sight puts it out, the maze start lights it again
+		WalkTo(new Vector2(0f, 4f));
+		Assert.False(unlit.lightsOn);
+		WalkTo(new Vector2(2f, 4f));
+		Assert.True(unlit.lightsOn);
+		Assert.Equal(0, maze.state);
+		Assert.False(Player.IsSceneFlagSet(null, "maze"));
+
+		// a temporary hotspot lighter: lit while the player stands in it
+		WalkTo(new Vector2(4f, 4f));
+		Assert.True(lighted.lightsOn);
+		WalkTo(new Vector2(4f, 2f));
+		Assert.False(lighted.lightsOn);
+
+		// the origin gate's torches light from a cutscene
+		WalkTo(new Vector2(4f, 0.3f));
+		Press("Interact", 60);
+		Assert.True(gated.lightsOn);
+
+		// a coloured carry torch lights the skull torch in its colour; with empty hands it goes out
+		WalkTo(new Vector2(6f, -2.6f));
+		Press("AltInteract", 60);
+		Assert.False(carry.innerTorch.gameObject.activeInHierarchy);
+		WalkTo(new Vector2(6f, 1.6f));
+		Press("Interact", 60);
+		Assert.Equal(0, skull.colorInfoIndex);
+		WalkTo(new Vector2(6f, -2.6f));
+		Press("AltInteract", 60);
+		Assert.True(carry.innerTorch.gameObject.activeInHierarchy);
+		WalkTo(new Vector2(6f, 1.6f));
+		Assert.Equal("EXTINGUISH", skull.worldObject.interactionName);
+		Press("Interact", 60);
+		Assert.Equal(-1, skull.colorInfoIndex);
 	}
 }
