@@ -1,0 +1,336 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J26-J37: puzzles built in the example's world scene and played with the player's input.
+public class PuzzleTests1 : Play
+{
+	// a world object the player can stand by (trigger), with its behaviours
+	static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
+	{
+		var go = Part(name, parent, more).gameObject;
+		go.transform.position = new Vector3(x, y, 0f);
+		go.AddComponent<CircleCollider2D>().isTrigger = true;
+		go.GetComponent<CircleCollider2D>().radius = 0.6f;
+		go.GetComponent<WorldObject>().interactionName = interaction;
+		return go;
+	}
+
+	// a world object without a trigger (a visual part or a piece the puzzle reads)
+	static WorldObject Part(string name, Transform parent, params Type[] more)
+	{
+		var types = new List<Type> { typeof(SpriteRenderer), typeof(UniqueId), typeof(WorldObject) };
+		types.AddRange(more);
+		var go = Scenes.Obj(name, parent, types.ToArray());
+		go.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
+		return go.GetComponent<WorldObject>();
+	}
+
+	// a cutscene whose steps end by setting the scene flag "flag" (so a test sees it ran)
+	static Cutscene Scene(Transform parent, string flag, params CutsceneStep[] steps)
+	{
+		var cutscene = Scenes.Obj("Cutscene_" + flag, parent, typeof(Cutscene)).GetComponent<Cutscene>();
+		cutscene.steps.AddRange(steps);
+		cutscene.steps.Add(new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_SCENE_FLAG, flagName = flag }, proceedType = CutsceneProceedType.INSTANT });
+		return cutscene;
+	}
+
+	static CutsceneStep Action(WorldBehavior behavior, string action) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behavior, stringValue = action, proceedType = CutsceneProceedType.AUTOMATIC };
+
+	static void Use(float x, float y, string button = "Interact", int after = 90)
+	{
+		WalkTo(new Vector2(x, y));
+		Press(button, after);
+	}
+
+	// an item the puzzle reads by id (the hook's item list holds it)
+	static ItemDefinition Item(int id, string name)
+	{
+		var item = Scenes.Def<ItemDefinition>(id, name);
+		item.itemName = name;
+		item.giftable = true;
+		item.uiSprite = item.worldSprite = new Sprite { name = name };
+		return item;
+	}
+
+	static void Register(params ItemDefinition[] items)
+	{
+		var data = Game.Data;
+		Game.Data = new GameData(data.Items.GetAll().Concat(items).ToList(), data.Characters.GetAll(), data.Badges.GetAll(), data.Input.GetAll());
+	}
+
+	static ItemRecipientWB Recipient(GameObject go, string alt, int maxSlots = 1)
+	{
+		var recipient = go.AddComponent<ItemRecipientWB>();
+		recipient.requiredItems = new ItemRecipientWBItemInfo[0];
+		recipient.maxSlotCount = maxSlots;
+		go.GetComponent<WorldObject>().altInteractionName = alt;
+		return recipient;
+	}
+
+	// gives the items in these inventory slots (the screen's selection moves to each)
+	static void Give(float x, float y, params int[] slots)
+	{
+		var inventory = Game.Session.gameCanvas.inventoryContainer.inventory;
+		foreach (var slot in inventory.inventorySlots) slot.transform.localPosition = new Vector3(92f * (slot.slotIndex % 9), -92f * (slot.slotIndex / 9), 0f);
+		WalkTo(new Vector2(x, y));
+		Press("AltInteract");
+		foreach (int slot in slots)
+		{
+			for (int i = 0; i < 9 && inventory.activeSlot.slotIndex != slot; i++) Hold("Horizontal", Math.Sign(slot - inventory.activeSlot.slotIndex));
+			Press("UiAltInteract");
+		}
+		Press("UiInteract", 60);
+	}
+
+	static bool Flag(string name) => Player.IsSceneFlagSet(null, name);
+	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
+
+	[Fact]
+	public void TimeGearsTurnWithTheLeverUntilTheCodeIsSet()
+	{
+		NewGame(objects =>
+		{
+			var lever = Thing("GearLever", objects, 0f, 3f, "PULL", typeof(TimeGearLeverWB)).GetComponent<TimeGearLeverWB>();
+			lever.lever = Part("Handle", lever.transform);
+			lever.liftables = new LiftableWB[0];
+			lever.timeGears = new[] { 0, 1 }.Select(i =>
+			{
+				var gear = Part("Gear" + i, objects, typeof(TimeGearWB)).GetComponent<TimeGearWB>();
+				gear.innerGear = Part("Inner" + i, gear.transform);
+				return gear;
+			}).ToArray();
+			lever.rotationCode = new[] { 2, 6 };
+			lever.solvedCutscene = Scene(lever.transform, "gears_cutscene");
+			lever.sfxGearTurn = Scenes.SfxPit("gear_turn");
+		});
+		var gears = new[] { Get<WorldObject>("Gear0"), Get<WorldObject>("Gear1") };
+
+		Use(0f, 2.6f, after: 150); // one turn: 1 and 7, not the code
+		Assert.Equal(new[] { 1, 7 }, gears.Select(g => g.playerData.secondaryState));
+		Assert.False(Flag("gears_solved"));
+		Assert.Equal(0, Get<WorldObject>("GearLever").playerData.state);
+		Assert.Equal(-45f, Get<Transform>("Inner0").localEulerAngles.z - 360f, 1);
+
+		Press("Interact", 150); // second turn: 2 and 6
+		Assert.True(Flag("gears_solved"));
+		Assert.True(Flag("gears_cutscene"));
+		Assert.Equal(1, Get<WorldObject>("GearLever").playerData.state);
+		Assert.All(gears, g => Assert.Equal(1, g.playerData.state));
+		Assert.False(Get<WorldObject>("GearLever").canInteract);
+	}
+
+	[Fact]
+	public void TotemPolesSolveWhenTheHeadsStandInOrder()
+	{
+		ItemDefinition owl = Item(3, "Owl"), bear = Item(4, "Bear");
+		NewGame(objects =>
+		{
+			Register(owl, bear);
+			var logic = Scenes.Obj("TotemLogic", objects, typeof(TotemPolesLogic)).GetComponent<TotemPolesLogic>();
+			logic.totemHeadInfos = new[] { owl, bear }.Select(i => new TotemPolesLogicTotemHeadInfo { totemItemDefinition = i, totemSprite = new Sprite { name = "totem_" + i.name } }).ToArray();
+			logic.solvedCutscene = Scene(logic.transform, "totems_cutscene");
+			var go = Thing("Totem", objects, 0f, 3f, null, typeof(TotemPoleWB));
+			var pole = go.GetComponent<TotemPoleWB>();
+			pole.totemPolesLogic = logic;
+			pole.itemRecipient = Recipient(go, null);
+			pole.totemItemOrder = new[] { owl, bear };
+			pole.totemHeads = new[] { 0, 1 }.Select(i =>
+			{
+				var head = Part("Head" + i, go.transform, typeof(TotemHeadWB)).GetComponent<TotemHeadWB>();
+				head.totemPole = pole;
+				head.initialTotemId = i == 0 ? bear.id : 0;
+				return head;
+			}).ToArray();
+			logic.totemPoles = new[] { pole };
+		});
+		Player.AddInventoryItem(owl);
+		var totem = Get<WorldObject>("Totem");
+		Assert.Equal("totem_Bear", Get<SpriteRenderer>("Head0").sprite.name);
+		Assert.Equal("Place", totem.altInteractionName);
+
+		Give(0f, 2.6f, 0); // the owl on the bear: the wrong order
+		Assert.Equal(owl.id, Get<WorldObject>("Head1").playerData.secondaryState);
+		Assert.Equal(0, Player.GetInventoryItemCount(owl));
+		Assert.False(Flag("totems_complete"));
+		Assert.Equal("", totem.altInteractionName);
+
+		Press("Interact", 60); // take both heads off
+		Press("Interact", 60);
+		Assert.Equal(1, Player.GetInventoryItemCount(owl));
+		Assert.Equal(1, Player.GetInventoryItemCount(bear));
+		Assert.Null(Get<SpriteRenderer>("Head0").sprite);
+
+		Give(0f, 2.6f, 0); // owl below, bear on top
+		Give(0f, 2.6f, 1);
+		Assert.True(Flag("totems_complete"));
+		Assert.True(Flag("totems_cutscene"));
+		Assert.Equal(1, totem.playerData.state);
+		Assert.Equal(new[] { "totem_Owl", "totem_Bear" }, new[] { "Head0", "Head1" }.Select(h => Get<SpriteRenderer>(h).sprite.name));
+		Assert.Equal("", totem.interactionName);
+	}
+
+	[Fact]
+	public void TrophyStandHoldsOnlyATrophyAndGivesItBack()
+	{
+		ItemDefinition medal = Item(3, "Medal"), cup = Item(4, "Cup");
+		NewGame(objects =>
+		{
+			Register(medal, cup);
+			var go = Thing("Stand", objects, 0f, 3f, null, typeof(TrophyStandWB));
+			var stand = go.GetComponent<TrophyStandWB>();
+			stand.itemRecipient = Recipient(go, null);
+			stand.itemRecipient.requiredItems = new[] { medal, cup }.Select(i => new ItemRecipientWBItemInfo { itemDefinition = i, count = 1 }).ToArray();
+			stand.itemRecipient.doNotCheckRequired = true;
+			stand.trophyItemDefs.AddRange(new[] { medal, cup });
+			stand.trophy = Part("Trophy", go.transform);
+			stand.statueSprites = new[] { new Sprite { name = "statue_medal" }, new Sprite { name = "statue_cup" } };
+			stand.sfxPlace = Scenes.SfxPit("trophy_place");
+		});
+		Player.AddInventoryItem(Scenes.apple);
+		Player.AddInventoryItem(cup);
+		var stand = Get<WorldObject>("Stand");
+
+		Give(0f, 2.6f, 0); // the apple is no trophy: nothing is picked, the screen stays
+		Assert.True(Game.Session.gameCanvas.inventoryContainer.inventory.isActive);
+		Hold("Horizontal", 1f);
+		Press("UiAltInteract");
+		Press("UiInteract", 60);
+		Assert.Equal(1, stand.playerData.state);
+		Assert.Equal(cup.id, stand.playerData.secondaryState);
+		Assert.Equal("statue_cup", Get<SpriteRenderer>("Trophy").sprite.name);
+		Assert.Equal(0, Player.GetInventoryItemCount(cup));
+		Assert.Equal(1, Player.GetInventoryItemCount(Scenes.apple));
+		Assert.Equal("Take", stand.interactionName);
+
+		Press("Interact", 60);
+		Assert.Equal(0, stand.playerData.state);
+		Assert.Null(Get<SpriteRenderer>("Trophy").sprite);
+		Assert.Equal(1, Player.GetInventoryItemCount(cup));
+	}
+
+	[Fact]
+	public void AlchemyMachineMakesTheRecipeOnlyWithTheRightWaves()
+	{
+		ItemDefinition herb = Item(3, "Herb"), salt = Item(4, "Salt"), elixir = Item(5, "Elixir");
+		NewGame(objects =>
+		{
+			Register(herb, salt, elixir);
+			var go = Thing("Machine", objects, 0f, 2f, null, typeof(AlchemyMachineWB));
+			var machine = go.GetComponent<AlchemyMachineWB>();
+			machine.itemRecipient = Recipient(go, "INSERT", 2);
+			machine.resultMachine = Part("ResultMachine", go.transform);
+			machine.resultMachine.transform.localPosition = new Vector3(2.5f, 0f, 0f);
+			machine.resultLift = Part("ResultLift", go.transform);
+			machine.resultEmitter = Scenes.Burst("Steam", go.transform);
+			machine.resultCollectablePrefab = Engine.MakePrefab(Scenes.Collectable("Result", null, null)).GetComponent<CollectableWB>();
+			machine.waves = new AudioGroup { clips = { new AudioClip { name = "wave0" }, new AudioClip { name = "wave1" }, new AudioClip { name = "wave2" } } };
+			machine.failureCutscene = Scene(go.transform, "alchemy_failed");
+			machine.recipes = new[] { new AlchemyMachineWBRecipe { itemDefs = new[] { herb, salt }, waveSignature = new[] { 1, 0, 2 }, resultItemDefinition = elixir, resultSceneFlag = "elixir_made" } };
+			machine.levers = new List<AlchemyLeverWB>();
+			machine.lights = new List<SpriteRenderer>();
+			machine.sfxResultMove = machine.sfxMachineRunning = machine.sfxSteam = Scenes.SfxPit("machine");
+			for (int i = 0; i < 3; i++)
+			{
+				var lever = Thing("AlchemyLever" + i, objects, 1.5f * (i - 1), 4.5f, "PULL", typeof(AlchemyLeverWB)).GetComponent<AlchemyLeverWB>();
+				lever.lever = Part("AlchemyHandle" + i, lever.transform);
+				machine.levers.Add(lever);
+				machine.lights.Add(Scenes.Obj("Light" + i, go.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+			}
+			var pump = Part("Pump", objects, typeof(AlchemyPumpWB)).GetComponent<AlchemyPumpWB>();
+			pump.transform.position = new Vector3(-5f, 4f, 0f);
+			pump.tube = Part("PumpTube", pump.transform);
+			pump.press = Part("PumpPress", pump.transform);
+			pump.pipes = Part("PumpPipes", pump.transform);
+			pump.loopDuration = 2f;
+			pump.soundEmitter = pump.gameObject.AddComponent<SoundEmitter>();
+			pump.soundEmitter.sfx = Scenes.SfxPit("pump");
+			var release = Part("PumpRelease", objects, typeof(AlchemyPumpReleaseWB)).GetComponent<AlchemyPumpReleaseWB>();
+			release.alchemyPump = pump;
+			release.tube = Part("ReleaseTube", release.transform);
+			release.pipe = Part("ReleasePipe", release.transform);
+			release.angle = 1;
+		});
+		var pumping = new List<(float press, float tube)>(); // a loop: the pump presses down, the release swells
+		for (int i = 0; i < 120; i++) { Frames(1); pumping.Add((Get<Transform>("PumpPress").localPosition.y, Get<Transform>("ReleaseTube").localScale.y)); }
+		Assert.Equal(-0.39f, pumping.Min(p => p.press), 2);
+		Assert.Equal(0f, pumping.Max(p => p.press), 2);
+		Assert.Equal(0.5f, pumping.Min(p => p.tube), 2);
+		Assert.Equal(1f, pumping.Max(p => p.tube), 2);
+		Player.AddInventoryItem(herb);
+		Player.AddInventoryItem(salt);
+		var machine = Get<WorldObject>("Machine");
+
+		Give(0f, 1.6f, 0, 1); // levers all down: the machine runs and gives the items back
+		Assert.Equal(0, Player.GetInventoryItemCount(herb));
+		Frames(780);
+		Assert.True(Flag("alchemy_failed"));
+		Assert.False(Flag("elixir_made"));
+		Assert.Equal(1, Player.GetInventoryItemCount(herb));
+		Assert.Equal(1, Player.GetInventoryItemCount(salt));
+		Assert.Equal(-1, machine.playerData.secondaryState);
+
+		Use(-1.5f, 4.1f); // waves 1, 0, 2
+		Use(1.5f, 4.1f);
+		Press("Interact", 90);
+		Assert.Equal(new[] { 1, 0, 2 }, new[] { 0, 1, 2 }.Select(i => Get<WorldObject>("AlchemyLever" + i).playerData.state));
+
+		Give(0f, 1.6f, 0, 1);
+		Frames(780);
+		Assert.True(Flag("elixir_made"));
+		Assert.Equal(0, Player.GetInventoryItemCount(herb) + Player.GetInventoryItemCount(salt));
+		Assert.Equal(elixir.id, machine.playerData.secondaryState);
+		Use(2.5f, 1.6f);
+		Assert.Equal(1, Player.GetInventoryItemCount(elixir));
+		Assert.Equal(-1, machine.playerData.secondaryState);
+	}
+
+	[Fact]
+	public void WitchsCauldronCooksTheRecipeTheCutsceneChose()
+	{
+		ItemDefinition frog = Item(3, "Frog"), herb = Item(4, "Herb"), stew = Item(5, "Stew");
+		NewGame(objects =>
+		{
+			var go = Thing("Cauldron", objects, 0f, 3f, "COOK", typeof(WitchsCauldronWB), typeof(StartCutsceneWB), typeof(LocalState));
+			var cauldron = go.GetComponent<WitchsCauldronWB>();
+			cauldron.pot = Part("Pot", go.transform);
+			cauldron.fireEmitter = Scenes.Burst("Fire", go.transform);
+			cauldron.bubbleEmitter = Scenes.Burst("Bubbles", go.transform);
+			cauldron.magicEmitter = Scenes.Burst("Magic", go.transform);
+			cauldron.poofEmitter = Scenes.Burst("Poof", go.transform);
+			cauldron.lightGlow = Scenes.Obj("Glow", go.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
+			cauldron.lightSpread = Scenes.Obj("Spread", go.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
+			cauldron.itemIngredients = new[] { Part("Ingredient0", go.transform), Part("Ingredient1", go.transform) };
+			cauldron.itemResult = Part("CookResult", go.transform);
+			cauldron.localStateRecipe = go.GetComponent<LocalState>();
+			cauldron.recipes = new[] { new WitchsCauldronWBRecipeInfo { ingredients = new[] { frog }, resultItem = herb, emitterSprites = new Sprite[0] },
+				new WitchsCauldronWBRecipeInfo { ingredients = new[] { frog, herb }, resultItem = stew, emitterSprites = new[] { new Sprite { name = "stew_sparkle" } } } };
+			cauldron.musicEmitterFire = Scenes.Obj("FireMusic", go.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			cauldron.musicEmitterFire.musicClip = new AudioClip { name = "fire_crackle" };
+			cauldron.musicEmitterFire.ignoreClock = true;
+			cauldron.sfxWaterDrop = cauldron.sfxBoil = Scenes.SfxPit("boil");
+			go.GetComponent<StartCutsceneWB>().cutscene = Scene(go.transform, "cauldron_cooked",
+				new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_LOCAL_STATE, localState = cauldron.localStateRecipe, intValue = 1 }, proceedType = CutsceneProceedType.INSTANT },
+				Action(cauldron, "cook"));
+		});
+		var cauldron = Get<WitchsCauldronWB>("Cauldron");
+
+		Use(0f, 2.6f, after: 60);
+		Assert.True(cauldron.isExecutingAction);
+		Assert.Equal(new[] { "Frog", "Herb" }, cauldron.itemIngredients.Select(i => i.spriteRenderer.sprite.name));
+		Assert.Equal("Stew", cauldron.itemResult.spriteRenderer.sprite.name);
+		Assert.Equal("Stew", Game.Session.Localization.Localize("[hot.string]"));
+		Assert.Equal("stew_sparkle", cauldron.magicEmitter.sprites.Single().name);
+		Assert.True(cauldron.lightGlow.lightOn);
+		Assert.False(Flag("cauldron_cooked"));
+
+		Frames(900);
+		Assert.False(cauldron.isExecutingAction);
+		Assert.True(Flag("cauldron_cooked"));
+		Assert.All(cauldron.itemIngredients, i => Assert.Null(i.spriteRenderer.sprite));
+		Assert.False(cauldron.lightGlow.lightOn);
+		Assert.Equal(0f, cauldron.lightGlow.spriteRenderer.color.a);
+	}
+}
