@@ -343,4 +343,64 @@ public class ToolTests : Play
 		Press("Interact", 60);
 		Assert.Equal(-1, skull.colorInfoIndex);
 	}
+
+	[Fact]
+	public void J24_CarryAndPush()
+	{
+		LiftablePlotWB plotA = null, plotB = null;
+		LiftableWB pot = null;
+		PushPullWB block = null;
+		GoalZone goal = null;
+		NewGame(objects =>
+		{
+			plotA = Wo("PlotA", objects, -5f, 3f, 0.5f, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
+			plotB = Wo("PlotB", objects, -2f, 3f, 0.5f, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
+			foreach (var plot in new[] { plotA, plotB }) plot.GetComponent<WorldObject>().altInteractionName = "PLACE";
+			pot = Wo("Pot", objects, -5f, 3f, 0.5f, typeof(LiftableWB)).GetComponent<LiftableWB>();
+			pot.GetComponent<WorldObject>().altInteractionName = "LIFT";
+			pot.definition = Scenes.Def<LiftableDefinition>(2, "Pot");
+
+			block = Wo("Block", objects, 5f, -4f, 0.9f, typeof(BoxCollider2D), typeof(GoalZoneBall), typeof(PushPullWB)).GetComponent<PushPullWB>();
+			block.GetComponent<WorldObject>().altInteractionName = "GRAB";
+			block.solidCollider = block.GetComponent<BoxCollider2D>();
+			block.horizontalHeight = 1f;
+			block.movementSpeedScaler = 0.5f;
+			block.sfxDrag = Scenes.SfxPit("drag");
+
+			goal = Scenes.Obj("Goal", objects, typeof(BoxCollider2D), typeof(GoalZone)).GetComponent<GoalZone>();
+			goal.transform.position = new Vector3(7.5f, -4f, 0f);
+			goal.GetComponent<BoxCollider2D>().isTrigger = true;
+			goal.targetBalls.Add(block.GetComponent<GoalZoneBall>());
+			var flag = new GameConditionsActions();
+			flag.actions.Add(new GameAction { type = GameActionType.SET_SCENE_FLAG, flagName = "ball_in" });
+			goal.enterList.Add(flag);
+		});
+
+		// lift the pot off one plot and set it down on the other
+		WalkTo(new Vector2(-5f, 2.6f));
+		Press("AltInteract", 60);
+		Assert.Same(pot, Game.Session.playerAvatar.character.liftable);
+		Assert.Null(plotA.liftable);
+		WalkTo(new Vector2(-2f, 2.6f));
+		Press("AltInteract", 60);
+		Assert.Null(Game.Session.playerAvatar.character.liftable);
+		Assert.Same(pot, plotB.liftable);
+		Assert.Equal(1, pot.worldObject.playerData.state);
+		Assert.Equal(new Vector2(-2f, 3f), pot.worldObject.playerData.position);
+
+		// grab the block (held), push it east into the goal zone, let go
+		WalkTo(new Vector2(4.1f, -4f));
+		Input.SetButton("AltInteract", true);
+		Frames(2);
+		Hold("Vertical", 1f, 20); // the grab locks the player to the block's row
+		Hold("Horizontal", 1f, 75);
+		Input.SetButton("AltInteract", false);
+		Frames(2);
+		Assert.Equal(-4f, PlayerPosition.y, 3);
+		Assert.InRange(block.transform.position.x, 7f, 8f);
+		Assert.Contains(block.GetComponent<GoalZoneBall>(), goal.inBalls);
+		Assert.True(Player.IsSceneFlagSet(null, "ball_in"));
+		Assert.Equal(1, block.worldObject.playerData.state);
+		Assert.Equal(0, Game.Session.playerAvatar.moveDirectionLock);
+	}
 }
