@@ -392,11 +392,12 @@ public class ToolTests : Play
 		WalkTo(new Vector2(4.1f, -4f));
 		Input.SetButton("AltInteract", true);
 		Frames(2);
-		Hold("Vertical", 1f, 20); // the grab locks the player to the block's row
+		float row = PlayerPosition.y;
+		Hold("Vertical", 1f, 20);
 		Hold("Horizontal", 1f, 75);
 		Input.SetButton("AltInteract", false);
 		Frames(2);
-		Assert.Equal(-4f, PlayerPosition.y, 3);
+		Assert.Equal(row, PlayerPosition.y, 3);
 		Assert.InRange(block.transform.position.x, 7f, 8f);
 		Assert.Contains(block.GetComponent<GoalZoneBall>(), goal.inBalls);
 		Assert.True(Player.IsSceneFlagSet(null, "ball_in"));
