@@ -85,6 +85,28 @@ public class PuzzleTests1 : Play
 		Press("UiInteract", 60);
 	}
 
+	static LiftablePlotWB Plot(string name, Transform parent, float x, float y)
+	{
+		var go = Thing(name, parent, x, y, null, typeof(LiftablePlotWB));
+		go.GetComponent<WorldObject>().altInteractionName = "PLACE";
+		return go.GetComponent<LiftablePlotWB>();
+	}
+
+	static LiftableWB Liftable(string name, Transform parent, float x, float y, LiftableDefinition definition)
+	{
+		var go = Thing(name, parent, x, y, null, typeof(LiftableWB));
+		go.GetComponent<WorldObject>().altInteractionName = "LIFT";
+		go.GetComponent<LiftableWB>().definition = definition;
+		return go.GetComponent<LiftableWB>();
+	}
+
+	// lifts what stands at one spot and sets it on the plot at another
+	static void Carry(Vector2 from, Vector2 to)
+	{
+		Use(from.x, from.y - 0.4f, "AltInteract", 60);
+		Use(to.x, to.y - 0.4f, "AltInteract", 60);
+	}
+
 	static bool Flag(string name) => Player.IsSceneFlagSet(null, name);
 	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
@@ -406,5 +428,47 @@ public class PuzzleTests1 : Play
 		Assert.Equal(1, Player.GetInventoryItemCount(pipe));
 		Assert.Equal(0, Player.GetInventoryItemCount(herb) + Player.GetInventoryItemCount(salt));
 		Assert.Equal(-1, tree.playerData.secondaryState);
+	}
+
+	[Fact]
+	public void ArchiveCircleOpensWhenEachHoleHoldsItsLiftable()
+	{
+		LiftableDefinition book = Scenes.Def<LiftableDefinition>(1, "Book"), skull = Scenes.Def<LiftableDefinition>(2, "Skull"), vase = Scenes.Def<LiftableDefinition>(3, "Vase");
+		NewGame(objects =>
+		{
+			var circle = Part("ArchiveCircle", objects, typeof(ArchiveCircleWB)).GetComponent<ArchiveCircleWB>();
+			circle.holePlots = new[] { Plot("Hole0", objects, -1.5f, 3f), Plot("Hole1", objects, 1.5f, 3f) };
+			Plot("Shelf", objects, 4f, 3f);
+			circle.liftableDefs = new[] { book, skull };
+			Liftable("Book", objects, -1.5f, 0.5f, book);
+			Liftable("Vase", objects, 1.5f, 0.5f, vase);
+			Liftable("Skull", objects, 4f, 0.5f, skull);
+			circle.bookshelfLeft = Part("BookshelfLeft", objects);
+			circle.bookshelfRight = Part("BookshelfRight", objects);
+			circle.dustEmitterLeft = Scenes.Burst("DustL", objects);
+			circle.dustEmitterRight = Scenes.Burst("DustR", objects);
+			circle.solvedCutscene = Scene(objects, "circle_cutscene", Action(circle, "open_bookcases"));
+			circle.sfxSlideOpen = Scenes.SfxPit("slide");
+		});
+
+		Carry(new Vector2(-1.5f, 0.5f), new Vector2(-1.5f, 3f)); // the book in its hole, the other empty
+		Assert.Equal("Book", Get<LiftablePlotWB>("Hole0").liftable.name);
+		Assert.False(Flag("circle_solved"));
+		Carry(new Vector2(1.5f, 0.5f), new Vector2(1.5f, 3f)); // the vase is not the skull
+		Assert.Equal("Vase", Get<LiftablePlotWB>("Hole1").liftable.name);
+		Assert.False(Flag("circle_solved"));
+
+		Carry(new Vector2(1.5f, 3f), new Vector2(4f, 3f)); // the vase out to the shelf, the skull in
+		Carry(new Vector2(4f, 0.5f), new Vector2(1.5f, 3f));
+		Assert.True(Flag("circle_solved"));
+		Assert.Equal(1, Get<WorldObject>("ArchiveCircle").playerData.state);
+		Assert.Equal(2, Get<WorldObject>("Skull").playerData.state);
+		Assert.False(Get<WorldObject>("Book").canInteract);
+		Assert.Equal(1, Get<WorldObject>("Vase").playerData.state);
+
+		Frames(300);
+		Assert.True(Flag("circle_cutscene"));
+		Assert.Equal(-1.25f, Get<Transform>("BookshelfLeft").position.x, 3);
+		Assert.Equal(1.25f, Get<Transform>("BookshelfRight").position.x, 3);
 	}
 }
