@@ -471,4 +471,62 @@ public class PuzzleTests1 : Play
 		Assert.Equal(-1.25f, Get<Transform>("BookshelfLeft").position.x, 3);
 		Assert.Equal(1.25f, Get<Transform>("BookshelfRight").position.x, 3);
 	}
+
+	[Fact]
+	public void BullShrineOpensWhenEveryOrbShowsItsGoal()
+	{
+		ItemDefinition orb = Item(3, "Orb"), horn = Item(4, "Horn");
+		NewGame(objects =>
+		{
+			var prize = Scenes.Collectable("Horn", objects, horn).GetComponent<CollectableWB>(); // starts before the shrine locks it
+			prize.transform.position = new Vector3(0f, 5f, 0f);
+			var shrine = Part("BullShrine", objects, typeof(BullShrineWB)).GetComponent<BullShrineWB>();
+			shrine.door = Part("ShrineDoor", shrine.transform);
+			shrine.doorInner = Part("ShrineDoorInner", shrine.door.transform);
+			shrine.collectable = prize;
+			shrine.openCutscene = Scene(shrine.transform, "shrine_cutscene", Action(shrine, "open_door"));
+			shrine.orbPedestals = new[] { 0, 1 }.Select(i =>
+			{
+				var go = Thing("Pedestal" + i, objects, 3f * i - 1.5f, 3f, null, typeof(OrbPedestalWB));
+				var pedestal = go.GetComponent<OrbPedestalWB>();
+				pedestal.itemRecipient = Recipient(go, "PLACE");
+				pedestal.itemRecipient.requiredItems = new[] { new ItemRecipientWBItemInfo { itemDefinition = orb, count = 1 } };
+				pedestal.itemRecipient.removeRequired = true;
+				pedestal.orb = Part("Orb" + i, go.transform);
+				pedestal.orbInner = Part("OrbInner" + i, go.transform);
+				pedestal.glow = Part("OrbGlow" + i, go.transform);
+				pedestal.orbEmitter = Scenes.Burst("OrbSparks" + i, go.transform);
+				pedestal.orbInfos = new[] { new OrbPedestalWBOrbInfo { displayName = "Red Orb", sprite = new Sprite { name = "orb_red" }, color = new Color(1f, 0f, 0f, 1f), glowColor = new Color(1f, 0f, 0f, 1f) },
+					new OrbPedestalWBOrbInfo { displayName = "Blue Orb", sprite = new Sprite { name = "orb_blue" }, color = new Color(0f, 0f, 1f, 1f), glowColor = new Color(0f, 0f, 1f, 1f) } };
+				pedestal.hasOrbByDefault = i == 0;
+				pedestal.goalOrbIndex = 1 - i;
+				pedestal.sfxPlaceOrb = Scenes.SfxPit("orb_place");
+				return pedestal;
+			}).ToArray();
+		});
+		Player.AddInventoryItem(orb);
+		var pedestals = new[] { Get<WorldObject>("Pedestal0"), Get<WorldObject>("Pedestal1") };
+		Assert.Equal("Red Orb", pedestals[0].displayName);
+		Assert.False(Get<WorldObject>("Horn").canInteract);
+
+		Use(-1.5f, 2.6f, after: 60); // blue, but the other pedestal has no orb yet
+		Assert.Equal("Blue Orb", pedestals[0].displayName);
+		Assert.Equal("orb_blue", Get<SpriteRenderer>("Orb0").sprite.name);
+		Press("Interact", 60); // red again
+		Give(1.5f, 2.6f, 0); // the orb, red: the goal of this pedestal, not both
+		Assert.Equal(0, Player.GetInventoryItemCount(orb));
+		Assert.Equal(new[] { 1, 1 }, pedestals.Select(p => p.playerData.state));
+		Assert.Equal(0, Get<WorldObject>("BullShrine").playerData.state);
+
+		Use(-1.5f, 2.6f, after: 60); // blue and red: solved
+		Assert.Equal(1, Get<WorldObject>("BullShrine").playerData.state);
+		Assert.Equal(new[] { 2, 2 }, pedestals.Select(p => p.playerData.state));
+		Assert.False(pedestals[0].canInteract);
+		Assert.True(Get<WorldObject>("Horn").canInteract);
+		Frames(200);
+		Assert.True(Flag("shrine_cutscene"));
+		Assert.Equal(-0.1f, Get<Transform>("ShrineDoor").localPosition.y, 3);
+		Use(0f, 4.6f);
+		Assert.Equal(1, Player.GetInventoryItemCount(horn));
+	}
 }
