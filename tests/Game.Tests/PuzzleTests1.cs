@@ -529,4 +529,63 @@ public class PuzzleTests1 : Play
 		Use(0f, 4.6f);
 		Assert.Equal(1, Player.GetInventoryItemCount(horn));
 	}
+
+	[Fact]
+	public void BlinkingOrbsShowTheirOrderOnceEveryPedestalHasAnOrb()
+	{
+		ItemDefinition orb = Item(3, "Glass Orb");
+		NewGame(objects =>
+		{
+			var logic = Scenes.Obj("BlinkLogic", objects, typeof(BlinkOrbPedestalsLogic)).GetComponent<BlinkOrbPedestalsLogic>();
+			logic.blinkOrder = new[] { 1, 0, 1 };
+			logic.blinkDelay = 1.5f;
+			logic.cycleDelay = 5f;
+			logic.startGlobalFlag = "orbs_blinking";
+			logic.endGlobalFlag = "orbs_answered";
+			logic.orbPedestals = new[] { 0, 1 }.Select(i =>
+			{
+				var go = Thing("BlinkPedestal" + i, objects, 3f * i - 1.5f, 3f, null, typeof(BlinkOrbPedestalWB));
+				var pedestal = go.GetComponent<BlinkOrbPedestalWB>();
+				pedestal.itemRecipient = Recipient(go, "PLACE");
+				pedestal.itemRecipient.requiredItems = new[] { new ItemRecipientWBItemInfo { itemDefinition = orb, count = 1 } };
+				pedestal.itemRecipient.removeRequired = true;
+				pedestal.orb = Part("BlinkOrb" + i, go.transform);
+				pedestal.orbInner = Part("BlinkOrbInner" + i, go.transform);
+				pedestal.orbInner.GetComponent<SpriteRenderer>().color = Color.clear;
+				pedestal.orbGlow = Part("BlinkOrbGlow" + i, go.transform);
+				pedestal.orbEmitter = Scenes.Burst("BlinkSparks" + i, go.transform);
+				pedestal.hasOrbByDefault = i == 0;
+				pedestal.sfxPlaceOrb = Scenes.SfxPit("orb_place");
+				pedestal.soundEmitterGlow = go.AddComponent<SoundEmitter>();
+				pedestal.soundEmitterGlow.sfx = Scenes.SfxPit("orb_glow");
+				return pedestal;
+			}).ToArray();
+		});
+		Player.AddInventoryItem(orb);
+		var inner = new[] { Get<SpriteRenderer>("BlinkOrbInner0"), Get<SpriteRenderer>("BlinkOrbInner1") };
+		List<int> Blinks(int frames)
+		{
+			var blinks = new List<int>();
+			var lit = new bool[2];
+			for (int f = 0; f < frames; f++)
+			{
+				Frames(1);
+				for (int i = 0; i < 2; i++) { if (!lit[i] && inner[i].color.a > 0.01f) blinks.Add(i); lit[i] = inner[i].color.a > 0.01f; }
+			}
+			return blinks;
+		}
+
+		Assert.Empty(Blinks(120)); // one pedestal still empty: no blinking
+		Assert.Equal(-1, Player.GetGlobalFlag("orbs_blinking"));
+
+		Give(1.5f, 2.6f, 0);
+		Assert.Equal(0, Player.GetInventoryItemCount(orb));
+		Assert.Equal(1, Get<WorldObject>("BlinkPedestal1").playerData.state);
+		Assert.Equal(0, Player.GetGlobalFlag("orbs_blinking"));
+		Assert.Equal(new[] { 1, 0, 1 }, Blinks(400)); // the order, then a pause
+		Assert.Equal(new[] { 1 }, Blinks(300)); // the next round
+
+		Player.SetGlobalFlag("orbs_answered", 0); // answered elsewhere: the blinking stops
+		Assert.True(Blinks(600).Count <= 1);
+	}
 }
