@@ -107,6 +107,39 @@ public class PuzzleTests1 : Play
 		Use(to.x, to.y - 0.4f, "AltInteract", 60);
 	}
 
+	// a heavy block the player pushes (a goal zone's ball), and a zone it can be pushed into
+	static PushPullWB Block(string name, Transform parent, float x, float y)
+	{
+		var go = Thing(name, parent, x, y, null, typeof(BoxCollider2D), typeof(GoalZoneBall), typeof(PushPullWB));
+		go.GetComponent<CircleCollider2D>().radius = 0.9f;
+		go.GetComponent<WorldObject>().altInteractionName = "GRAB";
+		var block = go.GetComponent<PushPullWB>();
+		block.solidCollider = go.GetComponent<BoxCollider2D>();
+		block.horizontalHeight = 1f;
+		block.movementSpeedScaler = 0.5f;
+		block.sfxDrag = Scenes.SfxPit("drag");
+		return block;
+	}
+
+	static GoalZone Zone(string name, Transform parent, float x, float y)
+	{
+		var zone = Scenes.Obj(name, parent, typeof(BoxCollider2D), typeof(GoalZone)).GetComponent<GoalZone>();
+		zone.transform.position = new Vector3(x, y, 0f);
+		zone.GetComponent<BoxCollider2D>().isTrigger = true;
+		return zone;
+	}
+
+	// grabs the block at x, y from its west side (held) and pushes it east for some frames
+	static void Push(float x, float y, int frames)
+	{
+		WalkTo(new Vector2(x - 0.9f, y));
+		Input.SetButton("AltInteract", true);
+		Frames(2);
+		Hold("Horizontal", 1f, frames);
+		Input.SetButton("AltInteract", false);
+		Frames(2);
+	}
+
 	static bool Flag(string name) => Player.IsSceneFlagSet(null, name);
 	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
@@ -587,5 +620,44 @@ public class PuzzleTests1 : Play
 
 		Player.SetGlobalFlag("orbs_answered", 0); // answered elsewhere: the blinking stops
 		Assert.True(Blinks(600).Count <= 1);
+	}
+
+	[Fact]
+	public void FounderStatuesSolveWhenEachStandsOnItsPlatform()
+	{
+		NewGame(objects =>
+		{
+			var logic = Part("FounderLogic", objects, typeof(FounderStatuesLogicWB)).GetComponent<FounderStatuesLogicWB>();
+			logic.statues = new[] { Block("Statue0", objects, -3f, 3f), Block("Statue1", objects, -3f, 5f) };
+			logic.statuePlatforms = new[] { 0, 1 }.Select(i =>
+			{
+				var platform = Part("Platform" + i, objects, typeof(FounderStatuePlatformWB)).GetComponent<FounderStatuePlatformWB>();
+				platform.light = Part("PlatformLight" + i, platform.transform);
+				platform.glow = Part("PlatformGlow" + i, platform.transform);
+				platform.light.GetComponent<SpriteRenderer>().color = platform.glow.GetComponent<SpriteRenderer>().color = Color.clear;
+				platform.goalZone = Zone("PlatformZone" + i, objects, 0f, 3f + 2f * i);
+				platform.targetStatue = logic.statues[i].GetComponent<WorldObject>();
+				platform.targetGoalZoneBall = logic.statues[i].GetComponent<GoalZoneBall>();
+				return platform;
+			}).ToArray();
+			logic.torches = new TorchWB[0];
+			logic.solvedCutscene = Scene(objects, "statues_cutscene", Action(logic, "activate_torches"));
+		});
+
+		Push(-3f, 3f, 80); // one statue on its platform: it lights, the other is still empty
+		Assert.Contains(Get<GoalZoneBall>("Statue0"), Get<GoalZone>("PlatformZone0").inBalls);
+		Frames(40);
+		Assert.Equal(1f, Get<SpriteRenderer>("PlatformLight0").color.a);
+		Assert.False(Flag("statues_solved"));
+
+		Push(-3f, 5f, 80);
+		Assert.True(Flag("statues_solved"));
+		Assert.Equal(new[] { 1, 1 }, new[] { 0, 1 }.Select(i => Get<WorldObject>("Platform" + i).playerData.state));
+		Frames(30);
+		Assert.True(Flag("statues_cutscene"));
+		Assert.Equal("", Get<WorldObject>("Statue0").altInteractionName);
+		float x = Get<Transform>("Statue1").position.x;
+		Push(x, 5f, 40); // locked in place
+		Assert.Equal(x, Get<Transform>("Statue1").position.x);
 	}
 }
