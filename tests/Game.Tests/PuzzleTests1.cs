@@ -660,4 +660,49 @@ public class PuzzleTests1 : Play
 		Push(x, 5f, 40); // locked in place
 		Assert.Equal(x, Get<Transform>("Statue1").position.x);
 	}
+
+	[Fact]
+	public void SatanicRingsBurnTheCageOnceItStandsInTheRightRing()
+	{
+		NewGame(objects =>
+		{
+			var cage = Block("Cage", objects, -3f, 3f);
+			cage.gameObject.AddComponent<SatanicCageWB>();
+			var logic = Part("RingsLogic", objects, typeof(SatanicRingsLogicWB)).GetComponent<SatanicRingsLogicWB>();
+			logic.cages = new[] { cage.GetComponent<SatanicCageWB>() };
+			logic.rings = new[] { 0, 1 }.Select(i =>
+			{
+				var ring = Part("Ring" + i, objects, typeof(SatanicRingWB)).GetComponent<SatanicRingWB>();
+				ring.ring = Part("RingLine" + i, ring.transform);
+				ring.glow = Part("RingGlow" + i, ring.transform);
+				ring.colorOff = Color.white;
+				ring.colorOn = new Color(1f, 0f, 0f, 1f);
+				ring.glowAlpha = 0.5f;
+				ring.goalZone = Zone("RingZone" + i, objects, 3f * i, 3f);
+				if (i == 1) ring.targetGoalZoneBalls.Add(cage.GetComponent<GoalZoneBall>()); // the first ring must stay empty
+				return ring;
+			}).ToArray();
+			logic.solvedCutscene = Scene(objects, "rings_cutscene", Action(logic, "burn_cages"));
+		});
+
+		Push(-3f, 3f, 80); // into the ring that must stay empty
+		Frames(40);
+		Assert.Equal(new Color(1f, 0f, 0f, 1f), Get<SpriteRenderer>("RingLine0").color);
+		Assert.False(Flag(SatanicRingsLogicWB.SCENE_FLAG_RINGS_COMPLETE));
+
+		Push(Get<Transform>("Cage").position.x, 3f, 80); // on into its own ring
+		Assert.True(Flag(SatanicRingsLogicWB.SCENE_FLAG_RINGS_COMPLETE));
+		Assert.Equal(new[] { 1, 1 }, new[] { 0, 1 }.Select(i => Get<WorldObject>("Ring" + i).playerData.state));
+		Frames(120);
+		Assert.True(Flag("rings_cutscene"));
+		Assert.Null(GameObject.Find("Cage"));
+		Assert.Equal(2, Player.GetWorldObjectPlayerDataByString(Scenes.WORLD + "/Cage").state);
+		Assert.Equal(0, Game.Session.playerAvatar.moveDirectionLock); // the burnt cage let go of the player
+		Assert.Equal(Color.white, Get<SpriteRenderer>("RingLine0").color);
+
+		Game.Session.World.TravelToScene(Scenes.WORLD, "Spawn"); // back again: the cage stays burnt
+		Frames(240);
+		Assert.Null(GameObject.Find("Cage"));
+		Assert.Equal(1, Get<WorldObject>("Ring1").playerData.state);
+	}
 }

@@ -4,6 +4,8 @@ using DG.Tweening;
 // A cage pushed into the satanic rings; burns away once the rings are complete
 public class SatanicCageWB : WorldBehavior
 {
+    private const int STATE_BURNT = 2; // the cage's push (PushPullWB) keeps state 1 for "moved"
+
     private const float BURN_DURATION = 1.0f;
 
     private bool _isBurning;
@@ -17,7 +19,7 @@ public class SatanicCageWB : WorldBehavior
     protected override void OnStart()
     {
         // Already burnt
-        if (worldObject.playerData.state == 1)
+        if (worldObject.playerData.state == STATE_BURNT)
         {
             canInteract = false;
             gameObject.SetActive(false);
@@ -26,14 +28,20 @@ public class SatanicCageWB : WorldBehavior
 
     public void BurnCage()
     {
-        if (_isBurning || worldObject.playerData.state == 1)
+        if (_isBurning || worldObject.playerData.state == STATE_BURNT)
         {
             return;
         }
 
         _isBurning = true;
         canInteract = false;
-        worldObject.playerData.UpdateState(1, transform.position);
+
+        // A cage still being pushed is let go (its push releases as it is removed)
+        PushPullWB pushPull = GetComponent<PushPullWB>();
+        if (pushPull != null)
+        {
+            Destroy(pushPull);
+        }
 
         TweenUtils.KillSequence(_burnSequence);
         _burnSequence = DOTween.Sequence().OnComplete(OnBurnComplete);
@@ -46,6 +54,7 @@ public class SatanicCageWB : WorldBehavior
     private void OnBurnComplete()
     {
         _isBurning = false;
+        worldObject.playerData.UpdateState(STATE_BURNT, transform.position);
         gameObject.SetActive(false);
     }
 
