@@ -705,4 +705,53 @@ public class PuzzleTests1 : Play
 		Assert.Null(GameObject.Find("Cage"));
 		Assert.Equal(1, Get<WorldObject>("Ring1").playerData.state);
 	}
+
+	[Fact]
+	public void BatteryLeverPowersUpOnlyWithEveryBatteryOnItsPlate()
+	{
+		Color connection = new Color(0f, 1f, 0f, 1f), pulse = new Color(1f, 1f, 0f, 1f);
+		NewGame(objects =>
+		{
+			var lever = Thing("BatteryLever", objects, 5f, 1f, "PULL", typeof(BatteryPowerLeverWB)).GetComponent<BatteryPowerLeverWB>();
+			lever.lever = Part("BatteryHandle", lever.transform);
+			lever.solutionBatteries = new[] { Block("Battery0", objects, -3f, 3f), Block("Battery1", objects, -3f, 5f) };
+			lever.powerPlates = new[] { 0, 1 }.Select(i =>
+			{
+				var plate = Part("PowerPlate" + i, objects, typeof(BatteryPowerPlateWB)).GetComponent<BatteryPowerPlateWB>();
+				plate.plate = Part("PlateTop" + i, plate.transform);
+				plate.glow = Part("PlateGlow" + i, plate.transform);
+				plate.powerEmitter = Scenes.Burst("PlatePower" + i, plate.transform);
+				plate.goalZone = Zone("PlateZone" + i, objects, 0f, 3f + 2f * i);
+				plate.colorDefault = Color.clear;
+				plate.colorConnection = connection;
+				plate.colorPowerPulse = pulse;
+				plate.targetGoalZoneBall = lever.solutionBatteries[i].GetComponent<GoalZoneBall>();
+				return plate;
+			}).ToArray();
+			lever.musicEmitterPulse = Scenes.Obj("PulseMusic", lever.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			lever.musicEmitterPulse.musicClip = new AudioClip { name = "pulse" };
+			lever.musicEmitterPulse.ignoreClock = true;
+			lever.solvedCutscene = Scene(objects, "batteries_cutscene", Action(lever, "refresh_plates"));
+		});
+		var lever = Get<WorldObject>("BatteryLever");
+
+		Push(-3f, 3f, 80); // one battery on its plate: the lever falls back
+		Assert.Equal(connection, Get<SpriteRenderer>("PlateGlow0").color);
+		Use(5f, 0.6f);
+		Assert.False(Flag("batteries_solved"));
+		Assert.Equal(0, lever.playerData.state);
+		Assert.True(lever.canInteract);
+		Assert.Equal(32f, Get<Transform>("BatteryHandle").localEulerAngles.z, 1);
+
+		Push(-3f, 5f, 80);
+		Use(5f, 0.6f, after: 120);
+		Assert.True(Flag("batteries_solved"));
+		Assert.True(Flag("batteries_cutscene"));
+		Assert.Equal(1, lever.playerData.state);
+		Assert.Equal(new[] { 1, 1 }, new[] { 0, 1 }.Select(i => Get<WorldObject>("PowerPlate" + i).playerData.state));
+		Assert.False(lever.canInteract);
+		Assert.False(Get<WorldObject>("Battery0").canInteract);
+		Assert.NotEqual(connection, Get<SpriteRenderer>("PlateGlow1").color); // powered: the glow pulses
+		Assert.Equal(328f, Get<Transform>("BatteryHandle").localEulerAngles.z, 1);
+	}
 }
