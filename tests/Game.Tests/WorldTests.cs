@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -15,15 +16,14 @@ public class WorldTests : Play
 		def.movementSpeed = 2f;
 		def.sfxVoice = Scenes.SfxPit("voice_" + name);
 		def.portraitSprites = portraits.Select(p => new Sprite { name = p }).ToList();
-		var go = Scenes.Obj(name, null, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character));
-		go.GetComponent<CircleCollider2D>().radius = 0.25f;
-		go.GetComponent<Rigidbody2D>().gravityScale = 0f;
-		var c = go.GetComponent<Character>();
+		var c = Scenes.Obj(name, null, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character)).GetComponent<Character>();
+		c.GetComponent<CircleCollider2D>().radius = 0.25f;
+		c.GetComponent<Rigidbody2D>().gravityScale = 0f;
 		c.definition = def;
-		c.viewFront = Scenes.Obj("ViewFront", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
-		c.viewBack = Scenes.Obj("ViewBack", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewFront = Scenes.Obj("ViewFront", c.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewBack = Scenes.Obj("ViewBack", c.transform, typeof(CharacterView)).GetComponent<CharacterView>();
 		c.viewFront.character = c.viewBack.character = c;
-		def.characterPrefab = Engine.MakePrefab(go).GetComponent<Character>();
+		def.characterPrefab = Engine.MakePrefab(c.gameObject).GetComponent<Character>();
 		return def;
 	}
 
@@ -38,7 +38,7 @@ public class WorldTests : Play
 	static CutsceneStep Step(CutsceneStepType type, string text = null, int speaker = 0) => new CutsceneStep { type = type, textContent = text, speaker = speaker };
 
 	// a world object with a trigger the player can interact with
-	static T Thing<T>(string name, Transform parent, Vector2 at, string interaction = "LOOK", params System.Type[] more) where T : Component
+	static T Thing<T>(string name, Transform parent, Vector2 at, string interaction = "LOOK", params Type[] more) where T : Component
 	{
 		var go = Scenes.Obj(name, parent, new[] { typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject), typeof(T) }.Concat(more).ToArray());
 		go.transform.position = at;
@@ -54,7 +54,12 @@ public class WorldTests : Play
 	static Vector3 CameraFocus => Game.Session.gameCamera.transform.position + Game.Session.gameCamera.offsetVector;
 	static bool Playing(string clip) => Game.Session.gameCamera.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip);
 
-	static GameAction Act(GameActionType type, string value = null, int i = 0) => new GameAction { type = type, stringValue = value, intValue = i };
+	static GameAction Lines(CharacterDefinition left, CharacterDefinition right, int speaker, string text)
+	{
+		var action = new GameAction { type = GameActionType.DIALOG_LINES, leftCharacterDefinition = left, rightCharacterDefinition = right };
+		action.dialogLines.Add(new GameActionDialogLine { speaker = speaker, textContent = text });
+		return action;
+	}
 
 	static GameConditionsActions When(GameCondition condition, params GameAction[] actions)
 	{
@@ -98,9 +103,7 @@ public class WorldTests : Play
 			line.styleType = UiDialogBoxStyleType.WOOD;
 			line.expressionIndex = 1;
 			var talk = Scene("Talk", objects, new CutsceneStep { type = CutsceneStepType.DIALOG_CHARACTERS, mainCharacterDefinition = Scenes.hero, altCharacterDefinition = guide }, line, options);
-			var stay = Act(GameActionType.DIALOG_LINES);
-			stay.leftCharacterDefinition = Scenes.hero; stay.rightCharacterDefinition = guide;
-			stay.dialogLines.Add(new GameActionDialogLine { speaker = GameActionDialogLine.SPEAKER_PLAYER, textContent = "Wait here." });
+			var stay = Lines(Scenes.hero, guide, GameActionDialogLine.SPEAKER_PLAYER, "Wait here.");
 			npc.interactions.Add(When(new GameCondition { type = GameConditionType.CHARACTER_FOLLOWING, characterDefinition = guide }, stay, new GameAction { type = GameActionType.CHARACTER_UNFOLLOW, npc = npc }));
 			npc.interactions.Add(When(null, new GameAction { type = GameActionType.CUTSCENE_START, cutscene = talk }));
 		});
@@ -123,8 +126,7 @@ public class WorldTests : Play
 		Assert.Equal("Press <color=#2A4340FF>Z</color> to <color=#387C9DFF>follow</color> me", dialog.dialogBox.dialogLabel.text);
 		Assert.Equal("dialog_WOOD", dialog.dialogBox.image.sprite.name);
 		Assert.Equal("guide_glad", dialog.altPortrait.image.sprite.name);
-		Assert.Equal(guide, dialog.altPortrait.characterDefinition);
-		Assert.Equal(Scenes.hero, dialog.mainPortrait.characterDefinition);
+		Assert.Equal(new[] { Scenes.hero, guide }, new[] { dialog.mainPortrait.characterDefinition, dialog.altPortrait.characterDefinition });
 		var still = character.transform.position;
 		Frames(30);
 		Assert.Equal(still, character.transform.position); // paused while talking
@@ -164,21 +166,16 @@ public class WorldTests : Play
 	[Fact]
 	public void AStatueCutsceneRunsItsStepsInOrderOnce()
 	{
-		Cutscene intro = null;
 		NewGame(objects =>
 		{
-			var sting = new AudioClip { name = "sting" };
-			var steps = new[]
-			{
+			var intro = Scene("Intro", objects,
 				Step(CutsceneStepType.DIALOG_LINE, "The statue stirs."),
 				new CutsceneStep { type = CutsceneStepType.CAMERA_TARGET, targetType = CutsceneTargetType.POSITION, destinationPos = new Vector2(3f, 2f), animDuration = 0.5f },
 				new CutsceneStep { type = CutsceneStepType.CHARACTER_MOVE, mainCharacterDefinition = Scenes.hero, destinationPos = new Vector2(1f, 1f), movementSpeed = 3f },
-				new CutsceneStep { type = CutsceneStepType.CUTSCENE_MUSIC, audioClip = sting, floatValue = 1f, floatValue2 = 0.2f },
+				new CutsceneStep { type = CutsceneStepType.CUTSCENE_MUSIC, audioClip = new AudioClip { name = "sting" }, floatValue = 1f, floatValue2 = 0.2f },
 				new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.EARN_BADGE, badgeDefinition = Scenes.firstBadge, boolValue = true } },
 				new CutsceneStep { type = CutsceneStepType.SHOW_UI, uiMode = UiMode.BADGES },
-				new CutsceneStep { type = CutsceneStepType.CAMERA_TARGET, targetType = CutsceneTargetType.PLAYER, animDuration = 0.3f },
-			};
-			intro = Scene("Intro", objects, steps);
+				new CutsceneStep { type = CutsceneStepType.CAMERA_TARGET, targetType = CutsceneTargetType.PLAYER, animDuration = 0.3f });
 			var statue = Thing<StartCutsceneWB>("Statue", objects, new Vector2(-1.5f, -1.5f));
 			statue.cutscene = intro;
 			statue.conditions.Add(new GameCondition { type = GameConditionType.CUTSCENE_COMPLETE, uniqueId = intro.GetComponent<UniqueId>(), inverse = true });
@@ -240,9 +237,7 @@ public class WorldTests : Play
 				new GameAction { type = GameActionType.SET_SCENE_FLAG, stringValue = Scenes.WORLD, flagName = "gate_open" },
 				new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = lever.GetComponent<WorldObject>(), intValue = 1 },
 				new GameAction { type = GameActionType.SET_LOCAL_STATE, localState = local, intValue = LocalState.STATE_ON });
-			var refuse = Act(GameActionType.DIALOG_LINES);
-			refuse.dialogLines.Add(new GameActionDialogLine { textContent = "It wants an apple." });
-			lever.conditionsActionsList.AddRange(new[] { pull, When(null, refuse) });
+			lever.conditionsActionsList.AddRange(new[] { pull, When(null, Lines(null, null, 0, "It wants an apple.")) });
 			var gate = Thing<ExistConditionsWB>("Gate", objects, new Vector2(5f, 2f));
 			gate.conditions.Add(Open());
 			gate.conditions[0].inverse = true;
@@ -256,7 +251,6 @@ public class WorldTests : Play
 				new GameAction { type = GameActionType.LOAD_SCENE, stringValue = Scenes.WORLD, stringValue2 = "Spawn" }));
 		});
 		var gateObject = GameObject.Find("Gate");
-		Assert.NotNull(gateObject);
 		Assert.Null(GameObject.Find("Reward"));
 		Assert.Null(GameObject.Find("Trophy(Clone)"));
 		Assert.True(Player.IsSceneFlagSet(Scenes.WORLD, "visited"));
@@ -267,7 +261,7 @@ public class WorldTests : Play
 		Assert.Equal("It wants an apple.", Game.Session.gameCanvas.dialogContainer.dialogBox.dialogLabel.text);
 		Press("UiInteract", 90);
 		EnterHotspot();
-		Assert.Same(gateObject, GameObject.Find("Gate"));
+		Assert.Same(gateObject, GameObject.Find("Gate")); // still there, not reloaded
 		Assert.False(Player.IsSceneFlagSet(Scenes.WORLD, "gate_open"));
 
 		// with the apple it opens: the flag, the lever's saved state and its local state are set
@@ -304,7 +298,7 @@ public class WorldTests : Play
 	}
 
 	// a building of the given door animation, leading to the scene's target
-	static BuildingWB Building(string name, Transform parent, Vector2 at, System.Type animation, string scene, string target)
+	static BuildingWB Building(string name, Transform parent, Vector2 at, Type animation, string scene, string target)
 	{
 		var b = Thing<BuildingWB>(name, parent, at, "ENTER", animation);
 		b.destinationSceneName = scene; b.destinationTargetName = target;
@@ -372,7 +366,7 @@ public class WorldTests : Play
 		sewer.openColliders = new Collider2D[0];
 		var down = sewer.GetComponent<WaypointWB>();
 		down.destinationSceneName = YARD; down.destinationTargetName = "YardGate";
-		System.Func<string, WorldBehavior, CutsceneStep> act = (name, wb) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, stringValue = name, worldBehavior = wb };
+		Func<string, WorldBehavior, CutsceneStep> act = (name, wb) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, stringValue = name, worldBehavior = wb };
 		statue.GetComponent<StartCutsceneWB>().cutscene = Scene("Unchain", objects, act("break_chain", statue), act("activate_pad", statue), act("open_cover", sewer));
 		var stone = Thing<WarpPadStoneWB>("Stone", objects, new Vector2(2f, -5f), "TOUCH");
 		stone.glow = Part("Glow", stone.transform).GetComponent<SpriteRenderer>();
@@ -386,7 +380,7 @@ public class WorldTests : Play
 	public void TravelThroughEveryDoorPadGateAndSewerWithAFollower()
 	{
 		var buddy = Person(3, "Buddy");
-		System.Type[] doors = { typeof(BuildingWBAniDoorSwing), typeof(BuildingWBAniDualDoorSwing), typeof(BuildingWBAniDualDoorSlide), typeof(BuildingWBAniTriDoorSlide), typeof(BuildingWBAniSpriteChange), typeof(BuildingWBAniNone) };
+		Type[] doors = { typeof(BuildingWBAniDoorSwing), typeof(BuildingWBAniDualDoorSwing), typeof(BuildingWBAniDualDoorSlide), typeof(BuildingWBAniTriDoorSlide), typeof(BuildingWBAniSpriteChange), typeof(BuildingWBAniNone) };
 		NewGame(objects =>
 		{
 			var npc = Scenes.Obj("BuddyNpc", objects, typeof(Npc)).GetComponent<Npc>();
