@@ -8,7 +8,7 @@ using Xunit;
 public class ItemTests : Play
 {
 	// a world object with a trigger the player can stand in, and its behaviours
-	static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
+	internal static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
 	{
 		var types = new List<Type> { typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject) };
 		types.AddRange(more);
@@ -21,21 +21,21 @@ public class ItemTests : Play
 		return go;
 	}
 
-	static Cutscene Scene(Transform parent, params CutsceneStep[] steps)
+	internal static Cutscene Scene(Transform parent, params CutsceneStep[] steps)
 	{
 		var cutscene = Scenes.Obj("Cutscene", parent, typeof(UniqueId), typeof(Cutscene)).GetComponent<Cutscene>();
 		cutscene.steps.AddRange(steps);
 		return cutscene;
 	}
 
-	static void Use(float x, float y, string button = "Interact", int after = 90)
+	internal static void Use(float x, float y, string button = "Interact", int after = 90)
 	{
 		WalkTo(new Vector2(x, y));
 		Press(button, after);
 	}
 
 	// reads on through the dialog lines until the dialog closes
-	static void Dismiss()
+	internal static void Dismiss()
 	{
 		for (int i = 0; i < 10 && Game.Session.gameCanvas.uiMode == UiMode.DIALOG; i++) Press("UiInteract");
 		Frames(30);
@@ -225,7 +225,7 @@ public class ItemTests : Play
 
 	static int State(string name) => GameObject.Find(name).GetComponent<WorldObject>().playerData.state;
 
-	static WorldObject Child(string name, Transform parent) => Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>();
+	internal static WorldObject Child(string name, Transform parent) => Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>();
 
 	[Fact]
 	public void OpenTreasureEmptyAndSolTowerChests()
@@ -299,7 +299,7 @@ public class ItemTests : Play
 		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
 	}
 
-	static T Special<T>(string name, Action<T, Transform> build) where T : UiSpecial
+	internal static T Special<T>(string name, Action<T, Transform> build) where T : UiSpecial
 	{
 		var special = Scenes.Ui<T>(name, null);
 		build(special, special.transform);
