@@ -103,4 +103,103 @@ public class AmbienceTests : Play
 		Press("UiCancel", 60);
 		Assert.Null(GameObject.Find("Moon"));
 	}
+
+	static Sprite[] Sprites(string name, int count) => Enumerable.Range(0, count).Select(i => new Sprite { name = name + i }).ToArray();
+
+	[Fact]
+	public void TheSceneBuildsItsMapsAndItsAmbienceMoves()
+	{
+		TileMap ground = null;
+		WaterMap pond = null;
+		NewGame(objects =>
+		{
+			Scenes.Obj("Bounds", objects, typeof(EdgeCollider2D)).GetComponent<EdgeCollider2D>().points = new[] { new Vector2(-8f, -6f), new Vector2(8f, -6f), new Vector2(8f, 6f), new Vector2(-8f, 6f), new Vector2(-8f, -6f) };
+			// the editor's tools lay the tiles, their depth and hedges, and the water tiles into the scene
+			ground = Scenes.Obj("Ground", objects, typeof(TileMap), typeof(PolygonCollider2D), typeof(FadePulseTileMapFX)).GetComponent<TileMap>();
+			ground.transform.position = new Vector3(4f, 3f, 0f);
+			ground.GetComponent<PolygonCollider2D>().points = new[] { Vector2.zero, new Vector2(3f, 0f), new Vector2(3f, 1f), new Vector2(0f, 1f) };
+			ground.tileSetDefinition = Scenes.Def<TileSetDefinition>(1, "Grass");
+			ground.tileSetDefinition.groups.Add(new TileSetGroupSubDefinition { tileSprites = Sprites("grass", 1), depthSprites = Sprites("cliff", 2), hedgeSprites = new Sprite[0] });
+			ground.tileSetDefinition.groups.Add(new TileSetGroupSubDefinition { tileSprites = Sprites("bush", 1), depthSprites = new Sprite[0], hedgeSprites = Sprites("hedge", 1) });
+			ground.animates = true;
+			foreach (var (x, y, g) in new[] { (0, 0, 0), (1, 0, 0), (2, 0, 0), (0, 2, 1) })
+			{
+				var info = new TileMapTileInfo { tileX = x, tileY = y, setGroupIndex = g };
+				ground.AddTile(info.GetTileKey(), info);
+			}
+			ground.RebuildDepth();
+			var pulse = ground.GetComponent<FadePulseTileMapFX>();
+			pulse.pulseDuration = 2f; pulse.minAlpha = 0.25f; pulse.maxAlpha = 1f;
+			ItemTests.Thing("Adjuster", objects, 7f, 0f, null, typeof(PulseMapAdjusterWB)).GetComponent<PulseMapAdjusterWB>().tileMaps = new[] { pulse };
+
+			pond = Scenes.Obj("Pond", objects, typeof(WaterMap)).GetComponent<WaterMap>();
+			pond.transform.position = new Vector3(5f, -4f, 0f);
+			pond.columns = 2;
+			pond.tileSprite = new Sprite { name = "water" };
+			pond.waterLayers.Add(new WaterMapLayer());
+			pond.waterLayers.Add(new WaterMapLayer { animationType = WaterAnimationType.SCROLL, scrollX = 1, scrollDuration = 2f, opacity = 0.5f });
+			pond.Rebuild();
+			pond.layerContainers[0].GetComponentInChildren<WaterTile>().spriteRenderer.sharedMaterial = new Material { name = "water" };
+			pond.layerContainers[0].GetComponentInChildren<WaterTile>().spriteRenderer.sharedMaterial.SetColor("_Color", Color.black);
+
+			var smoke = Scenes.Obj("Smoke", objects, typeof(ParticleEmitter2D)).GetComponent<ParticleEmitter2D>();
+			smoke.transform.position = new Vector3(-6f, -4f, 0f);
+			smoke.sprites.AddRange(Sprites("puff", 1));
+			smoke.autoInit = true; smoke.particleDelay = 0.1f; smoke.particleLifetime = 0.5f; smoke.force = 1f; smoke.initialDirection = 0f;
+			var group = Scenes.Obj("Group", objects, typeof(SpriteGroupFX)).GetComponent<SpriteGroupFX>();
+			group.spriteRenderers = new[] { 0, 1 }.Select(i => Scenes.Obj("Part" + i, group.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>()).ToArray();
+			group.defaultAlpha = 0.5f;
+			var lantern = ItemTests.Thing("Lantern", objects, -1.5f, 1.5f, null, typeof(LineHangerWB)).GetComponent<LineHangerWB>();
+			lantern.swingDegrees = 9;
+			ItemTests.Thing("Lily", objects, 6f, -1f, null, typeof(WaterFloaterWB));
+			ItemTests.Thing("Tree", objects, -3.5f, 0.5f, null, typeof(ObscurantWB)).GetComponent<SpriteRenderer>().sprite = new Sprite { name = "tree" };
+			var rubble = Scenes.Obj("Rubble", objects, typeof(BoxCollider2D), typeof(ComponentRemover));
+			rubble.GetComponent<ComponentRemover>().removeCollider = rubble.GetComponent<BoxCollider2D>();
+		});
+
+		Assert.Equal(4, ground.tiles.Count);
+		Assert.Equal(new Vector3(6f, 3f, 0f), ground.tiles[2].transform.position);
+		Assert.All(ground.tiles, t => Assert.Equal("Maps", t.spriteRenderer.sortingLayerName));
+		Assert.Equal(10, ground.GetComponentsInChildren<DepthTile>().Length); // west, east and south of the row, two rows each
+		var hedges = ground.GetComponentsInChildren<HedgeTile>();
+		Assert.Equal(4, hedges.Length);
+		Assert.Single(hedges, h => h.spriteRenderer.sortingLayerName == "World");
+		Assert.NotNull(ground.GetComponent<PolyNavObstacle>());
+		Assert.Null(GameObject.Find("Rubble").GetComponent<BoxCollider2D>());
+
+		float alpha = ground.tiles[0].spriteRenderer.color.a;
+		Frames(20);
+		Assert.NotEqual(alpha, ground.tiles[0].spriteRenderer.color.a);
+		Assert.InRange(ground.tiles[0].spriteRenderer.color.a, 0.25f, 1f);
+		var adjuster = GameObject.Find("Adjuster").GetComponent<PulseMapAdjusterWB>();
+		adjuster.ExecuteAction("speed_up"); // as a cutscene's step does
+		Assert.Equal(2f, ground.GetComponent<FadePulseTileMapFX>().pulseSequence.timeScale);
+		Assert.False(adjuster.isExecutingAction);
+
+		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<WaterTile>().Length);
+		Assert.Equal(Scenes.lobbyInfo.tintMaterial.GetColor("_Color"), pond.layerContainers[0].GetComponentInChildren<WaterTile>().spriteRenderer.sharedMaterial.GetColor("_Color"));
+		Assert.Equal(0.5f, pond.layerContainers[1].GetComponentInChildren<WaterTile>().spriteRenderer.color.a);
+		Vector3 layer = pond.layerContainers[1].transform.localPosition;
+		Frames(30);
+		Assert.NotEqual(layer, pond.layerContainers[1].transform.localPosition);
+
+		var particles = UnityEngine.Object.FindObjectsOfType<Particle2D>();
+		Assert.InRange(particles.Length, 3, 7);
+		Assert.All(particles, p => Assert.NotEqual(new Vector3(-6f, -4f, 0f), p.transform.position));
+		Assert.All(GameObject.Find("Group").GetComponent<SpriteGroupFX>().spriteRenderers, r => Assert.Equal(0.5f, r.color.a));
+
+		var lily = GameObject.Find("Lily").transform;
+		Frames(120);
+		Assert.InRange(Vector3.Distance(lily.position, new Vector3(6f, -1f, 0f)), 0.001f, 0.2f);
+
+		var tree = GameObject.Find("Tree").GetComponent<SpriteRenderer>();
+		WalkTo(new Vector2(-3.5f, 1.5f)); // behind the tree
+		Frames(20);
+		Assert.Equal(0.25f, tree.color.a, 3);
+		var lanternTurn = GameObject.Find("Lantern").transform;
+		Hold("Horizontal", 1f, 40); // out from behind it, into the lantern
+		Assert.NotEqual(0f, lanternTurn.localEulerAngles.z);
+		Frames(20);
+		Assert.Equal(1f, tree.color.a, 3);
+	}
 }
