@@ -85,6 +85,28 @@ public class PuzzleTests1 : Play
 		Press("UiInteract", 60);
 	}
 
+	static LiftablePlotWB Plot(string name, Transform parent, float x, float y)
+	{
+		var go = Thing(name, parent, x, y, null, typeof(LiftablePlotWB));
+		go.GetComponent<WorldObject>().altInteractionName = "PLACE";
+		return go.GetComponent<LiftablePlotWB>();
+	}
+
+	static LiftableWB Liftable(string name, Transform parent, float x, float y, LiftableDefinition definition)
+	{
+		var go = Thing(name, parent, x, y, null, typeof(LiftableWB));
+		go.GetComponent<WorldObject>().altInteractionName = "LIFT";
+		go.GetComponent<LiftableWB>().definition = definition;
+		return go.GetComponent<LiftableWB>();
+	}
+
+	// lifts what stands at one spot and sets it on the plot at another
+	static void Carry(Vector2 from, Vector2 to)
+	{
+		Use(from.x, from.y - 0.4f, "AltInteract", 60);
+		Use(to.x, to.y - 0.4f, "AltInteract", 60);
+	}
+
 	static bool Flag(string name) => Player.IsSceneFlagSet(null, name);
 	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
@@ -332,5 +354,121 @@ public class PuzzleTests1 : Play
 		Assert.All(cauldron.itemIngredients, i => Assert.Null(i.spriteRenderer.sprite));
 		Assert.False(cauldron.lightGlow.lightOn);
 		Assert.Equal(0f, cauldron.lightGlow.spriteRenderer.color.a);
+	}
+
+	[Fact]
+	public void PipeTreeTurnsTheRightItemsIntoItsResultOnceThePistonsAreSet()
+	{
+		ItemDefinition herb = Item(3, "Herb"), salt = Item(4, "Salt"), pipe = Item(5, "Pipe");
+		NewGame(objects =>
+		{
+			Register(herb, salt, pipe);
+			var go = Thing("PipeTree", objects, 0f, 2.5f, null, typeof(PipeTreeWB));
+			var tree = go.GetComponent<PipeTreeWB>();
+			tree.itemRecipient = Recipient(go, "INSERT", 2);
+			tree.insertedItemObjs = new[] { Part("Inserted0", go.transform), Part("Inserted1", go.transform) };
+			foreach (var f in new[] { "eye", "innerEye", "mouthOpen", "mouthClosed", "pipeLeft", "pipeRight", "pipeGroundLeft", "pipeGroundRight" })
+				typeof(PipeTreeWB).GetField(f).SetValue(tree, Part("Tree_" + f, go.transform));
+			tree.pipeLeftEmitter = Scenes.Burst("PipeL", go.transform);
+			tree.pipeRightEmitter = Scenes.Burst("PipeR", go.transform);
+			tree.pipeGroundLeftEmitter = Scenes.Burst("GroundL", go.transform);
+			tree.pipeGroundRightEmitter = Scenes.Burst("GroundR", go.transform);
+			tree.leftHotspot = Scenes.Obj("HotspotL", go.transform, typeof(Hotspot)).GetComponent<Hotspot>();
+			tree.rightHotspot = Scenes.Obj("HotspotR", go.transform, typeof(Hotspot)).GetComponent<Hotspot>();
+			tree.failureCutscene = Scene(go.transform, "tree_failed", Action(tree, "tree_failure"));
+			tree.successCutscene = Scene(go.transform, "tree_succeeded", Action(tree, "tree_success"));
+			tree.cancelCutscene = Scene(go.transform, "tree_cancelled", Action(tree, "tree_cancel"));
+			tree.recipes = new[] { new PipeTreeWBRecipe { itemDefs = new[] { herb, salt }, resultItemDefinition = pipe, leftPistons = new[] { 1, 0, 0 }, rightPistons = new[] { 0, 0, 1 } } };
+			tree.sfxPistonMove = tree.sfxMouthOpen = tree.sfxMouthClose = Scenes.SfxPit("tree");
+			tree.musicEmitterSqueaks = Scenes.Obj("Squeaks", go.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			tree.musicEmitterSqueaks.musicClip = new AudioClip { name = "squeaks" };
+			tree.pistons = new List<PipeTreePistonWB>();
+			for (int i = 0; i < 6; i++)
+			{
+				var piston = Thing("Piston" + i, objects, i - 2.5f, 5f, "PUSH", typeof(PipeTreePistonWB)).GetComponent<PipeTreePistonWB>();
+				piston.piston = Part("PistonRod" + i, piston.transform);
+				piston.sfxMove = Scenes.SfxPit("piston");
+				tree.pistons.Add(piston);
+			}
+		});
+		Assert.False(Get<WorldObject>("PipeTree").canInteract); // asleep until the DJ is met in the other scene
+		Player.SetSceneFlag("TheHole", "rave_dj_met");
+		Game.Session.World.TravelToScene(Scenes.WORLD, "Spawn");
+		Frames(240);
+		Player.AddInventoryItem(herb);
+		Player.AddInventoryItem(Scenes.apple);
+		var tree = Get<WorldObject>("PipeTree");
+
+		Give(0f, 2.1f, 0, 1); // no recipe: the tree spits the items back
+		Frames(120);
+		Assert.True(Flag("tree_failed"));
+		Assert.Equal(0, tree.playerData.state);
+		Assert.Equal(1, Player.GetInventoryItemCount(herb));
+		Assert.Equal(1, Player.GetInventoryItemCount(Scenes.apple));
+
+		Player.RemoveInventoryItem(Scenes.apple);
+		Player.AddInventoryItem(salt);
+		Give(0f, 2.1f, 0, 1); // the recipe's items, but the pistons are down: the eye looks left
+		Frames(60);
+		Assert.Equal(1, tree.playerData.state);
+		Assert.Equal("OPEN", tree.interactionName);
+		Assert.Equal(new[] { herb.id, salt.id }, new[] { 0, 1 }.Select(i => Get<WorldObject>("Inserted" + i).playerData.secondaryState));
+		Assert.Equal(-0.2f, Get<Transform>("Tree_eye").localPosition.x, 2);
+		Assert.False(Flag("tree_succeeded"));
+
+		Use(-2.5f, 4.6f); // the left pistons are right: the eye looks right
+		Assert.Equal(1, Get<WorldObject>("Piston0").playerData.state);
+		Assert.Equal(0.2f, Get<Transform>("Tree_eye").localPosition.x, 2);
+		Use(2.5f, 4.6f, after: 900);
+		Assert.True(Flag("tree_succeeded"));
+		Assert.Equal(0, tree.playerData.state);
+		var result = GameObject.Find("ResultCollectable").GetComponent<CollectableWB>();
+		Assert.Equal(pipe, result.itemDefinition);
+		Use(result.transform.position.x, result.transform.position.y - 0.3f);
+		Assert.Equal(1, Player.GetInventoryItemCount(pipe));
+		Assert.Equal(0, Player.GetInventoryItemCount(herb) + Player.GetInventoryItemCount(salt));
+		Assert.Equal(-1, tree.playerData.secondaryState);
+	}
+
+	[Fact]
+	public void ArchiveCircleOpensWhenEachHoleHoldsItsLiftable()
+	{
+		LiftableDefinition book = Scenes.Def<LiftableDefinition>(1, "Book"), skull = Scenes.Def<LiftableDefinition>(2, "Skull"), vase = Scenes.Def<LiftableDefinition>(3, "Vase");
+		NewGame(objects =>
+		{
+			var circle = Part("ArchiveCircle", objects, typeof(ArchiveCircleWB)).GetComponent<ArchiveCircleWB>();
+			circle.holePlots = new[] { Plot("Hole0", objects, -1.5f, 3f), Plot("Hole1", objects, 1.5f, 3f) };
+			Plot("Shelf", objects, 4f, 3f);
+			circle.liftableDefs = new[] { book, skull };
+			Liftable("Book", objects, -1.5f, 0.5f, book);
+			Liftable("Vase", objects, 1.5f, 0.5f, vase);
+			Liftable("Skull", objects, 4f, 0.5f, skull);
+			circle.bookshelfLeft = Part("BookshelfLeft", objects);
+			circle.bookshelfRight = Part("BookshelfRight", objects);
+			circle.dustEmitterLeft = Scenes.Burst("DustL", objects);
+			circle.dustEmitterRight = Scenes.Burst("DustR", objects);
+			circle.solvedCutscene = Scene(objects, "circle_cutscene", Action(circle, "open_bookcases"));
+			circle.sfxSlideOpen = Scenes.SfxPit("slide");
+		});
+
+		Carry(new Vector2(-1.5f, 0.5f), new Vector2(-1.5f, 3f)); // the book in its hole, the other empty
+		Assert.Equal("Book", Get<LiftablePlotWB>("Hole0").liftable.name);
+		Assert.False(Flag("circle_solved"));
+		Carry(new Vector2(1.5f, 0.5f), new Vector2(1.5f, 3f)); // the vase is not the skull
+		Assert.Equal("Vase", Get<LiftablePlotWB>("Hole1").liftable.name);
+		Assert.False(Flag("circle_solved"));
+
+		Carry(new Vector2(1.5f, 3f), new Vector2(4f, 3f)); // the vase out to the shelf, the skull in
+		Carry(new Vector2(4f, 0.5f), new Vector2(1.5f, 3f));
+		Assert.True(Flag("circle_solved"));
+		Assert.Equal(1, Get<WorldObject>("ArchiveCircle").playerData.state);
+		Assert.Equal(2, Get<WorldObject>("Skull").playerData.state);
+		Assert.False(Get<WorldObject>("Book").canInteract);
+		Assert.Equal(1, Get<WorldObject>("Vase").playerData.state);
+
+		Frames(300);
+		Assert.True(Flag("circle_cutscene"));
+		Assert.Equal(-1.25f, Get<Transform>("BookshelfLeft").position.x, 3);
+		Assert.Equal(1.25f, Get<Transform>("BookshelfRight").position.x, 3);
 	}
 }
