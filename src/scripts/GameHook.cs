@@ -51,6 +51,7 @@ public class GameHook : MonoBehaviour
         Game.Session.playerAvatar = playerAvatar;
         Game.Session.prefabLibrary = prefabLibrary;
         Game.Session.soundLibrary = soundLibrary;
+        Game.Session.Player.ReadSaveFile(Game.Persistence.ActiveSaveFile());
 
         // the play objects wait for the first world
         gameCanvas.gameObject.SetActive(false);
@@ -67,6 +68,10 @@ public class GameHook : MonoBehaviour
 
         session.Audio.Update();
         session.Localization.Update();
+
+        // the first world's objects read their saved data as they awake: the player takes the save before the title loads it
+        if (!session.gameplayInited && session.titleCanvas != null && session.titleCanvas.titleUiMode == TitleUiMode.LOADGAME)
+            session.Player.ReadSaveFile(Game.Persistence.ActiveSaveFile());
 
         if (!session.gameplayInited)
             return;
@@ -104,7 +109,7 @@ public class GameHook : MonoBehaviour
             // play begins before the world's Start reads the player data
             if (FindObjectOfType<World>() != null)
             {
-                Game.Session.InitGameplay(Game.Persistence.ActiveSaveFile());
+                Game.Session.InitGameplay();
 
                 gameCanvas.gameObject.SetActive(true);
                 playerAvatar.gameObject.SetActive(true);

@@ -66,9 +66,9 @@ public class GameSession
     #region Methods
 
     // WorldManager hooks into this session and takes the active scene's name, so it is built once the first world scene is loaded
-    public void InitGameplay(SaveFile saveFile)
+    // (the player has read the save already: GameHook)
+    public void InitGameplay()
     {
-        Player.ReadSaveFile(saveFile);
         World = new WorldManager();
 
         gameplayInited = true;

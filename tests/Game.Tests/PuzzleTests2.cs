@@ -519,4 +519,61 @@ public class PuzzleTests2 : Play
 		Press("UiCancel", 60);
 		Assert.False(Game.Session.gameCanvas.uiActive);
 	}
+
+	// ---- J47 pig pens: lead a pig into a pen to swap it with the pen's pig; each pair of pens wants alike or unlike pigs
+
+	[Fact]
+	public void J47_PigPensSolveWhenThePairsMatch()
+	{
+		var boy = Def<CharacterDefinition>(40, "PigBoy"); var girl = Def<CharacterDefinition>(41, "PigGirl");
+		boy.notUnique = girl.notUnique = true;
+		boy.movementSpeed = girl.movementSpeed = 3f;
+		boy.sfxFollow = girl.sfxFollow = SfxPit("oink");
+		NewGame(p =>
+		{
+			CharacterPrefab(boy); CharacterPrefab(girl);
+			var logic = Obj("PigLogic", p, typeof(LocalState), typeof(PigPenLogic)).GetComponent<PigPenLogic>();
+			logic.localState = logic.GetComponent<LocalState>();
+			logic.npcPigs = new List<Npc>();
+			foreach (var def in new[] { boy, boy, girl })
+			{
+				var npc = Obj("Pig" + logic.npcPigs.Count, p, typeof(Npc)).GetComponent<Npc>();
+				npc.characterDefinition = def;
+				npc.transform.position = new Vector3(0f, 1.5f, 0f);
+				logic.npcPigs.Add(npc);
+			}
+			var pig1 = logic.npcPigs[1]; // the free pig follows whoever talks to it
+			pig1.interactions.Add(new GameConditionsActions { actions = {
+				new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = pig1, rightCharacterDefinition = hero },
+				new GameAction { type = GameActionType.SET_LOCAL_STATE, localState = logic.localState, intValue = 1 } } });
+			logic.pigPens = new PigPenWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var pen = logic.pigPens[i] = WO("Pen" + i, p, i * 3f - 1.5f, 4f, "", typeof(PigPenWB)).GetComponent<PigPenWB>();
+				pen.GetComponent<CircleCollider2D>().radius = 1f;
+				pen.pigBoyDefinition = boy; pen.pigGirlDefinition = girl;
+				pen.localState = logic.localState;
+				pen.pigPenLogic = logic;
+				pen.initialPigIndex = i == 0 ? 0 : 2;
+			}
+			logic.pigPairOrder = new[] { 1 }; // the pair wants two alike
+			logic.solvedCutscene = Cut("PigsSolved", p);
+		});
+
+		WalkTo(new Vector2(0f, 1f));
+		Press("Interact", 60); // talk: pig 1 follows
+		Assert.True(Player.IsFollowCharacter(boy));
+		WalkTo(new Vector2(-1.5f, 3.3f));
+		Press("Interact", 240); // swap into pen 0: boy for boy, the pair still unalike
+		Assert.Equal(1, Find<PigPenWB>("Pen0").worldObject.playerData.secondaryState);
+		Assert.False(Flag("pigs_complete"));
+		Assert.True(Player.IsFollowCharacter(boy));
+
+		WalkTo(new Vector2(1.5f, 3.3f));
+		Press("Interact", 240); // swap into pen 1: the girl leaves, two boys
+		Assert.True(Flag("pigs_complete"));
+		Assert.Equal(2, State("Pen1"));
+		Assert.True(Ran("PigsSolved"));
+		Assert.True(Player.IsFollowCharacter(girl));
+	}
 }
