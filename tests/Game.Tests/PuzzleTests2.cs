@@ -576,4 +576,62 @@ public class PuzzleTests2 : Play
 		Assert.True(Ran("PigsSolved"));
 		Assert.True(Player.IsFollowCharacter(girl));
 	}
+
+	// ---- J48 smellshrooms: with the smelling follower along, each shroom is described and safe ones can be picked
+
+	// walks up to a shroom: its description comes up on the way, is read and closed; then picks it
+	static string SmellAndPick(string name)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f), 200);
+		string said = string.Join("|", ShownTexts());
+		Press("UiInteract"); Press("UiInteract"); Press("UiInteract", 60);
+		Use(name, 90);
+		return said;
+	}
+
+	[Fact]
+	public void J48_SmellshroomsArePickedSafelyOnlyWithTheSmeller()
+	{
+		var dog = Def<CharacterDefinition>(50, "Dog");
+		dog.characterName = "Dog";
+		dog.movementSpeed = 3f;
+		dog.sfxFollow = dog.sfxVoice = SfxPit("woof");
+		var shroom = Item(51, "Shroom");
+		NewGame(p =>
+		{
+			CharacterPrefab(dog);
+			var npc = Obj("DogNpc", p, typeof(Npc)).GetComponent<Npc>();
+			npc.characterDefinition = dog;
+			npc.transform.position = new Vector3(0f, 1.5f, 0f);
+			npc.interactions.Add(new GameConditionsActions { actions = {
+				new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = npc, rightCharacterDefinition = hero },
+				new GameAction { type = GameActionType.LOAD_SCENE } } });
+			var logic = Obj("ShroomsLogic", p, typeof(SmellshroomsLogic)).GetComponent<SmellshroomsLogic>();
+			logic.smellCharacterDefinition = dog;
+			logic.descriptions = new[] { "Smells sweet.", "Smells rotten." };
+			logic.nonToxic = new[] { true, false };
+			logic.toxicCutscene = Cut("Toxic", p);
+			logic.smellshrooms = new SmellshroomWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var go = Collectable("Shroom" + i, p, shroom);
+				go.transform.position = new Vector3(i * 3f - 1.5f, 4f, 0f);
+				logic.smellshrooms[i] = go.AddComponent<SmellshroomWB>();
+				logic.smellshrooms[i].collectable = go.GetComponent<CollectableWB>();
+			}
+		});
+
+		WalkTo(new Vector2(0f, 1f));
+		Press("Interact", 300); // the dog follows, and the scene comes again with it along
+		Assert.True(Player.IsFollowCharacter(dog));
+
+		Assert.Contains("Smells sweet.", SmellAndPick("Shroom0"));
+		Assert.Equal(1, Player.GetInventoryItemCount(shroom));
+		Assert.False(Flag("toxic_collected"));
+
+		Assert.Contains("Smells rotten.", SmellAndPick("Shroom1")); // picked anyway
+		Assert.Equal(1, Player.GetInventoryItemCount(shroom));
+		Assert.True(Flag("toxic_collected"));
+		Assert.True(Ran("Toxic"));
+	}
 }
