@@ -22,13 +22,14 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) => Begin(name);
 		public void ResetTrigger(string name) { }
-		public void SetBool(string name, bool value) { bool was = bools.TryGetValue(name, out var v) && v; bools[name] = value; if (value && !was) Begin(name); }
+		// a bool is a parameter: the clip playing keeps its events, the bool's own are added
+		public void SetBool(string name, bool value) { bool was = bools.TryGetValue(name, out var v) && v; bools[name] = value; if (value && !was) Begin(name, true); }
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Begin(stateName);
 
-		void Begin(string name)
+		void Begin(string name, bool keep = false)
 		{
 			currentState = name;
-			running.Clear();
+			if (!keep) running.Clear();
 			foreach (var e in clipEvents) if (e.state == name) running.Add((e, e.time));
 		}
 		internal void Advance(float dt)

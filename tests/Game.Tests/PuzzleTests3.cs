@@ -339,4 +339,84 @@ public class PuzzleTests3 : Play
 		Assert.Equal(5.11f, GameObject.Find("TombStone").transform.position.y, 2);
 		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
 	}
+	static LiftableWB Liftable(string name, Transform parent, float x, float y, LiftableDefinition def = null)
+	{
+		var liftable = Thing(name, parent, x, y, null, typeof(LiftableWB)).GetComponent<LiftableWB>();
+		liftable.GetComponent<WorldObject>().altInteractionName = "LIFT";
+		liftable.definition = def ?? Scenes.Def<LiftableDefinition>(1, name);
+		liftable.sfxLiftUp = Scenes.SfxPit("lift");
+		return liftable;
+	}
+
+	static LiftablePlotWB Plot(string name, Transform parent, float x, float y)
+	{
+		var plot = Thing(name, parent, x, y, null, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
+		plot.GetComponent<WorldObject>().altInteractionName = "PLACE";
+		plot.sfxPlaceDown = Scenes.SfxPit("place");
+		return plot;
+	}
+
+	// lifts what stands at one spot and sets it down at another
+	static void Carry(float x, float y, float toX, float toY)
+	{
+		Use(x, y, "AltInteract", 60);
+		Use(toX, toY, "AltInteract", 60);
+	}
+
+	[Fact]
+	public void VaultDoorOpensWithTheRightLiftablesOnItsPlots()
+	{
+		NewGame(objects =>
+		{
+			var door = Thing("VaultDoor", objects, 0f, 5f, null, typeof(VaultDoorWB)).GetComponent<VaultDoorWB>();
+			door.liftablePlots = new[] { Plot("P1", objects, -1f, 2f), Plot("P2", objects, 1f, 2f) };
+			door.solutionLiftables = new[] { Liftable("Gold", objects, -1f, -3f), Liftable("Silver", objects, 1f, -3f) };
+			door.vaultDoorWaypoint = Thing("VaultEntry", objects, 0f, 4f, "ENTER", typeof(WaypointWB)).GetComponent<WaypointWB>();
+			door.solvedCutscene = Cut("VaultOpen", objects, Act(door, "open_door"));
+			door.sfxVaultDoorRotate = door.sfxVaultDoorOpen = Scenes.SfxPit("vault");
+			var levers = new[] { -3f, 3f }.Select(x => Thing("Lever" + x, objects, x, 3f, "PULL", typeof(VaultDoorLeverWB)).GetComponent<VaultDoorLeverWB>()).ToArray();
+			for (int i = 0; i < 2; i++)
+			{
+				levers[i].lever = Scenes.Obj("Handle", levers[i].transform, typeof(WorldObject)).GetComponent<WorldObject>();
+				levers[i].otherVaultDoorLever = levers[1 - i];
+				levers[i].vaultDoor = door;
+				levers[i].mirrored = i == 1;
+			}
+			door.vaultDoorLevers = levers;
+			var hidden = Scenes.Obj("HiddenVault", objects, typeof(WorldObject), typeof(VaultDoorHiddenWB)).GetComponent<VaultDoorHiddenWB>();
+			hidden.liftablePlots = new[] { Plot("S", objects, 4f, 1f) };
+			hidden.solutionLiftables = new[] { door.solutionLiftables[0] };
+			hidden.sceneFlag = "hidden_vault";
+			hidden.solvedCutscene = Cut("HiddenOpen", objects);
+		});
+		var vault = Find<VaultDoorWB>("VaultDoor");
+
+		Use(-3f, 3f, after: 150);
+		Assert.Equal(1, vault.worldObject.playerData.secondaryState);
+		Assert.Equal(315f, vault.transform.localEulerAngles.z, 1);
+
+		Carry(-1f, -3f, 1f, 2f); // gold and silver swapped
+		Carry(1f, -3f, -1f, 2f);
+		Assert.False(Flag("vault_solved"));
+		Carry(-1f, 2f, 4f, 1f); // silver on the hidden plot
+		Assert.False(Flag("hidden_vault"));
+		Assert.False(Find<WaypointWB>("VaultEntry").canInteract);
+
+		Carry(1f, 2f, -1f, 2f);
+		Carry(4f, 1f, 1f, 2f);
+		Frames(240);
+		Assert.True(Flag("vault_solved"));
+		Assert.True(Ran("VaultOpen"));
+		Assert.Equal(1, vault.worldObject.playerData.state);
+		Assert.Equal(3.65f, vault.transform.localPosition.x, 2);
+		Assert.True(Find<WaypointWB>("VaultEntry").canInteract);
+		Assert.Equal(1, State("Lever3"));
+		Use(-3f, 3f); // levers locked
+		Assert.Equal(1, vault.worldObject.playerData.secondaryState);
+
+		Carry(-1f, 2f, 4f, 1f); // gold on the hidden plot
+		Assert.True(Flag("hidden_vault"));
+		Assert.True(Ran("HiddenOpen"));
+		Assert.Equal(2, State("Gold"));
+	}
 }
