@@ -419,4 +419,36 @@ public class PuzzleTests3 : Play
 		Assert.True(Ran("HiddenOpen"));
 		Assert.Equal(2, State("Gold"));
 	}
+	[Fact]
+	public void RainbowGardenSproutsItsFlowerWhenTheColoursStandInOrder()
+	{
+		NewGame(objects =>
+		{
+			var logic = Scenes.Obj("RainbowGarden", objects, typeof(RainbowGardenLogic)).GetComponent<RainbowGardenLogic>();
+			logic.soilPlots = new[] { -2f, 0f, 2f }.Select(x => Plot("Soil" + x, objects, x, 2f)).ToArray();
+			logic.liftableDefs = new[] { "Red", "Yellow", "Blue" }.Select((c, i) => Scenes.Def<LiftableDefinition>(i + 1, c)).ToArray();
+			for (int i = 0; i < 3; i++) Liftable(logic.liftableDefs[i].name, objects, 2f * i - 2f, -3f, logic.liftableDefs[i]).fromGround = true;
+			Plot("Spare", objects, 5f, 0f);
+			logic.rainbowFlower = Thing("Flower", objects, 0f, 4.5f, "SMELL", typeof(GoldenFlowerWB)).GetComponent<GoldenFlowerWB>();
+			logic.solvedCutscene = Cut("Rainbow", objects, Act(logic.rainbowFlower, "sprout"));
+		});
+		Assert.False(GameObject.Find("Flower").GetComponent<WorldObject>().canInteract);
+
+		Carry(-2f, -3f, -2f, 2f); // red, blue, yellow
+		Carry(2f, -3f, 0f, 2f);
+		Carry(0f, -3f, 2f, 2f);
+		Assert.False(Flag("rainbow_solved"));
+		Assert.Equal(1, State("Yellow"));
+
+		Carry(0f, 2f, 5f, 0f);
+		Carry(2f, 2f, 0f, 2f);
+		Carry(5f, 0f, 2f, 2f);
+		Frames(90);
+		Assert.True(Flag("rainbow_solved"));
+		Assert.True(Ran("Rainbow"));
+		Assert.Equal(2, State("Blue")); // locked in the soil
+		Assert.Equal(1, State("Flower"));
+		Assert.True(GameObject.Find("Flower").GetComponent<WorldObject>().canInteract);
+		Assert.Equal(Vector3.one, GameObject.Find("Flower").transform.localScale);
+	}
 }
