@@ -451,4 +451,73 @@ public class PuzzleTests3 : Play
 		Assert.True(GameObject.Find("Flower").GetComponent<WorldObject>().canInteract);
 		Assert.Equal(Vector3.one, GameObject.Find("Flower").transform.localScale);
 	}
+	// a character definition with its prefab, and an npc of it standing at a spot
+	static Npc Person(int id, string name, Transform parent, float x, float y)
+	{
+		var def = Scenes.Def<CharacterDefinition>(id, name);
+		def.characterName = name;
+		var go = Scenes.Obj(name, null, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character));
+		go.GetComponent<Rigidbody2D>().gravityScale = 0f;
+		var c = go.GetComponent<Character>();
+		c.definition = def;
+		c.viewFront = Scenes.Obj("ViewFront", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewBack = Scenes.Obj("ViewBack", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewFront.character = c.viewBack.character = c;
+		def.characterPrefab = Engine.MakePrefab(go).GetComponent<Character>();
+		var npc = Scenes.Obj(name + "Npc", parent, typeof(Npc)).GetComponent<Npc>();
+		npc.transform.position = new Vector3(x, y, 0f);
+		npc.characterDefinition = def;
+		return npc;
+	}
+
+	[Fact]
+	public void TombCasketFreesTheDollAndItsExorcismBringsLilyBack()
+	{
+		Npc doll = null, lily = null;
+		NewGame(objects =>
+		{
+			var casket = Thing("Casket", objects, 1f, 3f, "OPEN", typeof(TombCasketWB)).GetComponent<TombCasketWB>();
+			casket.lidClosed = Thing("LidClosed", casket.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			casket.lidOpenLeft = Thing("LidLeft", casket.transform, 0.5f, 3f, null).GetComponent<WorldObject>();
+			casket.lidOpenRight = Thing("LidRight", casket.transform, 1.5f, 3f, null).GetComponent<WorldObject>();
+			casket.lidOpenColliderLeft = casket.lidOpenLeft.GetComponent<Collider2D>();
+			casket.lidOpenColliderRight = casket.lidOpenRight.GetComponent<Collider2D>();
+			casket.doll = Thing("Doll", casket.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			casket.smokeEmitter = Scenes.Burst("Smoke", casket.transform);
+			casket.openCutscene = Cut("CasketOpen", objects, Act(casket, "open_tomb"));
+			casket.sfxBreak = Scenes.SfxPit("break");
+
+			doll = Person(2, "PossessedLily", objects, 4f, 5f);
+			lily = Person(3, "Lily", objects, -6f, 5f);
+			lily.conditions.Add(new GameCondition { type = GameConditionType.CUTSCENE_COMPLETE, stringValue = Scenes.WORLD + "/Exorcism" });
+			var exorcism = Thing("Altar", objects, -2f, 3f, "PRAY", typeof(DollExorcismWB), typeof(StartCutsceneWB)).GetComponent<DollExorcismWB>();
+			exorcism.possessedLilyNpc = doll;
+			exorcism.lilyNpc = lily;
+			exorcism.spiritEmitter = Scenes.Burst("Spirit", exorcism.transform);
+			exorcism.burstEmitter = Scenes.Burst("Burst", exorcism.transform);
+			var start = exorcism.GetComponent<StartCutsceneWB>();
+			start.cutscene = Cut("Exorcism", objects, Act(exorcism, "start_exorcism"), Act(exorcism, "continue_exorcism"), Act(exorcism, "finish_exorcism"));
+			start.conditions.Add(new GameCondition { type = GameConditionType.WORLDOBJECT_STATE, uniqueId = casket.GetComponent<UniqueId>(), intValue = 1 });
+		});
+		var lidClosed = GameObject.Find("LidClosed").GetComponent<SpriteRenderer>();
+
+		Use(-2f, 3f); // the casket is still shut
+		Assert.False(Ran("Exorcism"));
+		Assert.True(Game.Session.Characters.IsCharacterInScene(doll.characterDefinition));
+
+		Use(1f, 3f, after: 300);
+		Assert.Equal(1, State("Casket"));
+		Assert.True(Ran("CasketOpen"));
+		Assert.Equal(0f, lidClosed.color.a);
+		Assert.Equal(1f, GameObject.Find("LidLeft").GetComponent<SpriteRenderer>().color.a);
+		Assert.True(GameObject.Find("LidRight").GetComponent<Collider2D>().enabled);
+		Assert.False(GameObject.Find("Casket").GetComponent<WorldObject>().canInteract);
+
+		Assert.True(lily.character.transform.position.x < -100f); // not yet in the scene
+		Use(-2f, 3f, after: 300);
+		Assert.True(Ran("Exorcism"));
+		Assert.False(Game.Session.Characters.IsCharacterInScene(doll.characterDefinition));
+		Assert.Equal(new Vector3(4f, 5f, 0f), lily.character.transform.position);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
 }
