@@ -313,6 +313,7 @@ public static class Scenes
 			option.dialogLabel = Label("Label", option.transform);
 			options.dialogOptions.Add(option);
 		}
+		Navigate(options.dialogOptions.ToArray());
 		c.dialogOptions = options;
 		c.sfxDialogOptionSelect = Sfx("option_select");
 		c.sfxDialogOptionCancel = Sfx("option_cancel");

@@ -108,7 +108,6 @@ public class WorldTests : Play
 			npc.interactions.Add(When(null, new GameAction { type = GameActionType.CUTSCENE_START, cutscene = talk }));
 		});
 		var dialog = Game.Session.gameCanvas.dialogContainer;
-		foreach (var o in dialog.dialogOptions.dialogOptions) o.transform.localPosition = new Vector3(0f, -75f * o.optionIndex, 0f);
 		var character = CharacterOf(guide);
 
 		// it meanders around its place
