@@ -404,4 +404,115 @@ public class ToolTests : Play
 		Assert.Equal(1, block.worldObject.playerData.state);
 		Assert.Equal(0, Game.Session.playerAvatar.moveDirectionLock);
 	}
+
+	static CutsceneStep Act(WorldBehavior behaviour, string action)
+	{
+		return new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behaviour, stringValue = action };
+	}
+
+	[Fact]
+	public void J25_TreesAndPlants()
+	{
+		var pear = Scenes.Def<ItemDefinition>(30, "Pear");
+		pear.worldSprite = new Sprite { name = "pear" };
+		TreeWB tree = null;
+		FruitWB fruit = null;
+		FoliageTuffleWB bush = null;
+		TreeHealingEffectWB healing = null;
+		SpiralTreeWB spiral = null;
+		TreasurePileWB treasure = null;
+		Cutscene heal = null;
+		NewGame(objects =>
+		{
+			var perimeter = Scenes.Obj("Perimeter", objects, typeof(EdgeCollider2D)).GetComponent<EdgeCollider2D>();
+			perimeter.points = new[] { new Vector2(-8f, -6f), new Vector2(8f, -6f), new Vector2(8f, 6f), new Vector2(-8f, 6f), new Vector2(-8f, -6f) };
+
+			tree = Wo("Tree", objects, -5f, 3f, 0.6f, typeof(TreeWB)).GetComponent<TreeWB>();
+			tree.GetComponent<WorldObject>().interactionName = "SHAKE";
+			tree.leaves = Wo("Leaves", tree.transform, -5f, 4f, 0f).GetComponent<WorldObject>();
+			tree.trunkShakeDegrees = tree.leavesShakeDegrees = 5f;
+			tree.shakeDuration = 0.5f;
+			tree.sfxShake = tree.sfxFruitDrop = Scenes.SfxPit("shake");
+			fruit = Wo("Fruit", tree.transform, -5f, 4f, 0f, typeof(ItemTimeSwapWB), typeof(FruitWB)).GetComponent<FruitWB>();
+			fruit.tree = tree;
+			fruit.dropPosition = new Vector2(1f, -1f);
+			fruit.stayOnGround = fruit.regrowth = true;
+			fruit.regrowthClockMins = 8;
+			fruit.itemTimeSwap = fruit.GetComponent<ItemTimeSwapWB>();
+			fruit.itemTimeSwap.swapInfos = new[] { new ItemTimeSwapWBSwapInfo { itemDefinition = pear, clockMins = 1439 } };
+
+			bush = Wo("Bush", objects, -2f, 4f, 0.4f, typeof(FoliageTuffleWB)).GetComponent<FoliageTuffleWB>();
+			bush.bounceFactor = 0.2f;
+			bush.tuffleDuration = 0.6f;
+
+			var sick = Scenes.Def<CharacterDefinition>(3, "SickTree");
+			var npc = Scenes.Obj("SickTree", objects, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character)).GetComponent<Character>();
+			npc.transform.position = new Vector3(4f, 5f, 0f);
+			npc.definition = sick;
+			npc.viewFront = Scenes.Obj("ViewFront", npc.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+			npc.viewBack = Scenes.Obj("ViewBack", npc.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+			npc.viewFront.character = npc.viewBack.character = npc;
+			healing = Wo("Healing", objects, 4f, 5f, 0f, typeof(TreeHealingEffectWB)).GetComponent<TreeHealingEffectWB>();
+			healing.healingEmitter = Scenes.Burst("HealSparks", healing.transform);
+			healing.healingGlow = Scenes.Obj("Glow", healing.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			healing.healingGlowUnder = Scenes.Obj("GlowUnder", healing.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			healing.healingGlow.color = healing.healingGlowUnder.color = Color.clear;
+			healing.healCharacterDef = sick;
+
+			spiral = Wo("SpiralTree", objects, 6f, 5f, 0f, typeof(SpiralTreeWB)).GetComponent<SpiralTreeWB>();
+			spiral.healedSpriteGroup = Scenes.Obj("Healed", spiral.transform, typeof(SpriteGroupFX)).GetComponent<SpriteGroupFX>();
+			spiral.healedSpriteGroup.spriteRenderers = new SpriteRenderer[0];
+			spiral.healedGlow = Scenes.Obj("HealedGlow", spiral.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			spiral.healedGlow.spriteRenderers = new SpriteRenderer[0];
+			spiral.musicEmitterPulse = Music(spiral.transform);
+			spiral.healingGlow = Wo("SpiralGlow", spiral.transform, 6f, 5f, 0f).GetComponent<WorldObject>();
+			spiral.healingEmitter = Scenes.Burst("SpiralSparks", spiral.transform);
+
+			treasure = Wo("Treasure", objects, 6f, -4f, 0f, typeof(TreasurePileWB)).GetComponent<TreasurePileWB>();
+			treasure.totemEmitters = new[] { Scenes.Burst("Totem", treasure.transform) };
+			treasure.treasureEmitter = Scenes.Burst("Glitter", treasure.transform);
+			treasure.treasureSprites = new[] { treasure.GetComponent<SpriteRenderer>() };
+			treasure.treasureColliders = new[] { Scenes.Obj("Gold", treasure.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>() };
+			treasure.treasureColliders[0].transform.position = new Vector3(6f, -4f, 0f);
+			treasure.sfxFadeIn = Scenes.SfxPit("treasure");
+
+			var altar = Wo("Altar", objects, 4f, 0f, 0.5f, typeof(StartCutsceneWB)).GetComponent<StartCutsceneWB>();
+			altar.GetComponent<WorldObject>().interactionName = "PRAY";
+			altar.cutscene = heal = Scene(altar.transform, Act(healing, "heal"), Act(spiral, "heal_tree"), Act(treasure, "summon_treasure"));
+		});
+		Game.Session.playerAvatar.GetComponent<Animator>().AddClipEvent("shake", 0.3f, "UnfreezeMovement");
+		// the tree bears pears until two clock minutes from now, apples after
+		fruit.itemTimeSwap.swapInfos = new[] { new ItemTimeSwapWBSwapInfo { itemDefinition = pear, clockMins = Game.Session.Clock.DayMinutesElapsed(0) + 2 }, new ItemTimeSwapWBSwapInfo { itemDefinition = Scenes.apple, clockMins = 1439 } };
+		Assert.Same(pear, fruit.itemDefinition);
+		Frames(60);
+		Assert.Same(Scenes.apple, fruit.itemDefinition);
+
+		// shake the tree: the fruit drops, is picked up, and grows back
+		WalkTo(new Vector2(-5f, 2.5f));
+		Press("Interact", 60);
+		Assert.Equal(1, fruit.worldObject.playerData.state);
+		WalkTo(new Vector2(-4f, 2f));
+		Press("Interact", 40);
+		Assert.Equal(1, Player.GetInventoryItemCount(Scenes.apple));
+		Assert.Equal(2, fruit.worldObject.playerData.state);
+		Frames(120);
+		Assert.Equal(0, fruit.worldObject.playerData.state);
+
+		// the bush tuffles as the player brushes through it
+		WalkTo(new Vector2(-2f, 3.6f), 60);
+		Assert.NotEqual(Vector3.one, bush.transform.localScale);
+
+		// a cutscene heals the sick tree, heals the spiral tree and summons the treasure
+		WalkTo(new Vector2(4f, 0.3f));
+		Press("Interact", 180);
+		Assert.Equal(0.4f, healing.healingGlow.color.a, 2);
+		Frames(1320);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive(heal));
+		Assert.Equal(0f, healing.healingGlow.color.a, 2);
+		Assert.Equal(1, spiral.worldObject.playerData.state);
+		Assert.Equal(1f, spiral.healedSpriteGroup.alpha);
+		Assert.Equal(1, treasure.worldObject.playerData.state);
+		Assert.Equal(new Vector3(6f, -4f, 0f), treasure.treasureColliders[0].transform.position);
+		Assert.Equal(1f, treasure.treasureSprites[0].color.a);
+	}
 }
