@@ -6,19 +6,42 @@ using Xunit;
 // J21-J25: tools and world actions (shovel, bottle, torches, carry and push, trees), played with the example's world scene.
 public class ToolTests : Play
 {
-	// a world object with a sprite, a saved id and a trigger of the given radius (0: none)
-	static GameObject Wo(string name, Transform parent, float x, float y, float radius, params Type[] more)
+	// a world object with a sprite, a saved id, a trigger of the given radius (0: none) and the behaviour T
+	static T Wo<T>(string name, Transform parent, float x, float y, float radius = 0f, params Type[] more) where T : Component
 	{
-		var go = Scenes.Obj(name, parent, new[] { typeof(SpriteRenderer), typeof(UniqueId), typeof(WorldObject) }.Concat(more).ToArray());
+		var go = Scenes.Obj(name, parent, new[] { typeof(SpriteRenderer), typeof(UniqueId), typeof(WorldObject) }.Concat(more).Append(typeof(T)).Distinct().ToArray());
 		go.transform.position = new Vector3(x, y, 0f);
 		go.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
-		if (radius > 0f)
-		{
-			var c = go.AddComponent<CircleCollider2D>();
-			c.isTrigger = true;
-			c.radius = radius;
-		}
-		return go;
+		if (radius > 0f) Trigger(go, radius);
+		return go.GetComponent<T>();
+	}
+
+	// a world object part at its owner's place
+	static WorldObject Part(string name, Component owner) { return Wo<WorldObject>(name, owner.transform, owner.transform.position.x, owner.transform.position.y); }
+
+	static T Comp<T>(string name, Transform parent, params Type[] more) where T : Component { return Scenes.Obj(name, parent, more.Append(typeof(T)).ToArray()).GetComponent<T>(); }
+
+	static T Trigger<T>(string name, Transform parent, float x, float y, float radius) where T : Component
+	{
+		var c = Comp<T>(name, parent);
+		c.transform.position = new Vector3(x, y, 0f);
+		Trigger(c.gameObject, radius);
+		return c;
+	}
+
+	static CircleCollider2D Trigger(GameObject go, float radius)
+	{
+		var c = go.AddComponent<CircleCollider2D>();
+		c.isTrigger = true;
+		c.radius = radius;
+		return c;
+	}
+
+	static T Named<T>(T c, string interaction, string altInteraction = null) where T : Component
+	{
+		c.GetComponent<WorldObject>().interactionName = interaction;
+		c.GetComponent<WorldObject>().altInteractionName = altInteraction;
+		return c;
 	}
 
 	static ItemDefinition Tool(int id, string name, EquipType type)
@@ -49,37 +72,34 @@ public class ToolTests : Play
 
 	static Cutscene Scene(Transform parent, params CutsceneStep[] steps)
 	{
-		var cutscene = Scenes.Obj("Cutscene", parent, typeof(Cutscene)).GetComponent<Cutscene>();
+		var cutscene = Comp<Cutscene>("Cutscene", parent);
 		cutscene.steps.AddRange(steps);
 		return cutscene;
 	}
 
-	static FloorSwitchWB Switch(string name, Transform parent, float x, float y)
+	static CutsceneStep Act(WorldBehavior behaviour, string action) { return new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behaviour, stringValue = action }; }
+
+	// an altar whose prayer starts a cutscene
+	static Cutscene Altar(Transform objects, params CutsceneStep[] steps)
 	{
-		return Wo(name, parent, x, y, 0.3f, typeof(FloorSwitchWB)).GetComponent<FloorSwitchWB>();
+		var altar = Named(Wo<StartCutsceneWB>("Altar", objects, 4f, 0f, 0.5f), "PRAY");
+		return altar.cutscene = Scene(altar.transform, steps);
 	}
+
+	static WorldLightFX Light(string name, Transform parent) { return Comp<WorldLightFX>(name, parent, typeof(SpriteRenderer)); }
 
 	static TorchWB Torch(string name, Transform parent, float x, float y, float radius, bool lit)
 	{
-		var torch = Wo(name, parent, x, y, radius, typeof(TorchWB)).GetComponent<TorchWB>();
-		torch.worldLights = new[] { Scenes.Obj(name + "Light", torch.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>() };
+		var torch = Wo<TorchWB>(name, parent, x, y, radius);
+		torch.worldLights = new[] { Light(name + "Light", torch.transform) };
 		torch.particleEmitters = new ParticleEmitter2D[0];
 		torch.onByDefault = lit;
 		return torch;
 	}
 
-	static Hotspot Spot(string name, Transform parent, float x, float y)
-	{
-		var spot = Scenes.Obj(name, parent, typeof(CircleCollider2D), typeof(Hotspot)).GetComponent<Hotspot>();
-		spot.transform.position = new Vector3(x, y, 0f);
-		spot.GetComponent<CircleCollider2D>().isTrigger = true;
-		spot.GetComponent<CircleCollider2D>().radius = 0.4f;
-		return spot;
-	}
-
 	static MusicEmitter Music(Transform parent)
 	{
-		var music = Scenes.Obj("Music", parent, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+		var music = Comp<MusicEmitter>("Music", parent);
 		music.musicClip = new AudioClip { name = "flame" };
 		music.ignoreClock = true;
 		return music;
@@ -95,30 +115,25 @@ public class ToolTests : Play
 		NewGame(objects =>
 		{
 			Scenes.lobbyInfo.digableGround = true;
-			var hole = Engine.MakePrefab(Wo("DigHole", null, 0f, 0f, 0f, typeof(DigHoleWB))).GetComponent<DigHoleWB>();
-			var digPile = Engine.MakePrefab(Wo("DigPile", null, 0f, 0f, 0f, typeof(DigPileWB))).GetComponent<DigPileWB>();
-			digPile.digHolePrefab = hole;
-			Game.Session.prefabLibrary.digPile = digPile;
+			var digPile = Wo<DigPileWB>("DigPile", null, 0f, 0f);
+			digPile.digHolePrefab = Wo<DigHoleWB>("DigHole", null, 0f, 0f);
+			Engine.MakePrefab(digPile.digHolePrefab.gameObject);
+			Game.Session.prefabLibrary.digPile = Engine.MakePrefab(digPile.gameObject).GetComponent<DigPileWB>();
 
-			pile = Wo("DirtPile", objects, 0f, -3.5f, 0f, typeof(BoxCollider2D), typeof(DirtPileShovelWB)).GetComponent<DirtPileShovelWB>();
+			pile = Wo<DirtPileShovelWB>("DirtPile", objects, 0f, -3.5f, 0f, typeof(BoxCollider2D));
 			pile.boxCollider = pile.GetComponent<BoxCollider2D>();
-			pile.shadow = Wo("Shadow", pile.transform, 0f, -3.5f, 0f).GetComponent<WorldObject>();
+			pile.shadow = Part("Shadow", pile);
 			pile.shovelCollectable = Scenes.Collectable("PileShovel", pile.transform, shovel).GetComponent<CollectableWB>();
-			pile.shovelCollectable.GetComponent<UniqueId>().uId = Scenes.WORLD + "/PileShovel";
 
-			zone = Scenes.Obj("DigZone", objects, typeof(BoxCollider2D), typeof(UniqueId), typeof(DigZone)).GetComponent<DigZone>();
-			zone.transform.position = new Vector3(3f, 2f, 0f);
-			zone.GetComponent<BoxCollider2D>().isTrigger = true;
+			zone = Trigger<DigZone>("DigZone", objects, 3f, 2f, 0.5f);
 			zone.GetComponent<UniqueId>().uId = Scenes.WORLD + "/DigZone";
 			zone.itemDefinition = Scenes.apple;
-
-			crackHole = Wo("CrackHole", objects, 3f, 2f, 0f, typeof(MineCrackHoleWB)).GetComponent<MineCrackHoleWB>();
-			crackHole.crack = Wo("Crack", crackHole.transform, 3f, 2f, 0f).GetComponent<WorldObject>();
-			crackHole.hole = Wo("Hole", crackHole.transform, 3f, 2f, 0f).GetComponent<WorldObject>();
-			crackHole.darkness = Wo("Darkness", crackHole.transform, 3f, 2f, 0f).GetComponent<WorldObject>();
+			crackHole = Wo<MineCrackHoleWB>("CrackHole", objects, 3f, 2f);
+			crackHole.crack = Part("Crack", crackHole);
+			crackHole.hole = Part("Hole", crackHole);
+			crackHole.darkness = Part("Darkness", crackHole);
 			crackHole.digZone = zone;
-
-			Wo("Popper", objects, 3.1f, 2f, 0.2f, typeof(DigPopperWB));
+			Wo<DigPopperWB>("Popper", objects, 3.1f, 2f, 0.2f);
 		});
 		ToolClips("dig", 0.2f, 0.4f);
 
@@ -154,47 +169,42 @@ public class ToolTests : Play
 		var seed = Scenes.Def<ItemDefinition>(23, "Seed");
 		SeedBulbWB bulb = null;
 		WaterValveWB[] valves = null;
-		WaterFountainWB fountain = null;
 		NewGame(objects =>
 		{
 			Scenes.lobbyInfo.digableGround = true;
-			var source = Scenes.Obj("Pond", objects, typeof(CircleCollider2D), typeof(BottleableSource)).GetComponent<BottleableSource>();
-			source.transform.position = new Vector3(-5f, 3f, 0f);
+			var source = Trigger<BottleableSource>("Pond", objects, -5f, 3f, 0.5f);
 			source.collider = source.GetComponent<CircleCollider2D>();
-			source.collider.isTrigger = true;
 			source.itemDefinition = water;
 
-			bulb = Wo("SeedBulb", objects, -1f, 4f, 0.5f, typeof(SprinkleTargetWB), typeof(SeedBulbWB)).GetComponent<SeedBulbWB>();
+			bulb = Wo<SeedBulbWB>("SeedBulb", objects, -1f, 4f, 0.5f, typeof(SprinkleTargetWB));
 			bulb.sprinkleTarget = bulb.GetComponent<SprinkleTargetWB>();
-			bulb.bulb = Wo("Bulb", bulb.transform, -1f, 4f, 0f).GetComponent<WorldObject>();
-			bulb.bulbInner = Wo("Inner", bulb.transform, -1f, 4f, 0f).GetComponent<WorldObject>();
-			bulb.bulbDeepInner = Wo("DeepInner", bulb.transform, -1f, 4f, 0f).GetComponent<WorldObject>();
+			bulb.bulb = Part("Bulb", bulb);
+			bulb.bulbInner = Part("Inner", bulb);
+			bulb.bulbDeepInner = Part("DeepInner", bulb);
 			bulb.seedCollectable = Scenes.Collectable("BulbSeed", bulb.transform, seed).GetComponent<CollectableWB>();
 			bulb.seedCollectable.transform.position = new Vector3(-1f, 3.8f, 0f);
 			bulb.pollinateEmitter = Scenes.Burst("Pollen", bulb.transform);
 			bulb.bulbOpenSprite = new Sprite { name = "bulb_open" };
-			bulb.pollinateCutscene = Scene(bulb.transform, new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = bulb, stringValue = "pollinate" });
+			bulb.pollinateCutscene = Scene(bulb.transform, Act(bulb, "pollinate"));
 
-			var logic = Scenes.Obj("ValveLogic", objects, typeof(WaterValveLogic)).GetComponent<WaterValveLogic>();
-			valves = new[] { 2f, 4f }.Select((x, i) => Wo("Valve" + i, objects, x, 4f, 0.5f, typeof(WaterValveWB)).GetComponent<WaterValveWB>()).ToArray();
+			var logic = Comp<WaterValveLogic>("ValveLogic", objects);
+			logic.valves = valves = new[] { 2f, 4f }.Select((x, i) => Named(Wo<WaterValveWB>("Valve" + i, objects, x, 4f, 0.5f), "TURN")).ToArray();
 			foreach (var valve in valves)
 			{
-				valve.GetComponent<WorldObject>().interactionName = "TURN";
-				valve.valveWheel = Wo(valve.name + "Wheel", valve.transform, valve.transform.position.x, 4f, 0f).GetComponent<WorldObject>();
+				valve.valveWheel = Part(valve.name + "Wheel", valve);
 				valve.sfxValveTurn = Scenes.SfxPit("valve");
 				valve.disableLogic = logic;
 			}
-			logic.valves = valves;
 			logic.valveOrder = new[] { 1, 0 };
 			logic.sceneName = Scenes.WORLD;
 			logic.sceneFlagName = "water_on";
 
-			fountain = Wo("Fountain", objects, 6f, -5f, 0f, typeof(WaterFountainWB)).GetComponent<WaterFountainWB>();
+			var fountain = Wo<WaterFountainWB>("Fountain", objects, 6f, -5f);
 			fountain.slabSprites = Enumerable.Range(1, 4).Select(n => new Sprite { name = "slab" + n }).ToArray();
-			fountain.comboSlabs = Enumerable.Range(0, 3).Select(i => Wo("Slab" + i, fountain.transform, 5f + i, -5f, 0f).GetComponent<WorldObject>()).ToArray();
+			fountain.comboSlabs = Enumerable.Range(0, 3).Select(i => Wo<WorldObject>("Slab" + i, fountain.transform, 5f + i, -5f)).ToArray();
 			fountain.waterEmitters = new ParticleEmitter2D[0];
-			fountain.floorSwitchLeft = Switch("SwitchLeft", objects, 5f, -4f);
-			fountain.floorSwitchRight = Switch("SwitchRight", objects, 7f, -4f);
+			fountain.floorSwitchLeft = Wo<FloorSwitchWB>("SwitchLeft", objects, 5f, -4f, 0.3f);
+			fountain.floorSwitchRight = Wo<FloorSwitchWB>("SwitchRight", objects, 7f, -4f, 0.3f);
 			fountain.numberCode = new[] { new WaterFountainWBCodeNumberInfo { number = 2, spinValue = -1 }, new WaterFountainWBCodeNumberInfo { number = 1, spinValue = 1 } };
 			fountain.prerequisiteSceneFlag = "water_on";
 			fountain.solvedCutscene = Scene(fountain.transform);
@@ -242,59 +252,53 @@ public class ToolTests : Play
 	public void J23_LightAndPutOutTorches()
 	{
 		var red = Scenes.Def<LiftableDefinition>(1, "RedTorch");
-		TorchWB lit = null, unlit = null, lighted = null, gated = null;
+		TorchWB unlit = null, lighted = null, gated = null;
 		LocalState maze = null;
 		ColoredCarryTorchWB carry = null;
 		ColoredSkullTorchWB skull = null;
 		NewGame(objects =>
 		{
 			Scenes.lobbyInfo.digableGround = true;
-			lit = Torch("TorchA", objects, -6f, 3f, 0.4f, true);
+			Torch("TorchA", objects, -6f, 3f, 0.4f, true);
 			unlit = Torch("TorchB", objects, -3f, 4f, 0.4f, false);
 
-			var watcher = Wo("Watcher", objects, 0f, 5f, 0f, typeof(TombWatcherWB)).GetComponent<TombWatcherWB>();
-			watcher.sightHotspot = Spot("WatcherSight", objects, 0f, 4f);
+			var watcher = Wo<TombWatcherWB>("Watcher", objects, 0f, 5f);
+			watcher.sightHotspot = Trigger<Hotspot>("WatcherSight", objects, 0f, 4f, 0.4f);
 			watcher.sfxDetected = watcher.sfxLaugh = Scenes.SfxPit("laugh");
 			watcher.torches = new[] { unlit };
 
-			var reset = Spot("MazeStart", objects, 2f, 4f).gameObject.AddComponent<HeadMazeResetLogic>();
+			var reset = Trigger<Hotspot>("MazeStart", objects, 2f, 4f, 0.4f).gameObject.AddComponent<HeadMazeResetLogic>();
 			reset.hotspot = reset.GetComponent<Hotspot>();
 			reset.localState = maze = reset.gameObject.AddComponent<LocalState>();
 			maze.state = 1;
 			reset.sceneFlag = "maze";
 			reset.torches = new[] { unlit };
 
-			var lighter = Wo("Lighter", objects, 4f, 5.5f, 0f, typeof(TorchHotspotLighterWB)).GetComponent<TorchHotspotLighterWB>();
-			lighter.hotspot = Spot("LighterSpot", objects, 4f, 4f);
-			lighter.hotspot.onBoth = true;
-			lighter.temporary = true;
+			var lighter = Wo<TorchHotspotLighterWB>("Lighter", objects, 4f, 5.5f);
+			lighter.hotspot = Trigger<Hotspot>("LighterSpot", objects, 4f, 4f, 0.4f);
+			lighter.hotspot.onBoth = lighter.temporary = true;
 			lighter.torches = new[] { lighted = Torch("TorchC", objects, 4f, 5.5f, 0f, false) };
 
-			var gate = Wo("Gate", objects, 5f, 0f, 0f, typeof(OriginGateTorchesWB)).GetComponent<OriginGateTorchesWB>();
+			var gate = Wo<OriginGateTorchesWB>("Gate", objects, 5f, 0f);
 			gate.torches = new[] { gated = Torch("TorchD", objects, 5f, 0.5f, 0f, false) };
-			var altar = Wo("Altar", objects, 4f, 0f, 0.5f, typeof(StartCutsceneWB)).GetComponent<StartCutsceneWB>();
-			altar.GetComponent<WorldObject>().interactionName = "PRAY";
-			altar.cutscene = Scene(altar.transform, new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = gate, stringValue = "activate_torches" });
+			Altar(objects, Act(gate, "activate_torches"));
 
-			var plot = Wo("Plot", objects, 6f, -3f, 0.5f, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
-			plot.GetComponent<WorldObject>().altInteractionName = "PLACE";
-			carry = Wo("CarryTorch", objects, 6f, -3f, 0.5f, typeof(LiftableWB), typeof(ColoredCarryTorchWB)).GetComponent<ColoredCarryTorchWB>();
-			carry.GetComponent<WorldObject>().altInteractionName = "LIFT";
+			var plot = Named(Wo<LiftablePlotWB>("Plot", objects, 6f, -3f, 0.5f), null, "PLACE");
+			carry = Named(Wo<ColoredCarryTorchWB>("CarryTorch", objects, 6f, -3f, 0.5f, typeof(LiftableWB)), null, "LIFT");
 			carry.GetComponent<LiftableWB>().definition = red;
 			carry.liftablePlot = plot;
-			carry.innerTorch = Wo("Inner", carry.transform, 6f, -3f, 0f).GetComponent<WorldObject>();
-			carry.lightSpread = Wo("Spread", carry.transform, 6f, -3f, 0f).GetComponent<WorldObject>();
+			carry.innerTorch = Part("Inner", carry);
+			carry.lightSpread = Part("Spread", carry);
 			carry.emitter = Scenes.Burst("Flame", carry.transform);
 			carry.emitterSprites = new Sprite[0];
 
-			var logic = Scenes.Obj("SkullLogic", objects, typeof(ColoredSkullTorchLogic)).GetComponent<ColoredSkullTorchLogic>();
+			var logic = Comp<ColoredSkullTorchLogic>("SkullLogic", objects);
 			logic.colorInfos = new[] { new ColoredSkullTorchLogicColorInfo { liftableDefinitionOne = red, emitterSprites = new[] { new Sprite { name = "red_flame" } }, glowColor = Color.white, spreadColor = Color.white } };
-			skull = Wo("Skull", objects, 6f, 2f, 0.5f, typeof(ColoredSkullTorchWB)).GetComponent<ColoredSkullTorchWB>();
-			logic.skullTorches = new[] { skull };
+			logic.skullTorches = new[] { skull = Wo<ColoredSkullTorchWB>("Skull", objects, 6f, 2f, 0.5f) };
 			skull.skullTorchLogic = logic;
 			skull.emitter = Scenes.Burst("SkullFlame", skull.transform);
-			skull.lightGlow = Scenes.Obj("Glow", skull.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
-			skull.lightSpread = Scenes.Obj("Spread", skull.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
+			skull.lightGlow = Light("Glow", skull.transform);
+			skull.lightSpread = Light("Spread", skull.transform);
 			skull.musicEmitterFlame = Music(skull.transform);
 		});
 		ToolClips("torch", 0.2f);
@@ -353,27 +357,21 @@ public class ToolTests : Play
 		GoalZone goal = null;
 		NewGame(objects =>
 		{
-			plotA = Wo("PlotA", objects, -5f, 3f, 0.5f, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
-			plotB = Wo("PlotB", objects, -2f, 3f, 0.5f, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
-			foreach (var plot in new[] { plotA, plotB }) plot.GetComponent<WorldObject>().altInteractionName = "PLACE";
-			pot = Wo("Pot", objects, -5f, 3f, 0.5f, typeof(LiftableWB)).GetComponent<LiftableWB>();
-			pot.GetComponent<WorldObject>().altInteractionName = "LIFT";
+			plotA = Named(Wo<LiftablePlotWB>("PlotA", objects, -5f, 3f, 0.5f), null, "PLACE");
+			plotB = Named(Wo<LiftablePlotWB>("PlotB", objects, -2f, 3f, 0.5f), null, "PLACE");
+			pot = Named(Wo<LiftableWB>("Pot", objects, -5f, 3f, 0.5f), null, "LIFT");
 			pot.definition = Scenes.Def<LiftableDefinition>(2, "Pot");
 
-			block = Wo("Block", objects, 5f, -4f, 0.9f, typeof(BoxCollider2D), typeof(GoalZoneBall), typeof(PushPullWB)).GetComponent<PushPullWB>();
-			block.GetComponent<WorldObject>().altInteractionName = "GRAB";
+			block = Named(Wo<PushPullWB>("Block", objects, 5f, -4f, 0.9f, typeof(BoxCollider2D), typeof(GoalZoneBall)), null, "GRAB");
 			block.solidCollider = block.GetComponent<BoxCollider2D>();
 			block.horizontalHeight = 1f;
 			block.movementSpeedScaler = 0.5f;
 			block.sfxDrag = Scenes.SfxPit("drag");
 
-			goal = Scenes.Obj("Goal", objects, typeof(BoxCollider2D), typeof(GoalZone)).GetComponent<GoalZone>();
-			goal.transform.position = new Vector3(7.5f, -4f, 0f);
-			goal.GetComponent<BoxCollider2D>().isTrigger = true;
+			goal = Trigger<GoalZone>("Goal", objects, 7.5f, -4f, 0.5f);
 			goal.targetBalls.Add(block.GetComponent<GoalZoneBall>());
-			var flag = new GameConditionsActions();
-			flag.actions.Add(new GameAction { type = GameActionType.SET_SCENE_FLAG, flagName = "ball_in" });
-			goal.enterList.Add(flag);
+			goal.enterList.Add(new GameConditionsActions());
+			goal.enterList[0].actions.Add(new GameAction { type = GameActionType.SET_SCENE_FLAG, flagName = "ball_in" });
 		});
 
 		// lift the pot off one plot and set it down on the other
@@ -393,7 +391,7 @@ public class ToolTests : Play
 		Input.SetButton("AltInteract", true);
 		Frames(2);
 		float row = PlayerPosition.y;
-		Hold("Vertical", 1f, 20);
+		Hold("Vertical", 1f, 20); // the grab locks the player to the block's row
 		Hold("Horizontal", 1f, 75);
 		Input.SetButton("AltInteract", false);
 		Frames(2);
@@ -405,17 +403,11 @@ public class ToolTests : Play
 		Assert.Equal(0, Game.Session.playerAvatar.moveDirectionLock);
 	}
 
-	static CutsceneStep Act(WorldBehavior behaviour, string action)
-	{
-		return new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behaviour, stringValue = action };
-	}
-
 	[Fact]
 	public void J25_TreesAndPlants()
 	{
 		var pear = Scenes.Def<ItemDefinition>(30, "Pear");
 		pear.worldSprite = new Sprite { name = "pear" };
-		TreeWB tree = null;
 		FruitWB fruit = null;
 		FoliageTuffleWB bush = null;
 		TreeHealingEffectWB healing = null;
@@ -424,16 +416,14 @@ public class ToolTests : Play
 		Cutscene heal = null;
 		NewGame(objects =>
 		{
-			var perimeter = Scenes.Obj("Perimeter", objects, typeof(EdgeCollider2D)).GetComponent<EdgeCollider2D>();
-			perimeter.points = new[] { new Vector2(-8f, -6f), new Vector2(8f, -6f), new Vector2(8f, 6f), new Vector2(-8f, 6f), new Vector2(-8f, -6f) };
+			Comp<EdgeCollider2D>("Perimeter", objects).points = new[] { new Vector2(-8f, -6f), new Vector2(8f, -6f), new Vector2(8f, 6f), new Vector2(-8f, 6f), new Vector2(-8f, -6f) };
 
-			tree = Wo("Tree", objects, -5f, 3f, 0.6f, typeof(TreeWB)).GetComponent<TreeWB>();
-			tree.GetComponent<WorldObject>().interactionName = "SHAKE";
-			tree.leaves = Wo("Leaves", tree.transform, -5f, 4f, 0f).GetComponent<WorldObject>();
+			var tree = Named(Wo<TreeWB>("Tree", objects, -5f, 3f, 0.6f), "SHAKE");
+			tree.leaves = Wo<WorldObject>("Leaves", tree.transform, -5f, 4f);
 			tree.trunkShakeDegrees = tree.leavesShakeDegrees = 5f;
 			tree.shakeDuration = 0.5f;
 			tree.sfxShake = tree.sfxFruitDrop = Scenes.SfxPit("shake");
-			fruit = Wo("Fruit", tree.transform, -5f, 4f, 0f, typeof(ItemTimeSwapWB), typeof(FruitWB)).GetComponent<FruitWB>();
+			fruit = Wo<FruitWB>("Fruit", tree.transform, -5f, 4f, 0f, typeof(ItemTimeSwapWB));
 			fruit.tree = tree;
 			fruit.dropPosition = new Vector2(1f, -1f);
 			fruit.stayOnGround = fruit.regrowth = true;
@@ -441,44 +431,40 @@ public class ToolTests : Play
 			fruit.itemTimeSwap = fruit.GetComponent<ItemTimeSwapWB>();
 			fruit.itemTimeSwap.swapInfos = new[] { new ItemTimeSwapWBSwapInfo { itemDefinition = pear, clockMins = 1439 } };
 
-			bush = Wo("Bush", objects, -2f, 4f, 0.4f, typeof(FoliageTuffleWB)).GetComponent<FoliageTuffleWB>();
+			bush = Wo<FoliageTuffleWB>("Bush", objects, -2f, 4f, 0.4f);
 			bush.bounceFactor = 0.2f;
 			bush.tuffleDuration = 0.6f;
 
-			var sick = Scenes.Def<CharacterDefinition>(3, "SickTree");
-			var npc = Scenes.Obj("SickTree", objects, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character)).GetComponent<Character>();
-			npc.transform.position = new Vector3(4f, 5f, 0f);
-			npc.definition = sick;
-			npc.viewFront = Scenes.Obj("ViewFront", npc.transform, typeof(CharacterView)).GetComponent<CharacterView>();
-			npc.viewBack = Scenes.Obj("ViewBack", npc.transform, typeof(CharacterView)).GetComponent<CharacterView>();
-			npc.viewFront.character = npc.viewBack.character = npc;
-			healing = Wo("Healing", objects, 4f, 5f, 0f, typeof(TreeHealingEffectWB)).GetComponent<TreeHealingEffectWB>();
+			var sick = Comp<Character>("SickTree", objects, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator));
+			sick.definition = Scenes.Def<CharacterDefinition>(3, "SickTree");
+			sick.viewFront = Comp<CharacterView>("ViewFront", sick.transform);
+			sick.viewBack = Comp<CharacterView>("ViewBack", sick.transform);
+			sick.viewFront.character = sick.viewBack.character = sick;
+			healing = Wo<TreeHealingEffectWB>("Healing", objects, 4f, 5f);
 			healing.healingEmitter = Scenes.Burst("HealSparks", healing.transform);
-			healing.healingGlow = Scenes.Obj("Glow", healing.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-			healing.healingGlowUnder = Scenes.Obj("GlowUnder", healing.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			healing.healingGlow = Comp<SpriteRenderer>("Glow", healing.transform);
+			healing.healingGlowUnder = Comp<SpriteRenderer>("GlowUnder", healing.transform);
 			healing.healingGlow.color = healing.healingGlowUnder.color = Color.clear;
-			healing.healCharacterDef = sick;
+			healing.healCharacterDef = sick.definition;
 
-			spiral = Wo("SpiralTree", objects, 6f, 5f, 0f, typeof(SpiralTreeWB)).GetComponent<SpiralTreeWB>();
-			spiral.healedSpriteGroup = Scenes.Obj("Healed", spiral.transform, typeof(SpriteGroupFX)).GetComponent<SpriteGroupFX>();
+			spiral = Wo<SpiralTreeWB>("SpiralTree", objects, 6f, 5f);
+			spiral.healedSpriteGroup = Comp<SpriteGroupFX>("Healed", spiral.transform);
 			spiral.healedSpriteGroup.spriteRenderers = new SpriteRenderer[0];
-			spiral.healedGlow = Scenes.Obj("HealedGlow", spiral.transform, typeof(FadePulseGroupFX)).GetComponent<FadePulseGroupFX>();
+			spiral.healedGlow = Comp<FadePulseGroupFX>("HealedGlow", spiral.transform);
 			spiral.healedGlow.spriteRenderers = new SpriteRenderer[0];
 			spiral.musicEmitterPulse = Music(spiral.transform);
-			spiral.healingGlow = Wo("SpiralGlow", spiral.transform, 6f, 5f, 0f).GetComponent<WorldObject>();
+			spiral.healingGlow = Part("SpiralGlow", spiral);
 			spiral.healingEmitter = Scenes.Burst("SpiralSparks", spiral.transform);
 
-			treasure = Wo("Treasure", objects, 6f, -4f, 0f, typeof(TreasurePileWB)).GetComponent<TreasurePileWB>();
+			treasure = Wo<TreasurePileWB>("Treasure", objects, 6f, -4f);
 			treasure.totemEmitters = new[] { Scenes.Burst("Totem", treasure.transform) };
 			treasure.treasureEmitter = Scenes.Burst("Glitter", treasure.transform);
 			treasure.treasureSprites = new[] { treasure.GetComponent<SpriteRenderer>() };
-			treasure.treasureColliders = new[] { Scenes.Obj("Gold", treasure.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>() };
+			treasure.treasureColliders = new[] { Comp<BoxCollider2D>("Gold", treasure.transform) };
 			treasure.treasureColliders[0].transform.position = new Vector3(6f, -4f, 0f);
 			treasure.sfxFadeIn = Scenes.SfxPit("treasure");
 
-			var altar = Wo("Altar", objects, 4f, 0f, 0.5f, typeof(StartCutsceneWB)).GetComponent<StartCutsceneWB>();
-			altar.GetComponent<WorldObject>().interactionName = "PRAY";
-			altar.cutscene = heal = Scene(altar.transform, Act(healing, "heal"), Act(spiral, "heal_tree"), Act(treasure, "summon_treasure"));
+			heal = Altar(objects, Act(healing, "heal"), Act(spiral, "heal_tree"), Act(treasure, "summon_treasure"));
 		});
 		Game.Session.playerAvatar.GetComponent<Animator>().AddClipEvent("shake", 0.3f, "UnfreezeMovement");
 		// the tree bears pears until two clock minutes from now, apples after
