@@ -634,4 +634,64 @@ public class PuzzleTests2 : Play
 		Assert.True(Flag("toxic_collected"));
 		Assert.True(Ran("Toxic"));
 	}
+
+	// ---- J49 priest urns: each urn carried to its own case opens the urn room door
+
+	static void Alt(string name)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
+		Press("AltInteract", 90);
+	}
+
+	[Fact]
+	public void J49_PriestUrnsInTheirCasesOpenTheDoor()
+	{
+		NewGame(p =>
+		{
+			var logic = Obj("UrnsLogic", p, typeof(PriestUrnsSolutionLogic)).GetComponent<PriestUrnsSolutionLogic>();
+			logic.liftablePlots = new LiftablePlotWB[2];
+			logic.liftables = new LiftableWB[2];
+			float[,] at = { { -1.5f, 4f }, { 1.5f, 4f }, { 0f, 2f } };
+			for (int i = 0; i < 3; i++)
+			{
+				var go = WO(i < 2 ? "Case" + i : "Stand", p, at[i, 0], at[i, 1], "", typeof(LiftablePlotWB), typeof(UrnCaseWB));
+				go.GetComponent<WorldObject>().altInteractionName = "PLACE";
+				var plot = go.GetComponent<LiftablePlotWB>();
+				plot.sfxPlaceDown = SfxPit("place");
+				var urnCase = go.GetComponent<UrnCaseWB>();
+				urnCase.urn = Part("UrnView", go.transform);
+				urnCase.liftablePlot = plot;
+				if (i == 2) break;
+				logic.liftablePlots[i] = plot;
+				var urn = WO("Urn" + i, p, at[1 - i, 0], at[1 - i, 1], "", typeof(LiftableWB)); // each starts in the other's case
+				urn.GetComponent<WorldObject>().altInteractionName = "LIFT";
+				var liftable = logic.liftables[i] = urn.GetComponent<LiftableWB>();
+				liftable.definition = Def<LiftableDefinition>(60 + i, "UrnDef" + i);
+				liftable.worldSprite = new Sprite { name = "urn" + i };
+				liftable.sfxLiftUp = SfxPit("lift");
+			}
+			logic.lockLiftablesWhenSolved = true;
+			logic.sceneFlag = "urns_solved";
+			var door = WO("UrnDoor", p, 0f, 5.5f, null, typeof(UrnRoomDoorWB)).GetComponent<UrnRoomDoorWB>();
+			door.doorLeft = Part("DoorLeft", door.transform); door.doorRight = Part("DoorRight", door.transform);
+			door.openSceneFlag = "urns_solved";
+			door.sfxOpenDoor = SfxPit("door");
+			logic.solvedCutscene = Cut("UrnsSolved", p, door, "open_door");
+		});
+		Frames(2);
+		Assert.Equal("urn1", Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite.name);
+
+		Alt("Case0"); Alt("Stand"); // urn 1 aside
+		Assert.Null(Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite);
+		Alt("Case1"); Alt("Case0"); // urn 0 home, but case 1 is empty
+		Assert.Equal("urn0", Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite.name);
+		Assert.False(Flag("urns_solved"));
+
+		Alt("Stand"); Alt("Case1");
+		Frames(300);
+		Assert.True(Flag("urns_solved"));
+		Assert.True(Ran("UrnsSolved"));
+		Assert.Equal(4.8f, GameObject.Find("DoorLeft").transform.localPosition.x, 3);
+		Assert.Equal(2, State("Urn1")); // locked in place
+	}
 }
