@@ -406,14 +406,42 @@ public class PuzzleTests2 : Play
 		Assert.Equal(1f, GameObject.Find("GoldenFlower").transform.localScale.y, 3);
 	}
 
-	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up
+	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up;
+	// the eye flower hides from a player walking up while it is open; its eye goes to the eyeball tree
+
+	static void Until(Func<bool> condition) { for (int i = 0; i < 900 && !condition(); i++) Frames(1); }
 
 	[Fact]
-	public void J45_DrugMineKeysAndCrops()
+	public void J45_DrugMineKeysCropsEyeFlowerAndTree()
 	{
 		var keys = new List<ItemDefinition> { Item(30, "Key0"), Item(31, "Key1") };
+		var eye = Item(32, "Eye");
 		NewGame(p =>
 		{
+			var tree = WO("EyeTree", p, -5f, 4f, null, typeof(EyeballTreeWB)).GetComponent<EyeballTreeWB>();
+			tree.eyeSlots = new[] { Part("Slot0", tree.transform), Part("Slot1", tree.transform) };
+			tree.eyeLids = Part("Lids", tree.transform);
+			tree.globalFlag = "eyeball_tree";
+			var spot = WO("TreeSpot", p, -5f, 2.5f, "", typeof(ItemRecipientWB), typeof(ConditionsActionsWB));
+			var give = spot.GetComponent<ItemRecipientWB>();
+			give.requiredItems = new[] { new ItemRecipientWBItemInfo { itemDefinition = eye, count = 1 } };
+			give.removeRequired = true;
+			tree.conditionsActions = spot.GetComponent<ConditionsActionsWB>();
+			tree.conditionsActions.itemRecipient = give;
+			tree.conditionsActions.conditionsActionsList.Add(new GameConditionsActions { actions = { new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 2 } } });
+			var mineSolved = Cut("MineSolved", p, tree, "refresh"); // the tree wakes: it wants eyes
+			mineSolved.steps.Insert(0, new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 1 } });
+
+			var flower = WO("EyeFlower", p, 5f, -4f, "PLUCK", typeof(ItemVendorWB), typeof(EyeFlowerWB)).GetComponent<EyeFlowerWB>();
+			flower.itemVendor = flower.GetComponent<ItemVendorWB>();
+			flower.itemVendor.itemDefinitions.Add(eye);
+			flower.itemVendor.limit = 1;
+			flower.openSprite = new Sprite { name = "open" }; flower.closedSprite = new Sprite { name = "closed" };
+			flower.hiddenSprite = new Sprite { name = "hidden" }; flower.pluckedSprite = new Sprite { name = "plucked" };
+			flower.blinkPattern = "6,4"; // open 6 s, closed 4 s
+			flower.sfxOpenEmitter = flower.sfxCloseEmitter = flower.sfxShrinkEmitter = flower.sfxGrowEmitter = Obj("Sfx", flower.transform, typeof(SoundEmitter)).GetComponent<SoundEmitter>();
+			flower.sfxOpenEmitter.sfx = SfxPit("blink");
+
 			for (int i = 0; i < 2; i++)
 			{
 				var go = WO("Keyhole" + i, p, i * 3f - 1.5f, 3f, "", typeof(ItemRecipientWB), typeof(MineKeyholeStoneWB));
@@ -427,7 +455,7 @@ public class PuzzleTests2 : Play
 				k.initialKeyItem = keys[1 - i];
 				k.keySprites = Sprites("key", 2);
 				k.keyholeUniqueIds = new[] { WORLD + "/Keyhole0", WORLD + "/Keyhole1" };
-				k.solvedCutscene = Cut("MineSolved", p);
+				k.solvedCutscene = mineSolved;
 				k.sfxInsertKey = SfxPit("insert");
 			}
 			var logic = Obj("CropsLogic", p, typeof(EyesCropsLogic)).GetComponent<EyesCropsLogic>();
@@ -463,6 +491,23 @@ public class PuzzleTests2 : Play
 		Assert.True(Flag("crops_complete"));
 		Assert.Equal(2, State("Crop0"));
 		Assert.True(Ran("CropsSolved"));
+
+		Func<string> flowerShows = () => Find<WorldObject>("EyeFlower").spriteRenderer.sprite.name;
+		Until(() => flowerShows() == "open");
+		WalkTo(new Vector2(5f, -2f)); // walking up to the open eye: it hides
+		Assert.Equal("hidden", flowerShows());
+		Assert.False(Find<WorldObject>("EyeFlower").canInteract);
+		WalkTo(new Vector2(5f, 1.5f)); // away: it comes back; wait for it to close
+		Until(() => flowerShows() == "closed");
+		Use("EyeFlower", 90);
+		Assert.Equal(1, State("EyeFlower"));
+		Assert.Equal(1, Player.GetInventoryItemCount(eye));
+
+		Assert.Equal(1, Player.GetGlobalFlag("eyeball_tree")); // woken by the mine's cutscene
+		Give("TreeSpot");
+		Assert.Equal(2, Player.GetGlobalFlag("eyeball_tree"));
+		Assert.Equal(0, Player.GetInventoryItemCount(eye));
+		Assert.Equal(0f, Find<EyeballTreeWB>("EyeTree").eyeSlots[0].spriteRenderer.color.a);
 	}
 
 	// ---- J46 Sol tower switches: a floor's grid lights when its group's switches are on and the others off
