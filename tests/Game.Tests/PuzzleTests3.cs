@@ -520,4 +520,121 @@ public class PuzzleTests3 : Play
 		Assert.Equal(new Vector3(4f, 5f, 0f), lily.character.transform.position);
 		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
 	}
+	static ItemRecipientWB Recipient(GameObject go)
+	{
+		go.GetComponent<WorldObject>().altInteractionName = "PLACE";
+		var recipient = go.GetComponent<ItemRecipientWB>();
+		recipient.maxSlotCount = 1;
+		recipient.requiredItems = new ItemRecipientWBItemInfo[0];
+		return recipient;
+	}
+
+	static T Light<T>(string name, Transform parent) where T : Component => Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(T)).GetComponent<T>();
+
+	// walks to a recipient and hands it the item in the first slot
+	static void Give(float x, float y)
+	{
+		Use(x, y, "AltInteract", 30);
+		Press("UiAltInteract");
+		Press("UiInteract", 60);
+	}
+
+	[Fact]
+	public void SummoningCallsTheSpiritOfItsRemainsUnderTheRightFlames()
+	{
+		Npc ghost = null;
+		NewGame(objects =>
+		{
+			Scenes.shovel.giftable = Scenes.lobbyInfo.digableGround = true; // the shovel stands in for the remains, the apple for a soul
+			var red = Liftable("RedFire", objects, -6f, -4f).definition;
+			var blue = Liftable("BlueFire", objects, -4f, -4f).definition;
+			Plot("RedBrazier", objects, -6f, -4f);
+			Plot("BlueBrazier", objects, -4f, -4f);
+			var torches = Scenes.Obj("Torches", objects, typeof(ColoredSkullTorchLogic)).GetComponent<ColoredSkullTorchLogic>();
+			torches.colorInfos = new[] { red, blue }.Select(d => new ColoredSkullTorchLogicColorInfo { liftableDefinitionOne = d, emitterSprites = new[] { new Sprite { name = "flame" } }, emitterAlpha = 1f, glowColor = Color.white, spreadColor = Color.white }).ToArray();
+			torches.skullTorches = new[] { -4f, 4f }.Select(x =>
+			{
+				var torch = Thing("Torch" + x, objects, x, 5f, null, typeof(ColoredSkullTorchWB)).GetComponent<ColoredSkullTorchWB>();
+				torch.skullTorchLogic = torches;
+				torch.emitter = Scenes.Burst("Flame", torch.transform);
+				torch.lightGlow = Light<WorldLightFX>("Glow", torch.transform);
+				torch.lightSpread = Light<WorldLightFX>("Spread", torch.transform);
+				torch.musicEmitterFlame = Light<MusicEmitter>("Crackle", torch.transform);
+				torch.musicEmitterFlame.musicClip = new AudioClip { name = "crackle" };
+				return torch;
+			}).ToArray();
+
+			var circle = Thing("Circle", objects, 1f, 3f, null, typeof(ItemRecipientWB), typeof(SummoningCircleWB)).GetComponent<SummoningCircleWB>();
+			circle.itemRecipient = Recipient(circle.gameObject);
+			circle.glowLines = Thing("GlowLines", circle.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			circle.glow = Thing("CircleGlow", circle.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			circle.spiritEmitter = Scenes.Burst("Spirit", circle.transform);
+			circle.burstEmitter = Scenes.Burst("Burst", circle.transform);
+			circle.skullTorchLogic = torches;
+			circle.sfxSummonSuccess = circle.sfxSummonFailure = Scenes.SfxPit("summon");
+
+			ghost = Person(2, "Ghost", objects, -6f, 5f);
+			ghost.conditions.Add(new GameCondition { type = GameConditionType.SCENE_FLAG, flagName = "ghost_summoned" });
+			var book = Thing("Book", objects, -2f, 3f, "READ", typeof(LocalState), typeof(SummoningBookWB)).GetComponent<SummoningBookWB>();
+			book.localState = book.GetComponent<LocalState>();
+			book.skullTorchLogic = torches;
+			book.summoningCircle = circle;
+			book.failureCutscene = Cut("SummonFailed", objects, Act(circle, "summon_failure"));
+			book.summonRecipes = new[] { new SummoningBookWBRecipeInfo { remainsItemDef = Scenes.shovel, skullTorchColorIndexes = new[] { 0, 1 }, summonSceneFlag = "ghost_summoned", summonNpc = ghost, summonCutscene = Cut("Summoned", objects, Act(circle, "summon_success")) } };
+			circle.summoningBook = book;
+
+			var pedestal = Thing("Pedestal", objects, 6f, 1f, null, typeof(ItemRecipientWB), typeof(SummoningSoulPedestalWB)).GetComponent<SummoningSoulPedestalWB>();
+			pedestal.itemRecipient = Recipient(pedestal.gameObject);
+			var tablet = Thing("Tablet", objects, 6f, 4f, null, typeof(SummoningSoulTabletWB)).GetComponent<SummoningSoulTabletWB>();
+			tablet.pedestal = pedestal;
+			tablet.glowLines = Thing("TabletLines", tablet.transform, 6f, 4f, null).GetComponent<WorldObject>();
+			tablet.glow = Thing("TabletGlow", tablet.transform, 6f, 4f, null).GetComponent<WorldObject>();
+			tablet.orbInners = new[] { "Orb1", "Orb2" }.Select(n => Thing(n, tablet.transform, 6f, 4f, null).GetComponent<WorldObject>()).ToArray();
+			tablet.orbGlows = new[] { "OrbGlow1", "OrbGlow2" }.Select(n => Thing(n, tablet.transform, 6f, 4f, null).GetComponent<WorldObject>()).ToArray();
+			tablet.orbColorInfos = new[] { "red", "blue" }.Select(c => new SummoningSoulTabletWBOrbColorInfo { orbSprite = new Sprite { name = "orb_" + c }, glowColor = Color.white }).ToArray();
+			tablet.itemInfos = new[] { new SummoningSoulTabletWBItemInfo { itemDefinition = Scenes.apple, orbColorIndexes = new[] { 0, 1 } } };
+			tablet.sfxGlowOn = tablet.sfxGlowOff = Scenes.SfxPit("tablet");
+		});
+		var book = Find<SummoningBookWB>("Book");
+		var torchesLit = new Func<int[]>(() => book.skullTorchLogic.skullTorches.Select(t => t.colorInfoIndex).ToArray());
+
+		Player.AddInventoryItem(Scenes.apple);
+		Give(6f, 1f); // the soul on the pedestal shows the flames on the tablet
+		Frames(90);
+		Assert.Equal(1, State("Pedestal"));
+		Assert.Equal(new[] { "orb_red", "orb_blue" }, new[] { "Orb1", "Orb2" }.Select(n => GameObject.Find(n).GetComponent<SpriteRenderer>().sprite.name));
+		Assert.Equal(0.8f, GameObject.Find("Orb2").GetComponent<SpriteRenderer>().color.a, 2);
+
+		Player.AddInventoryItem(Scenes.shovel);
+		Give(1f, 3f);
+		Assert.Equal(0, Player.GetInventoryItemCount(Scenes.shovel));
+		Assert.Equal(Scenes.shovel.id, GameObject.Find("Circle").GetComponent<WorldObject>().playerData.secondaryState);
+
+		Use(-6f, -4f, "AltInteract", 60); // red in both torches: a wrong summoning
+		Use(-4f, 5f);
+		Use(4f, 5f);
+		Assert.Equal(new[] { 0, 0 }, torchesLit());
+		Assert.Equal(1, book.localState.state);
+		Use(-2f, 3f, after: 420);
+		Assert.True(Ran("SummonFailed"));
+		Assert.False(Flag("ghost_summoned"));
+		Assert.Equal(new[] { -1, -1 }, torchesLit());
+		Assert.Equal(1, State("Circle"));
+
+		Use(-6f, -4f, "AltInteract", 60); // red back, blue in the right torch, red in the left one
+		Use(-4f, -4f, "AltInteract", 60);
+		Use(4f, 5f);
+		Use(-4f, -4f, "AltInteract", 60);
+		Use(-6f, -4f, "AltInteract", 60);
+		Use(-4f, 5f);
+		Assert.Equal(new[] { 0, 1 }, torchesLit());
+		Use(-2f, 3f, after: 60 * 14);
+		Assert.True(Flag("ghost_summoned"));
+		Assert.True(Ran("Summoned"));
+		Assert.Equal(new Vector3(1f, 3f, 0f), ghost.character.transform.position);
+		Assert.Equal(1f, ghost.character.alpha, 2);
+		Assert.Equal(0, State("Circle")); // the remains are consumed
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CollectableWB>(), c => c.itemDefinition == Scenes.shovel);
+		Assert.Equal(new[] { -1, -1 }, torchesLit());
+	}
 }
