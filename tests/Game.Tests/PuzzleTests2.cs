@@ -233,10 +233,11 @@ public class PuzzleTests2 : Play
 	// ---- J42 broken statue: each piece handed over puts one back; the last one mends it
 
 	// alt-interacts with an object and hands it the item in the first slot
-	static void Give(string name)
+	static void Give(string name, float slotStep = 0f)
 	{
 		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
 		Press("AltInteract", 60);
+		if (slotStep != 0f) Hold("Horizontal", slotStep);
 		Press("UiAltInteract", 20);
 		Press("UiInteract", 120);
 	}
@@ -362,5 +363,275 @@ public class PuzzleTests2 : Play
 		Assert.True(Ran("BulbsSolved"));
 		Assert.Equal(1, State("BigFlower"));
 		Assert.Equal("bloomed", Find<BigBulbFlowerWB>("BigFlower").flowerInner.spriteRenderer.sprite.name);
+	}
+
+	// ---- J44 lunar shards: lit only at night; touched in the code's order they sprout the golden flower
+
+	[Fact]
+	public void J44_LunarShardsInOrderSproutTheGoldenFlower()
+	{
+		NewGame(p =>
+		{
+			var logic = WO("ShardsLogic", p, 0f, 5.5f, null, typeof(LunarShardsLogicWB)).GetComponent<LunarShardsLogicWB>();
+			logic.allShards = new LunarShardWB[3];
+			for (int i = 0; i < 3; i++)
+			{
+				var s = logic.allShards[i] = WO("Shard" + i, p, i * 2f - 2f, 3f, "TOUCH", typeof(LunarShardWB)).GetComponent<LunarShardWB>();
+				s.glowShard = Sr("GlowShard", s.transform); s.glow = Sr("Glow", s.transform);
+				s.sparkleEmitter = Burst("Sparkle", s.transform);
+				s.sfxTouch = SfxPit("touch");
+			}
+			logic.codeShards = new[] { logic.allShards[1], logic.allShards[0] };
+			logic.prerequisiteSceneFlag = "moon_seen";
+			var flower = WO("GoldenFlower", p, 0f, 4.5f, "PICK", typeof(GoldenFlowerWB)).GetComponent<GoldenFlowerWB>();
+			flower.sfxSprout = SfxPit("sprout");
+			logic.solvedCutscene = Cut("ShardsSolved", p, flower, "sprout");
+		});
+		Player.SetSceneFlag(null, "moon_seen"); // set by the story before this puzzle
+
+		Assert.False(Find<WorldObject>("Shard1").canInteract); // daytime: the shards are dark
+		Assert.Equal(0f, GameObject.Find("GoldenFlower").transform.localScale.y);
+		Time.timeScale = 20f; // wait for nightfall
+		while (Game.Session.Clock.MilitaryHour(0) < 21) Frames(10);
+		Time.timeScale = 1f;
+		Frames(2);
+		Assert.True(Find<WorldObject>("Shard1").canInteract);
+
+		Use("Shard1"); Use("Shard2"); Use("Shard0"); // a wrong shard starts the code over
+		Assert.False(Flag("shards_solved"));
+
+		Use("Shard1"); Use("Shard0", 180);
+		Assert.True(Flag("shards_solved"));
+		Assert.True(Ran("ShardsSolved"));
+		Assert.Equal(1f, GameObject.Find("GoldenFlower").transform.localScale.y, 3);
+	}
+
+	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up
+
+	[Fact]
+	public void J45_DrugMineKeysAndCrops()
+	{
+		var keys = new List<ItemDefinition> { Item(30, "Key0"), Item(31, "Key1") };
+		NewGame(p =>
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				var go = WO("Keyhole" + i, p, i * 3f - 1.5f, 3f, "", typeof(ItemRecipientWB), typeof(MineKeyholeStoneWB));
+				var r = go.GetComponent<ItemRecipientWB>();
+				r.requiredItems = keys.Select(k => new ItemRecipientWBItemInfo { itemDefinition = k, count = 1 }).ToArray();
+				r.doNotCheckRequired = true;
+				var k = go.GetComponent<MineKeyholeStoneWB>();
+				k.itemRecipient = r;
+				k.key = Part("Key", go.transform);
+				k.keyItemDefinitions = keys;
+				k.initialKeyItem = keys[1 - i];
+				k.keySprites = Sprites("key", 2);
+				k.keyholeUniqueIds = new[] { WORLD + "/Keyhole0", WORLD + "/Keyhole1" };
+				k.solvedCutscene = Cut("MineSolved", p);
+				k.sfxInsertKey = SfxPit("insert");
+			}
+			var logic = Obj("CropsLogic", p, typeof(EyesCropsLogic)).GetComponent<EyesCropsLogic>();
+			logic.allCrops = new EyesCropWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var c = logic.allCrops[i] = WO("Crop" + i, p, i * 3f - 1.5f, 5f, "TOUCH", typeof(EyesCropWB)).GetComponent<EyesCropWB>();
+				c.sprites = Sprites("crop", 3);
+				c.colors = new[] { Color.white, Color.black, Color.clear };
+			}
+			logic.groupInfos = new[] { new EyesCropsLogicGroupInfo { crops = logic.allCrops, sum = 4 } };
+			logic.solvedCutscene = Cut("CropsSolved", p);
+			logic.sfxCropsTouched = SfxPit("crop");
+		});
+		var slots = Game.Session.gameCanvas.inventoryContainer.inventory.inventorySlots;
+		for (int i = 0; i < slots.Count; i++) slots[i].transform.localPosition = new Vector3(100f * (i % 9), -100f * (i / 9), 0f);
+
+		Use("Keyhole0"); Use("Keyhole1"); // take Key1, then Key0
+		Assert.Equal(1, State("Keyhole0"));
+		Give("Keyhole0"); // Key1 does not belong here
+		Assert.Equal(2, State("Keyhole0"));
+		Assert.Equal(-1, Player.GetGlobalFlag("drug_mine_complete"));
+		Use("Keyhole0"); // take it back (into the first slot again)
+		Give("Keyhole0", 1f); // Key0
+		Give("Keyhole1", -1f); // Key1
+		Assert.Equal(0, Player.GetGlobalFlag("drug_mine_complete"));
+		Assert.Equal(3, State("Keyhole1"));
+		Assert.True(Ran("MineSolved"));
+
+		Use("Crop0", 60); // 2 + 1: the group wants 4
+		Assert.False(Flag("crops_complete"));
+		Use("Crop1", 60);
+		Assert.True(Flag("crops_complete"));
+		Assert.Equal(2, State("Crop0"));
+		Assert.True(Ran("CropsSolved"));
+	}
+
+	// ---- J46 Sol tower switches: a floor's grid lights when its group's switches are on and the others off
+
+	[Fact]
+	public void J46_SolTowerSwitchGridLightsTheFloor()
+	{
+		NewGame(p =>
+		{
+			var grid = WO("SwitchGrid", p, 0f, 5.5f, null, typeof(SolTowerSwitchGridWB)).GetComponent<SolTowerSwitchGridWB>();
+			grid.globalFlag = "sol_floor0";
+			var sw = new SolTowerFloorSwitchWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var go = WO("TowerSwitch" + i, p, i * 3f - 1.5f, 4f, "", typeof(FloorSwitchWB), typeof(SolTowerFloorSwitchWB));
+				go.GetComponent<FloorSwitchWB>().pressedSprite = new Sprite { name = "down" };
+				go.GetComponent<FloorSwitchWB>().sfxWalkOn = go.GetComponent<FloorSwitchWB>().sfxWalkOff = SfxPit("plate");
+				sw[i] = go.GetComponent<SolTowerFloorSwitchWB>();
+				sw[i].floorSwitch = go.GetComponent<FloorSwitchWB>();
+				sw[i].glow = Part("Glow", go.transform); sw[i].light = Part("Light", go.transform);
+			}
+			grid.allSwitches = sw;
+			grid.groupInfos = new[] { new SolTowerSwitchGridWBGroupInfo { onSwitches = new[] { sw[0] }, offSwitches = new[] { sw[1] } } };
+			grid.floorInfos = new[] { new SolTowerSwitchGridWBFloorInfo { globalFlag = "sol_floor0", glows = new[] { Sr("FloorGlow", grid.transform) }, lights = new[] { Sr("FloorLight", grid.transform) }, floorIndexes = new[] { 0 }, groupIndexes = new[] { 0 } } };
+			grid.badWaypoint = WO("BadWay", p, -4f, 5f, null, typeof(WaypointWB)).GetComponent<WaypointWB>();
+			grid.goodWaypoint = WO("GoodWay", p, 4f, 5f, null, typeof(WaypointWB)).GetComponent<WaypointWB>();
+
+			var ui = Ui<UiSolTowerSwitchGrid>("SwitchGridUi", null);
+			ui.background = Img("Background", ui.transform, Color.clear);
+			ui.canvasGroup = Ui<CanvasGroup>("Group", ui.transform);
+			ui.floorInfos = new[] { new UiSolTowerSwitchGridFloorInfo { globalFlag = "sol_floor0", glowLights = new[] { Img("Light", ui.transform, Color.clear) }, floorIndexes = new[] { 0 }, groupIndexes = new[] { 0 } } };
+			ui.sfxOpen = ui.sfxClose = SfxPit("paper");
+			WO("GridPlaque", p, 0f, 1.5f, "READ", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>().specialUiPrefab = Engine.MakePrefab(ui.gameObject).GetComponent<UiSolTowerSwitchGrid>();
+		});
+
+		WalkTo(new Vector2(1.5f, 4f)); // the wrong switch on
+		Assert.Equal(1, State("TowerSwitch1"));
+		WalkTo(new Vector2(-1.5f, 4f));
+		Assert.Equal(-1, Player.GetGlobalFlag("sol_floor0"));
+		Assert.True(Find<WaypointWB>("BadWay").canInteract);
+
+		WalkTo(new Vector2(1.5f, 4f)); // and off again
+		Frames(90);
+		Assert.Equal(0, State("TowerSwitch1"));
+		Assert.Equal(0, Player.GetGlobalFlag("sol_floor0"));
+		Assert.Equal(0.75f, GameObject.Find("FloorGlow").GetComponent<SpriteRenderer>().color.a, 2);
+		Assert.True(Find<WaypointWB>("GoodWay").canInteract);
+		Assert.False(Find<WaypointWB>("BadWay").canInteract);
+
+		Use("GridPlaque", 60);
+		var shown = UnityEngine.Object.FindObjectOfType<UiSolTowerSwitchGrid>();
+		Assert.True(shown.isShowing);
+		Assert.Equal(1f, shown.floorInfos[0].glowLights[0].color.a);
+		Press("UiCancel", 60);
+		Assert.False(Game.Session.gameCanvas.uiActive);
+	}
+
+	// ---- J47 pig pens: lead a pig into a pen to swap it with the pen's pig; each pair of pens wants alike or unlike pigs
+
+	[Fact]
+	public void J47_PigPensSolveWhenThePairsMatch()
+	{
+		var boy = Def<CharacterDefinition>(40, "PigBoy"); var girl = Def<CharacterDefinition>(41, "PigGirl");
+		boy.notUnique = girl.notUnique = true;
+		boy.movementSpeed = girl.movementSpeed = 3f;
+		boy.sfxFollow = girl.sfxFollow = SfxPit("oink");
+		NewGame(p =>
+		{
+			CharacterPrefab(boy); CharacterPrefab(girl);
+			var logic = Obj("PigLogic", p, typeof(LocalState), typeof(PigPenLogic)).GetComponent<PigPenLogic>();
+			logic.localState = logic.GetComponent<LocalState>();
+			logic.npcPigs = new List<Npc>();
+			foreach (var def in new[] { boy, boy, girl })
+			{
+				var npc = Obj("Pig" + logic.npcPigs.Count, p, typeof(Npc)).GetComponent<Npc>();
+				npc.characterDefinition = def;
+				npc.transform.position = new Vector3(0f, 1.5f, 0f);
+				logic.npcPigs.Add(npc);
+			}
+			var pig1 = logic.npcPigs[1]; // the free pig follows whoever talks to it
+			pig1.interactions.Add(new GameConditionsActions { actions = {
+				new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = pig1, rightCharacterDefinition = hero },
+				new GameAction { type = GameActionType.SET_LOCAL_STATE, localState = logic.localState, intValue = 1 } } });
+			logic.pigPens = new PigPenWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var pen = logic.pigPens[i] = WO("Pen" + i, p, i * 3f - 1.5f, 4f, "", typeof(PigPenWB)).GetComponent<PigPenWB>();
+				pen.GetComponent<CircleCollider2D>().radius = 1f;
+				pen.pigBoyDefinition = boy; pen.pigGirlDefinition = girl;
+				pen.localState = logic.localState;
+				pen.pigPenLogic = logic;
+				pen.initialPigIndex = i == 0 ? 0 : 2;
+			}
+			logic.pigPairOrder = new[] { 1 }; // the pair wants two alike
+			logic.solvedCutscene = Cut("PigsSolved", p);
+		});
+
+		WalkTo(new Vector2(0f, 1f));
+		Press("Interact", 60); // talk: pig 1 follows
+		Assert.True(Player.IsFollowCharacter(boy));
+		WalkTo(new Vector2(-1.5f, 3.3f));
+		Press("Interact", 240); // swap into pen 0: boy for boy, the pair still unalike
+		Assert.Equal(1, Find<PigPenWB>("Pen0").worldObject.playerData.secondaryState);
+		Assert.False(Flag("pigs_complete"));
+		Assert.True(Player.IsFollowCharacter(boy));
+
+		WalkTo(new Vector2(1.5f, 3.3f));
+		Press("Interact", 240); // swap into pen 1: the girl leaves, two boys
+		Assert.True(Flag("pigs_complete"));
+		Assert.Equal(2, State("Pen1"));
+		Assert.True(Ran("PigsSolved"));
+		Assert.True(Player.IsFollowCharacter(girl));
+	}
+
+	// ---- J48 smellshrooms: with the smelling follower along, each shroom is described and safe ones can be picked
+
+	// walks up to a shroom: its description comes up on the way, is read and closed; then picks it
+	static string SmellAndPick(string name)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f), 200);
+		string said = string.Join("|", ShownTexts());
+		Press("UiInteract"); Press("UiInteract"); Press("UiInteract", 60);
+		Use(name, 90);
+		return said;
+	}
+
+	[Fact]
+	public void J48_SmellshroomsArePickedSafelyOnlyWithTheSmeller()
+	{
+		var dog = Def<CharacterDefinition>(50, "Dog");
+		dog.characterName = "Dog";
+		dog.movementSpeed = 3f;
+		dog.sfxFollow = dog.sfxVoice = SfxPit("woof");
+		var shroom = Item(51, "Shroom");
+		NewGame(p =>
+		{
+			CharacterPrefab(dog);
+			var npc = Obj("DogNpc", p, typeof(Npc)).GetComponent<Npc>();
+			npc.characterDefinition = dog;
+			npc.transform.position = new Vector3(0f, 1.5f, 0f);
+			npc.interactions.Add(new GameConditionsActions { actions = {
+				new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = npc, rightCharacterDefinition = hero },
+				new GameAction { type = GameActionType.LOAD_SCENE } } });
+			var logic = Obj("ShroomsLogic", p, typeof(SmellshroomsLogic)).GetComponent<SmellshroomsLogic>();
+			logic.smellCharacterDefinition = dog;
+			logic.descriptions = new[] { "Smells sweet.", "Smells rotten." };
+			logic.nonToxic = new[] { true, false };
+			logic.toxicCutscene = Cut("Toxic", p);
+			logic.smellshrooms = new SmellshroomWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var go = Collectable("Shroom" + i, p, shroom);
+				go.transform.position = new Vector3(i * 3f - 1.5f, 4f, 0f);
+				logic.smellshrooms[i] = go.AddComponent<SmellshroomWB>();
+				logic.smellshrooms[i].collectable = go.GetComponent<CollectableWB>();
+			}
+		});
+
+		WalkTo(new Vector2(0f, 1f));
+		Press("Interact", 300); // the dog follows, and the scene comes again with it along
+		Assert.True(Player.IsFollowCharacter(dog));
+
+		Assert.Contains("Smells sweet.", SmellAndPick("Shroom0"));
+		Assert.Equal(1, Player.GetInventoryItemCount(shroom));
+		Assert.False(Flag("toxic_collected"));
+
+		Assert.Contains("Smells rotten.", SmellAndPick("Shroom1")); // picked anyway
+		Assert.Equal(1, Player.GetInventoryItemCount(shroom));
+		Assert.True(Flag("toxic_collected"));
+		Assert.True(Ran("Toxic"));
 	}
 }
