@@ -41,6 +41,7 @@ public class PuzzleTests2 : Play
 	static bool Ran(string cutscene) { return Player.cutscenesComplete.Contains(WORLD + "/" + cutscene); }
 	static bool Flag(string flag) { return Player.IsSceneFlagSet(null, flag); }
 	static int State(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.state; }
+	static int Second(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
 
 	// walks up to an object from below and presses Interact
 	static void Use(string name, int after = 120)
@@ -141,8 +142,6 @@ public class PuzzleTests2 : Play
 
 	// ---- J40 floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
 
-	static int Light(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
-
 	[Fact]
 	public void J40_FloorSwappersSolveWhenAllFloorsAreLit()
 	{
@@ -174,18 +173,18 @@ public class PuzzleTests2 : Play
 		});
 
 		Use("Switch0");
-		Assert.Equal(0, Light("Floor0"));
-		Assert.Equal(2, Light("Floor1"));
+		Assert.Equal(0, Second("Floor0"));
+		Assert.Equal(2, Second("Floor1"));
 		Assert.False(Flag("swappers_solved"));
 
 		Use("Switch1");
-		Assert.Equal(0, Light("Floor1"));
+		Assert.Equal(0, Second("Floor1"));
 		Assert.True(Flag("swappers_solved"));
 		Assert.True(Ran("SwappersSolved"));
 		Assert.Equal(1, State("Switch0"));
 
 		Use("Switch0"); // solved: the switches can't be used any more
-		Assert.Equal(0, Light("Floor0"));
+		Assert.Equal(0, Second("Floor0"));
 		Assert.False(Find<WorldObject>("Switch0").canInteract);
 	}
 
@@ -219,7 +218,7 @@ public class PuzzleTests2 : Play
 		});
 
 		Use("Die0", 60); Use("Die0", 60); Use("Die1", 60); // 3 and 2: the sum holds, the difference not
-		Assert.Equal(2, Light("Die0"));
+		Assert.Equal(2, Second("Die0"));
 		Assert.Equal("dice1", Find<FloorScreenDiceWB>("Die1").dots.spriteRenderer.sprite.name);
 		Assert.False(Flag("dice_complete"));
 
@@ -351,13 +350,13 @@ public class PuzzleTests2 : Play
 		ClipEvents("shake");
 
 		Use("Bulb0", 240); // the bee flies to Bulb1: it blooms fully, but Bulb2 is still a step short
-		Assert.Equal(-1, Light("Bulb0"));
-		Assert.Equal(0, Light("Bulb1"));
+		Assert.Equal(-1, Second("Bulb0"));
+		Assert.Equal(0, Second("Bulb1"));
 		Assert.Equal(4, State("Bulb1"));
 		Assert.False(Flag("bulb_flowers_complete"));
 
 		Use("Bulb1", 400);
-		Assert.Equal(0, Light("Bulb2"));
+		Assert.Equal(0, Second("Bulb2"));
 		Assert.True(Flag("bulb_flowers_complete"));
 		Assert.Equal(5, State("Bulb2"));
 		Assert.True(Ran("BulbsSolved"));
