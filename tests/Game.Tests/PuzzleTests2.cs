@@ -41,6 +41,7 @@ public class PuzzleTests2 : Play
 	static bool Ran(string cutscene) { return Player.cutscenesComplete.Contains(WORLD + "/" + cutscene); }
 	static bool Flag(string flag) { return Player.IsSceneFlagSet(null, flag); }
 	static int State(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.state; }
+	static int Second(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
 
 	// walks up to an object from below and presses Interact
 	static void Use(string name, int after = 120)
@@ -141,8 +142,6 @@ public class PuzzleTests2 : Play
 
 	// ---- J40 floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
 
-	static int Light(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
-
 	[Fact]
 	public void J40_FloorSwappersSolveWhenAllFloorsAreLit()
 	{
@@ -174,18 +173,18 @@ public class PuzzleTests2 : Play
 		});
 
 		Use("Switch0");
-		Assert.Equal(0, Light("Floor0"));
-		Assert.Equal(2, Light("Floor1"));
+		Assert.Equal(0, Second("Floor0"));
+		Assert.Equal(2, Second("Floor1"));
 		Assert.False(Flag("swappers_solved"));
 
 		Use("Switch1");
-		Assert.Equal(0, Light("Floor1"));
+		Assert.Equal(0, Second("Floor1"));
 		Assert.True(Flag("swappers_solved"));
 		Assert.True(Ran("SwappersSolved"));
 		Assert.Equal(1, State("Switch0"));
 
 		Use("Switch0"); // solved: the switches can't be used any more
-		Assert.Equal(0, Light("Floor0"));
+		Assert.Equal(0, Second("Floor0"));
 		Assert.False(Find<WorldObject>("Switch0").canInteract);
 	}
 
@@ -219,7 +218,7 @@ public class PuzzleTests2 : Play
 		});
 
 		Use("Die0", 60); Use("Die0", 60); Use("Die1", 60); // 3 and 2: the sum holds, the difference not
-		Assert.Equal(2, Light("Die0"));
+		Assert.Equal(2, Second("Die0"));
 		Assert.Equal("dice1", Find<FloorScreenDiceWB>("Die1").dots.spriteRenderer.sprite.name);
 		Assert.False(Flag("dice_complete"));
 
@@ -351,13 +350,13 @@ public class PuzzleTests2 : Play
 		ClipEvents("shake");
 
 		Use("Bulb0", 240); // the bee flies to Bulb1: it blooms fully, but Bulb2 is still a step short
-		Assert.Equal(-1, Light("Bulb0"));
-		Assert.Equal(0, Light("Bulb1"));
+		Assert.Equal(-1, Second("Bulb0"));
+		Assert.Equal(0, Second("Bulb1"));
 		Assert.Equal(4, State("Bulb1"));
 		Assert.False(Flag("bulb_flowers_complete"));
 
 		Use("Bulb1", 400);
-		Assert.Equal(0, Light("Bulb2"));
+		Assert.Equal(0, Second("Bulb2"));
 		Assert.True(Flag("bulb_flowers_complete"));
 		Assert.Equal(5, State("Bulb2"));
 		Assert.True(Ran("BulbsSolved"));
@@ -406,14 +405,42 @@ public class PuzzleTests2 : Play
 		Assert.Equal(1f, GameObject.Find("GoldenFlower").transform.localScale.y, 3);
 	}
 
-	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up
+	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up;
+	// the eye flower hides from a player walking up while it is open; its eye goes to the eyeball tree
+
+	static void Until(Func<bool> condition) { for (int i = 0; i < 900 && !condition(); i++) Frames(1); }
 
 	[Fact]
-	public void J45_DrugMineKeysAndCrops()
+	public void J45_DrugMineKeysCropsEyeFlowerAndTree()
 	{
 		var keys = new List<ItemDefinition> { Item(30, "Key0"), Item(31, "Key1") };
+		var eye = Item(32, "Eye");
 		NewGame(p =>
 		{
+			var tree = WO("EyeTree", p, -5f, 4f, null, typeof(EyeballTreeWB)).GetComponent<EyeballTreeWB>();
+			tree.eyeSlots = new[] { Part("Slot0", tree.transform), Part("Slot1", tree.transform) };
+			tree.eyeLids = Part("Lids", tree.transform);
+			tree.globalFlag = "eyeball_tree";
+			var spot = WO("TreeSpot", p, -5f, 2.5f, "", typeof(ItemRecipientWB), typeof(ConditionsActionsWB));
+			var give = spot.GetComponent<ItemRecipientWB>();
+			give.requiredItems = new[] { new ItemRecipientWBItemInfo { itemDefinition = eye, count = 1 } };
+			give.removeRequired = true;
+			tree.conditionsActions = spot.GetComponent<ConditionsActionsWB>();
+			tree.conditionsActions.itemRecipient = give;
+			tree.conditionsActions.conditionsActionsList.Add(new GameConditionsActions { actions = { new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 2 } } });
+			var mineSolved = Cut("MineSolved", p, tree, "refresh"); // the tree wakes: it wants eyes
+			mineSolved.steps.Insert(0, new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 1 } });
+
+			var flower = WO("EyeFlower", p, 5f, -4f, "PLUCK", typeof(ItemVendorWB), typeof(EyeFlowerWB)).GetComponent<EyeFlowerWB>();
+			flower.itemVendor = flower.GetComponent<ItemVendorWB>();
+			flower.itemVendor.itemDefinitions.Add(eye);
+			flower.itemVendor.limit = 1;
+			flower.openSprite = new Sprite { name = "open" }; flower.closedSprite = new Sprite { name = "closed" };
+			flower.hiddenSprite = new Sprite { name = "hidden" }; flower.pluckedSprite = new Sprite { name = "plucked" };
+			flower.blinkPattern = "6,4"; // open 6 s, closed 4 s
+			flower.sfxOpenEmitter = flower.sfxCloseEmitter = flower.sfxShrinkEmitter = flower.sfxGrowEmitter = Obj("Sfx", flower.transform, typeof(SoundEmitter)).GetComponent<SoundEmitter>();
+			flower.sfxOpenEmitter.sfx = SfxPit("blink");
+
 			for (int i = 0; i < 2; i++)
 			{
 				var go = WO("Keyhole" + i, p, i * 3f - 1.5f, 3f, "", typeof(ItemRecipientWB), typeof(MineKeyholeStoneWB));
@@ -427,7 +454,7 @@ public class PuzzleTests2 : Play
 				k.initialKeyItem = keys[1 - i];
 				k.keySprites = Sprites("key", 2);
 				k.keyholeUniqueIds = new[] { WORLD + "/Keyhole0", WORLD + "/Keyhole1" };
-				k.solvedCutscene = Cut("MineSolved", p);
+				k.solvedCutscene = mineSolved;
 				k.sfxInsertKey = SfxPit("insert");
 			}
 			var logic = Obj("CropsLogic", p, typeof(EyesCropsLogic)).GetComponent<EyesCropsLogic>();
@@ -463,6 +490,23 @@ public class PuzzleTests2 : Play
 		Assert.True(Flag("crops_complete"));
 		Assert.Equal(2, State("Crop0"));
 		Assert.True(Ran("CropsSolved"));
+
+		Func<string> flowerShows = () => Find<WorldObject>("EyeFlower").spriteRenderer.sprite.name;
+		Until(() => flowerShows() == "open");
+		WalkTo(new Vector2(5f, -2f)); // walking up to the open eye: it hides
+		Assert.Equal("hidden", flowerShows());
+		Assert.False(Find<WorldObject>("EyeFlower").canInteract);
+		WalkTo(new Vector2(5f, 1.5f)); // away: it comes back; wait for it to close
+		Until(() => flowerShows() == "closed");
+		Use("EyeFlower", 90);
+		Assert.Equal(1, State("EyeFlower"));
+		Assert.Equal(1, Player.GetInventoryItemCount(eye));
+
+		Assert.Equal(1, Player.GetGlobalFlag("eyeball_tree")); // woken by the mine's cutscene
+		Give("TreeSpot");
+		Assert.Equal(2, Player.GetGlobalFlag("eyeball_tree"));
+		Assert.Equal(0, Player.GetInventoryItemCount(eye));
+		Assert.Equal(0f, Find<EyeballTreeWB>("EyeTree").eyeSlots[0].spriteRenderer.color.a);
 	}
 
 	// ---- J46 Sol tower switches: a floor's grid lights when its group's switches are on and the others off
@@ -518,5 +562,180 @@ public class PuzzleTests2 : Play
 		Assert.Equal(1f, shown.floorInfos[0].glowLights[0].color.a);
 		Press("UiCancel", 60);
 		Assert.False(Game.Session.gameCanvas.uiActive);
+	}
+
+	// ---- J47 pig pens: lead a pig into a pen to swap it with the pen's pig; each pair of pens wants alike or unlike pigs
+
+	[Fact]
+	public void J47_PigPensSolveWhenThePairsMatch()
+	{
+		var boy = Def<CharacterDefinition>(40, "PigBoy"); var girl = Def<CharacterDefinition>(41, "PigGirl");
+		boy.notUnique = girl.notUnique = true;
+		boy.movementSpeed = girl.movementSpeed = 3f;
+		boy.sfxFollow = girl.sfxFollow = SfxPit("oink");
+		NewGame(p =>
+		{
+			CharacterPrefab(boy); CharacterPrefab(girl);
+			var logic = Obj("PigLogic", p, typeof(LocalState), typeof(PigPenLogic)).GetComponent<PigPenLogic>();
+			logic.localState = logic.GetComponent<LocalState>();
+			logic.npcPigs = new List<Npc>();
+			foreach (var def in new[] { boy, boy, girl })
+			{
+				var npc = Obj("Pig" + logic.npcPigs.Count, p, typeof(Npc)).GetComponent<Npc>();
+				npc.characterDefinition = def;
+				npc.transform.position = new Vector3(0f, 1.5f, 0f);
+				logic.npcPigs.Add(npc);
+			}
+			var pig1 = logic.npcPigs[1]; // the free pig follows whoever talks to it
+			pig1.interactions.Add(new GameConditionsActions { actions = {
+				new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = pig1, rightCharacterDefinition = hero },
+				new GameAction { type = GameActionType.SET_LOCAL_STATE, localState = logic.localState, intValue = 1 } } });
+			logic.pigPens = new PigPenWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var pen = logic.pigPens[i] = WO("Pen" + i, p, i * 3f - 1.5f, 4f, "", typeof(PigPenWB)).GetComponent<PigPenWB>();
+				pen.GetComponent<CircleCollider2D>().radius = 1f;
+				pen.pigBoyDefinition = boy; pen.pigGirlDefinition = girl;
+				pen.localState = logic.localState;
+				pen.pigPenLogic = logic;
+				pen.initialPigIndex = i == 0 ? 0 : 2;
+			}
+			logic.pigPairOrder = new[] { 1 }; // the pair wants two alike
+			logic.solvedCutscene = Cut("PigsSolved", p);
+		});
+
+		WalkTo(new Vector2(0f, 1f));
+		Press("Interact", 60); // talk: pig 1 follows
+		Assert.True(Player.IsFollowCharacter(boy));
+		WalkTo(new Vector2(-1.5f, 3.3f));
+		Press("Interact", 240); // swap into pen 0: boy for boy, the pair still unalike
+		Assert.Equal(1, Find<PigPenWB>("Pen0").worldObject.playerData.secondaryState);
+		Assert.False(Flag("pigs_complete"));
+		Assert.True(Player.IsFollowCharacter(boy));
+
+		WalkTo(new Vector2(1.5f, 3.3f));
+		Press("Interact", 240); // swap into pen 1: the girl leaves, two boys
+		Assert.True(Flag("pigs_complete"));
+		Assert.Equal(2, State("Pen1"));
+		Assert.True(Ran("PigsSolved"));
+		Assert.True(Player.IsFollowCharacter(girl));
+	}
+
+	// ---- J48 smellshrooms: with the smelling follower along, each shroom is described and safe ones can be picked
+
+	// walks up to a shroom: its description comes up on the way, is read and closed; then picks it
+	static string SmellAndPick(string name)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f), 200);
+		string said = string.Join("|", ShownTexts());
+		Press("UiInteract"); Press("UiInteract"); Press("UiInteract", 60);
+		Use(name, 90);
+		return said;
+	}
+
+	[Fact]
+	public void J48_SmellshroomsArePickedSafelyOnlyWithTheSmeller()
+	{
+		var dog = Def<CharacterDefinition>(50, "Dog");
+		dog.characterName = "Dog";
+		dog.movementSpeed = 3f;
+		dog.sfxFollow = dog.sfxVoice = SfxPit("woof");
+		var shroom = Item(51, "Shroom");
+		NewGame(p =>
+		{
+			CharacterPrefab(dog);
+			var npc = Obj("DogNpc", p, typeof(Npc)).GetComponent<Npc>();
+			npc.characterDefinition = dog;
+			npc.transform.position = new Vector3(0f, 1.5f, 0f);
+			npc.interactions.Add(new GameConditionsActions { actions = {
+				new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = npc, rightCharacterDefinition = hero },
+				new GameAction { type = GameActionType.LOAD_SCENE } } });
+			var logic = Obj("ShroomsLogic", p, typeof(SmellshroomsLogic)).GetComponent<SmellshroomsLogic>();
+			logic.smellCharacterDefinition = dog;
+			logic.descriptions = new[] { "Smells sweet.", "Smells rotten." };
+			logic.nonToxic = new[] { true, false };
+			logic.toxicCutscene = Cut("Toxic", p);
+			logic.smellshrooms = new SmellshroomWB[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var go = Collectable("Shroom" + i, p, shroom);
+				go.transform.position = new Vector3(i * 3f - 1.5f, 4f, 0f);
+				logic.smellshrooms[i] = go.AddComponent<SmellshroomWB>();
+				logic.smellshrooms[i].collectable = go.GetComponent<CollectableWB>();
+			}
+		});
+
+		WalkTo(new Vector2(0f, 1f));
+		Press("Interact", 300); // the dog follows, and the scene comes again with it along
+		Assert.True(Player.IsFollowCharacter(dog));
+
+		Assert.Contains("Smells sweet.", SmellAndPick("Shroom0"));
+		Assert.Equal(1, Player.GetInventoryItemCount(shroom));
+		Assert.False(Flag("toxic_collected"));
+
+		Assert.Contains("Smells rotten.", SmellAndPick("Shroom1")); // picked anyway
+		Assert.Equal(1, Player.GetInventoryItemCount(shroom));
+		Assert.True(Flag("toxic_collected"));
+		Assert.True(Ran("Toxic"));
+	}
+
+	// ---- J49 priest urns: each urn carried to its own case opens the urn room door
+
+	static void Alt(string name)
+	{
+		WalkTo(GameObject.Find(name).transform.position + new Vector3(0f, -0.4f, 0f));
+		Press("AltInteract", 90);
+	}
+
+	[Fact]
+	public void J49_PriestUrnsInTheirCasesOpenTheDoor()
+	{
+		NewGame(p =>
+		{
+			var logic = Obj("UrnsLogic", p, typeof(PriestUrnsSolutionLogic)).GetComponent<PriestUrnsSolutionLogic>();
+			logic.liftablePlots = new LiftablePlotWB[2];
+			logic.liftables = new LiftableWB[2];
+			float[,] at = { { -1.5f, 4f }, { 1.5f, 4f }, { 0f, 2f } };
+			for (int i = 0; i < 3; i++)
+			{
+				var go = WO(i < 2 ? "Case" + i : "Stand", p, at[i, 0], at[i, 1], "", typeof(LiftablePlotWB), typeof(UrnCaseWB));
+				go.GetComponent<WorldObject>().altInteractionName = "PLACE";
+				var plot = go.GetComponent<LiftablePlotWB>();
+				plot.sfxPlaceDown = SfxPit("place");
+				var urnCase = go.GetComponent<UrnCaseWB>();
+				urnCase.urn = Part("UrnView", go.transform);
+				urnCase.liftablePlot = plot;
+				if (i == 2) break;
+				logic.liftablePlots[i] = plot;
+				var urn = WO("Urn" + i, p, at[1 - i, 0], at[1 - i, 1], "", typeof(LiftableWB)); // each starts in the other's case
+				urn.GetComponent<WorldObject>().altInteractionName = "LIFT";
+				var liftable = logic.liftables[i] = urn.GetComponent<LiftableWB>();
+				liftable.definition = Def<LiftableDefinition>(60 + i, "UrnDef" + i);
+				liftable.worldSprite = new Sprite { name = "urn" + i };
+				liftable.sfxLiftUp = SfxPit("lift");
+			}
+			logic.lockLiftablesWhenSolved = true;
+			logic.sceneFlag = "urns_solved";
+			var door = WO("UrnDoor", p, 0f, 5.5f, null, typeof(UrnRoomDoorWB)).GetComponent<UrnRoomDoorWB>();
+			door.doorLeft = Part("DoorLeft", door.transform); door.doorRight = Part("DoorRight", door.transform);
+			door.openSceneFlag = "urns_solved";
+			door.sfxOpenDoor = SfxPit("door");
+			logic.solvedCutscene = Cut("UrnsSolved", p, door, "open_door");
+		});
+		Frames(2);
+		Assert.Equal("urn1", Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite.name);
+
+		Alt("Case0"); Alt("Stand"); // urn 1 aside
+		Assert.Null(Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite);
+		Alt("Case1"); Alt("Case0"); // urn 0 home, but case 1 is empty
+		Assert.Equal("urn0", Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite.name);
+		Assert.False(Flag("urns_solved"));
+
+		Alt("Stand"); Alt("Case1");
+		Frames(300);
+		Assert.True(Flag("urns_solved"));
+		Assert.True(Ran("UrnsSolved"));
+		Assert.Equal(4.8f, GameObject.Find("DoorLeft").transform.localPosition.x, 3);
+		Assert.Equal(2, State("Urn1")); // locked in place
 	}
 }

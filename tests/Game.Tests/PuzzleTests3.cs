@@ -339,4 +339,302 @@ public class PuzzleTests3 : Play
 		Assert.Equal(5.11f, GameObject.Find("TombStone").transform.position.y, 2);
 		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
 	}
+	static LiftableWB Liftable(string name, Transform parent, float x, float y, LiftableDefinition def = null)
+	{
+		var liftable = Thing(name, parent, x, y, null, typeof(LiftableWB)).GetComponent<LiftableWB>();
+		liftable.GetComponent<WorldObject>().altInteractionName = "LIFT";
+		liftable.definition = def ?? Scenes.Def<LiftableDefinition>(1, name);
+		liftable.sfxLiftUp = Scenes.SfxPit("lift");
+		return liftable;
+	}
+
+	static LiftablePlotWB Plot(string name, Transform parent, float x, float y)
+	{
+		var plot = Thing(name, parent, x, y, null, typeof(LiftablePlotWB)).GetComponent<LiftablePlotWB>();
+		plot.GetComponent<WorldObject>().altInteractionName = "PLACE";
+		plot.sfxPlaceDown = Scenes.SfxPit("place");
+		return plot;
+	}
+
+	// lifts what stands at one spot and sets it down at another
+	static void Carry(float x, float y, float toX, float toY)
+	{
+		Use(x, y, "AltInteract", 60);
+		Use(toX, toY, "AltInteract", 60);
+	}
+
+	[Fact]
+	public void VaultDoorOpensWithTheRightLiftablesOnItsPlots()
+	{
+		NewGame(objects =>
+		{
+			var door = Thing("VaultDoor", objects, 0f, 5f, null, typeof(VaultDoorWB)).GetComponent<VaultDoorWB>();
+			door.liftablePlots = new[] { Plot("P1", objects, -1f, 2f), Plot("P2", objects, 1f, 2f) };
+			door.solutionLiftables = new[] { Liftable("Gold", objects, -1f, -3f), Liftable("Silver", objects, 1f, -3f) };
+			door.vaultDoorWaypoint = Thing("VaultEntry", objects, 0f, 4f, "ENTER", typeof(WaypointWB)).GetComponent<WaypointWB>();
+			door.solvedCutscene = Cut("VaultOpen", objects, Act(door, "open_door"));
+			door.sfxVaultDoorRotate = door.sfxVaultDoorOpen = Scenes.SfxPit("vault");
+			var levers = new[] { -3f, 3f }.Select(x => Thing("Lever" + x, objects, x, 3f, "PULL", typeof(VaultDoorLeverWB)).GetComponent<VaultDoorLeverWB>()).ToArray();
+			for (int i = 0; i < 2; i++)
+			{
+				levers[i].lever = Scenes.Obj("Handle", levers[i].transform, typeof(WorldObject)).GetComponent<WorldObject>();
+				levers[i].otherVaultDoorLever = levers[1 - i];
+				levers[i].vaultDoor = door;
+				levers[i].mirrored = i == 1;
+			}
+			door.vaultDoorLevers = levers;
+			var hidden = Scenes.Obj("HiddenVault", objects, typeof(WorldObject), typeof(VaultDoorHiddenWB)).GetComponent<VaultDoorHiddenWB>();
+			hidden.liftablePlots = new[] { Plot("S", objects, 4f, 1f) };
+			hidden.solutionLiftables = new[] { door.solutionLiftables[0] };
+			hidden.sceneFlag = "hidden_vault";
+			hidden.solvedCutscene = Cut("HiddenOpen", objects);
+		});
+		var vault = Find<VaultDoorWB>("VaultDoor");
+
+		Use(-3f, 3f, after: 150);
+		Assert.Equal(1, vault.worldObject.playerData.secondaryState);
+		Assert.Equal(315f, vault.transform.localEulerAngles.z, 1);
+
+		Carry(-1f, -3f, 1f, 2f); // gold and silver swapped
+		Carry(1f, -3f, -1f, 2f);
+		Assert.False(Flag("vault_solved"));
+		Carry(-1f, 2f, 4f, 1f); // silver on the hidden plot
+		Assert.False(Flag("hidden_vault"));
+		Assert.False(Find<WaypointWB>("VaultEntry").canInteract);
+
+		Carry(1f, 2f, -1f, 2f);
+		Carry(4f, 1f, 1f, 2f);
+		Frames(240);
+		Assert.True(Flag("vault_solved"));
+		Assert.True(Ran("VaultOpen"));
+		Assert.Equal(1, vault.worldObject.playerData.state);
+		Assert.Equal(3.65f, vault.transform.localPosition.x, 2);
+		Assert.True(Find<WaypointWB>("VaultEntry").canInteract);
+		Assert.Equal(1, State("Lever3"));
+		Use(-3f, 3f); // levers locked
+		Assert.Equal(1, vault.worldObject.playerData.secondaryState);
+
+		Carry(-1f, 2f, 4f, 1f); // gold on the hidden plot
+		Assert.True(Flag("hidden_vault"));
+		Assert.True(Ran("HiddenOpen"));
+		Assert.Equal(2, State("Gold"));
+	}
+	[Fact]
+	public void RainbowGardenSproutsItsFlowerWhenTheColoursStandInOrder()
+	{
+		NewGame(objects =>
+		{
+			var logic = Scenes.Obj("RainbowGarden", objects, typeof(RainbowGardenLogic)).GetComponent<RainbowGardenLogic>();
+			logic.soilPlots = new[] { -2f, 0f, 2f }.Select(x => Plot("Soil" + x, objects, x, 2f)).ToArray();
+			logic.liftableDefs = new[] { "Red", "Yellow", "Blue" }.Select((c, i) => Scenes.Def<LiftableDefinition>(i + 1, c)).ToArray();
+			for (int i = 0; i < 3; i++) Liftable(logic.liftableDefs[i].name, objects, 2f * i - 2f, -3f, logic.liftableDefs[i]).fromGround = true;
+			Plot("Spare", objects, 5f, 0f);
+			logic.rainbowFlower = Thing("Flower", objects, 0f, 4.5f, "SMELL", typeof(GoldenFlowerWB)).GetComponent<GoldenFlowerWB>();
+			logic.solvedCutscene = Cut("Rainbow", objects, Act(logic.rainbowFlower, "sprout"));
+		});
+		Assert.False(GameObject.Find("Flower").GetComponent<WorldObject>().canInteract);
+
+		Carry(-2f, -3f, -2f, 2f); // red, blue, yellow
+		Carry(2f, -3f, 0f, 2f);
+		Carry(0f, -3f, 2f, 2f);
+		Assert.False(Flag("rainbow_solved"));
+		Assert.Equal(1, State("Yellow"));
+
+		Carry(0f, 2f, 5f, 0f);
+		Carry(2f, 2f, 0f, 2f);
+		Carry(5f, 0f, 2f, 2f);
+		Frames(90);
+		Assert.True(Flag("rainbow_solved"));
+		Assert.True(Ran("Rainbow"));
+		Assert.Equal(2, State("Blue")); // locked in the soil
+		Assert.Equal(1, State("Flower"));
+		Assert.True(GameObject.Find("Flower").GetComponent<WorldObject>().canInteract);
+		Assert.Equal(Vector3.one, GameObject.Find("Flower").transform.localScale);
+	}
+	// a character definition with its prefab, and an npc of it standing at a spot
+	static Npc Person(int id, string name, Transform parent, float x, float y)
+	{
+		var def = Scenes.Def<CharacterDefinition>(id, name);
+		def.characterName = name;
+		var go = Scenes.Obj(name, null, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PolyNavAgent), typeof(Animator), typeof(Character));
+		go.GetComponent<Rigidbody2D>().gravityScale = 0f;
+		var c = go.GetComponent<Character>();
+		c.definition = def;
+		c.viewFront = Scenes.Obj("ViewFront", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewBack = Scenes.Obj("ViewBack", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
+		c.viewFront.character = c.viewBack.character = c;
+		def.characterPrefab = Engine.MakePrefab(go).GetComponent<Character>();
+		var npc = Scenes.Obj(name + "Npc", parent, typeof(Npc)).GetComponent<Npc>();
+		npc.transform.position = new Vector3(x, y, 0f);
+		npc.characterDefinition = def;
+		return npc;
+	}
+
+	[Fact]
+	public void TombCasketFreesTheDollAndItsExorcismBringsLilyBack()
+	{
+		Npc doll = null, lily = null;
+		NewGame(objects =>
+		{
+			var casket = Thing("Casket", objects, 1f, 3f, "OPEN", typeof(TombCasketWB)).GetComponent<TombCasketWB>();
+			casket.lidClosed = Thing("LidClosed", casket.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			casket.lidOpenLeft = Thing("LidLeft", casket.transform, 0.5f, 3f, null).GetComponent<WorldObject>();
+			casket.lidOpenRight = Thing("LidRight", casket.transform, 1.5f, 3f, null).GetComponent<WorldObject>();
+			casket.lidOpenColliderLeft = casket.lidOpenLeft.GetComponent<Collider2D>();
+			casket.lidOpenColliderRight = casket.lidOpenRight.GetComponent<Collider2D>();
+			casket.doll = Thing("Doll", casket.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			casket.smokeEmitter = Scenes.Burst("Smoke", casket.transform);
+			casket.openCutscene = Cut("CasketOpen", objects, Act(casket, "open_tomb"));
+			casket.sfxBreak = Scenes.SfxPit("break");
+
+			doll = Person(2, "PossessedLily", objects, 4f, 5f);
+			lily = Person(3, "Lily", objects, -6f, 5f);
+			lily.conditions.Add(new GameCondition { type = GameConditionType.CUTSCENE_COMPLETE, stringValue = Scenes.WORLD + "/Exorcism" });
+			var exorcism = Thing("Altar", objects, -2f, 3f, "PRAY", typeof(DollExorcismWB), typeof(StartCutsceneWB)).GetComponent<DollExorcismWB>();
+			exorcism.possessedLilyNpc = doll;
+			exorcism.lilyNpc = lily;
+			exorcism.spiritEmitter = Scenes.Burst("Spirit", exorcism.transform);
+			exorcism.burstEmitter = Scenes.Burst("Burst", exorcism.transform);
+			var start = exorcism.GetComponent<StartCutsceneWB>();
+			start.cutscene = Cut("Exorcism", objects, Act(exorcism, "start_exorcism"), Act(exorcism, "continue_exorcism"), Act(exorcism, "finish_exorcism"));
+			start.conditions.Add(new GameCondition { type = GameConditionType.WORLDOBJECT_STATE, uniqueId = casket.GetComponent<UniqueId>(), intValue = 1 });
+		});
+		var lidClosed = GameObject.Find("LidClosed").GetComponent<SpriteRenderer>();
+
+		Use(-2f, 3f); // the casket is still shut
+		Assert.False(Ran("Exorcism"));
+		Assert.True(Game.Session.Characters.IsCharacterInScene(doll.characterDefinition));
+
+		Use(1f, 3f, after: 300);
+		Assert.Equal(1, State("Casket"));
+		Assert.True(Ran("CasketOpen"));
+		Assert.Equal(0f, lidClosed.color.a);
+		Assert.Equal(1f, GameObject.Find("LidLeft").GetComponent<SpriteRenderer>().color.a);
+		Assert.True(GameObject.Find("LidRight").GetComponent<Collider2D>().enabled);
+		Assert.False(GameObject.Find("Casket").GetComponent<WorldObject>().canInteract);
+
+		Assert.True(lily.character.transform.position.x < -100f); // not yet in the scene
+		Use(-2f, 3f, after: 300);
+		Assert.True(Ran("Exorcism"));
+		Assert.False(Game.Session.Characters.IsCharacterInScene(doll.characterDefinition));
+		Assert.Equal(new Vector3(4f, 5f, 0f), lily.character.transform.position);
+		Assert.False(Game.Session.Cutscenes.IsCutsceneActive());
+	}
+	static ItemRecipientWB Recipient(GameObject go)
+	{
+		go.GetComponent<WorldObject>().altInteractionName = "PLACE";
+		var recipient = go.GetComponent<ItemRecipientWB>();
+		recipient.maxSlotCount = 1;
+		recipient.requiredItems = new ItemRecipientWBItemInfo[0];
+		return recipient;
+	}
+
+	static T Light<T>(string name, Transform parent) where T : Component => Scenes.Obj(name, parent, typeof(SpriteRenderer), typeof(T)).GetComponent<T>();
+
+	// walks to a recipient and hands it the item in the first slot
+	static void Give(float x, float y)
+	{
+		Use(x, y, "AltInteract", 30);
+		Press("UiAltInteract");
+		Press("UiInteract", 60);
+	}
+
+	[Fact]
+	public void SummoningCallsTheSpiritOfItsRemainsUnderTheRightFlames()
+	{
+		Npc ghost = null;
+		NewGame(objects =>
+		{
+			Scenes.shovel.giftable = Scenes.lobbyInfo.digableGround = true; // the shovel stands in for the remains, the apple for a soul
+			var red = Liftable("RedFire", objects, -6f, -4f).definition;
+			var blue = Liftable("BlueFire", objects, -4f, -4f).definition;
+			Plot("RedBrazier", objects, -6f, -4f);
+			Plot("BlueBrazier", objects, -4f, -4f);
+			var torches = Scenes.Obj("Torches", objects, typeof(ColoredSkullTorchLogic)).GetComponent<ColoredSkullTorchLogic>();
+			torches.colorInfos = new[] { red, blue }.Select(d => new ColoredSkullTorchLogicColorInfo { liftableDefinitionOne = d, emitterSprites = new[] { new Sprite { name = "flame" } }, emitterAlpha = 1f, glowColor = Color.white, spreadColor = Color.white }).ToArray();
+			torches.skullTorches = new[] { -4f, 4f }.Select(x =>
+			{
+				var torch = Thing("Torch" + x, objects, x, 5f, null, typeof(ColoredSkullTorchWB)).GetComponent<ColoredSkullTorchWB>();
+				torch.skullTorchLogic = torches;
+				torch.emitter = Scenes.Burst("Flame", torch.transform);
+				torch.lightGlow = Light<WorldLightFX>("Glow", torch.transform);
+				torch.lightSpread = Light<WorldLightFX>("Spread", torch.transform);
+				torch.musicEmitterFlame = Light<MusicEmitter>("Crackle", torch.transform);
+				torch.musicEmitterFlame.musicClip = new AudioClip { name = "crackle" };
+				return torch;
+			}).ToArray();
+
+			var circle = Thing("Circle", objects, 1f, 3f, null, typeof(ItemRecipientWB), typeof(SummoningCircleWB)).GetComponent<SummoningCircleWB>();
+			circle.itemRecipient = Recipient(circle.gameObject);
+			circle.glowLines = Thing("GlowLines", circle.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			circle.glow = Thing("CircleGlow", circle.transform, 1f, 3f, null).GetComponent<WorldObject>();
+			circle.spiritEmitter = Scenes.Burst("Spirit", circle.transform);
+			circle.burstEmitter = Scenes.Burst("Burst", circle.transform);
+			circle.skullTorchLogic = torches;
+			circle.sfxSummonSuccess = circle.sfxSummonFailure = Scenes.SfxPit("summon");
+
+			ghost = Person(2, "Ghost", objects, -6f, 5f);
+			ghost.conditions.Add(new GameCondition { type = GameConditionType.SCENE_FLAG, flagName = "ghost_summoned" });
+			var book = Thing("Book", objects, -2f, 3f, "READ", typeof(LocalState), typeof(SummoningBookWB)).GetComponent<SummoningBookWB>();
+			book.localState = book.GetComponent<LocalState>();
+			book.skullTorchLogic = torches;
+			book.summoningCircle = circle;
+			book.failureCutscene = Cut("SummonFailed", objects, Act(circle, "summon_failure"));
+			book.summonRecipes = new[] { new SummoningBookWBRecipeInfo { remainsItemDef = Scenes.shovel, skullTorchColorIndexes = new[] { 0, 1 }, summonSceneFlag = "ghost_summoned", summonNpc = ghost, summonCutscene = Cut("Summoned", objects, Act(circle, "summon_success")) } };
+			circle.summoningBook = book;
+
+			var pedestal = Thing("Pedestal", objects, 6f, 1f, null, typeof(ItemRecipientWB), typeof(SummoningSoulPedestalWB)).GetComponent<SummoningSoulPedestalWB>();
+			pedestal.itemRecipient = Recipient(pedestal.gameObject);
+			var tablet = Thing("Tablet", objects, 6f, 4f, null, typeof(SummoningSoulTabletWB)).GetComponent<SummoningSoulTabletWB>();
+			tablet.pedestal = pedestal;
+			tablet.glowLines = Thing("TabletLines", tablet.transform, 6f, 4f, null).GetComponent<WorldObject>();
+			tablet.glow = Thing("TabletGlow", tablet.transform, 6f, 4f, null).GetComponent<WorldObject>();
+			tablet.orbInners = new[] { "Orb1", "Orb2" }.Select(n => Thing(n, tablet.transform, 6f, 4f, null).GetComponent<WorldObject>()).ToArray();
+			tablet.orbGlows = new[] { "OrbGlow1", "OrbGlow2" }.Select(n => Thing(n, tablet.transform, 6f, 4f, null).GetComponent<WorldObject>()).ToArray();
+			tablet.orbColorInfos = new[] { "red", "blue" }.Select(c => new SummoningSoulTabletWBOrbColorInfo { orbSprite = new Sprite { name = "orb_" + c }, glowColor = Color.white }).ToArray();
+			tablet.itemInfos = new[] { new SummoningSoulTabletWBItemInfo { itemDefinition = Scenes.apple, orbColorIndexes = new[] { 0, 1 } } };
+			tablet.sfxGlowOn = tablet.sfxGlowOff = Scenes.SfxPit("tablet");
+		});
+		var book = Find<SummoningBookWB>("Book");
+		var torchesLit = new Func<int[]>(() => book.skullTorchLogic.skullTorches.Select(t => t.colorInfoIndex).ToArray());
+
+		Player.AddInventoryItem(Scenes.apple);
+		Give(6f, 1f); // the soul on the pedestal shows the flames on the tablet
+		Frames(90);
+		Assert.Equal(1, State("Pedestal"));
+		Assert.Equal(new[] { "orb_red", "orb_blue" }, new[] { "Orb1", "Orb2" }.Select(n => GameObject.Find(n).GetComponent<SpriteRenderer>().sprite.name));
+		Assert.Equal(0.8f, GameObject.Find("Orb2").GetComponent<SpriteRenderer>().color.a, 2);
+
+		Player.AddInventoryItem(Scenes.shovel);
+		Give(1f, 3f);
+		Assert.Equal(0, Player.GetInventoryItemCount(Scenes.shovel));
+		Assert.Equal(Scenes.shovel.id, GameObject.Find("Circle").GetComponent<WorldObject>().playerData.secondaryState);
+
+		Use(-6f, -4f, "AltInteract", 60); // red in both torches: a wrong summoning
+		Use(-4f, 5f);
+		Use(4f, 5f);
+		Assert.Equal(new[] { 0, 0 }, torchesLit());
+		Assert.Equal(1, book.localState.state);
+		Use(-2f, 3f, after: 420);
+		Assert.True(Ran("SummonFailed"));
+		Assert.False(Flag("ghost_summoned"));
+		Assert.Equal(new[] { -1, -1 }, torchesLit());
+		Assert.Equal(1, State("Circle"));
+
+		Use(-6f, -4f, "AltInteract", 60); // red back, blue in the right torch, red in the left one
+		Use(-4f, -4f, "AltInteract", 60);
+		Use(4f, 5f);
+		Use(-4f, -4f, "AltInteract", 60);
+		Use(-6f, -4f, "AltInteract", 60);
+		Use(-4f, 5f);
+		Assert.Equal(new[] { 0, 1 }, torchesLit());
+		Use(-2f, 3f, after: 60 * 14);
+		Assert.True(Flag("ghost_summoned"));
+		Assert.True(Ran("Summoned"));
+		Assert.Equal(new Vector3(1f, 3f, 0f), ghost.character.transform.position);
+		Assert.Equal(1f, ghost.character.alpha, 2);
+		Assert.Equal(0, State("Circle")); // the remains are consumed
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CollectableWB>(), c => c.itemDefinition == Scenes.shovel);
+		Assert.Equal(new[] { -1, -1 }, torchesLit());
+	}
 }
