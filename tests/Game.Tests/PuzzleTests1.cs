@@ -45,7 +45,7 @@ public class PuzzleTests1 : Play
 		Press(button, after);
 	}
 
-	// an item the puzzle reads by id (the hook's item list holds it)
+	// an item a player can hand over
 	static ItemDefinition Item(int id, string name)
 	{
 		var item = Scenes.Def<ItemDefinition>(id, name);
@@ -55,6 +55,7 @@ public class PuzzleTests1 : Play
 		return item;
 	}
 
+	// the hook's item list with these added: the puzzles find items by id
 	static void Register(params ItemDefinition[] items)
 	{
 		var data = Game.Data;
