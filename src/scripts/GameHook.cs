@@ -24,6 +24,7 @@ public class GameHook : MonoBehaviour
     public List<InputDefinition> inputs = new List<InputDefinition>();
 
     string _bootSceneName;
+    bool _saveRead;
 
     #region Unity callbacks
 
@@ -51,7 +52,6 @@ public class GameHook : MonoBehaviour
         Game.Session.playerAvatar = playerAvatar;
         Game.Session.prefabLibrary = prefabLibrary;
         Game.Session.soundLibrary = soundLibrary;
-        Game.Session.Player.ReadSaveFile(Game.Persistence.ActiveSaveFile());
 
         // the play objects wait for the first world
         gameCanvas.gameObject.SetActive(false);
@@ -69,9 +69,12 @@ public class GameHook : MonoBehaviour
         session.Audio.Update();
         session.Localization.Update();
 
-        // the first world's objects read their saved data as they awake: the player takes the save before the title loads it
-        if (!session.gameplayInited && session.titleCanvas != null && session.titleCanvas.titleUiMode == TitleUiMode.LOADGAME)
+        // the first world's objects read their saved data as they awake: the player takes the save once, as the title loads it
+        if (!_saveRead && session.titleCanvas != null && session.titleCanvas.titleUiMode == TitleUiMode.LOADGAME)
+        {
             session.Player.ReadSaveFile(Game.Persistence.ActiveSaveFile());
+            _saveRead = true;
+        }
 
         if (!session.gameplayInited)
             return;
