@@ -22,7 +22,7 @@ public class AmbienceTests : Play
 			var boot = new GameConditionsActions();
 			boot.actions.Add(new GameAction { type = GameActionType.SET_GLOBAL_FLAG, stringValue = "tutorial_complete", intValue = 1 });
 			objects.parent.GetComponent<World>().conditionsActionsList.Add(boot);
-			var bed = ItemTests.Thing("Bed", objects, 3f, 2f, "SLEEP", typeof(SleepBedWB)).GetComponent<SleepBedWB>();
+			var bed = Thing("Bed", objects, 3f, 2f, "SLEEP", typeof(SleepBedWB)).GetComponent<SleepBedWB>();
 			bed.msgQuestion = "Sleep until?";
 			var lights = Scenes.Obj("Lights", objects, typeof(WorldLightDayTimerFX), typeof(WorldLightsFlickerFX));
 			lamp = Scenes.Obj("Lamp", lights.transform, typeof(SpriteRenderer), typeof(WorldLightFX)).GetComponent<WorldLightFX>();
@@ -41,7 +41,7 @@ public class AmbienceTests : Play
 			flicker.worldLights = new[] { lamp };
 			flicker.flickerDelay = 0.1f;
 
-			ItemTests.Thing("Telescope", objects, 0f, 3f, "LOOK", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>().specialUiPrefab = ItemTests.Special<UiNightSky>("NightSky", (sky, t) =>
+			Thing("Telescope", objects, 0f, 3f, "LOOK", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>().specialUiPrefab = ItemTests.Special<UiNightSky>("NightSky", (sky, t) =>
 			{
 				sky.maskRect = Scenes.Ui<RectTransform>("Mask", t);
 				sky.moon = Scenes.Img("Moon", sky.maskRect, Color.white);
@@ -49,7 +49,7 @@ public class AmbienceTests : Play
 				foreach (var star in sky.stars) Scenes.Img("Inner", star.transform, Color.white);
 				sky.hourInfos = new[] { 21, 22 }.Select((h, i) => new UiNightSkyHourInfo { hour = h, moonSprite = new Sprite { name = "moon" + h }, star = sky.stars[i] }).ToArray();
 			});
-			ItemTests.Thing("Window", objects, -2f, 3f, "LOOK", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>().specialUiPrefab = ItemTests.Special<UiEyeSky>("EyeSky", (sky, t) =>
+			Thing("Window", objects, -2f, 3f, "LOOK", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>().specialUiPrefab = ItemTests.Special<UiEyeSky>("EyeSky", (sky, t) =>
 			{
 				sky.maskRect = Scenes.Ui<RectTransform>("Mask", t);
 				sky.eye = Scenes.Img("Eye", sky.maskRect, Color.white);
@@ -130,7 +130,7 @@ public class AmbienceTests : Play
 			ground.RebuildDepth();
 			var pulse = ground.GetComponent<FadePulseTileMapFX>();
 			pulse.pulseDuration = 2f; pulse.minAlpha = 0.25f; pulse.maxAlpha = 1f;
-			ItemTests.Thing("Adjuster", objects, 7f, 0f, null, typeof(PulseMapAdjusterWB)).GetComponent<PulseMapAdjusterWB>().tileMaps = new[] { pulse };
+			Thing("Adjuster", objects, 7f, 0f, null, typeof(PulseMapAdjusterWB)).GetComponent<PulseMapAdjusterWB>().tileMaps = new[] { pulse };
 
 			pond = Scenes.Obj("Pond", objects, typeof(WaterMap)).GetComponent<WaterMap>();
 			pond.transform.position = new Vector3(5f, -4f, 0f);
@@ -149,10 +149,10 @@ public class AmbienceTests : Play
 			var group = Scenes.Obj("Group", objects, typeof(SpriteGroupFX)).GetComponent<SpriteGroupFX>();
 			group.spriteRenderers = new[] { 0, 1 }.Select(i => Scenes.Obj("Part" + i, group.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>()).ToArray();
 			group.defaultAlpha = 0.5f;
-			var lantern = ItemTests.Thing("Lantern", objects, -1.5f, 1.5f, null, typeof(LineHangerWB)).GetComponent<LineHangerWB>();
+			var lantern = Thing("Lantern", objects, -1.5f, 1.5f, null, typeof(LineHangerWB)).GetComponent<LineHangerWB>();
 			lantern.swingDegrees = 9;
-			ItemTests.Thing("Lily", objects, 6f, -1f, null, typeof(WaterFloaterWB));
-			ItemTests.Thing("Tree", objects, -3.5f, 0.5f, null, typeof(ObscurantWB)).GetComponent<SpriteRenderer>().sprite = new Sprite { name = "tree" };
+			Thing("Lily", objects, 6f, -1f, null, typeof(WaterFloaterWB));
+			Thing("Tree", objects, -3.5f, 0.5f, null, typeof(ObscurantWB)).GetComponent<SpriteRenderer>().sprite = new Sprite { name = "tree" };
 			var rubble = Scenes.Obj("Rubble", objects, typeof(BoxCollider2D), typeof(ComponentRemover));
 			rubble.GetComponent<ComponentRemover>().removeCollider = rubble.GetComponent<BoxCollider2D>();
 		});

@@ -7,20 +7,6 @@ using Xunit;
 // J16-J20: items, inventory, badges, chests, signs and special screens, played through the example's world scene.
 public class ItemTests : Play
 {
-	// a world object with a trigger the player can stand in, and its behaviours
-	internal static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
-	{
-		var types = new List<Type> { typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject) };
-		types.AddRange(more);
-		var go = Scenes.Obj(name, parent, types.ToArray());
-		go.transform.position = new Vector3(x, y, 0f);
-		go.GetComponent<CircleCollider2D>().isTrigger = true;
-		go.GetComponent<CircleCollider2D>().radius = 0.6f;
-		go.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
-		go.GetComponent<WorldObject>().interactionName = interaction;
-		return go;
-	}
-
 	internal static Cutscene Scene(Transform parent, params CutsceneStep[] steps)
 	{
 		var cutscene = Scenes.Obj("Cutscene", parent, typeof(UniqueId), typeof(Cutscene)).GetComponent<Cutscene>();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -85,6 +86,20 @@ public abstract class Play : IDisposable
 	protected static string[] ShownTexts()
 	{
 		return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.gameObject.activeInHierarchy && t.color.a > 0f && !string.IsNullOrEmpty(t.text)).Select(t => t.text).ToArray();
+	}
+
+	// a world object with a trigger the player can stand in, and its behaviours
+	protected static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
+	{
+		var types = new List<Type> { typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject) };
+		types.AddRange(more);
+		var go = Scenes.Obj(name, parent, types.ToArray());
+		go.transform.position = new Vector3(x, y, 0f);
+		go.GetComponent<CircleCollider2D>().isTrigger = true;
+		go.GetComponent<CircleCollider2D>().radius = 0.6f;
+		go.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
+		go.GetComponent<WorldObject>().interactionName = interaction;
+		return go;
 	}
 
 	protected static T Find<T>(string name) where T : Component

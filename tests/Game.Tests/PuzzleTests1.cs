@@ -7,17 +7,6 @@ using Xunit;
 // J26-J37: puzzles built in the example's world scene and played with the player's input.
 public class PuzzleTests1 : Play
 {
-	// a world object the player can stand by (trigger), with its behaviours
-	static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
-	{
-		var go = Part(name, parent, more).gameObject;
-		go.transform.position = new Vector3(x, y, 0f);
-		go.AddComponent<CircleCollider2D>().isTrigger = true;
-		go.GetComponent<CircleCollider2D>().radius = 0.6f;
-		go.GetComponent<WorldObject>().interactionName = interaction;
-		return go;
-	}
-
 	// a world object without a trigger (a visual part or a piece the puzzle reads)
 	static WorldObject Part(string name, Transform parent, params Type[] more)
 	{

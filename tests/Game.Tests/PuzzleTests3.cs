@@ -7,19 +7,6 @@ using Xunit;
 // J50-J61: puzzles played through the example's world scene; each tries a wrong move, then the right ones.
 public class PuzzleTests3 : Play
 {
-	static GameObject Thing(string name, Transform parent, float x, float y, string interaction, params Type[] more)
-	{
-		var types = new List<Type> { typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(UniqueId), typeof(WorldObject) };
-		types.AddRange(more);
-		var go = Scenes.Obj(name, parent, types.ToArray());
-		go.transform.position = new Vector3(x, y, 0f);
-		go.GetComponent<CircleCollider2D>().isTrigger = true;
-		go.GetComponent<CircleCollider2D>().radius = 0.6f;
-		go.GetComponent<UniqueId>().uId = Scenes.WORLD + "/" + name;
-		go.GetComponent<WorldObject>().interactionName = interaction;
-		return go;
-	}
-
 	static GameObject Box(string name, Transform parent, float x, float y, float w, float h, params Type[] types)
 	{
 		var go = Scenes.Obj(name, parent, new[] { typeof(BoxCollider2D) }.Concat(types).ToArray());
