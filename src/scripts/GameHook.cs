@@ -54,10 +54,15 @@ public class GameHook : MonoBehaviour
         Game.Session.soundLibrary = soundLibrary;
 
         // the play objects wait for the first world
-        gameCanvas.gameObject.SetActive(false);
         playerAvatar.gameObject.SetActive(false);
 
         SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    void Start()
+    {
+        // the game canvas has awoken with the boot scene; it starts once the first world is current (Update)
+        gameCanvas.gameObject.SetActive(false);
     }
 
     void Update()
@@ -84,7 +89,12 @@ public class GameHook : MonoBehaviour
         session.Cutscenes.Update();
 
         if (session.World.current != null)
+        {
             session.Clock.Update();
+
+            if (!gameCanvas.gameObject.activeInHierarchy)
+                gameCanvas.gameObject.SetActive(true);
+        }
     }
 
     void OnDestroy()
@@ -114,7 +124,6 @@ public class GameHook : MonoBehaviour
             {
                 Game.Session.InitGameplay();
 
-                gameCanvas.gameObject.SetActive(true);
                 playerAvatar.gameObject.SetActive(true);
             }
         }

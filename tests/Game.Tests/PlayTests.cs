@@ -140,6 +140,7 @@ public class PlayTests : Play
 		var file = new DebugProfileSaveFileSubDefinition { day = 1, hour = 20, min = 30, saveScene = Scenes.WORLD };
 		file.warpIndexes.Add(0);
 		file.inventory.Add(new DebugProfileSaveFileInventorySlot { itemDefinition = Scenes.Def<ItemDefinition>(1, "Apple"), itemCount = 3 });
+		file.inventory.Add(new DebugProfileSaveFileInventorySlot { itemDefinition = Scenes.Def<ItemDefinition>(2, "Shovel"), itemCount = 1 }); // an equip item: its slot reads the world's ground
 		file.worldObjects.Add(new DebugProfileSaveFileWorldObject { uId = Scenes.WORLD + "/Apple", state = -1 });
 		file.globalFlags.Add(new DebugProfileSaveFileGlobalFlag { flagName = "tutorial_complete", flagValue = 1 });
 		file.scenes.Add(new DebugProfileSaveFileScene { sceneName = Scenes.WORLD, flags = { "lit" } });
@@ -156,6 +157,7 @@ public class PlayTests : Play
 
 		Assert.Equal(Scenes.WORLD, SceneName);
 		Assert.Equal(3, Player.GetInventoryItemCount(Scenes.apple));
+		Assert.Equal(UiInventory.SLOT_FADE_ALPHA, Game.Session.gameCanvas.inventoryContainer.inventory.inventorySlots[1].canvasGroup.alpha); // no digging in the lobby
 		Assert.Null(GameObject.Find("Apple"));
 		Assert.Equal(1, Player.GetGlobalFlag("tutorial_complete"));
 		Assert.True(Player.IsSceneFlagSet(Scenes.WORLD, "lit"));
