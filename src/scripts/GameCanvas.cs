@@ -401,6 +401,8 @@ public class GameCanvas : MonoBehaviour
 
             case UiMode.OPTIONS:
 
+                Game.Persistence.Save();
+
                 break;
 
             case UiMode.CONFIRM:

@@ -61,12 +61,14 @@ public class PlayTests : Play
 		Assert.Equal(1080, Screen.height);
 		Press("UiCancel", 60);
 		Assert.False(Game.Session.gameCanvas.uiActive);
+		Assert.Equal(0.99f, OnDisk().soundVol, 3); // closing the options writes them
+		Assert.Equal(1, OnDisk().resolutionIndex);
 	}
 
-	SaveFile OnDisk()
+	SaveData OnDisk()
 	{
 		using (var stream = File.OpenRead(SaveFilePath))
-			return ((SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream)).saveFiles[0];
+			return (SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
 	}
 
 	static CutsceneStep Act(WorldBehavior behavior, string action) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behavior, stringValue = action };
@@ -111,7 +113,7 @@ public class PlayTests : Play
 		WalkTo(new Vector2(-3f, -0.4f));
 		Press("Interact", 60);
 
-		SaveFile file = OnDisk();
+		SaveFile file = OnDisk().saveFiles[0];
 		Assert.Equal(Scenes.WORLD, file.saveScene);
 		Assert.InRange(file.clockMinutesElapsed, Player.clockMinutesElapsed - 4, Player.clockMinutesElapsed);
 		Assert.Contains(file.inventory, slot => slot.itemId == Scenes.apple.id && slot.itemCount == 1);
@@ -122,7 +124,7 @@ public class PlayTests : Play
 		Assert.Contains("WARP", ShownTexts());
 		Frames(60);
 		Press("Interact", 60); // saves again
-		Assert.True(OnDisk().clockMinutesElapsed > file.clockMinutesElapsed);
+		Assert.True(OnDisk().saveFiles[0].clockMinutesElapsed > file.clockMinutesElapsed);
 		Press("AltInteract", 60);
 		Assert.Contains("North", ShownTexts());
 		Press("UiInteract", 120);

@@ -468,6 +468,7 @@ public class PuzzleTests1 : Play
 			Liftable("Skull", objects, 4f, 0.5f, skull);
 			circle.bookshelfLeft = Part("BookshelfLeft", objects);
 			circle.bookshelfRight = Part("BookshelfRight", objects);
+			circle.bookshelfRight.transform.position = new Vector3(0f, 1f, 0f);
 			circle.dustEmitterLeft = Scenes.Burst("DustL", objects);
 			circle.dustEmitterRight = Scenes.Burst("DustR", objects);
 			circle.solvedCutscene = Scene(objects, "circle_cutscene", Action(circle, "open_bookcases"));
@@ -493,6 +494,10 @@ public class PuzzleTests1 : Play
 		Assert.True(Flag("circle_cutscene"));
 		Assert.Equal(-1.25f, Get<Transform>("BookshelfLeft").position.x, 3);
 		Assert.Equal(1.25f, Get<Transform>("BookshelfRight").position.x, 3);
+
+		Game.Session.World.TravelToScene(Scenes.WORLD, "Spawn"); // back again: the solved circle stands open
+		Frames(120);
+		Assert.Equal(new Vector3(1.25f, 1f, 0f), Get<Transform>("BookshelfRight").position);
 	}
 
 	[Fact]

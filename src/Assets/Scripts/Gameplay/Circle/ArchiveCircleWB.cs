@@ -33,7 +33,7 @@ public class ArchiveCircleWB : WorldBehavior {
 		if (Game.Session.Player.IsSceneFlagSet(null, SCENE_FLAG_CIRCLE_SOLVED)) {
 			// Set book cases in final position
 			bookshelfLeft.transform.position = new Vector3(-1.25f, bookshelfLeft.transform.position.y, 0.0f);
-			bookshelfRight.transform.position = new Vector3(1.25f, bookshelfLeft.transform.position.y, 0.0f);
+			bookshelfRight.transform.position = new Vector3(1.25f, bookshelfRight.transform.position.y, 0.0f);
 		} else {
 			// Monitor for the completion of the puzzle
 			for (int i = 0; i < holePlots.Length; i++) {
