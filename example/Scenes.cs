@@ -277,6 +277,7 @@ public static class Scenes
 			slot.countLabel = Ui<Text>("Count", slot.transform, typeof(Outline));
 			inv.inventorySlots.Add(slot);
 		}
+		Navigate(inv.inventorySlots.ToArray(), false, UiInventory.INVENTORY_COLUMN_COUNT);
 		c.inventory = inv;
 		return c;
 	}
@@ -412,11 +413,11 @@ public static class Scenes
 		return c;
 	}
 
-	// lays buttons out in a column (or a row): the event system's navigation moves between neighbours
-	static void Navigate<T>(T[] items, bool row = false) where T : Component
+	// lays buttons out in a column, a row or rows of so many columns: the event system's navigation moves between neighbours
+	static void Navigate<T>(T[] items, bool row = false, int columns = 1) where T : Component
 	{
 		for (int i = 0; i < items.Length; i++)
-			items[i].transform.localPosition = row ? new Vector3(200f * i, 0f, 0f) : new Vector3(0f, -100f * i, 0f);
+			items[i].transform.localPosition = row ? new Vector3(200f * i, 0f, 0f) : new Vector3(200f * (i % columns), -100f * (i / columns), 0f);
 	}
 
 	// a canvas group that its container makes interactable when it activates

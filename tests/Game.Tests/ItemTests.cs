@@ -94,7 +94,6 @@ public class ItemTests : Play
 		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
 		animator.AddClipEvent("toot", 0.5f, "EndItemBehavior");
 		animator.AddClipEvent("toot", 0.5f, "UnfreezeMovement");
-		foreach (var slot in Inventory.inventorySlots) slot.transform.localPosition = new Vector3(92f * (slot.slotIndex % 9), -92f * (slot.slotIndex / 9), 0f);
 		Player.AddInventoryItem(Scenes.shovel);
 		Player.AddInventoryItem(Scenes.apple, 3);
 		Player.AddInventoryItem(map);

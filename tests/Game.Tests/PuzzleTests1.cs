@@ -64,7 +64,6 @@ public class PuzzleTests1 : Play
 	static void Give(float x, float y, params int[] slots)
 	{
 		var inventory = Game.Session.gameCanvas.inventoryContainer.inventory;
-		foreach (var slot in inventory.inventorySlots) slot.transform.localPosition = new Vector3(92f * (slot.slotIndex % 9), -92f * (slot.slotIndex / 9), 0f);
 		WalkTo(new Vector2(x, y));
 		Press("AltInteract");
 		foreach (int slot in slots)
