@@ -116,7 +116,7 @@ namespace UnityEngine
 				if (type == typeof(RectTransform) && !(go.transform is RectTransform)) ReplaceTransform(go);
 				return go.transform;
 			}
-			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null) return null;
+			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.components.Any(x => !x.destroyed && type.IsInstanceOfType(x) && !destroyQueue.Contains(x))) return null; // one handed to Destroy is not counted
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (t != null && go.GetComponent(t) == null) AddComponent(go, t);

@@ -212,16 +212,24 @@ public class ToolTests : Play
 		ToolClips("fill", 0.2f);
 		ToolClips("sprinkle", 0.2f);
 		Player.AddInventoryItem(bottle);
+		Player.AddInventoryItem(bottle);
 		EquipFirstSlot();
+		Press("Menu", 60); // the second bottle in hand instead of the first
+		Hold("Horizontal", 1f);
+		Press("UiInteract", 30);
+		Press("UiCancel", 60);
+		Assert.Equal(1, Player.equippedSlotIndex);
+		Assert.Equal(bottle, Game.Session.playerAvatar.GetComponent<EquipBottle>().itemDefinition);
 
-		// fill the bottle at the pond, sprinkle the bulb: it blooms and gives its seed
+		// fill the held bottle at the pond, sprinkle the bulb: it blooms and gives its seed
 		WalkTo(new Vector2(-5f, 3f));
 		Press("Interact", 60);
-		Assert.Equal(1, Player.GetInventoryItemCount(water));
+		Assert.Equal(water, Player.GetInventorySlotByIndex(1).itemDefinition);
+		Assert.Equal(bottle, Player.GetInventorySlotByIndex(0).itemDefinition);
 		WalkTo(new Vector2(-1f, 4f));
 		Press("Interact", 300);
 		Assert.Equal(1, bulb.worldObject.playerData.state);
-		Assert.Equal(1, Player.GetInventoryItemCount(bottle));
+		Assert.Equal(2, Player.GetInventoryItemCount(bottle));
 		Press("Interact", 60);
 		Assert.Equal(2, bulb.worldObject.playerData.state);
 		Assert.Equal(1, Player.GetInventoryItemCount(seed));

@@ -58,11 +58,7 @@ public class EquipBottle : Equip
 
 		if (_source != null)
 		{
-			Game.Session.Player.AddInventoryItem(_source.itemDefinition, 1, true);
-			if (slot != null)
-			{
-				itemDefinition = slot.itemDefinition;
-			}
+			itemDefinition = _source.itemDefinition;
 			character.ChangeEquipItemSprite(_source.filledEquipSprite);
 		}
 		else if (_sprinkleTarget != null)
@@ -70,11 +66,14 @@ public class EquipBottle : Equip
 			_sprinkleTarget.Sprinkle();
 
 			itemDefinition = itemDefinition.baseItem;
-			if (slot != null)
-			{
-				slot.itemDefinition = itemDefinition;
-			}
 			character.ChangeEquipItemSprite(itemDefinition.useSprite);
+		}
+
+		// the held bottle is the one that fills or empties
+		if (slot != null)
+		{
+			slot.itemDefinition = itemDefinition;
+			Game.Session.Player._inventoryChanged = true;
 		}
 
 		_source = null;
