@@ -312,8 +312,15 @@ namespace UnityEngine
 			|| (t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t));
 		static object CopyValue(object v, Dictionary<object, object> map, int depth)
 		{
-			if (v == null || v is string || v.GetType().IsValueType) return v;
+			if (v == null || v is string) return v;
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+			var type = v.GetType();
+			if (type.IsValueType)
+			{
+				// a serializable struct is a fresh box here: the references inside it are pointed at the clones too
+				if (!type.IsPrimitive && type.IsDefined(typeof(SerializableAttribute), false)) CopyFields(v, v, map);
+				return v;
+			}
 			if (depth > 8) return null;
 			if (v is Array a)
 			{
@@ -321,7 +328,6 @@ namespace UnityEngine
 				for (int i = 0; i < a.Length; i++) r.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
 				return r;
 			}
-			var type = v.GetType();
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var list = (System.Collections.IList)Activator.CreateInstance(type);

@@ -47,6 +47,7 @@ public class AmbienceTests : Play
 				sky.moon = Scenes.Img("Moon", sky.maskRect, Color.white);
 				sky.stars = new[] { 21, 22 }.Select(h => Scenes.Img("Star" + h, sky.maskRect, Color.white)).ToArray();
 				foreach (var star in sky.stars) Scenes.Img("Inner", star.transform, Color.white);
+				sky.spotStarSprite = new Sprite { name = "spot" };
 				sky.hourInfos = new[] { 21, 22 }.Select((h, i) => new UiNightSkyHourInfo { hour = h, moonSprite = new Sprite { name = "moon" + h }, star = sky.stars[i] }).ToArray();
 			});
 			Thing("Window", objects, -2f, 3f, "LOOK", typeof(SpecialUiWB)).GetComponent<SpecialUiWB>().specialUiPrefab = ItemTests.Special<UiEyeSky>("EyeSky", (sky, t) =>
@@ -100,6 +101,7 @@ public class AmbienceTests : Play
 		Press("UiAltInteract", 120);
 		Assert.StartsWith("10:", Clock());
 		Assert.Equal("moon22", GameObject.Find("Moon").GetComponent<UnityEngine.UI.Image>().sprite.name);
+		Assert.Equal("spot", GameObject.Find("Star22").GetComponent<UnityEngine.UI.Image>().sprite.name); // the hour's star in this sky is the one highlighted
 		Press("UiCancel", 60);
 		Assert.Null(GameObject.Find("Moon"));
 	}
