@@ -11,6 +11,7 @@ public static class Scenes
 	public const string BOOT = "InitScene";
 	public const string TITLE = "TitleScene";
 	public const string WORLD = "SSHQLobby"; // the clock ticks once this scene has been visited (ClockManager)
+	public const string FOUNTAIN = "WaterFountain"; // the inventory screen shows once this scene has been visited (UiInventoryContainer)
 
 	public static InputDefinition keyboard;
 	public static CharacterDefinition hero;
@@ -19,13 +20,14 @@ public static class Scenes
 	public static WorldInfoDefinition lobbyInfo;
 	public static Action<Transform> worldExtras; // what a test adds to the world scene's objects
 
-	// Registers the three scenes (and makes the definitions); a test calls this after Engine.Reset().
+	// Registers the four scenes (and makes the definitions); a test calls this after Engine.Reset().
 	public static void Register()
 	{
 		MakeDefinitions();
 		SceneManager.RegisterScene(BOOT, BuildBoot);
 		SceneManager.RegisterScene(TITLE, BuildTitle);
 		SceneManager.RegisterScene(WORLD, BuildWorld);
+		SceneManager.RegisterScene(FOUNTAIN, BuildFountain);
 	}
 
 	static DebugProfileDefinition _debugProfile;
@@ -175,6 +177,8 @@ public static class Scenes
 		prefabs.particle = Particle("Particle");
 		prefabs.particleAlt = Particle("ParticleAlt");
 		prefabs.collectable = Engine.MakePrefab(Collectable("Collectable", null, null)).GetComponent<CollectableWB>();
+		prefabs.digPile = Engine.MakePrefab(Obj("DigPile", null, typeof(SpriteRenderer), typeof(WorldObject), typeof(DigPileWB))).GetComponent<DigPileWB>();
+		prefabs.digPile.digHolePrefab = Engine.MakePrefab(Obj("DigHole", null, typeof(SpriteRenderer), typeof(WorldObject), typeof(DigHoleWB))).GetComponent<DigHoleWB>();
 
 		hook.playerAvatar = Avatar(root);
 		hook.gameCanvas = GameCanvas(root);
@@ -197,9 +201,13 @@ public static class Scenes
 		character.viewFront = Obj("ViewFront", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
 		character.viewBack = Obj("ViewBack", go.transform, typeof(CharacterView)).GetComponent<CharacterView>();
 		character.viewFront.character = character.viewBack.character = character;
-		// the clip events of the player's controller: the hands reach the object, then the clip ends
+		// the clip events of the player's controller: the hands or the tool reach the target (the shovel goes in, then comes out),
+		// an item behaviour's clip (named after its type) ends it, then the clip ends
 		var animator = go.GetComponent<Animator>();
-		foreach (var clip in new[] { "grab", "pickup" })
+		foreach (var type in Enum.GetNames(typeof(ItemBehaviorType)))
+			animator.AddClipEvent(type.ToLower(), 0.5f, "EndItemBehavior");
+		animator.AddClipEvent("dig", 0.4f, "AnimationStep");
+		foreach (var clip in new[] { "grab", "pickup", "dig", "fill", "sprinkle", "torch", "shake", "toot" })
 		{
 			animator.AddClipEvent(clip, 0.25f, "AnimationStep");
 			animator.AddClipEvent(clip, 0.5f, "UnfreezeMovement");
@@ -471,19 +479,43 @@ public static class Scenes
 
 	static void BuildWorld()
 	{
-		var world = Obj("World", null, typeof(World)).GetComponent<World>();
-		world.worldInfoDefinition = lobbyInfo;
-		world.abyssEdgeWest = -8f; world.abyssEdgeEast = 8f;
-		world.abyssEdgeSouth = -6f; world.abyssEdgeNorth = 6f;
-
-		var objects = Obj("WorldObjects", world.transform, typeof(WorldObjects)).transform;
+		var objects = NewWorld();
 
 		var spawn = Obj("Spawn", objects, typeof(Waypoint)).GetComponent<Waypoint>();
 		spawn.transform.position = new Vector3(0f, -2f, 0f);
 
 		SavePoint("SavePoint", objects).transform.position = new Vector3(-3f, 0f, 0f);
 		Collectable("Apple", objects, apple).transform.position = new Vector3(3f, -2f, 0f);
+		Gate("ToFountain", objects, new Vector3(-7.5f, 3f, 0f), FOUNTAIN, "ToLobby", new Vector2(1.5f, 0f));
 		if (worldExtras != null) worldExtras(objects);
+	}
+
+	// the second world: a path back to the lobby
+	static void BuildFountain()
+	{
+		Gate("ToLobby", NewWorld(), new Vector3(0f, -5f, 0f), WORLD, "ToFountain", new Vector2(0f, 1.5f));
+	}
+
+	// a world of the lobby's kind, and the parent of its objects
+	static Transform NewWorld()
+	{
+		var world = Obj("World", null, typeof(World)).GetComponent<World>();
+		world.worldInfoDefinition = lobbyInfo;
+		world.abyssEdgeWest = -8f; world.abyssEdgeEast = 8f;
+		world.abyssEdgeSouth = -6f; world.abyssEdgeNorth = 6f;
+		return Obj("WorldObjects", world.transform, typeof(WorldObjects)).transform;
+	}
+
+	// a path to another scene: the player walks in and travels, and arrives from there a step aside
+	static void Gate(string name, Transform parent, Vector3 position, string scene, string target, Vector2 spawnOffset)
+	{
+		var gate = Obj(name, parent, typeof(CircleCollider2D), typeof(Waypoint)).GetComponent<Waypoint>();
+		gate.transform.position = position;
+		gate.GetComponent<CircleCollider2D>().isTrigger = true;
+		gate.GetComponent<CircleCollider2D>().radius = 0.5f;
+		gate.destinationSceneName = scene;
+		gate.destinationTargetName = target;
+		gate.spawnOffset = spawnOffset;
 	}
 
 	// a save point: the player saves here (its cutscenes are left empty)

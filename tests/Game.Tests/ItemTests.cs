@@ -91,9 +91,6 @@ public class ItemTests : Play
 		});
 		int received = 0;
 		recipient.ItemsReceivedEvent += () => received++;
-		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
-		animator.AddClipEvent("toot", 0.5f, "EndItemBehavior");
-		animator.AddClipEvent("toot", 0.5f, "UnfreezeMovement");
 		Player.AddInventoryItem(Scenes.shovel);
 		Player.AddInventoryItem(Scenes.apple, 3);
 		Player.AddInventoryItem(map);
@@ -149,6 +146,28 @@ public class ItemTests : Play
 		Assert.False(Inventory.isActive);
 		Assert.Equal(1, received);
 		Assert.Equal(1, Count(Scenes.apple));
+	}
+
+	[Fact]
+	public void TheInventoryScreenShowsOnceTheWaterFountainWasVisited()
+	{
+		NewGame();
+		Use(3f, -2f); // the apple
+		var container = Game.Session.gameCanvas.inventoryContainer;
+		Assert.Equal(0f, container.canvasGroup.alpha);
+
+		WalkTo(new Vector2(-6f, 3f));
+		Hold("Horizontal", -1f, 20); // into the path to the fountain
+		Frames(240);
+		Assert.Equal(Scenes.FOUNTAIN, SceneName);
+		Hold("Vertical", -1f, 20); // and back
+		Frames(240);
+		Assert.Equal(Scenes.WORLD, SceneName);
+		Assert.Equal(new Vector3(-6f, 3f, 0f), PlayerPosition);
+
+		Press("Menu");
+		Assert.Equal(1f, container.canvasGroup.alpha);
+		Assert.Contains("A red apple.", ShownTexts());
 	}
 
 	static CutsceneStep Act(GameAction action) => new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = action, proceedType = CutsceneProceedType.INSTANT };

@@ -304,13 +304,6 @@ public class PuzzleTests2 : Play
 		def.characterPrefab = Engine.MakePrefab(go).GetComponent<Character>();
 	}
 
-	static void ClipEvents(string clip)
-	{
-		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
-		animator.AddClipEvent(clip, 0.25f, "AnimationStep");
-		animator.AddClipEvent(clip, 0.5f, "UnfreezeMovement");
-	}
-
 	[Fact]
 	public void J43_BeesBloomTheBulbFlowers()
 	{
@@ -347,7 +340,6 @@ public class PuzzleTests2 : Play
 				big.bulbFlowers.Add(f);
 			}
 		});
-		ClipEvents("shake");
 
 		Use("Bulb0", 240); // the bee flies to Bulb1: it blooms fully, but Bulb2 is still a step short
 		Assert.Equal(-1, Second("Bulb0"));

@@ -54,14 +54,6 @@ public class ToolTests : Play
 		return item;
 	}
 
-	// the clip events of the tool animations: the tool reaches its target (steps), then the clip ends
-	static void ToolClips(string clip, params float[] steps)
-	{
-		var animator = Game.Session.playerAvatar.GetComponent<Animator>();
-		foreach (float t in steps) animator.AddClipEvent(clip, t, "AnimationStep");
-		animator.AddClipEvent(clip, steps.Last() + 0.1f, "UnfreezeMovement");
-	}
-
 	// equips the item in the first inventory slot from the inventory screen
 	static void EquipFirstSlot()
 	{
@@ -115,10 +107,6 @@ public class ToolTests : Play
 		NewGame(objects =>
 		{
 			Scenes.lobbyInfo.digableGround = true;
-			var digPile = Wo<DigPileWB>("DigPile", null, 0f, 0f);
-			digPile.digHolePrefab = Wo<DigHoleWB>("DigHole", null, 0f, 0f);
-			Engine.MakePrefab(digPile.digHolePrefab.gameObject);
-			Game.Session.prefabLibrary.digPile = Engine.MakePrefab(digPile.gameObject).GetComponent<DigPileWB>();
 
 			pile = Wo<DirtPileShovelWB>("DirtPile", objects, 0f, -3.5f, 0f, typeof(BoxCollider2D));
 			pile.boxCollider = pile.GetComponent<BoxCollider2D>();
@@ -135,7 +123,6 @@ public class ToolTests : Play
 			crackHole.digZone = zone;
 			Wo<DigPopperWB>("Popper", objects, 3.1f, 2f, 0.2f);
 		});
-		ToolClips("dig", 0.2f, 0.4f);
 
 		// the shovel sticks out of a dirt pile: picking it up flattens the pile
 		WalkTo(new Vector2(0f, -3f));
@@ -209,8 +196,6 @@ public class ToolTests : Play
 			fountain.prerequisiteSceneFlag = "water_on";
 			fountain.solvedCutscene = Scene(fountain.transform);
 		});
-		ToolClips("fill", 0.2f);
-		ToolClips("sprinkle", 0.2f);
 		Player.AddInventoryItem(bottle);
 		Player.AddInventoryItem(bottle);
 		EquipFirstSlot();
@@ -309,7 +294,6 @@ public class ToolTests : Play
 			skull.lightSpread = Light("Spread", skull.transform);
 			skull.musicEmitterFlame = Music(skull.transform);
 		});
-		ToolClips("torch", 0.2f);
 		Player.SetSceneFlag(null, "maze");
 		Player.AddInventoryItem(Tool(24, "Torch", EquipType.TORCH));
 		EquipFirstSlot();
@@ -474,7 +458,6 @@ public class ToolTests : Play
 
 			heal = Altar(objects, Act(healing, "heal"), Act(spiral, "heal_tree"), Act(treasure, "summon_treasure"));
 		});
-		Game.Session.playerAvatar.GetComponent<Animator>().AddClipEvent("shake", 0.3f, "UnfreezeMovement");
 		// the tree bears pears until two clock minutes from now, apples after
 		fruit.itemTimeSwap.swapInfos = new[] { new ItemTimeSwapWBSwapInfo { itemDefinition = pear, clockMins = Game.Session.Clock.DayMinutesElapsed(0) + 2 }, new ItemTimeSwapWBSwapInfo { itemDefinition = Scenes.apple, clockMins = 1439 } };
 		Assert.Same(pear, fruit.itemDefinition);
