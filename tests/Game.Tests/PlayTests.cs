@@ -61,8 +61,9 @@ public class PlayTests : Play
 		Assert.Equal(1080, Screen.height);
 		Press("UiCancel", 60);
 		Assert.False(Game.Session.gameCanvas.uiActive);
-		Assert.Equal(0.99f, OnDisk().soundVol, 3); // closing the options writes them
-		Assert.Equal(1, OnDisk().resolutionIndex);
+		var disk = OnDisk(); // closing the options writes them
+		Assert.Equal(0.99f, disk.soundVol, 3);
+		Assert.Equal(1, disk.resolutionIndex);
 	}
 
 	SaveData OnDisk()
