@@ -326,6 +326,12 @@ public class PuzzleTests1 : Play
 		Assert.True(Flag("elixir_made"));
 		Assert.Equal(0, Player.GetInventoryItemCount(herb) + Player.GetInventoryItemCount(salt));
 		Assert.Equal(elixir.id, machine.playerData.secondaryState);
+		Player.AddInventoryItem(herb);
+		Player.AddInventoryItem(salt);
+		Give(0f, 1.6f, 0, 1); // the elixir still waits in the machine: the recipe gives the items back
+		Frames(780);
+		Assert.Equal(1, Player.GetInventoryItemCount(herb));
+		Assert.Equal(1, Player.GetInventoryItemCount(salt));
 		Use(2.5f, 1.6f);
 		Assert.Equal(1, Player.GetInventoryItemCount(elixir));
 		Assert.Equal(-1, machine.playerData.secondaryState);

@@ -150,8 +150,8 @@ public class AlchemyMachineWB : WorldBehavior {
 				}
 			}
 			
-			// If correct, stop checking
-			if (recipeIsCorrect) {
+			// If correct, and no earlier result still waits in the machine, stop checking
+			if (recipeIsCorrect && _resultCollectable == null) {
 				_alchemizedRecipeIndex = i;
 				break;
 			}
