@@ -181,6 +181,14 @@ public class WorldTests : Play
 			var note = Scenes.Obj("BadgeNote", objects, typeof(CutsceneBranchActivator)).GetComponent<CutsceneBranchActivator>();
 			note.cutscene = Scene("NoteBranch", objects, Step(CutsceneStepType.DIALOG_LINE, "You earned [badge.last]!"));
 			note.onceCheck = true;
+			var riddle = Step(CutsceneStepType.DIALOG_OPTIONS, speaker: -1);
+			riddle.dialogOptions.Add(new CutsceneStepDialogOptionInfo { textContent = "Yes" });
+			var again = Step(CutsceneStepType.DIALOG_OPTIONS, speaker: -1);
+			again.dialogOptions.Add(new CutsceneStepDialogOptionInfo { textContent = "Sure" });
+			again.proceedType = CutsceneProceedType.WAIT;
+			again.duration = 0.5f;
+			Thing<StartCutsceneWB>("Sphinx", objects, new Vector2(1.5f, 2.5f)).cutscene = Scene("Riddle", objects, riddle, again,
+				new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_SCENE_FLAG, flagName = "answered" }, proceedType = CutsceneProceedType.INSTANT });
 		});
 		var label = Game.Session.gameCanvas.dialogContainer.dialogBox.dialogLabel;
 		WalkTo(new Vector2(-2f, -1.5f));
@@ -215,6 +223,15 @@ public class WorldTests : Play
 		WalkTo(new Vector2(-2f, -1.5f));
 		Press("Interact", 60);
 		Assert.False(Game.Session.gameCanvas.uiActive);
+
+		// two questions in a row: the second waits for its answer
+		WalkTo(new Vector2(1.5f, 1.9f));
+		Press("Interact", 90);
+		Press("UiInteract", 120);
+		Assert.Contains("Sure", ShownTexts());
+		Assert.False(Player.IsSceneFlagSet(null, "answered"));
+		Press("UiInteract", 90);
+		Assert.True(Player.IsSceneFlagSet(null, "answered"));
 	}
 
 	// ---- J12

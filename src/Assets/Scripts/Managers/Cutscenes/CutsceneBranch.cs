@@ -721,8 +721,8 @@ public class CutsceneBranch
 				_stepIndex = _cutscene.steps.Count - 1;
 			}
 
-			NextStep();
 			_updateFrozen = false;
+			NextStep();
 			return;
 		}
 
@@ -744,8 +744,8 @@ public class CutsceneBranch
 		}
 		else
 		{
-			NextStep();
 			_updateFrozen = false;
+			NextStep();
 		}
 	}
 	
