@@ -106,8 +106,8 @@ public class UiDialogContainer : MonoBehaviour
         {
             if (forceReset)
             {
-                mainPortrait.SlideBackward(_uiSequence, mainExpressionIndex);
-                altPortrait.SlideBackward(_uiSequence, altExpressionIndex);
+                mainPortrait.SlideBackward(sequence, mainExpressionIndex);
+                altPortrait.SlideBackward(sequence, altExpressionIndex);
 
                 dialogBox.HideDialog(sequence);
             }
