@@ -404,6 +404,7 @@ public class WorldTests : Play
 			npc.characterDefinition = buddy;
 			npc.interactions.Add(When(null, new GameAction { type = GameActionType.CHARACTER_FOLLOW, npc = npc, rightCharacterDefinition = Scenes.hero }));
 			for (int k = 0; k < doors.Length; k++) Building("B" + k, objects, new Vector2(2f * k - 5f, 3f), doors[k], YARD, "Door" + k);
+			foreach (var b in objects.GetComponentsInChildren<BuildingWB>()) if (b.buildingAnimation is BuildingWBAniNone) b.buildingAnimation = null; // a door without animation is left unassigned
 			Building("Archway", objects, new Vector2(6f, -4f), typeof(BuildingWBAniStartingArchway), null, null).GetComponent<WorldObject>().interactionName = null;
 			Pad("Pad", objects, new Vector2(-6f, -4f));
 			var path = Thing<WaypointWB>("Path", objects, new Vector2(6f, 0f), "GO");

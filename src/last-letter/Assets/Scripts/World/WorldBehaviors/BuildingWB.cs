@@ -47,6 +47,16 @@ public class BuildingWB : WorldBehavior {
 	//===========================================
 	// MonoBehaviour Functions
 	//===========================================
+	protected override void OnAwake() {
+		//A building whose BuildingWBAni is not assigned uses its own, or opens without an animation.
+		if(buildingAnimation==null) {
+			buildingAnimation = GetComponent<BuildingWBAni>();
+		}
+		if(buildingAnimation==null) {
+			buildingAnimation = gameObject.AddComponent<BuildingWBAniNone>();
+		}
+	}
+
 	protected override void OnStart() {
 		actionList.Add(ACTION_NAME_OPEN_DOOR, new Action(OpenDoor));
 		
