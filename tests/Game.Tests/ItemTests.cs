@@ -146,6 +146,21 @@ public class ItemTests : Play
 		Assert.False(Inventory.isActive);
 		Assert.Equal(1, received);
 		Assert.Equal(1, Count(Scenes.apple));
+
+		// two stacks of torches, the small one equipped: the other dragged onto it fills it, and it stays equipped
+		var torch = Scenes.Def<ItemDefinition>(5, "Torch");
+		torch.itemName = "Torch"; torch.useType = ItemUseType.EQUIP; torch.equipType = EquipType.TORCH; torch.stackable = true; torch.stackLimit = 3;
+		Player.AddInventoryItem(torch, 4);
+		Press("Menu");
+		for (int i = 0; i < 9 && Inventory.activeSlot.slotIndex != 5; i++) Hold("Horizontal", Math.Sign(5 - Inventory.activeSlot.slotIndex));
+		Press("UiInteract");
+		Assert.Equal(5, Player.equippedSlotIndex);
+		Hold("Horizontal", -1f);
+		Press("UiAltInteract");
+		Hold("Horizontal", 1f);
+		Press("UiAltInteract");
+		Assert.Equal(new[] { 1, 3 }, new[] { 4, 5 }.Select(i => Player.GetInventorySlotByIndex(i).itemCount));
+		Assert.Equal(5, Player.equippedSlotIndex);
 	}
 
 	[Fact]

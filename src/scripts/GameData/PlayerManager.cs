@@ -377,7 +377,9 @@ public class PlayerManager {
         inventory[fromIndex].itemCount -= count;
         if(inventory[fromIndex].itemCount <= 0) {
           inventory.Remove(fromIndex);
+          if(equippedSlotIndex == fromIndex) { equippedSlotIndex = toIndex; }
         }
+        return;
       }
       else {
         InventorySlotPlayerData toSlot = inventory[toIndex];
