@@ -16,7 +16,7 @@ public class AmbienceTests : Play
 	public void TheClockRunsTintsLightsAndMusicFollowAndBedsAndSkiesSkipTime()
 	{
 		WorldLightFX lamp = null;
-		MusicEmitter crickets = null;
+		MusicEmitter crickets = null, birds = null;
 		NewGame(objects =>
 		{
 			var boot = new GameConditionsActions();
@@ -31,6 +31,9 @@ public class AmbienceTests : Play
 			crickets = Scenes.Obj("Crickets", lights.transform, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
 			crickets.musicClip = new AudioClip { name = "crickets" };
 			crickets.maxVolume = 1f; crickets.maxDistance = 100f; crickets.ignoreClock = true;
+			birds = Scenes.Obj("Birds", objects, typeof(MusicEmitter)).GetComponent<MusicEmitter>();
+			birds.musicClip = new AudioClip { name = "birds" };
+			birds.maxVolume = 1f; birds.maxDistance = 100f; birds.onTimeMins = 360; birds.offTimeMins = 1200; // by day
 			var timer = lights.GetComponent<WorldLightDayTimerFX>();
 			timer.worldLights = new[] { lamp };
 			timer.particleEmitters = new ParticleEmitter2D[0];
@@ -73,6 +76,7 @@ public class AmbienceTests : Play
 		Assert.Equal("lobby_day", Music());
 		Assert.Equal(0f, lamp.spriteRenderer.color.a);
 		Assert.Equal(0f, crickets.audioLink.audioSource.volume);
+		Assert.True(birds.audioLink.audioSource.volume > 0f);
 
 		ItemTests.Use(-2f, 3f, after: 90); // the eye sky: no skipping by day
 		int mins = Player.clockMinutesElapsed;
@@ -95,6 +99,7 @@ public class AmbienceTests : Play
 		Assert.Equal("lobby_night", Music());
 		Assert.InRange(lamp.spriteRenderer.color.a, 0.7f, 0.9f);
 		Assert.True(crickets.audioLink.audioSource.volume > 0f);
+		Assert.Equal(0f, birds.audioLink.audioSource.volume);
 
 		ItemTests.Use(0f, 3f, after: 90); // the night sky skips an hour
 		Assert.Equal("moon21", GameObject.Find("Moon").GetComponent<UnityEngine.UI.Image>().sprite.name);

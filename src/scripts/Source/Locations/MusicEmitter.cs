@@ -79,16 +79,17 @@ public class MusicEmitter : MonoBehaviour
     void CheckTime()
     {
         int dayMins = Game.Session.Clock.DayMinutesElapsed();
+        bool overnight = onTimeMins >= offTimeMins;
         if (!_withinTime)
         {
-            if (dayMins < offTimeMins || dayMins >= onTimeMins) // Turning on
+            if (overnight ? (dayMins < offTimeMins || dayMins >= onTimeMins) : (dayMins >= onTimeMins && dayMins < offTimeMins)) // Turning on
             {
                 _withinTime = true;
             }
         }
         else if (_withinTime)
         {
-            if (dayMins >= offTimeMins && dayMins < onTimeMins) // Turning off
+            if (overnight ? (dayMins >= offTimeMins && dayMins < onTimeMins) : (dayMins < onTimeMins || dayMins >= offTimeMins)) // Turning off
             {
                 _withinTime = false;
             }
