@@ -409,6 +409,9 @@ public class WorldTests : Play
 			Pad("Pad", objects, new Vector2(-6f, -4f));
 			var path = Thing<WaypointWB>("Path", objects, new Vector2(6f, 0f), "GO");
 			path.destinationSceneName = YARD; path.destinationTargetName = "YardGate";
+			path.disableOnConditions = true; path.orCheck = true; // open while the player holds an apple or holds none
+			foreach (bool none in new[] { false, true })
+				path.conditions.Add(new GameCondition { type = GameConditionType.ITEM_IN_INVENTORY, itemDefinition = Scenes.apple, comparison = NumberComparisonType.GREATER_THAN_OR_EQUAL_TO, intValue = 1, inverse = none });
 		});
 		UnityEngine.SceneManagement.SceneManager.RegisterScene(YARD, BuildYard);
 		Approach(CharacterOf(buddy));

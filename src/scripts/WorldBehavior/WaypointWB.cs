@@ -28,7 +28,7 @@ public class WaypointWB : WorldBehavior
 	protected override void OnStart()
 	{
 		// Conditions
-		if (disableOnConditions && !Game.Session.Logic.IsConditionListMet(conditions))
+		if (disableOnConditions && !Game.Session.Logic.IsConditionListMet(conditions, orCheck))
 			canInteract = false;
 	}
 
