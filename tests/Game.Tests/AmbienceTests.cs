@@ -118,6 +118,7 @@ public class AmbienceTests : Play
 	{
 		TileMap ground = null;
 		WaterMap pond = null;
+		ParticleEmitter2D steam = null;
 		NewGame(objects =>
 		{
 			Scenes.Obj("Bounds", objects, typeof(EdgeCollider2D)).GetComponent<EdgeCollider2D>().points = new[] { new Vector2(-8f, -6f), new Vector2(8f, -6f), new Vector2(8f, 6f), new Vector2(-8f, 6f), new Vector2(-8f, -6f) };
@@ -153,6 +154,10 @@ public class AmbienceTests : Play
 			smoke.transform.position = new Vector3(-6f, -4f, 0f);
 			smoke.sprites.AddRange(Sprites("puff", 1));
 			smoke.autoInit = true; smoke.particleDelay = 0.1f; smoke.particleLifetime = 0.5f; smoke.force = 1f; smoke.initialDirection = 0f;
+			steam = Scenes.Obj("Steam", objects, typeof(ParticleEmitter2D)).GetComponent<ParticleEmitter2D>();
+			steam.sprites.AddRange(Sprites("steam", 1));
+			steam.autoInit = true; steam.particleDelay = 0f; steam.preSimulate = 0.5f; // no delay between particles, and pre-simulated
+			steam.gameObject.SetActive(false);
 			var group = Scenes.Obj("Group", objects, typeof(SpriteGroupFX)).GetComponent<SpriteGroupFX>();
 			group.spriteRenderers = new[] { 0, 1 }.Select(i => Scenes.Obj("Part" + i, group.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>()).ToArray();
 			group.defaultAlpha = 0.5f;
@@ -193,6 +198,8 @@ public class AmbienceTests : Play
 		var particles = UnityEngine.Object.FindObjectsOfType<Particle2D>();
 		Assert.InRange(particles.Length, 3, 7);
 		Assert.All(particles, p => Assert.NotEqual(new Vector3(-6f, -4f, 0f), p.transform.position));
+		Assert.True(System.Threading.Tasks.Task.Run(() => { steam.gameObject.SetActive(true); Frames(2); }).Wait(10000)); // it starts, and does not hang
+		Assert.NotEmpty(steam.particles);
 		Assert.All(GameObject.Find("Group").GetComponent<SpriteGroupFX>().spriteRenderers, r => Assert.Equal(0.5f, r.color.a));
 
 		var lily = GameObject.Find("Lily").transform;

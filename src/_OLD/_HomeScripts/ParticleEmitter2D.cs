@@ -185,7 +185,7 @@ public class ParticleEmitter2D : MonoBehaviour
                 extraSim = particleLifetime + particleLifetimeVariance;
         }
 
-        if (duration <= 0 && particleLimit <= 0 && extraSim > 0)
+        if (duration <= 0 && particleLimit <= 0 && extraSim > 0 && particleDelay > 0)
         {
             float simForward = extraSim;
             while (simForward > 0)
