@@ -253,6 +253,7 @@ public class TitleCanvas : MonoBehaviour
 	private void OnDestroy()
 	{
 		TweenUtils.KillTweener(_logoTweener, false, true);
+		TweenUtils.KillSequence(_logoSequence, false, true);
 		TweenUtils.KillSequence(_uiSequence, false, true);
 	}
 }
