@@ -32,7 +32,11 @@ public static class Program
 			{
 				case "quit": case "exit": return 0;
 				case "look": view.Print(true); continue;
-				case "wait": Run(words.Length > 1 ? int.Parse(words[1]) : 60); break;
+				case "wait":
+					int frames = 60;
+					if (words.Length > 1 && !int.TryParse(words[1], out frames)) { Console.WriteLine(HELP); continue; }
+					Run(frames);
+					break;
 				case "press":
 					if (name == null) break;
 					Set(name, true, 1f); Run(1);
@@ -40,7 +44,9 @@ public static class Program
 					break;
 				case "hold":
 					if (name == null) break;
-					Set(name, true, words.Length > 2 ? float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture) : 1f); Run(1);
+					float value = 1f;
+					if (words.Length > 2 && !float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value)) { Console.WriteLine(HELP); continue; }
+					Set(name, true, value); Run(1);
 					break;
 				case "release":
 					if (name == null) break;
@@ -78,7 +84,7 @@ public static class Program
 	class View
 	{
 		List<string> _last = new List<string>();
-		HashSet<AudioSource> _heard = new HashSet<AudioSource>();
+		Dictionary<AudioSource, (AudioClip clip, float time)> _heard = new Dictionary<AudioSource, (AudioClip, float)>();
 		DateTime _saved;
 
 		public void Print(bool all)
@@ -137,8 +143,13 @@ public static class Program
 		{
 			var names = new List<string>();
 			if (Game.Session == null || Game.Session.gameCamera == null) return names;
+			// a sound is new when its source plays another clip, or the same one from an earlier time, than at the last look
 			foreach (var source in Game.Session.gameCamera.GetComponents<AudioSource>())
-				if (!source.loop && source.clip != null && _heard.Add(source)) names.Add(source.clip.name);
+			{
+				if (source.loop || source.clip == null || !source.isPlaying) { _heard.Remove(source); continue; }
+				if (!_heard.TryGetValue(source, out var last) || last.clip != source.clip || source.time < last.time) names.Add(source.clip.name);
+				_heard[source] = (source.clip, source.time);
+			}
 			return names;
 		}
 

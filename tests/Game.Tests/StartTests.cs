@@ -1,9 +1,10 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J01 boot, J02 new game, J03 continue, J05 exit to the title and quit: the example's scenes driven by simulated input.
+// J01 boot (and the example's typed input), J02 new game, J03 continue, J05 exit to the title and quit: the example's scenes driven by simulated input.
 public class StartTests : Play
 {
 	static string Music() => Game.Session.gameCamera.GetComponents<AudioSource>().Where(s => s.isPlaying && s.loop).Select(s => s.clip.name).FirstOrDefault();
@@ -19,6 +20,20 @@ public class StartTests : Play
 		Assert.EndsWith("\nPress <color=#387C9DFF><color=#2A4340FF>Z</color></color> to begin", Game.Session.titleCanvas.credits.text);
 		Assert.Null(Object.FindObjectOfType<InitScene>());
 		Assert.False(Game.Session.gameplayInited);
+	}
+
+	[Fact]
+	public void TheStartTakesTypedInputAndPassesOverWhatItCannotRead()
+	{
+		TextReader stdin = System.Console.In;
+		TextWriter stdout = System.Console.Out;
+		var output = new StringWriter();
+		System.Console.SetIn(new StringReader("wait soon\nhold Vertical down\nhold Vertical -1\nquit\n"));
+		System.Console.SetOut(output);
+		try { Assert.Equal(0, Program.Main(new string[0])); }
+		finally { System.Console.SetIn(stdin); System.Console.SetOut(stdout); }
+
+		Assert.Contains("selected: OPTIONS", output.ToString());
 	}
 
 	[Fact]
