@@ -26,7 +26,7 @@ public class ConditionsActionsWB : WorldBehavior
 
 	protected override void OnCharacterInteract(Character character)
 	{
-		character.FaceTowards(transform.position, true);
+		if (faceTowards) character.FaceTowards(transform.position, true);
 		ExecuteConditionsActions();
 	}
 

@@ -59,6 +59,8 @@ public class BadgeGetterWB : WorldBehavior {
     }
 
     protected override void Destructor() {
+        Game.Session.playerAvatar.character.AnimationStepEvent -= OnAnimationStep;
+        Game.Session.gameCanvas.dialogContainer.UiAnimationCompleteEvent -= OnUiAnimationComplete;
         TweenUtils.KillSequence(_floatSequence, false, true);
         TweenUtils.KillSequence(_badgeSequence, false, true);
     }

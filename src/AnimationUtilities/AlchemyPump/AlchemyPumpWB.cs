@@ -23,7 +23,7 @@ public class AlchemyPumpWB : WorldBehavior {
         _pumpSequence.Insert(loopDuration * 0.6f , DOTween.To(() => tube.transform.localScale, x => tube.transform.localScale = x, Vector3.one, loopDuration * 0.4f).SetEase(Ease.InOutCubic));
         _pumpSequence.Insert(loopDuration * 0.1f, DOTween.To(() => press.transform.localPosition, x => press.transform.localPosition = x, _pressOrigPos + Vector3.down * 0.39f, loopDuration * 0.4f).SetEase(Ease.InOutCubic));
         _pumpSequence.Insert(loopDuration * 0.6f , DOTween.To(() => press.transform.localPosition, x => press.transform.localPosition = x, _pressOrigPos, loopDuration * 0.4f).SetEase(Ease.InOutCubic));
-        _pumpSequence.InsertCallback(0.4f, PlaySoundEmitter);
+        _pumpSequence.InsertCallback(loopDuration * 0.4f, PlaySoundEmitter);
     }
     
     private void Update() {

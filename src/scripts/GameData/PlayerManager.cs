@@ -307,7 +307,7 @@ public class PlayerManager {
         count = Mathf.Min(itemCount, inventory[slotIndex].itemDefinition.stackLimit - inventory[slotIndex].itemCount);
       }
       else {
-        count = itemCount;
+        count = 1;
       }
       itemCount -= count;
       inventory[slotIndex].itemCount += count;

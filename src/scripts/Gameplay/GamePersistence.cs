@@ -90,9 +90,10 @@ public class GamePersistence
         if (!_inited || _debugMode) { return; }
 
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream fs = File.OpenWrite(_saveFileName);
-        bf.Serialize(fs, saveData);
-        fs.Close();
+        using (FileStream fs = File.OpenWrite(_saveFileName))
+        {
+            bf.Serialize(fs, saveData);
+        }
     }
 
     private void Load()
@@ -100,9 +101,10 @@ public class GamePersistence
         if (!_inited || _debugMode) { return; }
 
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream fs = File.OpenRead(_loadFileName);
-        saveData = (SaveData)bf.Deserialize(fs);
-        fs.Close();
+        using (FileStream fs = File.OpenRead(_loadFileName))
+        {
+            saveData = (SaveData)bf.Deserialize(fs);
+        }
     }
 
     private void LoadDebugProfile(DebugProfileDefinition debugProfile)

@@ -126,13 +126,13 @@ public class EyeFlowerWB : WorldBehavior
 	private void SwapSpriteToHidden()
 	{
 		worldObject.spriteRenderer.sprite = hiddenSprite;
-		transform.localScale = Vector3.one;
+		transform.localScale = origScale;
 	}
 	
 	private void SwapSpriteToOpen()
 	{
 		worldObject.spriteRenderer.sprite = openSprite;
-		transform.localScale = new Vector3(0.25f, 0.1f, 1f);
+		transform.localScale = Vector3.Scale(new Vector3(0.25f, 0.1f, 1f), origScale);
 		sfxGrowEmitter.EmitSound();
 	}
 	

@@ -83,13 +83,13 @@ public class LocalizationManager
 		{
 			str = str.Replace("<>", "\n");
 		}
-		while (str.Contains("[") && str.Contains("]"))
+		while (str.Contains("[") && str.IndexOf("]", str.IndexOf("[")) != -1)
 		{
 			int sIndex = str.IndexOf("[");
 			string tag = str.Substring(sIndex, str.IndexOf("]", sIndex) + 1 - sIndex);
 			str = str.Replace(tag, SwapTag(tag));
 		}
-		while (str.Contains("{") && str.Contains("}"))
+		while (str.Contains("{") && str.IndexOf("}", str.IndexOf("{")) != -1)
 		{
 			int sIndex = str.IndexOf("{");
 			string tag = str.Substring(sIndex, str.IndexOf("}", sIndex) + 1 - sIndex);

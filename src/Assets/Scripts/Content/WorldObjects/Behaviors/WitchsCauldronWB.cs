@@ -62,7 +62,7 @@ public class WitchsCauldronWB : WorldBehavior
         lightGlow.lightOn = true;
         lightSpread.lightOn = true;
         lightGlow.spriteRenderer.color = ColorUtils.ColorAlpha(lightGlow.spriteRenderer.color, lightGlow.origAlpha);
-        lightSpread.spriteRenderer.color = ColorUtils.ColorAlpha(lightSpread.spriteRenderer.color, lightGlow.origAlpha);
+        lightSpread.spriteRenderer.color = ColorUtils.ColorAlpha(lightSpread.spriteRenderer.color, lightSpread.origAlpha);
 
         _cookSequence = DOTween.Sequence();
         _cookSequence.OnComplete(CookAnimationComplete);
