@@ -4,7 +4,7 @@ public class ExistConditionsWB : WorldBehavior
 {
 	protected override void OnStart()
 	{
-		if (!Game.Session.Logic.IsConditionListMet(conditions))
+		if (!Game.Session.Logic.IsConditionListMet(conditions, orCheck))
 		{
 			Destroy(gameObject);
 		}

@@ -30,7 +30,7 @@ public class FloorSwitchWB : WorldBehavior
 
 	protected override void OnCharacterEnter(Character character)
 	{
-		if (_locked || _isPressed || (playerOnly && character != Game.Session.playerAvatar.character) || !Game.Session.Logic.IsConditionListMet(conditions)) return;
+		if (_locked || _isPressed || (playerOnly && character != Game.Session.playerAvatar.character) || !Game.Session.Logic.IsConditionListMet(conditions, orCheck)) return;
 
 		worldObject.spriteRenderer.sprite = pressedSprite;
 		_isPressed = true;

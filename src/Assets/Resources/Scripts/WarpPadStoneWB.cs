@@ -20,7 +20,7 @@ public class WarpPadStoneWB : WorldBehavior {
 	private Sequence _glowSequence;
 
 	protected override void OnStart() {
-		if(!Game.Session.Logic.IsConditionListMet(conditions)) worldObject.interactionName = string.Empty;
+		if(!Game.Session.Logic.IsConditionListMet(conditions, orCheck)) worldObject.interactionName = string.Empty;
 	}
 
 	protected override void OnCharacterInteract(Character character) {

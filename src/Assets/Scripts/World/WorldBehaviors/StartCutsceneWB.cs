@@ -34,7 +34,7 @@ public class StartCutsceneWB : WorldBehavior
 	
 	private void OnBuildingExited(BuildingWB building)
 	{
-		if(Game.Session.Logic.IsConditionListMet(conditions) && cutscene != null)
+		if(Game.Session.Logic.IsConditionListMet(conditions, orCheck) && cutscene != null)
 			Game.Session.Cutscenes.StartCutscene(cutscene);
 	}
 	

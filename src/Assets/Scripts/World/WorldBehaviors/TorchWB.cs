@@ -28,7 +28,7 @@ public class TorchWB : WorldBehavior
 	
 	protected override void OnStart()
 	{
-		if(!Game.Session.Logic.IsConditionListMet(conditions))
+		if(!Game.Session.Logic.IsConditionListMet(conditions, orCheck))
 			_lightsOn = false;
 		
 		_started = true;

@@ -17,7 +17,7 @@ public class OriginGateTorchesWB : WorldBehavior {
     protected override void OnStart() {
         actionList.Add(ACTION_NAME_ACTIVATE_TORCHES, ActivateTorches);
 
-        if (worldObject.playerData.state > 0 && Game.Session.Logic.IsConditionListMet(conditions)) {
+        if (worldObject.playerData.state > 0 && Game.Session.Logic.IsConditionListMet(conditions, orCheck)) {
             for (int i = 0; i < torches.Length; i++) {
                 torches[i].ToggleLights(true);
             }
