@@ -79,17 +79,18 @@ public class MusicEmitter : MonoBehaviour
     void CheckTime()
     {
         int dayMins = Game.Session.Clock.DayMinutesElapsed();
-        bool overnight = onTimeMins >= offTimeMins;
+        // An on time at or after the off time is a window over midnight
+        bool inWindow = onTimeMins >= offTimeMins ? (dayMins < offTimeMins || dayMins >= onTimeMins) : (dayMins >= onTimeMins && dayMins < offTimeMins);
         if (!_withinTime)
         {
-            if (overnight ? (dayMins < offTimeMins || dayMins >= onTimeMins) : (dayMins >= onTimeMins && dayMins < offTimeMins)) // Turning on
+            if (inWindow) // Turning on
             {
                 _withinTime = true;
             }
         }
         else if (_withinTime)
         {
-            if (overnight ? (dayMins >= offTimeMins && dayMins < onTimeMins) : (dayMins < onTimeMins || dayMins >= offTimeMins)) // Turning off
+            if (!inWindow) // Turning off
             {
                 _withinTime = false;
             }
