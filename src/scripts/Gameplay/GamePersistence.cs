@@ -25,7 +25,7 @@ public class GamePersistence
         _activeSaveFileIndex = -1;
 
         _loadFileName = null;
-        for (int saveSlot = 1; saveSlot > 0; --saveSlot)
+        for (int saveSlot = SAVE_FILE_VERSION; saveSlot > 0; --saveSlot)
         {
             if (File.Exists(Application.persistentDataPath + "/" + SAVE_FILE_NAME + saveSlot + SAVE_FILE_EXT))
             {
@@ -33,7 +33,7 @@ public class GamePersistence
                 break;
             }
         }
-        _saveFileName = Application.persistentDataPath + "/" + SAVE_FILE_NAME + (1) + SAVE_FILE_EXT;
+        _saveFileName = Application.persistentDataPath + "/" + SAVE_FILE_NAME + SAVE_FILE_VERSION + SAVE_FILE_EXT;
     }
 
     public int activeSaveFileIndex
@@ -123,7 +123,7 @@ public class GamePersistence
 
             saveFile.started = true;
 
-            saveFile.clockMinutesElapsed = (debugSaveFile.day * 24 * 60) + (debugSaveFile.hour * 60) + debugSaveFile.min;
+            saveFile.clockMinutesElapsed = (debugSaveFile.day * ClockUtils.MINUTES_PER_DAY) + (debugSaveFile.hour * ClockUtils.MINUTES_PER_HOUR) + debugSaveFile.min;
             saveFile.equippedSlotIndex = debugSaveFile.equippedSlotIndex;
 
             saveFile.saveScene = debugSaveFile.saveScene;

@@ -39,7 +39,7 @@ public class ClockManager
             MinuteTickEvent();
         }
 
-        if (Game.Session.Player.clockMinutesElapsed % 60 == 0)
+        if (Game.Session.Player.clockMinutesElapsed % ClockUtils.MINUTES_PER_HOUR == 0)
         {
             if (HourTickEvent != null)
             {
@@ -145,7 +145,7 @@ public class ClockManager
         // Sets us to the next day
         if (targetMins < newTime)
         {
-            totalMinutesSkipped += 1440 - newTime;
+            totalMinutesSkipped += ClockUtils.MINUTES_PER_DAY - newTime;
             newTime = 0;
         }
 

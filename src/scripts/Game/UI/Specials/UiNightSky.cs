@@ -100,7 +100,7 @@ public class UiNightSky : UiSpecial
 
     private void OnOverlayShown()
     {
-        Game.Session.Player.clockMinutesElapsed += 60;
+        Game.Session.Player.clockMinutesElapsed += ClockUtils.MINUTES_PER_HOUR;
         Game.Session.Clock.DispatchTickEvents(true);
         Refresh();
         TweenUtils.KillTweener(_overlayTweener);
