@@ -25,7 +25,7 @@ public class GoalZone : MonoBehaviour
 
     void Awake()
     {
-        gameObject.layer = 8;
+        gameObject.layer = World.CONTROL_PHYS_LAYER;
     }
 
     void Start()

@@ -4,6 +4,6 @@ public class GoalZoneBall : MonoBehaviour
 {
     void Awake()
     {
-        gameObject.layer = 12;
+        gameObject.layer = World.GOAL_PHYS_LAYER;
     }
 }

@@ -15,7 +15,7 @@ public class Hotspot : MonoBehaviour
 
     void Awake()
     {
-        gameObject.layer = 8;
+        gameObject.layer = World.CONTROL_PHYS_LAYER;
     }
 
     void OnTriggerEnter2D(Collider2D other)
