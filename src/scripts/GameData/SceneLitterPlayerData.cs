@@ -30,7 +30,7 @@ public class SceneLitterPlayerData {
     itemDefinition = (sceneLitterSaveData.itemId == -1) ? null : Game.Data.Items.Get(sceneLitterSaveData.itemId);
   }
   public SceneLitterSaveData WriteData(int litterId) {
-    SceneLitterSaveData sceneLitterSaveData = new SceneLitterSaveData(){
+    return new SceneLitterSaveData(){
       litterId = litterId,
 
       typeIndex = (int)type,
@@ -40,7 +40,5 @@ public class SceneLitterPlayerData {
 
       itemId = (itemDefinition == null) ? -1 : itemDefinition.id
     };
-
-    return sceneLitterSaveData;
   }
 }

@@ -524,11 +524,11 @@ public class WorldManager
         {
             if ((dayMins >= musicTime.musicStartMins) && (dayMins - musicTime.musicStartMins < musicTime.musicFadeMins))
             {
-                volume = (float)(dayMins - musicTime.musicStartMins) / (float)musicTime.musicFadeMins;
+                volume = (float)(dayMins - musicTime.musicStartMins) / musicTime.musicFadeMins;
             }
             else if ((dayMins < musicTime.musicEndMins) && (musicTime.musicEndMins - dayMins < musicTime.musicFadeMins))
             {
-                volume = (float)(musicTime.musicEndMins - dayMins) / (float)musicTime.musicFadeMins;
+                volume = (float)(musicTime.musicEndMins - dayMins) / musicTime.musicFadeMins;
             }
         }
 

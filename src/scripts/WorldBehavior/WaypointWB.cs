@@ -73,9 +73,7 @@ public class WaypointWB : WorldBehavior
 			}
 		}
 
-		var spawnPosition = new Vector3(transform.position.x + spawnOffset.x, transform.position.y + spawnOffset.y, transform.position.z) + secPos;
-
-		return spawnPosition;
+		return new Vector3(transform.position.x + spawnOffset.x, transform.position.y + spawnOffset.y, transform.position.z) + secPos;
 	}
 
 	#endregion
