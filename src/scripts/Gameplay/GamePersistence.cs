@@ -25,11 +25,11 @@ public class GamePersistence
         _activeSaveFileIndex = -1;
 
         _loadFileName = null;
-        for (int saveSlot = SAVE_FILE_VERSION; saveSlot > 0; --saveSlot)
+        for (int saveFileVersion = SAVE_FILE_VERSION; saveFileVersion > 0; --saveFileVersion)
         {
-            if (File.Exists(Application.persistentDataPath + "/" + SAVE_FILE_NAME + saveSlot + SAVE_FILE_EXT))
+            if (File.Exists(Application.persistentDataPath + "/" + SAVE_FILE_NAME + saveFileVersion + SAVE_FILE_EXT))
             {
-                _loadFileName = Application.persistentDataPath + "/" + SAVE_FILE_NAME + saveSlot + SAVE_FILE_EXT;
+                _loadFileName = Application.persistentDataPath + "/" + SAVE_FILE_NAME + saveFileVersion + SAVE_FILE_EXT;
                 break;
             }
         }
