@@ -1,4 +1,4 @@
-// Stand-in for Full Inspector: only its namespace, which PigPen.cs and MorphGlove.cs import without using anything from it.
+// Stand-in for Full Inspector: only its namespace, which PigPenWB.cs and PipeTreePistonWB.cs import without using anything from it.
 namespace FullInspector
 {
 	internal static class Namespace { }
