@@ -166,7 +166,7 @@ public class Character : MonoBehaviour
 		_polyNavAgent.closerPointOnInvalid = true;
 		_alpha = 1.0f;
 
-		gameObject.layer = 9;
+		gameObject.layer = World.CHARACTER_PHYS_LAYER;
 	}
 
 	private void Start()
