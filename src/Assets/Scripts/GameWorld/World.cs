@@ -211,8 +211,8 @@ public class World : MonoBehaviour
 		}
 		else if ((mins > START_MINS_MORNING) && (mins <= 360))
 		{
-			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorNight , worldInfoDefinition.tintColorMorning , Mathf.InverseLerp(300 , 360 , mins));
-			bgColor = Color.Lerp(worldInfoDefinition.bgColorNight , worldInfoDefinition.bgColorMorning , Mathf.InverseLerp(300 , 360 , mins));
+			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorNight , worldInfoDefinition.tintColorMorning , Mathf.InverseLerp(START_MINS_MORNING , 360 , mins));
+			bgColor = Color.Lerp(worldInfoDefinition.bgColorNight , worldInfoDefinition.bgColorMorning , Mathf.InverseLerp(START_MINS_MORNING , 360 , mins));
 		}
 		else if (mins <= START_MINS_AFTERNOON)
 		{
@@ -221,8 +221,8 @@ public class World : MonoBehaviour
 		}
 		else if ((mins > START_MINS_AFTERNOON) && (mins <= 540))
 		{
-			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorMorning , worldInfoDefinition.tintColorAfternoon , Mathf.InverseLerp(480 , 540 , mins));
-			bgColor = Color.Lerp(worldInfoDefinition.bgColorMorning , worldInfoDefinition.bgColorAfternoon , Mathf.InverseLerp(480 , 540 , mins));
+			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorMorning , worldInfoDefinition.tintColorAfternoon , Mathf.InverseLerp(START_MINS_AFTERNOON , 540 , mins));
+			bgColor = Color.Lerp(worldInfoDefinition.bgColorMorning , worldInfoDefinition.bgColorAfternoon , Mathf.InverseLerp(START_MINS_AFTERNOON , 540 , mins));
 		}
 		else if (mins <= START_MINS_EVENING)
 		{
@@ -231,8 +231,8 @@ public class World : MonoBehaviour
 		}
 		else if ((mins > START_MINS_EVENING) && (mins <= 1080))
 		{
-			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorAfternoon , worldInfoDefinition.tintColorEvening , Mathf.InverseLerp(1020 , 1080 , mins));
-			bgColor = Color.Lerp(worldInfoDefinition.bgColorAfternoon , worldInfoDefinition.bgColorEvening , Mathf.InverseLerp(1020 , 1080 , mins));
+			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorAfternoon , worldInfoDefinition.tintColorEvening , Mathf.InverseLerp(START_MINS_EVENING , 1080 , mins));
+			bgColor = Color.Lerp(worldInfoDefinition.bgColorAfternoon , worldInfoDefinition.bgColorEvening , Mathf.InverseLerp(START_MINS_EVENING , 1080 , mins));
 		}
 		else if (mins <= START_MINS_NIGHT)
 		{
@@ -241,8 +241,8 @@ public class World : MonoBehaviour
 		}
 		else if ((mins > START_MINS_NIGHT) && (mins <= 1260))
 		{
-			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorEvening , worldInfoDefinition.tintColorNight , Mathf.InverseLerp(1200 , 1260 , mins));
-			bgColor = Color.Lerp(worldInfoDefinition.bgColorEvening , worldInfoDefinition.bgColorNight , Mathf.InverseLerp(1200 , 1260 , mins));
+			worldProjColor = Color.Lerp(worldInfoDefinition.tintColorEvening , worldInfoDefinition.tintColorNight , Mathf.InverseLerp(START_MINS_NIGHT , 1260 , mins));
+			bgColor = Color.Lerp(worldInfoDefinition.bgColorEvening , worldInfoDefinition.bgColorNight , Mathf.InverseLerp(START_MINS_NIGHT , 1260 , mins));
 		}
 		else
 		{
