@@ -172,7 +172,7 @@ public class UiInventorySlot : MonoBehaviour, ISelectHandler
 
     public int GetOffsetSlotIndex()
     {
-        return ((inventory.rowOffset * 9) + slotIndex);
+        return ((inventory.rowOffset * UiInventory.INVENTORY_COLUMN_COUNT) + slotIndex);
     }
 
     public bool isInvalid()
