@@ -82,7 +82,7 @@ public class SleepBedWB : WorldBehavior
 			int durationMins = 0;
 			if(destMins < startMins)
 			{
-				durationMins += 1440 - startMins;
+				durationMins += ClockUtils.MINUTES_PER_DAY - startMins;
 				startMins = 0;
 			}
 			durationMins += destMins - startMins;
