@@ -14,7 +14,7 @@ public class AlchemyLeverWB : WorldBehavior
 
 	public WorldObject lever;
 
-	private Sequence _levelSequence;
+	private Sequence _leverSequence;
 
 	protected override void OnStart ()
 	{
@@ -42,14 +42,14 @@ public class AlchemyLeverWB : WorldBehavior
 		character.FaceTowards(transform.position);
 		character.AnimationTrigger(GRAB_ANIM_TRIGGER, true, false);
 
-		TweenUtils.KillSequence(_levelSequence);
-		_levelSequence = DOTween.Sequence();
-		_levelSequence.OnComplete(OnPullAnimationComplete);
-		_levelSequence.Insert(0.125f, lever.transform.DOLocalRotate(new Vector3(0, 0, 75 + -75 * worldObject.playerData.state), 0.75f)
+		TweenUtils.KillSequence(_leverSequence);
+		_leverSequence = DOTween.Sequence();
+		_leverSequence.OnComplete(OnPullAnimationComplete);
+		_leverSequence.Insert(0.125f, lever.transform.DOLocalRotate(new Vector3(0, 0, 75 + -75 * worldObject.playerData.state), 0.75f)
 			.SetEase(Ease.InOutCubic));
-		_levelSequence.Insert(1f, lever.spriteRenderer.DOFade(1, 0.25f).SetEase(Ease.Linear));
-		_levelSequence.InsertCallback(0.125f, PlayLeverPullSound);
-		_levelSequence.Play();
+		_leverSequence.Insert(1f, lever.spriteRenderer.DOFade(1, 0.25f).SetEase(Ease.Linear));
+		_leverSequence.InsertCallback(0.125f, PlayLeverPullSound);
+		_leverSequence.Play();
 
 		character.AnimationStepEvent += OnAnimationStepEvent;
 	}
@@ -75,6 +75,6 @@ public class AlchemyLeverWB : WorldBehavior
 
 	protected override void Destructor()
 	{
-		TweenUtils.KillSequence(_levelSequence);
+		TweenUtils.KillSequence(_leverSequence);
 	}
 }
