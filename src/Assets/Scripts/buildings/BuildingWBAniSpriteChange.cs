@@ -105,37 +105,37 @@ public class BuildingWBAniSpriteChange : BuildingWBAni
 		this.character.sortOrder = this.building.worldObject.sortOrder + 1;
 		this.character.sortOrderLocked = true;
 		this.character.AnimationBool("walk", true, null);
-		float num = 0f;
+		float delay = 0f;
 		if (this.character == Game.Session.playerAvatar.character)
 		{
-			num = 0.5f;
+			delay = 0.5f;
 		}
 		this.character.alpha = 0f;
 		this.character.transform.localScale = new Vector3(this.character.transform.localScale.x * 0.65f, this.character.transform.localScale.y * 0.65f, 1f);
 		this.character.transform.position = this.transform.position + Vector3.up * 0.2f;
 		this.sequence = DOTween.Sequence().OnComplete(new TweenCallback(this.ExitDoorOpened));
-		this.sequence.InsertCallback(num, new TweenCallback(this.DoorSpriteOpen));
-		this.sequence.Insert(num + 0.25f, DOTween.To(() => this.character.transform.position, delegate(Vector3 x)
+		this.sequence.InsertCallback(delay, new TweenCallback(this.DoorSpriteOpen));
+		this.sequence.Insert(delay + 0.25f, DOTween.To(() => this.character.transform.position, delegate(Vector3 x)
 		{
 			this.character.transform.position = x;
 		}, this.transform.position + Vector3.down * 0.25f, 0.5f).SetEase(Ease.OutSine));
-		this.sequence.Insert(num + 0.25f, DOTween.To(() => this.character.transform.localScale, delegate(Vector3 x)
+		this.sequence.Insert(delay + 0.25f, DOTween.To(() => this.character.transform.localScale, delegate(Vector3 x)
 		{
 			this.character.transform.localScale = x;
 		}, Vector3.one, 0.5f).SetEase(Ease.OutCubic));
-		this.sequence.Insert(num + 0.25f, DOTween.To(() => this.character.alpha, delegate(float x)
+		this.sequence.Insert(delay + 0.25f, DOTween.To(() => this.character.alpha, delegate(float x)
 		{
 			this.character.alpha = x;
 		}, 1f, 0.1f).SetEase(Ease.Linear));
-		this.sequence.Insert(num, DOTween.To(() => base.transform.localScale, delegate(Vector3 x)
+		this.sequence.Insert(delay, DOTween.To(() => base.transform.localScale, delegate(Vector3 x)
 		{
 			base.transform.localScale = x;
 		}, Vector3.Scale(new Vector3(1f + this.bounceFactor, 1f - this.bounceFactor * 0.5f, 1f), this.building.origScale), 0.15f).SetEase(Ease.OutSine));
-		this.sequence.Insert(num + 0.15f, DOTween.To(() => base.transform.localScale, delegate(Vector3 x)
+		this.sequence.Insert(delay + 0.15f, DOTween.To(() => base.transform.localScale, delegate(Vector3 x)
 		{
 			base.transform.localScale = x;
 		}, Vector3.Scale(new Vector3(1f - this.bounceFactor * 0.25f, 1f + this.bounceFactor * 0.5f, 1f), this.building.origScale), 0.15f).SetEase(Ease.InOutSine));
-		this.sequence.Insert(num + 0.3f, DOTween.To(() => base.transform.localScale, delegate(Vector3 x)
+		this.sequence.Insert(delay + 0.3f, DOTween.To(() => base.transform.localScale, delegate(Vector3 x)
 		{
 			base.transform.localScale = x;
 		}, Vector3.Scale(Vector3.one, this.building.origScale), 0.15f).SetEase(Ease.InSine));
