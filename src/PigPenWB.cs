@@ -32,7 +32,7 @@ public class PigPenWB : WorldBehavior {
 		// Store initial npc index for scene refresh/customization
 		if (worldObject.playerData.state == 0) {
 			worldObject.playerData.secondaryState = initialPigIndex;
-			worldObject.playerData.UpdateState(1, (Vector2)transform.position);
+			worldObject.playerData.UpdateState(1, transform.position);
 		}
 		
 		// Pen - Spawn npc

@@ -31,13 +31,13 @@ public class PipeTreePistonWB : WorldBehavior {
 		canInteract = false;
 
 		if (worldObject.playerData.state == 0) {
-			worldObject.playerData.UpdateState(1, (Vector2)transform.position);
+			worldObject.playerData.UpdateState(1, transform.position);
 		}
 		else {
-			worldObject.playerData.UpdateState(0, (Vector2)transform.position);
+			worldObject.playerData.UpdateState(0, transform.position);
 		}
 
-		character.FaceTowards((Vector2)transform.position);
+		character.FaceTowards(transform.position);
 		character.AnimationTrigger(GRAB_ANIM_TRIGGER);
 
 		TweenUtils.KillSequence(_pistonSequence);

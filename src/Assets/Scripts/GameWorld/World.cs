@@ -277,7 +277,7 @@ public class World : MonoBehaviour
 			switch (litter.type)
 			{
 				case SceneLitterType.COLLECTABLE:
-					CollectableWB newCollectable = (CollectableWB)Instantiate(Game.Session.prefabLibrary.collectable);
+					CollectableWB newCollectable = Instantiate(Game.Session.prefabLibrary.collectable);
 					newCollectable.itemDefinition = litter.itemDefinition;
 					newObject = newCollectable.worldObject;
 					break;

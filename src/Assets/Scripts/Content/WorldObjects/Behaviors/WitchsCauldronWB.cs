@@ -68,13 +68,13 @@ public class WitchsCauldronWB : WorldBehavior
         _cookSequence.OnComplete(CookAnimationComplete);
         for (int i = 0; i < itemIngredients.Length; i++)
         {
-            _cookSequence.Insert(1.5f + 0.5f * (float)i, itemIngredients[i].spriteRenderer.DOFade(1, 0.25f).SetEase(Ease.Linear));
-            _cookSequence.Insert(1.5f + 0.5f * (float)i + 0.9f, itemIngredients[i].spriteRenderer.DOFade(0, 0.1f).SetEase(Ease.Linear));
-            _cookSequence.Insert(1.5f + 0.5f * (float)i, itemIngredients[i].transform.DOLocalMoveY(ITEM_Y_POS_IN, 1).SetEase(Ease.InSine));
-            _cookSequence.Insert(1.5f + 0.5f * (float)i, itemIngredients[i].transform.DOLocalRotate(new Vector3(0, 0, UnityEngine.Random.Range(-90f, 90f)), 1).SetEase(Ease.InSine));
+            _cookSequence.Insert(1.5f + 0.5f * i, itemIngredients[i].spriteRenderer.DOFade(1, 0.25f).SetEase(Ease.Linear));
+            _cookSequence.Insert(1.5f + 0.5f * i + 0.9f, itemIngredients[i].spriteRenderer.DOFade(0, 0.1f).SetEase(Ease.Linear));
+            _cookSequence.Insert(1.5f + 0.5f * i, itemIngredients[i].transform.DOLocalMoveY(ITEM_Y_POS_IN, 1).SetEase(Ease.InSine));
+            _cookSequence.Insert(1.5f + 0.5f * i, itemIngredients[i].transform.DOLocalRotate(new Vector3(0, 0, UnityEngine.Random.Range(-90f, 90f)), 1).SetEase(Ease.InSine));
             if (currentRecipe.ingredients.Length > i)
             {
-                _cookSequence.InsertCallback(2.4f + 0.5f * (float)i, PlayWaterDropSound);
+                _cookSequence.InsertCallback(2.4f + 0.5f * i, PlayWaterDropSound);
             }
         }
         _cookSequence.Insert(5f, DOTween.To(() => bubbleEmitter.particleDelay, x => bubbleEmitter.particleDelay = x, 0.025f, 5).SetEase(Ease.Linear));
