@@ -239,21 +239,21 @@ public class PipeTreeWB : WorldBehavior
         for (int i = 0; i < recipes.Length; i++)
         {
             PipeTreeWBRecipe recipe = recipes[i];
-            bool bFlag = true;
+            bool matches = true;
 
             if (_insertedItems.Count != recipe.itemDefs.Length
                 || pistons.Count != recipe.leftPistons.Length + recipe.rightPistons.Length)
-                bFlag = false;
+                matches = false;
 
-            if (bFlag)
+            if (matches)
             {
                 for (int j = 0; j < recipe.itemDefs.Length; j++)
                 {
-                    if (!_insertedItems.Contains(recipe.itemDefs[j])) bFlag = false;
+                    if (!_insertedItems.Contains(recipe.itemDefs[j])) matches = false;
                 }
             }
 
-            if (bFlag)
+            if (matches)
             {
                 result = i;
                 break;
