@@ -7,7 +7,7 @@ public class FloorSwapperSwitchWB : WorldBehavior
 	public event FloorSwapperSwitchWBDelegate FloorSwapperSwitchPressedEvent;
 
 	// Constants ---------------------------------------
-	private const string PICKUP_ANIM_GRAB = "grab";
+	private const string GRAB_ANIM_TRIGGER = "grab";
 
 	// Public props -------------------------------------
 	public FloorSwapperLogicWB logic;
@@ -49,7 +49,7 @@ public class FloorSwapperSwitchWB : WorldBehavior
 		}
 
 		character.FaceTowards(this.transform.position, true, true);
-		character.AnimationTrigger(PICKUP_ANIM_GRAB, true);
+		character.AnimationTrigger(GRAB_ANIM_TRIGGER, true);
 		character.AnimationStepEvent += OnAnimationStepEvent;
 	}
 
