@@ -75,7 +75,7 @@ public class TreeWB : WorldBehavior {
 		}
 
 		if(leaves != null && leavesEmitterPrefab != null) {
-			ParticleEmitter2D emitter = (ParticleEmitter2D)Instantiate(leavesEmitterPrefab);
+			ParticleEmitter2D emitter = Instantiate(leavesEmitterPrefab);
 			emitter.worldObject.AttachToParent(worldObject, 0);
 			emitter.worldObject.childSortIndex = leaves.childSortIndex + 1;
 			emitter.transform.localPosition = leavesEmitterPrefab.transform.localPosition;

@@ -60,7 +60,7 @@ public class FloorSwapperSwitchWB : WorldBehavior
 		// Swap floors
 		for(int i=0; i<this.floorSwappers.Length; ++i)
 		{
-			this.floorSwappers[i].Swap((float)i*0.08f, (float)i*0.1f);
+			this.floorSwappers[i].Swap(i*0.08f, i*0.1f);
 		}
 		if(this.FloorSwapperSwitchPressedEvent!=null)
 		{
