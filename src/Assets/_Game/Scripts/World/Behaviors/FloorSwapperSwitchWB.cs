@@ -7,7 +7,7 @@ public class FloorSwapperSwitchWB : WorldBehavior
 	public event FloorSwapperSwitchWBDelegate FloorSwapperSwitchPressedEvent;
 
 	// Constants ---------------------------------------
-	private const string PICKUP_ANIM_GRAB = "grab";
+	private const string GRAB_ANIM_TRIGGER = "grab";
 
 	// Public props -------------------------------------
 	public FloorSwapperLogicWB logic;
@@ -49,7 +49,7 @@ public class FloorSwapperSwitchWB : WorldBehavior
 		}
 
 		character.FaceTowards(this.transform.position, true, true);
-		character.AnimationTrigger(PICKUP_ANIM_GRAB, true);
+		character.AnimationTrigger(GRAB_ANIM_TRIGGER, true);
 		character.AnimationStepEvent += OnAnimationStepEvent;
 	}
 
@@ -60,7 +60,7 @@ public class FloorSwapperSwitchWB : WorldBehavior
 		// Swap floors
 		for(int i=0; i<this.floorSwappers.Length; ++i)
 		{
-			this.floorSwappers[i].Swap((float)i*0.08f, (float)i*0.1f);
+			this.floorSwappers[i].Swap(i*0.08f, i*0.1f);
 		}
 		if(this.FloorSwapperSwitchPressedEvent!=null)
 		{
