@@ -316,7 +316,7 @@ public class UiInventory : MonoBehaviour
 		
 		if(_activeSlot == null)
 		{
-			_activeSlot = inventorySlots[Game.Session.Player.GetGlobalFlag(GLOBAL_FLAG_INVENTORY_ROW) * 9];
+			_activeSlot = inventorySlots[Game.Session.Player.GetGlobalFlag(GLOBAL_FLAG_INVENTORY_ROW) * INVENTORY_COLUMN_COUNT];
 		}
 		
 		_activeSlot.button.Select();
@@ -360,10 +360,10 @@ public class UiInventory : MonoBehaviour
 			// -----------------------------------------------------
 			// DETERMINE IF TO CLOSE OFF BOTTOM ROW
 			// -----------------------------------------------------
-			int firstIndexOfRow = Game.Session.Player.GetGlobalFlag(GLOBAL_FLAG_INVENTORY_ROW) * 9;
+			int firstIndexOfRow = Game.Session.Player.GetGlobalFlag(GLOBAL_FLAG_INVENTORY_ROW) * INVENTORY_COLUMN_COUNT;
 			bool shouldClose = true;
 			
-			for(int i = firstIndexOfRow; i < firstIndexOfRow + 9; i++)
+			for(int i = firstIndexOfRow; i < firstIndexOfRow + INVENTORY_COLUMN_COUNT; i++)
 			{
 				if(inventorySlots[i].playerData != null)
 				{
@@ -379,9 +379,9 @@ public class UiInventory : MonoBehaviour
 				
 				if(_activeSlot != null)
 				{
-					while(_activeSlot.slotIndex >= 9)
+					while(_activeSlot.slotIndex >= INVENTORY_COLUMN_COUNT)
 					{
-						_activeSlot = inventorySlots[Mathf.Max(0, _activeSlot.slotIndex - 9)];
+						_activeSlot = inventorySlots[Mathf.Max(0, _activeSlot.slotIndex - INVENTORY_COLUMN_COUNT)];
 					}
 				}
 				

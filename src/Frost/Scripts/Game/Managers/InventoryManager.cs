@@ -110,7 +110,7 @@ public class InventoryManager
 		{
 			return;
 		}
-		Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(Game.Session.playerAvatar.character.transform.position, 2f, 1 << 11);
+		Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(Game.Session.playerAvatar.character.transform.position, 2f, 1 << World.COLLECTABLE_PHYS_LAYER);
 		if (nearbyColliders.Length >= ITEM_COLLECTABLE_LIMIT)
 		{
 			return;
