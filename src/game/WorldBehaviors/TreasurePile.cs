@@ -98,11 +98,9 @@ public class TreasurePileWB : WorldBehavior
 		_treasureSequence.InsertCallback(2.5f,StartTreasureEmitter);
 		
 		//Tween to orig alphas
-		int j = 0;
 		for(int i = 0; i < treasureSprites.Length; i++)
 		{
-			_treasureSequence.Insert(5f, treasureSprites[j].DOFade( _origAlphas[j],4f).SetEase(Ease.InSine));
-			j++;
+			_treasureSequence.Insert(5f, treasureSprites[i].DOFade( _origAlphas[i],4f).SetEase(Ease.InSine));
 		}
 		
 		_treasureSequence.Play();					

@@ -135,7 +135,7 @@ public class DialogManager
 		}
 		else
 		{
-			Game.Session.gameCanvas.dialogContainer.DialogWith((CharacterDefinition)null, -1, (CharacterDefinition)null, -1, false);
+			Game.Session.gameCanvas.dialogContainer.DialogWith(null, -1, null, -1, false);
 			Game.Session.gameCanvas.dialogContainer.UiAnimationCompleteEvent += OnDialogAnimationComplete;
 		}
 	}

@@ -139,8 +139,7 @@ public class InventoryManager
 		item.itemDefinition = itemDef;
 		item.transform.SetParent(Game.Session.World.current.worldObjects.transform);
 		item.transform.position = pos;
-		DroppableWB droppable = item.gameObject.AddComponent<DroppableWB>();
-		return droppable;
+		return item.gameObject.AddComponent<DroppableWB>();
 	}
 
 	public void SelectGiftsFor(Character giftRecipient)
