@@ -250,13 +250,13 @@ public class UiInventory : MonoBehaviour
 				break;
 			
 			case InventoryModeType.GIFT :
-				string item1Input2 = PROMPT_LABEL_SELECT;
+				string selectInput = PROMPT_LABEL_SELECT;
 				if(_giftSlots.Contains(_activeSlot))
 				{
-					item1Input2 = PROMPT_LABEL_UNSELECT;
+					selectInput = PROMPT_LABEL_UNSELECT;
 				}
 				
-				Game.Session.gameCanvas.statusContainer.ShowInputPrompts(PROMPT_LABEL_CONFIRM, item1Input2, null, PROMPT_LABEL_CANCEL);
+				Game.Session.gameCanvas.statusContainer.ShowInputPrompts(PROMPT_LABEL_CONFIRM, selectInput, null, PROMPT_LABEL_CANCEL);
 				Game.Session.gameCanvas.statusContainer.FadeInputPrompts(_giftSlots.Count <= 0, _activeSlot.playerData == null || !_activeSlot.playerData.itemDefinition.giftable || _activeSlot.isInvalid() || !Game.Session.Inventory.IsDesiredGiftItem(_activeSlot.playerData.itemDefinition) || (Game.Session.Inventory.maxGiftSlotCount > 0 && _giftSlots.Count >= Game.Session.Inventory.maxGiftSlotCount && !_giftSlots.Contains(_activeSlot)));
 
 				// -----------------------------------------------------
