@@ -110,7 +110,7 @@ public class InventoryManager
 		{
 			return;
 		}
-		Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(Game.Session.playerAvatar.character.transform.position, 2f, 1 << 11);
+		Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(Game.Session.playerAvatar.character.transform.position, 2f, 1 << World.COLLECTABLE_PHYS_LAYER);
 		if (nearbyColliders.Length >= ITEM_COLLECTABLE_LIMIT)
 		{
 			return;
@@ -139,8 +139,7 @@ public class InventoryManager
 		item.itemDefinition = itemDef;
 		item.transform.SetParent(Game.Session.World.current.worldObjects.transform);
 		item.transform.position = pos;
-		DroppableWB droppable = item.gameObject.AddComponent<DroppableWB>();
-		return droppable;
+		return item.gameObject.AddComponent<DroppableWB>();
 	}
 
 	public void SelectGiftsFor(Character giftRecipient)
