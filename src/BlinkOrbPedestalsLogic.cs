@@ -61,14 +61,14 @@ public class BlinkOrbPedestalsLogic : MonoBehaviour
 
     private void OnOrbChanged(BlinkOrbPedestalWB blinkOrbPedestal)
     {
-        bool complete = false;
+        bool orbMissing = false;
         for (int i = 0; i < orbPedestals.Length; i++)
         {
             if (orbPedestals[i].worldObject.playerData.state == 0)
-                complete = true;
+                orbMissing = true;
         }
 
-        if (!complete)
+        if (!orbMissing)
         {
             Game.Session.Player.SetGlobalFlag(startGlobalFlag, 0);
             Refresh();
