@@ -38,7 +38,7 @@ public class CollectableWB : WorldBehavior
 	{
 		ChangeItem(itemDefinition);
 
-		gameObject.layer = 11;
+		gameObject.layer = World.COLLECTABLE_PHYS_LAYER;
 
 		switch (worldObject.playerData.state)
 		{

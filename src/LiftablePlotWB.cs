@@ -44,7 +44,7 @@ public class LiftablePlotWB : WorldBehavior
 
     protected override void OnAwake ()
     {
-        gameObject.layer = 13; // trigger
+        gameObject.layer = World.LIFTABLEPLOT_PHYS_LAYER; // trigger
     }
 
     public void BreakConnection()

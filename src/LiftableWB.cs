@@ -57,7 +57,7 @@ public class LiftableWB : WorldBehavior
         }
 
         // if currently overlapping liftable plot, set up references
-        Collider2D plotCollider = Physics2D.OverlapPoint(transform.position, 8192);
+        Collider2D plotCollider = Physics2D.OverlapPoint(transform.position, 1 << World.LIFTABLEPLOT_PHYS_LAYER);
 
         if (plotCollider != null)
         {

@@ -19,7 +19,7 @@ public class MineCrackHoleWB : WorldBehavior
 			// Inactive.
 			case 0:
 				digZone.DigZoneDugEvent += OnDigZoneDug;
-				gameObject.layer = 14;
+				gameObject.layer = World.DIGABLE_PHYS_LAYER;
 				canInteract = false;
 				break;
 			
