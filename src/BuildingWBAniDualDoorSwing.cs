@@ -32,14 +32,12 @@ public class BuildingWBAniDualDoorSwing : BuildingWBAni
 		this._sortDoorOnTop = false;
 		this._sortDoorOnBottom = false;
 		this._doorDuration = 0.5f;
-		bool flag = this.doorDurationOverride > 0f;
-		if (flag)
+		if (this.doorDurationOverride > 0f)
 		{
 			this._doorDuration = this.doorDurationOverride;
 		}
 		this._doorAngle = -0.75f;
-		bool flag2 = this.doorAngleOverride != 0f;
-		if (flag2)
+		if (this.doorAngleOverride != 0f)
 		{
 			this._doorAngle = this.doorAngleOverride;
 		}
@@ -51,8 +49,7 @@ public class BuildingWBAniDualDoorSwing : BuildingWBAni
 
 	protected override void OnUpdate()
 	{
-		bool flag = this._sortDoorOnTop && this.leftDoor.transform.localScale.x >= 0f;
-		if (flag)
+		if (this._sortDoorOnTop && this.leftDoor.transform.localScale.x >= 0f)
 		{
 			this._sortDoorOnTop = false;
 			this.leftDoor.childSortIndex = this.character.greatestPartSortIndex + 1;
@@ -60,8 +57,7 @@ public class BuildingWBAniDualDoorSwing : BuildingWBAni
 		}
 		else
 		{
-			bool flag2 = this._sortDoorOnBottom && this.leftDoor.transform.localScale.x <= 0f;
-			if (flag2)
+			if (this._sortDoorOnBottom && this.leftDoor.transform.localScale.x <= 0f)
 			{
 				this._sortDoorOnBottom = false;
 				this.leftDoor.childSortIndex = this._origLeftDoorSortIndex;
@@ -101,8 +97,7 @@ public class BuildingWBAniDualDoorSwing : BuildingWBAni
 	protected override void EnterDoorOpened()
 	{
 		TweenUtils.KillSequence(this.sequence, false, true);
-		bool flag = this.character != null;
-		if (flag)
+		if (this.character != null)
 		{
 			this.character.sortOrder = this.building.worldObject.sortOrder + 1;
 			this.character.sortOrderLocked = true;
@@ -167,8 +162,7 @@ public class BuildingWBAniDualDoorSwing : BuildingWBAni
 		this.rightDoor.childSortIndex = this.character.greatestPartSortIndex + 1;
 		this._sortDoorOnBottom = true;
 		float delay = 0f;
-		bool flag = this.character == Game.Session.playerAvatar.character;
-		if (flag)
+		if (this.character == Game.Session.playerAvatar.character)
 		{
 			delay = 0.5f;
 		}
