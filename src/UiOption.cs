@@ -99,11 +99,11 @@ public class UiOption : MonoBehaviour, ISelectHandler
         switch (optionType)
         {
             case UiOptionType.MUSIC:
-                Game.Persistence.saveData.musicVol = Mathf.Clamp(Game.Persistence.saveData.musicVol + (float)direction / 100f, 0f, 1f);
+                Game.Persistence.saveData.musicVol = Mathf.Clamp(Game.Persistence.saveData.musicVol + direction / 100f, 0f, 1f);
                 break;
 
             case UiOptionType.SOUND:
-                Game.Persistence.saveData.soundVol = Mathf.Clamp(Game.Persistence.saveData.soundVol + (float)direction / 100f, 0f, 1f);
+                Game.Persistence.saveData.soundVol = Mathf.Clamp(Game.Persistence.saveData.soundVol + direction / 100f, 0f, 1f);
                 break;
 
             case UiOptionType.FULLSCREEN:
