@@ -35,17 +35,17 @@ public class SolTowerSwitchGridWB : WorldBehavior
 			return;
 		}
 
-		bool onRegular = true;
+		bool groupSolved = true;
 		int solvedIndex = -1;
 		for (int i = 0; i < groupInfos.Length; i++)
 		{
 			SolTowerSwitchGridWBGroupInfo groupInfo = groupInfos[i];
-			onRegular = true;
+			groupSolved = true;
 			for (int j = 0; j < groupInfo.onSwitches.Length; j++)
 			{
 				if (groupInfo.onSwitches[j].worldObject.playerData.state == 0)
 				{
-					onRegular = false;
+					groupSolved = false;
 					break;
 				}
 			}
@@ -53,12 +53,12 @@ public class SolTowerSwitchGridWB : WorldBehavior
 			{
 				if (groupInfo.offSwitches[j].worldObject.playerData.state == 1)
 				{
-					onRegular = false;
+					groupSolved = false;
 					break;
 				}
 			}
 
-			if (onRegular)
+			if (groupSolved)
 			{
 				solvedIndex = i;
 				break;
