@@ -37,19 +37,19 @@ public class RainbowGardenLogic : MonoBehaviour
         }
 
         // Check reversed order
-        bool isComplete2 = true;
-        int _count = soilPlots.Length;
+        bool isCompleteReversed = true;
+        int reverseIndex = soilPlots.Length;
         for (int i = 0; i < soilPlots.Length; i++)
         {
-            _count = _count - 1;
-            if (soilPlots[i].liftable == null || soilPlots[i].liftable.definition != liftableDefs[_count])
+            reverseIndex = reverseIndex - 1;
+            if (soilPlots[i].liftable == null || soilPlots[i].liftable.definition != liftableDefs[reverseIndex])
             {
-                isComplete2 = false;
+                isCompleteReversed = false;
                 break;
             }
         }
 
-        if (isComplete || isComplete2 || Game.Session.World.current.worldDebug.instantPuzzles)
+        if (isComplete || isCompleteReversed || Game.Session.World.current.worldDebug.instantPuzzles)
         {
             for (int j = 0; j < soilPlots.Length; j++)
             {
