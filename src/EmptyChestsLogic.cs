@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class EmptyChestsLogic : MonoBehaviour
 {
-    public const string SCENE_FLAG_CHESTS_LOGIC = "chests_solved";
+    public const string SCENE_FLAG_CHESTS_SOLVED = "chests_solved";
 
     public EmptyChestWB[] chests;
     public int[] chestOrder; // chestOrder.Length must equal chests.Length 
@@ -10,7 +10,7 @@ public class EmptyChestsLogic : MonoBehaviour
 
     private void Start()
     {
-        if (Game.Session.Player.IsSceneFlagSet(null, SCENE_FLAG_CHESTS_LOGIC))
+        if (Game.Session.Player.IsSceneFlagSet(null, SCENE_FLAG_CHESTS_SOLVED))
         {
             for (int i = 0; i < chests.Length; i++)
                 chests[i].canInteract = false;
@@ -24,7 +24,7 @@ public class EmptyChestsLogic : MonoBehaviour
 
     private void OnEmptyChestChanged(EmptyChestWB emptyChest)
     {
-        if (Game.Session.Player.IsSceneFlagSet(null, SCENE_FLAG_CHESTS_LOGIC))
+        if (Game.Session.Player.IsSceneFlagSet(null, SCENE_FLAG_CHESTS_SOLVED))
             return;
 
         bool solved = true;
@@ -47,7 +47,7 @@ public class EmptyChestsLogic : MonoBehaviour
             for (int i = 0; i < chests.Length; i++)
                 chests[i].canInteract = false;
 
-            Game.Session.Player.SetSceneFlag(null, SCENE_FLAG_CHESTS_LOGIC);
+            Game.Session.Player.SetSceneFlag(null, SCENE_FLAG_CHESTS_SOLVED);
 
             Game.Session.Cutscenes.StartCutscene(solvedCutscene);
         }

@@ -298,10 +298,10 @@ public class ItemTests : Play
 		Use(-3f, 3.5f); // wrong order first
 		Use(-1f, 3.5f);
 		Assert.Equal(new[] { 1, 1 }, new[] { State("ChestA"), State("ChestB") });
-		Assert.False(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_LOGIC));
+		Assert.False(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_SOLVED));
 		Assert.Equal("CLOSE", GameObject.Find("ChestB").GetComponent<WorldObject>().interactionName);
 		Use(-3f, 3.5f, after: 120);
-		Assert.True(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_LOGIC));
+		Assert.True(Player.IsSceneFlagSet(null, EmptyChestsLogic.SCENE_FLAG_CHESTS_SOLVED));
 		Assert.Equal(1, Player.GetGlobalFlag("chests_reward"));
 		Use(-3f, 3.5f); // the solved chests stay
 		Assert.Equal(0, State("ChestB"));
