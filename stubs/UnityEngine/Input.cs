@@ -17,11 +17,9 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool down) => SetButton("key:" + key, down);
 		public static void SetAxis(string name, float value) => axes[name] = value;
 
-		public static bool GetButton(string name) => held.Contains(name);
 		public static bool GetButtonDown(string name) => held.Contains(name) && !before.Contains(name);
 		public static bool GetButtonUp(string name) => !held.Contains(name) && before.Contains(name);
 		public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
-		public static bool GetKey(KeyCode key) => GetButton("key:" + key);
 		public static bool GetKeyDown(KeyCode key) => GetButtonDown("key:" + key);
 		public static bool anyKeyDown => held.Any(n => !before.Contains(n));
 
