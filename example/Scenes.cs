@@ -53,7 +53,7 @@ public static class Scenes
 		keyboard.cancelButtonName = "X";
 		keyboard.startButtonName = "Enter";
 		keyboard.selectButtonName = "Shift";
-		foreach (var c in new[] { Color.white }) { keyboard.interactPromptLabelColor = keyboard.altInteractPromptLabelColor = keyboard.menuPromptLabelColor = keyboard.cancelPromptLabelColor = c; }
+		keyboard.interactPromptLabelColor = keyboard.altInteractPromptLabelColor = keyboard.menuPromptLabelColor = keyboard.cancelPromptLabelColor = Color.white;
 
 		hero = Def<CharacterDefinition>(1, "Hero");
 		hero.characterName = "Hero";
@@ -166,9 +166,8 @@ public static class Scenes
 		hook.eventSystem = Obj("EventSystem", root, typeof(EventSystem)).GetComponent<EventSystem>();
 
 		hook.soundLibrary = Obj("SoundLibrary", root, typeof(SoundLibrary)).GetComponent<SoundLibrary>();
-		var sounds = hook.soundLibrary;
 		foreach (var f in typeof(SoundLibrary).GetFields())
-			f.SetValue(sounds, SfxPit(f.Name));
+			f.SetValue(hook.soundLibrary, SfxPit(f.Name));
 
 		hook.prefabLibrary = Obj("PrefabLibrary", root, typeof(PrefabLibrary)).GetComponent<PrefabLibrary>();
 		var prefabs = hook.prefabLibrary;
