@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J14 clock and day/night, J15 scene build and ambience: the example's world scene with the objects added.
+// Clock and day/night, scene build and ambience: the example's world scene with the objects added.
 public class AmbienceTests : Play
 {
 	static string Music() => Game.Session.gameCamera.GetComponents<AudioSource>().Where(s => s.isPlaying && s.loop && s.volume > 0f).Select(s => s.clip.name).FirstOrDefault();

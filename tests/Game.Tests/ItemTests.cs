@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J16-J20: items, inventory, badges, chests, signs and special screens, played through the example's world scene.
+// Items, inventory, badges, chests, signs and special screens, played through the example's world scene.
 public class ItemTests : Play
 {
 	internal static Cutscene Scene(Transform parent, params CutsceneStep[] steps)

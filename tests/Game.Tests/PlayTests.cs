@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J04 options, J06 save point, J07 debug profile, J08 walk, J09 interact: the example's scenes driven by simulated input.
+// Options, save point, debug profile, walk, interact: the example's scenes driven by simulated input.
 public class PlayTests : Play
 {
 	static SaveData Saved => Game.Persistence.saveData;

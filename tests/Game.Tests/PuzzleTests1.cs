@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J26-J37: puzzles built in the example's world scene and played with the player's input.
+// Puzzles built in the example's world scene and played with the player's input.
 public class PuzzleTests1 : Play
 {
 	// a world object without a trigger (a visual part or a piece the puzzle reads)

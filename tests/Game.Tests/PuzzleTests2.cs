@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Scenes;
 
-// J38-J49: puzzles driven by walking, interacting and handing items, as a player would.
+// Puzzles driven by walking, interacting and handing items, as a player would.
 public class PuzzleTests2 : Play
 {
 	// ---- builders
@@ -50,7 +50,7 @@ public class PuzzleTests2 : Play
 		Press("Interact", after);
 	}
 
-	// ---- J38 glyph tablets: each tablet flips to its next glyph; the base is solved when all show the code
+	// ---- glyph tablets: each tablet flips to its next glyph; the base is solved when all show the code
 
 	static GlyphComboTabletWB Tablet(string name, Transform parent, float x, GlyphComboTabletsBaseWB b)
 	{
@@ -67,7 +67,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J38_GlyphTabletsSolveWhenEveryTabletShowsTheCode()
+	public void GlyphTabletsSolveWhenEveryTabletShowsTheCode()
 	{
 		NewGame(p =>
 		{
@@ -101,10 +101,10 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<GlyphComboTabletWB>("TabletA").worldObject.canInteract);
 	}
 
-	// ---- J39 ratio plate wall: stepping off one plate and onto the next in the wall's order opens its door
+	// ---- ratio plate wall: stepping off one plate and onto the next in the wall's order opens its door
 
 	[Fact]
-	public void J39_RatioPlateWallOpensForThePlatesInOrder()
+	public void RatioPlateWallOpensForThePlatesInOrder()
 	{
 		NewGame(p =>
 		{
@@ -140,10 +140,10 @@ public class PuzzleTests2 : Play
 		Assert.True(Find<FloorSwitchWB>("Plate2").isPressed); // locked down
 	}
 
-	// ---- J40 floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
+	// ---- floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
 
 	[Fact]
-	public void J40_FloorSwappersSolveWhenAllFloorsAreLit()
+	public void FloorSwappersSolveWhenAllFloorsAreLit()
 	{
 		NewGame(p =>
 		{
@@ -188,10 +188,10 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<WorldObject>("Switch0").canInteract);
 	}
 
-	// ---- J41 floor dice: touching a die turns it up by one; the hint stone's sums over paths solve the puzzle
+	// ---- floor dice: touching a die turns it up by one; the hint stone's sums over paths solve the puzzle
 
 	[Fact]
-	public void J41_FloorDiceSolveWhenEveryPathAddsUp()
+	public void FloorDiceSolveWhenEveryPathAddsUp()
 	{
 		NewGame(p =>
 		{
@@ -229,7 +229,7 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<WorldObject>("Die1").canInteract);
 	}
 
-	// ---- J42 broken statue: each piece handed over puts one back; the last one mends it
+	// ---- broken statue: each piece handed over puts one back; the last one mends it
 
 	// alt-interacts with an object and hands it the item in the first slot
 	static void Give(string name, float slotStep = 0f)
@@ -252,7 +252,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J42_BrokenStatueIsMendedPieceByPiece()
+	public void BrokenStatueIsMendedPieceByPiece()
 	{
 		var piece = Item(10, "StatuePiece");
 		NewGame(p =>
@@ -288,7 +288,7 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<WorldObject>("Statue").canInteract);
 	}
 
-	// ---- J43 bees and bulb flowers: shaking a flower sends its bee on to the next free flower, which blooms a step
+	// ---- bees and bulb flowers: shaking a flower sends its bee on to the next free flower, which blooms a step
 
 	// a character prefab for a definition (the character manager instantiates it when an Npc asks)
 	static void CharacterPrefab(CharacterDefinition def)
@@ -305,7 +305,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J43_BeesBloomTheBulbFlowers()
+	public void BeesBloomTheBulbFlowers()
 	{
 		var beeDef = Def<CharacterDefinition>(20, "Bee");
 		beeDef.characterName = "Bee";
@@ -356,10 +356,10 @@ public class PuzzleTests2 : Play
 		Assert.Equal("bloomed", Find<BigBulbFlowerWB>("BigFlower").flowerInner.spriteRenderer.sprite.name);
 	}
 
-	// ---- J44 lunar shards: lit only at night; touched in the code's order they sprout the golden flower
+	// ---- lunar shards: lit only at night; touched in the code's order they sprout the golden flower
 
 	[Fact]
-	public void J44_LunarShardsInOrderSproutTheGoldenFlower()
+	public void LunarShardsInOrderSproutTheGoldenFlower()
 	{
 		NewGame(p =>
 		{
@@ -397,13 +397,13 @@ public class PuzzleTests2 : Play
 		Assert.Equal(1f, GameObject.Find("GoldenFlower").transform.localScale.y, 3);
 	}
 
-	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up;
+	// ---- drug mine: every keyhole stone needs its own key; the eye crops' groups must add up;
 	// the eye flower hides from a player walking up while it is open; its eye goes to the eyeball tree
 
 	static void Until(Func<bool> condition) { for (int i = 0; i < 900 && !condition(); i++) Frames(1); }
 
 	[Fact]
-	public void J45_DrugMineKeysCropsEyeFlowerAndTree()
+	public void DrugMineKeysCropsEyeFlowerAndTree()
 	{
 		var keys = new List<ItemDefinition> { Item(30, "Key0"), Item(31, "Key1") };
 		var eye = Item(32, "Eye");
@@ -501,10 +501,10 @@ public class PuzzleTests2 : Play
 		Assert.Equal(0f, Find<EyeballTreeWB>("EyeTree").eyeSlots[0].spriteRenderer.color.a);
 	}
 
-	// ---- J46 Sol tower switches: a floor's grid lights when its group's switches are on and the others off
+	// ---- Sol tower switches: a floor's grid lights when its group's switches are on and the others off
 
 	[Fact]
-	public void J46_SolTowerSwitchGridLightsTheFloor()
+	public void SolTowerSwitchGridLightsTheFloor()
 	{
 		NewGame(p =>
 		{
@@ -556,10 +556,10 @@ public class PuzzleTests2 : Play
 		Assert.False(Game.Session.gameCanvas.uiActive);
 	}
 
-	// ---- J47 pig pens: lead a pig into a pen to swap it with the pen's pig; each pair of pens wants alike or unlike pigs
+	// ---- pig pens: lead a pig into a pen to swap it with the pen's pig; each pair of pens wants alike or unlike pigs
 
 	[Fact]
-	public void J47_PigPensSolveWhenThePairsMatch()
+	public void PigPensSolveWhenThePairsMatch()
 	{
 		var boy = Def<CharacterDefinition>(40, "PigBoy"); var girl = Def<CharacterDefinition>(41, "PigGirl");
 		boy.notUnique = girl.notUnique = true;
@@ -613,7 +613,7 @@ public class PuzzleTests2 : Play
 		Assert.True(Player.IsFollowCharacter(girl));
 	}
 
-	// ---- J48 smellshrooms: with the smelling follower along, each shroom is described and safe ones can be picked
+	// ---- smellshrooms: with the smelling follower along, each shroom is described and safe ones can be picked
 
 	// walks up to a shroom: its description comes up on the way, is read and closed; then picks it
 	static string SmellAndPick(string name)
@@ -626,7 +626,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J48_SmellshroomsArePickedSafelyOnlyWithTheSmeller()
+	public void SmellshroomsArePickedSafelyOnlyWithTheSmeller()
 	{
 		var dog = Def<CharacterDefinition>(50, "Dog");
 		dog.characterName = "Dog";
@@ -671,7 +671,7 @@ public class PuzzleTests2 : Play
 		Assert.True(Ran("Toxic"));
 	}
 
-	// ---- J49 priest urns: each urn carried to its own case opens the urn room door
+	// ---- priest urns: each urn carried to its own case opens the urn room door
 
 	static void Alt(string name)
 	{
@@ -680,7 +680,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J49_PriestUrnsInTheirCasesOpenTheDoor()
+	public void PriestUrnsInTheirCasesOpenTheDoor()
 	{
 		NewGame(p =>
 		{

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J50-J61: puzzles played through the example's world scene; each tries a wrong move, then the right ones.
+// Puzzles played through the example's world scene; each tries a wrong move, then the right ones.
 public class PuzzleTests3 : Play
 {
 	static GameObject Box(string name, Transform parent, float x, float y, float w, float h, params Type[] types)

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J01 boot (and the example's typed input), J02 new game, J03 continue, J05 exit to the title and quit: the example's scenes driven by simulated input.
+// Boot (and the example's typed input), new game, continue, exit to the title and quit: the example's scenes driven by simulated input.
 public class StartTests : Play
 {
 	static string Music() => Game.Session.gameCamera.GetComponents<AudioSource>().Where(s => s.isPlaying && s.loop).Select(s => s.clip.name).FirstOrDefault();

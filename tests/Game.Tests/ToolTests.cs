@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J21-J25: tools and world actions (shovel, bottle, torches, carry and push, trees), played with the example's world scene.
+// Tools and world actions (shovel, bottle, torches, carry and push, trees), played with the example's world scene.
 public class ToolTests : Play
 {
 	// a world object with a sprite, a saved id, a trigger of the given radius (0: none) and the behaviour T
@@ -98,7 +98,7 @@ public class ToolTests : Play
 	}
 
 	[Fact]
-	public void J21_DigWithTheShovel()
+	public void DigWithTheShovel()
 	{
 		var shovel = Tool(20, "Shovel", EquipType.SHOVEL);
 		DigZone zone = null;
@@ -148,7 +148,7 @@ public class ToolTests : Play
 	}
 
 	[Fact]
-	public void J22_FillSprinkleAndTheFountainCode()
+	public void FillSprinkleAndTheFountainCode()
 	{
 		var bottle = Tool(21, "Bottle", EquipType.BOTTLE);
 		var water = Tool(22, "Water", EquipType.BOTTLE);
@@ -242,7 +242,7 @@ public class ToolTests : Play
 	}
 
 	[Fact]
-	public void J23_LightAndPutOutTorches()
+	public void LightAndPutOutTorches()
 	{
 		var red = Scenes.Def<LiftableDefinition>(1, "RedTorch");
 		TorchWB unlit = null, lighted = null, gated = null;
@@ -341,7 +341,7 @@ public class ToolTests : Play
 	}
 
 	[Fact]
-	public void J24_CarryAndPush()
+	public void CarryAndPush()
 	{
 		LiftablePlotWB plotA = null, plotB = null;
 		LiftableWB pot = null;
@@ -396,7 +396,7 @@ public class ToolTests : Play
 	}
 
 	[Fact]
-	public void J25_TreesAndPlants()
+	public void TreesAndPlants()
 	{
 		var pear = Scenes.Def<ItemDefinition>(30, "Pear");
 		pear.worldSprite = new Sprite { name = "pear" };

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J10 talk to characters, J11 cutscenes, J12 scripted rules, J13 travel between scenes: objects added to the example's world scene, driven by simulated input.
+// Talk to characters, cutscenes, scripted rules, travel between scenes: objects added to the example's world scene, driven by simulated input.
 public class WorldTests : Play
 {
 	// ---- builders
@@ -79,7 +79,7 @@ public class WorldTests : Play
 			WalkTo((Vector2)c.transform.position + new Vector2(-0.5f, 0f), 60);
 	}
 
-	// ---- J10
+	// ---- talk to characters
 
 	[Fact]
 	public void TalkToAMeanderingGuideWhoFollowsAndStays()
@@ -160,7 +160,7 @@ public class WorldTests : Play
 		Assert.True(Vector2.Distance(PlayerPosition, character.transform.position) > 2f);
 	}
 
-	// ---- J11
+	// ---- cutscenes
 
 	[Fact]
 	public void AStatueCutsceneRunsItsStepsInOrderOnce()
@@ -234,7 +234,7 @@ public class WorldTests : Play
 		Assert.True(Player.IsSceneFlagSet(null, "answered"));
 	}
 
-	// ---- J12
+	// ---- scripted rules
 
 	[Fact]
 	public void ALeverOpensTheGateUnderItsRulesAndTheWorldBootsOnThem()
@@ -302,7 +302,7 @@ public class WorldTests : Play
 		Assert.Equal(new Vector3(0f, -2f, 0f), PlayerPosition);
 	}
 
-	// ---- J13
+	// ---- travel between scenes
 
 	const string YARD = "Yard";
 
