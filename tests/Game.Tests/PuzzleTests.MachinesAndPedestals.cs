@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Puzzles built in the example's world scene and played with the player's input.
-public class PuzzleTests1 : Play
+public partial class PuzzleTests : Play
 {
 	// a world object without a trigger (a visual part or a piece the puzzle reads)
 	static WorldObject Part(string name, Transform parent, params Type[] more)
@@ -74,14 +74,14 @@ public class PuzzleTests1 : Play
 		Press("UiInteract", 60);
 	}
 
-	static LiftablePlotWB Plot(string name, Transform parent, float x, float y)
+	static LiftablePlotWB SilentPlot(string name, Transform parent, float x, float y)
 	{
 		var go = Thing(name, parent, x, y, null, typeof(LiftablePlotWB));
 		go.GetComponent<WorldObject>().altInteractionName = "PLACE";
 		return go.GetComponent<LiftablePlotWB>();
 	}
 
-	static LiftableWB Liftable(string name, Transform parent, float x, float y, LiftableDefinition definition)
+	static LiftableWB SilentLiftable(string name, Transform parent, float x, float y, LiftableDefinition definition)
 	{
 		var go = Thing(name, parent, x, y, null, typeof(LiftableWB));
 		go.GetComponent<WorldObject>().altInteractionName = "LIFT";
@@ -465,12 +465,12 @@ public class PuzzleTests1 : Play
 		NewGame(objects =>
 		{
 			var circle = Part("ArchiveCircle", objects, typeof(ArchiveCircleWB)).GetComponent<ArchiveCircleWB>();
-			circle.holePlots = new[] { Plot("Hole0", objects, -1.5f, 3f), Plot("Hole1", objects, 1.5f, 3f) };
-			Plot("Shelf", objects, 4f, 3f);
+			circle.holePlots = new[] { SilentPlot("Hole0", objects, -1.5f, 3f), SilentPlot("Hole1", objects, 1.5f, 3f) };
+			SilentPlot("Shelf", objects, 4f, 3f);
 			circle.liftableDefs = new[] { book, skull };
-			Liftable("Book", objects, -1.5f, 0.5f, book);
-			Liftable("Vase", objects, 1.5f, 0.5f, vase);
-			Liftable("Skull", objects, 4f, 0.5f, skull);
+			SilentLiftable("Book", objects, -1.5f, 0.5f, book);
+			SilentLiftable("Vase", objects, 1.5f, 0.5f, vase);
+			SilentLiftable("Skull", objects, 4f, 0.5f, skull);
 			circle.bookshelfLeft = Part("BookshelfLeft", objects);
 			circle.bookshelfRight = Part("BookshelfRight", objects);
 			circle.bookshelfRight.transform.position = new Vector3(0f, 1f, 0f);

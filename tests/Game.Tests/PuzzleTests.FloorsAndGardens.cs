@@ -6,7 +6,7 @@ using Xunit;
 using static Scenes;
 
 // Puzzles driven by walking, interacting and handing items, as a player would.
-public class PuzzleTests2 : Play
+public partial class PuzzleTests : Play
 {
 	// ---- builders
 
@@ -25,12 +25,12 @@ public class PuzzleTests2 : Play
 	}
 
 	// a plain visual part (an unsaved world object)
-	static WorldObject Part(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>(); }
+	static WorldObject UnsavedPart(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>(); }
 	static SpriteRenderer Sr(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); }
 	static Sprite[] Sprites(string name, int n) { return Enumerable.Range(0, n).Select(i => new Sprite { name = name + i }).ToArray(); }
 
 	// a cutscene with an id (the player's data records it once it has run): one step, or a behaviour's action
-	static Cutscene Cut(string name, Transform parent, WorldBehavior actor = null, string action = null)
+	static Cutscene OneStepCut(string name, Transform parent, WorldBehavior actor = null, string action = null)
 	{
 		var go = Obj(name, parent, typeof(UniqueId), typeof(Cutscene));
 		go.GetComponent<UniqueId>().uId = WORLD + "/" + name;
@@ -39,7 +39,6 @@ public class PuzzleTests2 : Play
 		return cutscene;
 	}
 	static bool Ran(string cutscene) { return Player.cutscenesComplete.Contains(WORLD + "/" + cutscene); }
-	static bool Flag(string flag) { return Player.IsSceneFlagSet(null, flag); }
 	static int State(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.state; }
 	static int Second(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
 
@@ -56,8 +55,8 @@ public class PuzzleTests2 : Play
 	{
 		var t = WO(name, parent, x, 2f, "PRESS", typeof(GlyphComboTabletWB)).GetComponent<GlyphComboTabletWB>();
 		t.tabletsBase = b;
-		t.tabletWheel = Part("Wheel", t.transform);
-		t.currentTablet = Part("Current", t.transform); t.nextTablet = Part("Next", t.transform);
+		t.tabletWheel = UnsavedPart("Wheel", t.transform);
+		t.currentTablet = UnsavedPart("Current", t.transform); t.nextTablet = UnsavedPart("Next", t.transform);
 		t.currentGlyph = Sr("CurGlyph", t.transform); t.currentGlow = Sr("CurGlow", t.transform);
 		t.nextGlyph = Sr("NextGlyph", t.transform); t.nextGlow = Sr("NextGlow", t.transform);
 		t.tabletButton = Sr("Button", t.transform);
@@ -85,7 +84,7 @@ public class PuzzleTests2 : Play
 			Tablet("TabletA", p, 0f, b); Tablet("TabletB", p, 2f, b);
 			var logic = Obj("TabletLogic", p, typeof(GlyphComboTabletGroupLogic)).GetComponent<GlyphComboTabletGroupLogic>();
 			logic.tabletBases = new[] { b };
-			logic.solvedCutscene = Cut("TabletsSolved", p);
+			logic.solvedCutscene = OneStepCut("TabletsSolved", p);
 		});
 
 		Use("TabletA");
@@ -110,7 +109,7 @@ public class PuzzleTests2 : Play
 		{
 			var wall = WO("RatioWall", p, 0f, 5.5f, null, typeof(BoxCollider2D), typeof(RatioPlateWallWB)).GetComponent<RatioPlateWallWB>();
 			wall.doorCollider = wall.GetComponent<BoxCollider2D>();
-			wall.doorLeft = Part("DoorLeft", wall.transform); wall.doorRight = Part("DoorRight", wall.transform);
+			wall.doorLeft = UnsavedPart("DoorLeft", wall.transform); wall.doorRight = UnsavedPart("DoorRight", wall.transform);
 			wall.plateOrder = new[] { 1, 2 };
 			wall.sfxDoorSlide = SfxPit("door_slide");
 			float[,] at = { { -3f, 5f }, { -1f, 3f }, { 1f, 3f }, { -1f, 1f } };
@@ -121,7 +120,7 @@ public class PuzzleTests2 : Play
 				plate.sfxWalkOn = plate.sfxWalkOff = SfxPit("plate");
 				wall.floorSwitches.Add(plate);
 			}
-			wall.solvedCutscene = Cut("WallSolved", p, wall, "open_door");
+			wall.solvedCutscene = OneStepCut("WallSolved", p, wall, "open_door");
 		});
 
 		WalkTo(new Vector2(-1f, 3f));
@@ -152,7 +151,7 @@ public class PuzzleTests2 : Play
 			for (int i = 0; i < 2; i++)
 			{
 				var f = floors[i] = WO("Floor" + i, p, i * 2f - 1f, 5f, null, typeof(FloorSwapperWB)).GetComponent<FloorSwapperWB>();
-				f.lightInner = Part("Inner", f.transform); f.lightOuter = Part("Outer", f.transform); f.glow = Part("Glow", f.transform);
+				f.lightInner = UnsavedPart("Inner", f.transform); f.lightOuter = UnsavedPart("Outer", f.transform); f.glow = UnsavedPart("Glow", f.transform);
 				f.ringEmitter = Burst("Ring", f.transform); f.sparkEmitter = Burst("Spark", f.transform);
 				f.initialState = 2 - i;
 				f.sfxPop = SfxPit("pop");
@@ -163,13 +162,13 @@ public class PuzzleTests2 : Play
 			{
 				var s = logic.swapperSwitches[i] = WO("Switch" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorSwapperSwitchWB)).GetComponent<FloorSwapperSwitchWB>();
 				s.logic = logic;
-				s.shadow = Part("Shadow", s.transform); s.crystal = Part("Crystal", s.transform);
-				s.light = Part("Light", s.transform); s.glow = Part("Glow", s.transform);
+				s.shadow = UnsavedPart("Shadow", s.transform); s.crystal = UnsavedPart("Crystal", s.transform);
+				s.light = UnsavedPart("Light", s.transform); s.glow = UnsavedPart("Glow", s.transform);
 				s.glowAlpha = 0.5f;
 				s.floorSwappers = i == 0 ? floors : new[] { floors[1] };
 				s.sfxTouch = SfxPit("touch");
 			}
-			logic.solvedCutscene = Cut("SwappersSolved", p);
+			logic.solvedCutscene = OneStepCut("SwappersSolved", p);
 		});
 
 		Use("Switch0");
@@ -199,7 +198,7 @@ public class PuzzleTests2 : Play
 			for (int i = 0; i < 2; i++)
 			{
 				var d = dice[i] = WO("Die" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorScreenDiceWB)).GetComponent<FloorScreenDiceWB>();
-				d.flash = Part("Flash", d.transform); d.dots = Part("Dots", d.transform);
+				d.flash = UnsavedPart("Flash", d.transform); d.dots = UnsavedPart("Dots", d.transform);
 				d.diceSprites = Sprites("dice", 3);
 				d.sfxTouch = SfxPit("touch");
 			}
@@ -213,7 +212,7 @@ public class PuzzleTests2 : Play
 			stone.pathInfos = new[] {
 				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 0 }, mathResult = 5 },
 				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 1 }, mathResult = -1 } };
-			stone.solvedCutscene = Cut("DiceSolved", p);
+			stone.solvedCutscene = OneStepCut("DiceSolved", p);
 			stone.sfxActivate = SfxPit("activate");
 		});
 
@@ -241,7 +240,7 @@ public class PuzzleTests2 : Play
 		Press("UiInteract", 120);
 	}
 
-	static ItemDefinition Item(int id, string name)
+	static ItemDefinition StackableItem(int id, string name)
 	{
 		var item = Def<ItemDefinition>(id, name);
 		item.itemName = name;
@@ -254,7 +253,7 @@ public class PuzzleTests2 : Play
 	[Fact]
 	public void BrokenStatueIsMendedPieceByPiece()
 	{
-		var piece = Item(10, "StatuePiece");
+		var piece = StackableItem(10, "StatuePiece");
 		NewGame(p =>
 		{
 			var go = WO("Statue", p, 0f, 4f, "", typeof(ItemRecipientWB), typeof(BrokenStatueWB));
@@ -267,7 +266,7 @@ public class PuzzleTests2 : Play
 			statue.statueSprites = Sprites("statue", 3);
 			statue.animFactor = 0.1f;
 			statue.sceneFlag = "statue_mended";
-			statue.solvedCutscene = Cut("StatueMended", p);
+			statue.solvedCutscene = OneStepCut("StatueMended", p);
 			statue.sfxPlace = SfxPit("place");
 			Collectable("Piece1", p, piece).transform.position = new Vector3(-2f, 2f, 0f);
 			Collectable("Piece2", p, piece).transform.position = new Vector3(2f, 2f, 0f);
@@ -314,21 +313,21 @@ public class PuzzleTests2 : Play
 		{
 			CharacterPrefab(beeDef);
 			var big = WO("BigFlower", p, 0f, 5.5f, null, typeof(BigBulbFlowerWB)).GetComponent<BigBulbFlowerWB>();
-			big.flower = Part("Flower", big.transform); big.flowerInner = Part("Inner", big.transform);
+			big.flower = UnsavedPart("Flower", big.transform); big.flowerInner = UnsavedPart("Inner", big.transform);
 			big.pollinateEmitter = Burst("Pollinate", big.transform);
 			var bee = Obj("BeeNpc", p, typeof(Npc)).GetComponent<Npc>();
 			bee.characterDefinition = beeDef;
 			big.beeNpcs = new[] { bee };
 			big.bloomedSprite = new Sprite { name = "bloomed" };
 			big.sfxBloom = SfxPit("bloom");
-			big.solvedCutscene = Cut("BulbsSolved", p, big, "pollinate");
+			big.solvedCutscene = OneStepCut("BulbsSolved", p, big, "pollinate");
 			int[] states = { 4, 3, 3 };
 			for (int i = 0; i < 3; i++)
 			{
 				var f = WO("Bulb" + i, p, i * 2.5f - 2.5f, 3f, "SHAKE", typeof(BulbFlowerWB)).GetComponent<BulbFlowerWB>();
 				f.bigBulbFlower = big;
-				f.stem = Part("Stem", f.transform);
-				f.bulbs = new[] { Part("B0", f.transform), Part("B1", f.transform), Part("B2", f.transform) };
+				f.stem = UnsavedPart("Stem", f.transform);
+				f.bulbs = new[] { UnsavedPart("B0", f.transform), UnsavedPart("B1", f.transform), UnsavedPart("B2", f.transform) };
 				f.pollenEmitter = Burst("Pollen", f.transform);
 				f.bulbSpriteClosed = new Sprite { name = "closed" }; f.bulbSpriteOpen = new Sprite { name = "open" };
 				f.shakeDegrees = 10f; f.shakeDuration = 1f;
@@ -376,7 +375,7 @@ public class PuzzleTests2 : Play
 			logic.prerequisiteSceneFlag = "moon_seen";
 			var flower = WO("GoldenFlower", p, 0f, 4.5f, "PICK", typeof(GoldenFlowerWB)).GetComponent<GoldenFlowerWB>();
 			flower.sfxSprout = SfxPit("sprout");
-			logic.solvedCutscene = Cut("ShardsSolved", p, flower, "sprout");
+			logic.solvedCutscene = OneStepCut("ShardsSolved", p, flower, "sprout");
 		});
 		Player.SetSceneFlag(null, "moon_seen"); // set by the story before this puzzle
 
@@ -405,13 +404,13 @@ public class PuzzleTests2 : Play
 	[Fact]
 	public void DrugMineKeysCropsEyeFlowerAndTree()
 	{
-		var keys = new List<ItemDefinition> { Item(30, "Key0"), Item(31, "Key1") };
-		var eye = Item(32, "Eye");
+		var keys = new List<ItemDefinition> { StackableItem(30, "Key0"), StackableItem(31, "Key1") };
+		var eye = StackableItem(32, "Eye");
 		NewGame(p =>
 		{
 			var tree = WO("EyeTree", p, -5f, 4f, null, typeof(EyeballTreeWB)).GetComponent<EyeballTreeWB>();
-			tree.eyeSlots = new[] { Part("Slot0", tree.transform), Part("Slot1", tree.transform) };
-			tree.eyeLids = Part("Lids", tree.transform);
+			tree.eyeSlots = new[] { UnsavedPart("Slot0", tree.transform), UnsavedPart("Slot1", tree.transform) };
+			tree.eyeLids = UnsavedPart("Lids", tree.transform);
 			tree.globalFlag = "eyeball_tree";
 			var spot = WO("TreeSpot", p, -5f, 2.5f, "", typeof(ItemRecipientWB), typeof(ConditionsActionsWB));
 			var give = spot.GetComponent<ItemRecipientWB>();
@@ -420,7 +419,7 @@ public class PuzzleTests2 : Play
 			tree.conditionsActions = spot.GetComponent<ConditionsActionsWB>();
 			tree.conditionsActions.itemRecipient = give;
 			tree.conditionsActions.conditionsActionsList.Add(new GameConditionsActions { actions = { new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 2 } } });
-			var mineSolved = Cut("MineSolved", p, tree, "refresh"); // the tree wakes: it wants eyes
+			var mineSolved = OneStepCut("MineSolved", p, tree, "refresh"); // the tree wakes: it wants eyes
 			mineSolved.steps.Insert(0, new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 1 } });
 
 			var flower = WO("EyeFlower", p, 5f, -4f, "PLUCK", typeof(ItemVendorWB), typeof(EyeFlowerWB)).GetComponent<EyeFlowerWB>();
@@ -441,7 +440,7 @@ public class PuzzleTests2 : Play
 				r.doNotCheckRequired = true;
 				var k = go.GetComponent<MineKeyholeStoneWB>();
 				k.itemRecipient = r;
-				k.key = Part("Key", go.transform);
+				k.key = UnsavedPart("Key", go.transform);
 				k.keyItemDefinitions = keys;
 				k.initialKeyItem = keys[1 - i];
 				k.keySprites = Sprites("key", 2);
@@ -458,7 +457,7 @@ public class PuzzleTests2 : Play
 				c.colors = new[] { Color.white, Color.black, Color.clear };
 			}
 			logic.groupInfos = new[] { new EyesCropsLogicGroupInfo { crops = logic.allCrops, sum = 4 } };
-			logic.solvedCutscene = Cut("CropsSolved", p);
+			logic.solvedCutscene = OneStepCut("CropsSolved", p);
 			logic.sfxCropsTouched = SfxPit("crop");
 		});
 		var slots = Game.Session.gameCanvas.inventoryContainer.inventory.inventorySlots;
@@ -518,7 +517,7 @@ public class PuzzleTests2 : Play
 				go.GetComponent<FloorSwitchWB>().sfxWalkOn = go.GetComponent<FloorSwitchWB>().sfxWalkOff = SfxPit("plate");
 				sw[i] = go.GetComponent<SolTowerFloorSwitchWB>();
 				sw[i].floorSwitch = go.GetComponent<FloorSwitchWB>();
-				sw[i].glow = Part("Glow", go.transform); sw[i].light = Part("Light", go.transform);
+				sw[i].glow = UnsavedPart("Glow", go.transform); sw[i].light = UnsavedPart("Light", go.transform);
 			}
 			grid.allSwitches = sw;
 			grid.groupInfos = new[] { new SolTowerSwitchGridWBGroupInfo { onSwitches = new[] { sw[0] }, offSwitches = new[] { sw[1] } } };
@@ -593,7 +592,7 @@ public class PuzzleTests2 : Play
 				pen.initialPigIndex = i == 0 ? 0 : 2;
 			}
 			logic.pigPairOrder = new[] { 1 }; // the pair wants two alike
-			logic.solvedCutscene = Cut("PigsSolved", p);
+			logic.solvedCutscene = OneStepCut("PigsSolved", p);
 		});
 
 		WalkTo(new Vector2(0f, 1f));
@@ -632,7 +631,7 @@ public class PuzzleTests2 : Play
 		dog.characterName = "Dog";
 		dog.movementSpeed = 3f;
 		dog.sfxFollow = dog.sfxVoice = SfxPit("woof");
-		var shroom = Item(51, "Shroom");
+		var shroom = StackableItem(51, "Shroom");
 		NewGame(p =>
 		{
 			CharacterPrefab(dog);
@@ -646,7 +645,7 @@ public class PuzzleTests2 : Play
 			logic.smellCharacterDefinition = dog;
 			logic.descriptions = new[] { "Smells sweet.", "Smells rotten." };
 			logic.nonToxic = new[] { true, false };
-			logic.toxicCutscene = Cut("Toxic", p);
+			logic.toxicCutscene = OneStepCut("Toxic", p);
 			logic.smellshrooms = new SmellshroomWB[2];
 			for (int i = 0; i < 2; i++)
 			{
@@ -695,7 +694,7 @@ public class PuzzleTests2 : Play
 				var plot = go.GetComponent<LiftablePlotWB>();
 				plot.sfxPlaceDown = SfxPit("place");
 				var urnCase = go.GetComponent<UrnCaseWB>();
-				urnCase.urn = Part("UrnView", go.transform);
+				urnCase.urn = UnsavedPart("UrnView", go.transform);
 				urnCase.liftablePlot = plot;
 				if (i == 2) break;
 				logic.liftablePlots[i] = plot;
@@ -709,10 +708,10 @@ public class PuzzleTests2 : Play
 			logic.lockLiftablesWhenSolved = true;
 			logic.sceneFlag = "urns_solved";
 			var door = WO("UrnDoor", p, 0f, 5.5f, null, typeof(UrnRoomDoorWB)).GetComponent<UrnRoomDoorWB>();
-			door.doorLeft = Part("DoorLeft", door.transform); door.doorRight = Part("DoorRight", door.transform);
+			door.doorLeft = UnsavedPart("DoorLeft", door.transform); door.doorRight = UnsavedPart("DoorRight", door.transform);
 			door.openSceneFlag = "urns_solved";
 			door.sfxOpenDoor = SfxPit("door");
-			logic.solvedCutscene = Cut("UrnsSolved", p, door, "open_door");
+			logic.solvedCutscene = OneStepCut("UrnsSolved", p, door, "open_door");
 		});
 		Frames(2);
 		Assert.Equal("urn1", Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite.name);

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Puzzles played through the example's world scene; each tries a wrong move, then the right ones.
-public class PuzzleTests3 : Play
+public partial class PuzzleTests : Play
 {
 	static GameObject Box(string name, Transform parent, float x, float y, float w, float h, params Type[] types)
 	{
@@ -26,16 +26,6 @@ public class PuzzleTests3 : Play
 	}
 
 	static CutsceneStep Act(WorldBehavior behavior, string action) => new CutsceneStep { type = CutsceneStepType.WORLD_BEHAVIOR_ACTION, worldBehavior = behavior, stringValue = action };
-
-	static bool Ran(string cutscene) => Player.cutscenesComplete.Contains(Scenes.WORLD + "/" + cutscene);
-	static bool Flag(string flag) => Player.IsSceneFlagSet(null, flag);
-	static int State(string name) => GameObject.Find(name).GetComponent<WorldObject>().playerData.state;
-
-	static void Use(float x, float y, string button = "Interact", int after = 90)
-	{
-		WalkTo(new Vector2(x, y));
-		Press(button, after);
-	}
 
 	[Fact]
 	public void HiddenPathIsWalkedFromItsStartToItsEnd()
