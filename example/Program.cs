@@ -1,4 +1,4 @@
-// The start: a console program that plays Unity's part (PLAN.md). It loads the boot scene, runs the frame loop,
+// The start: a console program that plays Unity's part. It loads the boot scene, runs the frame loop,
 // takes typed input from standard input and prints what a player would see.
 using System;
 using System.Collections.Generic;
