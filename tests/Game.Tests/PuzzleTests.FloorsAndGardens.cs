@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 using static Scenes;
 
-// J38-J49: puzzles driven by walking, interacting and handing items, as a player would.
-public class PuzzleTests2 : Play
+// Puzzles driven by walking, interacting and handing items, as a player would.
+public partial class PuzzleTests : Play
 {
 	// ---- builders
 
@@ -25,12 +25,12 @@ public class PuzzleTests2 : Play
 	}
 
 	// a plain visual part (an unsaved world object)
-	static WorldObject Part(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>(); }
+	static WorldObject UnsavedPart(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer), typeof(WorldObject)).GetComponent<WorldObject>(); }
 	static SpriteRenderer Sr(string name, Transform parent) { return Obj(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); }
 	static Sprite[] Sprites(string name, int n) { return Enumerable.Range(0, n).Select(i => new Sprite { name = name + i }).ToArray(); }
 
 	// a cutscene with an id (the player's data records it once it has run): one step, or a behaviour's action
-	static Cutscene Cut(string name, Transform parent, WorldBehavior actor = null, string action = null)
+	static Cutscene OneStepCut(string name, Transform parent, WorldBehavior actor = null, string action = null)
 	{
 		var go = Obj(name, parent, typeof(UniqueId), typeof(Cutscene));
 		go.GetComponent<UniqueId>().uId = WORLD + "/" + name;
@@ -39,7 +39,6 @@ public class PuzzleTests2 : Play
 		return cutscene;
 	}
 	static bool Ran(string cutscene) { return Player.cutscenesComplete.Contains(WORLD + "/" + cutscene); }
-	static bool Flag(string flag) { return Player.IsSceneFlagSet(null, flag); }
 	static int State(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.state; }
 	static int Second(string name) { return GameObject.Find(name).GetComponent<WorldObject>().playerData.secondaryState; }
 
@@ -50,14 +49,14 @@ public class PuzzleTests2 : Play
 		Press("Interact", after);
 	}
 
-	// ---- J38 glyph tablets: each tablet flips to its next glyph; the base is solved when all show the code
+	// ---- glyph tablets: each tablet flips to its next glyph; the base is solved when all show the code
 
 	static GlyphComboTabletWB Tablet(string name, Transform parent, float x, GlyphComboTabletsBaseWB b)
 	{
 		var t = WO(name, parent, x, 2f, "PRESS", typeof(GlyphComboTabletWB)).GetComponent<GlyphComboTabletWB>();
 		t.tabletsBase = b;
-		t.tabletWheel = Part("Wheel", t.transform);
-		t.currentTablet = Part("Current", t.transform); t.nextTablet = Part("Next", t.transform);
+		t.tabletWheel = UnsavedPart("Wheel", t.transform);
+		t.currentTablet = UnsavedPart("Current", t.transform); t.nextTablet = UnsavedPart("Next", t.transform);
 		t.currentGlyph = Sr("CurGlyph", t.transform); t.currentGlow = Sr("CurGlow", t.transform);
 		t.nextGlyph = Sr("NextGlyph", t.transform); t.nextGlow = Sr("NextGlow", t.transform);
 		t.tabletButton = Sr("Button", t.transform);
@@ -67,7 +66,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J38_GlyphTabletsSolveWhenEveryTabletShowsTheCode()
+	public void GlyphTabletsSolveWhenEveryTabletShowsTheCode()
 	{
 		NewGame(p =>
 		{
@@ -85,7 +84,7 @@ public class PuzzleTests2 : Play
 			Tablet("TabletA", p, 0f, b); Tablet("TabletB", p, 2f, b);
 			var logic = Obj("TabletLogic", p, typeof(GlyphComboTabletGroupLogic)).GetComponent<GlyphComboTabletGroupLogic>();
 			logic.tabletBases = new[] { b };
-			logic.solvedCutscene = Cut("TabletsSolved", p);
+			logic.solvedCutscene = OneStepCut("TabletsSolved", p);
 		});
 
 		Use("TabletA");
@@ -101,16 +100,16 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<GlyphComboTabletWB>("TabletA").worldObject.canInteract);
 	}
 
-	// ---- J39 ratio plate wall: stepping off one plate and onto the next in the wall's order opens its door
+	// ---- ratio plate wall: stepping off one plate and onto the next in the wall's order opens its door
 
 	[Fact]
-	public void J39_RatioPlateWallOpensForThePlatesInOrder()
+	public void RatioPlateWallOpensForThePlatesInOrder()
 	{
 		NewGame(p =>
 		{
 			var wall = WO("RatioWall", p, 0f, 5.5f, null, typeof(BoxCollider2D), typeof(RatioPlateWallWB)).GetComponent<RatioPlateWallWB>();
 			wall.doorCollider = wall.GetComponent<BoxCollider2D>();
-			wall.doorLeft = Part("DoorLeft", wall.transform); wall.doorRight = Part("DoorRight", wall.transform);
+			wall.doorLeft = UnsavedPart("DoorLeft", wall.transform); wall.doorRight = UnsavedPart("DoorRight", wall.transform);
 			wall.plateOrder = new[] { 1, 2 };
 			wall.sfxDoorSlide = SfxPit("door_slide");
 			float[,] at = { { -3f, 5f }, { -1f, 3f }, { 1f, 3f }, { -1f, 1f } };
@@ -121,7 +120,7 @@ public class PuzzleTests2 : Play
 				plate.sfxWalkOn = plate.sfxWalkOff = SfxPit("plate");
 				wall.floorSwitches.Add(plate);
 			}
-			wall.solvedCutscene = Cut("WallSolved", p, wall, "open_door");
+			wall.solvedCutscene = OneStepCut("WallSolved", p, wall, "open_door");
 		});
 
 		WalkTo(new Vector2(-1f, 3f));
@@ -140,10 +139,10 @@ public class PuzzleTests2 : Play
 		Assert.True(Find<FloorSwitchWB>("Plate2").isPressed); // locked down
 	}
 
-	// ---- J40 floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
+	// ---- floor swappers: each switch turns its floor lights on a step; all lit solves, and the switches stop
 
 	[Fact]
-	public void J40_FloorSwappersSolveWhenAllFloorsAreLit()
+	public void FloorSwappersSolveWhenAllFloorsAreLit()
 	{
 		NewGame(p =>
 		{
@@ -152,7 +151,7 @@ public class PuzzleTests2 : Play
 			for (int i = 0; i < 2; i++)
 			{
 				var f = floors[i] = WO("Floor" + i, p, i * 2f - 1f, 5f, null, typeof(FloorSwapperWB)).GetComponent<FloorSwapperWB>();
-				f.lightInner = Part("Inner", f.transform); f.lightOuter = Part("Outer", f.transform); f.glow = Part("Glow", f.transform);
+				f.lightInner = UnsavedPart("Inner", f.transform); f.lightOuter = UnsavedPart("Outer", f.transform); f.glow = UnsavedPart("Glow", f.transform);
 				f.ringEmitter = Burst("Ring", f.transform); f.sparkEmitter = Burst("Spark", f.transform);
 				f.initialState = 2 - i;
 				f.sfxPop = SfxPit("pop");
@@ -163,13 +162,13 @@ public class PuzzleTests2 : Play
 			{
 				var s = logic.swapperSwitches[i] = WO("Switch" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorSwapperSwitchWB)).GetComponent<FloorSwapperSwitchWB>();
 				s.logic = logic;
-				s.shadow = Part("Shadow", s.transform); s.crystal = Part("Crystal", s.transform);
-				s.light = Part("Light", s.transform); s.glow = Part("Glow", s.transform);
+				s.shadow = UnsavedPart("Shadow", s.transform); s.crystal = UnsavedPart("Crystal", s.transform);
+				s.light = UnsavedPart("Light", s.transform); s.glow = UnsavedPart("Glow", s.transform);
 				s.glowAlpha = 0.5f;
 				s.floorSwappers = i == 0 ? floors : new[] { floors[1] };
 				s.sfxTouch = SfxPit("touch");
 			}
-			logic.solvedCutscene = Cut("SwappersSolved", p);
+			logic.solvedCutscene = OneStepCut("SwappersSolved", p);
 		});
 
 		Use("Switch0");
@@ -188,10 +187,10 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<WorldObject>("Switch0").canInteract);
 	}
 
-	// ---- J41 floor dice: touching a die turns it up by one; the hint stone's sums over paths solve the puzzle
+	// ---- floor dice: touching a die turns it up by one; the hint stone's sums over paths solve the puzzle
 
 	[Fact]
-	public void J41_FloorDiceSolveWhenEveryPathAddsUp()
+	public void FloorDiceSolveWhenEveryPathAddsUp()
 	{
 		NewGame(p =>
 		{
@@ -199,7 +198,7 @@ public class PuzzleTests2 : Play
 			for (int i = 0; i < 2; i++)
 			{
 				var d = dice[i] = WO("Die" + i, p, i * 2f - 1f, 3f, "TOUCH", typeof(FloorScreenDiceWB)).GetComponent<FloorScreenDiceWB>();
-				d.flash = Part("Flash", d.transform); d.dots = Part("Dots", d.transform);
+				d.flash = UnsavedPart("Flash", d.transform); d.dots = UnsavedPart("Dots", d.transform);
 				d.diceSprites = Sprites("dice", 3);
 				d.sfxTouch = SfxPit("touch");
 			}
@@ -213,7 +212,7 @@ public class PuzzleTests2 : Play
 			stone.pathInfos = new[] {
 				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 0 }, mathResult = 5 },
 				new FloorScreenDicePathInfo { pathDice = dice, mathOperations = new[] { 1 }, mathResult = -1 } };
-			stone.solvedCutscene = Cut("DiceSolved", p);
+			stone.solvedCutscene = OneStepCut("DiceSolved", p);
 			stone.sfxActivate = SfxPit("activate");
 		});
 
@@ -229,7 +228,7 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<WorldObject>("Die1").canInteract);
 	}
 
-	// ---- J42 broken statue: each piece handed over puts one back; the last one mends it
+	// ---- broken statue: each piece handed over puts one back; the last one mends it
 
 	// alt-interacts with an object and hands it the item in the first slot
 	static void Give(string name, float slotStep = 0f)
@@ -241,7 +240,7 @@ public class PuzzleTests2 : Play
 		Press("UiInteract", 120);
 	}
 
-	static ItemDefinition Item(int id, string name)
+	static ItemDefinition StackableItem(int id, string name)
 	{
 		var item = Def<ItemDefinition>(id, name);
 		item.itemName = name;
@@ -252,9 +251,9 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J42_BrokenStatueIsMendedPieceByPiece()
+	public void BrokenStatueIsMendedPieceByPiece()
 	{
-		var piece = Item(10, "StatuePiece");
+		var piece = StackableItem(10, "StatuePiece");
 		NewGame(p =>
 		{
 			var go = WO("Statue", p, 0f, 4f, "", typeof(ItemRecipientWB), typeof(BrokenStatueWB));
@@ -267,7 +266,7 @@ public class PuzzleTests2 : Play
 			statue.statueSprites = Sprites("statue", 3);
 			statue.animFactor = 0.1f;
 			statue.sceneFlag = "statue_mended";
-			statue.solvedCutscene = Cut("StatueMended", p);
+			statue.solvedCutscene = OneStepCut("StatueMended", p);
 			statue.sfxPlace = SfxPit("place");
 			Collectable("Piece1", p, piece).transform.position = new Vector3(-2f, 2f, 0f);
 			Collectable("Piece2", p, piece).transform.position = new Vector3(2f, 2f, 0f);
@@ -288,7 +287,7 @@ public class PuzzleTests2 : Play
 		Assert.False(Find<WorldObject>("Statue").canInteract);
 	}
 
-	// ---- J43 bees and bulb flowers: shaking a flower sends its bee on to the next free flower, which blooms a step
+	// ---- bees and bulb flowers: shaking a flower sends its bee on to the next free flower, which blooms a step
 
 	// a character prefab for a definition (the character manager instantiates it when an Npc asks)
 	static void CharacterPrefab(CharacterDefinition def)
@@ -305,7 +304,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J43_BeesBloomTheBulbFlowers()
+	public void BeesBloomTheBulbFlowers()
 	{
 		var beeDef = Def<CharacterDefinition>(20, "Bee");
 		beeDef.characterName = "Bee";
@@ -314,21 +313,21 @@ public class PuzzleTests2 : Play
 		{
 			CharacterPrefab(beeDef);
 			var big = WO("BigFlower", p, 0f, 5.5f, null, typeof(BigBulbFlowerWB)).GetComponent<BigBulbFlowerWB>();
-			big.flower = Part("Flower", big.transform); big.flowerInner = Part("Inner", big.transform);
+			big.flower = UnsavedPart("Flower", big.transform); big.flowerInner = UnsavedPart("Inner", big.transform);
 			big.pollinateEmitter = Burst("Pollinate", big.transform);
 			var bee = Obj("BeeNpc", p, typeof(Npc)).GetComponent<Npc>();
 			bee.characterDefinition = beeDef;
 			big.beeNpcs = new[] { bee };
 			big.bloomedSprite = new Sprite { name = "bloomed" };
 			big.sfxBloom = SfxPit("bloom");
-			big.solvedCutscene = Cut("BulbsSolved", p, big, "pollinate");
+			big.solvedCutscene = OneStepCut("BulbsSolved", p, big, "pollinate");
 			int[] states = { 4, 3, 3 };
 			for (int i = 0; i < 3; i++)
 			{
 				var f = WO("Bulb" + i, p, i * 2.5f - 2.5f, 3f, "SHAKE", typeof(BulbFlowerWB)).GetComponent<BulbFlowerWB>();
 				f.bigBulbFlower = big;
-				f.stem = Part("Stem", f.transform);
-				f.bulbs = new[] { Part("B0", f.transform), Part("B1", f.transform), Part("B2", f.transform) };
+				f.stem = UnsavedPart("Stem", f.transform);
+				f.bulbs = new[] { UnsavedPart("B0", f.transform), UnsavedPart("B1", f.transform), UnsavedPart("B2", f.transform) };
 				f.pollenEmitter = Burst("Pollen", f.transform);
 				f.bulbSpriteClosed = new Sprite { name = "closed" }; f.bulbSpriteOpen = new Sprite { name = "open" };
 				f.shakeDegrees = 10f; f.shakeDuration = 1f;
@@ -356,10 +355,10 @@ public class PuzzleTests2 : Play
 		Assert.Equal("bloomed", Find<BigBulbFlowerWB>("BigFlower").flowerInner.spriteRenderer.sprite.name);
 	}
 
-	// ---- J44 lunar shards: lit only at night; touched in the code's order they sprout the golden flower
+	// ---- lunar shards: lit only at night; touched in the code's order they sprout the golden flower
 
 	[Fact]
-	public void J44_LunarShardsInOrderSproutTheGoldenFlower()
+	public void LunarShardsInOrderSproutTheGoldenFlower()
 	{
 		NewGame(p =>
 		{
@@ -376,7 +375,7 @@ public class PuzzleTests2 : Play
 			logic.prerequisiteSceneFlag = "moon_seen";
 			var flower = WO("GoldenFlower", p, 0f, 4.5f, "PICK", typeof(GoldenFlowerWB)).GetComponent<GoldenFlowerWB>();
 			flower.sfxSprout = SfxPit("sprout");
-			logic.solvedCutscene = Cut("ShardsSolved", p, flower, "sprout");
+			logic.solvedCutscene = OneStepCut("ShardsSolved", p, flower, "sprout");
 		});
 		Player.SetSceneFlag(null, "moon_seen"); // set by the story before this puzzle
 
@@ -397,21 +396,21 @@ public class PuzzleTests2 : Play
 		Assert.Equal(1f, GameObject.Find("GoldenFlower").transform.localScale.y, 3);
 	}
 
-	// ---- J45 drug mine: every keyhole stone needs its own key; the eye crops' groups must add up;
+	// ---- drug mine: every keyhole stone needs its own key; the eye crops' groups must add up;
 	// the eye flower hides from a player walking up while it is open; its eye goes to the eyeball tree
 
 	static void Until(Func<bool> condition) { for (int i = 0; i < 900 && !condition(); i++) Frames(1); }
 
 	[Fact]
-	public void J45_DrugMineKeysCropsEyeFlowerAndTree()
+	public void DrugMineKeysCropsEyeFlowerAndTree()
 	{
-		var keys = new List<ItemDefinition> { Item(30, "Key0"), Item(31, "Key1") };
-		var eye = Item(32, "Eye");
+		var keys = new List<ItemDefinition> { StackableItem(30, "Key0"), StackableItem(31, "Key1") };
+		var eye = StackableItem(32, "Eye");
 		NewGame(p =>
 		{
 			var tree = WO("EyeTree", p, -5f, 4f, null, typeof(EyeballTreeWB)).GetComponent<EyeballTreeWB>();
-			tree.eyeSlots = new[] { Part("Slot0", tree.transform), Part("Slot1", tree.transform) };
-			tree.eyeLids = Part("Lids", tree.transform);
+			tree.eyeSlots = new[] { UnsavedPart("Slot0", tree.transform), UnsavedPart("Slot1", tree.transform) };
+			tree.eyeLids = UnsavedPart("Lids", tree.transform);
 			tree.globalFlag = "eyeball_tree";
 			var spot = WO("TreeSpot", p, -5f, 2.5f, "", typeof(ItemRecipientWB), typeof(ConditionsActionsWB));
 			var give = spot.GetComponent<ItemRecipientWB>();
@@ -420,7 +419,7 @@ public class PuzzleTests2 : Play
 			tree.conditionsActions = spot.GetComponent<ConditionsActionsWB>();
 			tree.conditionsActions.itemRecipient = give;
 			tree.conditionsActions.conditionsActionsList.Add(new GameConditionsActions { actions = { new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 2 } } });
-			var mineSolved = Cut("MineSolved", p, tree, "refresh"); // the tree wakes: it wants eyes
+			var mineSolved = OneStepCut("MineSolved", p, tree, "refresh"); // the tree wakes: it wants eyes
 			mineSolved.steps.Insert(0, new CutsceneStep { type = CutsceneStepType.GAME_ACTION, gameAction = new GameAction { type = GameActionType.SET_WORLD_OBJECT_STATE, worldObject = tree.GetComponent<WorldObject>(), intValue = 1 } });
 
 			var flower = WO("EyeFlower", p, 5f, -4f, "PLUCK", typeof(ItemVendorWB), typeof(EyeFlowerWB)).GetComponent<EyeFlowerWB>();
@@ -441,7 +440,7 @@ public class PuzzleTests2 : Play
 				r.doNotCheckRequired = true;
 				var k = go.GetComponent<MineKeyholeStoneWB>();
 				k.itemRecipient = r;
-				k.key = Part("Key", go.transform);
+				k.key = UnsavedPart("Key", go.transform);
 				k.keyItemDefinitions = keys;
 				k.initialKeyItem = keys[1 - i];
 				k.keySprites = Sprites("key", 2);
@@ -458,7 +457,7 @@ public class PuzzleTests2 : Play
 				c.colors = new[] { Color.white, Color.black, Color.clear };
 			}
 			logic.groupInfos = new[] { new EyesCropsLogicGroupInfo { crops = logic.allCrops, sum = 4 } };
-			logic.solvedCutscene = Cut("CropsSolved", p);
+			logic.solvedCutscene = OneStepCut("CropsSolved", p);
 			logic.sfxCropsTouched = SfxPit("crop");
 		});
 		var slots = Game.Session.gameCanvas.inventoryContainer.inventory.inventorySlots;
@@ -501,10 +500,10 @@ public class PuzzleTests2 : Play
 		Assert.Equal(0f, Find<EyeballTreeWB>("EyeTree").eyeSlots[0].spriteRenderer.color.a);
 	}
 
-	// ---- J46 Sol tower switches: a floor's grid lights when its group's switches are on and the others off
+	// ---- Sol tower switches: a floor's grid lights when its group's switches are on and the others off
 
 	[Fact]
-	public void J46_SolTowerSwitchGridLightsTheFloor()
+	public void SolTowerSwitchGridLightsTheFloor()
 	{
 		NewGame(p =>
 		{
@@ -518,7 +517,7 @@ public class PuzzleTests2 : Play
 				go.GetComponent<FloorSwitchWB>().sfxWalkOn = go.GetComponent<FloorSwitchWB>().sfxWalkOff = SfxPit("plate");
 				sw[i] = go.GetComponent<SolTowerFloorSwitchWB>();
 				sw[i].floorSwitch = go.GetComponent<FloorSwitchWB>();
-				sw[i].glow = Part("Glow", go.transform); sw[i].light = Part("Light", go.transform);
+				sw[i].glow = UnsavedPart("Glow", go.transform); sw[i].light = UnsavedPart("Light", go.transform);
 			}
 			grid.allSwitches = sw;
 			grid.groupInfos = new[] { new SolTowerSwitchGridWBGroupInfo { onSwitches = new[] { sw[0] }, offSwitches = new[] { sw[1] } } };
@@ -556,10 +555,10 @@ public class PuzzleTests2 : Play
 		Assert.False(Game.Session.gameCanvas.uiActive);
 	}
 
-	// ---- J47 pig pens: lead a pig into a pen to swap it with the pen's pig; each pair of pens wants alike or unlike pigs
+	// ---- pig pens: lead a pig into a pen to swap it with the pen's pig; each pair of pens wants alike or unlike pigs
 
 	[Fact]
-	public void J47_PigPensSolveWhenThePairsMatch()
+	public void PigPensSolveWhenThePairsMatch()
 	{
 		var boy = Def<CharacterDefinition>(40, "PigBoy"); var girl = Def<CharacterDefinition>(41, "PigGirl");
 		boy.notUnique = girl.notUnique = true;
@@ -593,7 +592,7 @@ public class PuzzleTests2 : Play
 				pen.initialPigIndex = i == 0 ? 0 : 2;
 			}
 			logic.pigPairOrder = new[] { 1 }; // the pair wants two alike
-			logic.solvedCutscene = Cut("PigsSolved", p);
+			logic.solvedCutscene = OneStepCut("PigsSolved", p);
 		});
 
 		WalkTo(new Vector2(0f, 1f));
@@ -613,7 +612,7 @@ public class PuzzleTests2 : Play
 		Assert.True(Player.IsFollowCharacter(girl));
 	}
 
-	// ---- J48 smellshrooms: with the smelling follower along, each shroom is described and safe ones can be picked
+	// ---- smellshrooms: with the smelling follower along, each shroom is described and safe ones can be picked
 
 	// walks up to a shroom: its description comes up on the way, is read and closed; then picks it
 	static string SmellAndPick(string name)
@@ -626,13 +625,13 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J48_SmellshroomsArePickedSafelyOnlyWithTheSmeller()
+	public void SmellshroomsArePickedSafelyOnlyWithTheSmeller()
 	{
 		var dog = Def<CharacterDefinition>(50, "Dog");
 		dog.characterName = "Dog";
 		dog.movementSpeed = 3f;
 		dog.sfxFollow = dog.sfxVoice = SfxPit("woof");
-		var shroom = Item(51, "Shroom");
+		var shroom = StackableItem(51, "Shroom");
 		NewGame(p =>
 		{
 			CharacterPrefab(dog);
@@ -646,7 +645,7 @@ public class PuzzleTests2 : Play
 			logic.smellCharacterDefinition = dog;
 			logic.descriptions = new[] { "Smells sweet.", "Smells rotten." };
 			logic.nonToxic = new[] { true, false };
-			logic.toxicCutscene = Cut("Toxic", p);
+			logic.toxicCutscene = OneStepCut("Toxic", p);
 			logic.smellshrooms = new SmellshroomWB[2];
 			for (int i = 0; i < 2; i++)
 			{
@@ -671,7 +670,7 @@ public class PuzzleTests2 : Play
 		Assert.True(Ran("Toxic"));
 	}
 
-	// ---- J49 priest urns: each urn carried to its own case opens the urn room door
+	// ---- priest urns: each urn carried to its own case opens the urn room door
 
 	static void Alt(string name)
 	{
@@ -680,7 +679,7 @@ public class PuzzleTests2 : Play
 	}
 
 	[Fact]
-	public void J49_PriestUrnsInTheirCasesOpenTheDoor()
+	public void PriestUrnsInTheirCasesOpenTheDoor()
 	{
 		NewGame(p =>
 		{
@@ -695,7 +694,7 @@ public class PuzzleTests2 : Play
 				var plot = go.GetComponent<LiftablePlotWB>();
 				plot.sfxPlaceDown = SfxPit("place");
 				var urnCase = go.GetComponent<UrnCaseWB>();
-				urnCase.urn = Part("UrnView", go.transform);
+				urnCase.urn = UnsavedPart("UrnView", go.transform);
 				urnCase.liftablePlot = plot;
 				if (i == 2) break;
 				logic.liftablePlots[i] = plot;
@@ -709,10 +708,10 @@ public class PuzzleTests2 : Play
 			logic.lockLiftablesWhenSolved = true;
 			logic.sceneFlag = "urns_solved";
 			var door = WO("UrnDoor", p, 0f, 5.5f, null, typeof(UrnRoomDoorWB)).GetComponent<UrnRoomDoorWB>();
-			door.doorLeft = Part("DoorLeft", door.transform); door.doorRight = Part("DoorRight", door.transform);
+			door.doorLeft = UnsavedPart("DoorLeft", door.transform); door.doorRight = UnsavedPart("DoorRight", door.transform);
 			door.openSceneFlag = "urns_solved";
 			door.sfxOpenDoor = SfxPit("door");
-			logic.solvedCutscene = Cut("UrnsSolved", p, door, "open_door");
+			logic.solvedCutscene = OneStepCut("UrnsSolved", p, door, "open_door");
 		});
 		Frames(2);
 		Assert.Equal("urn1", Find<UrnCaseWB>("Case0").urn.spriteRenderer.sprite.name);
