@@ -38,7 +38,7 @@ public class DigZone : MonoBehaviour {
     private void Awake() {
         _uniqueId = GetComponent<UniqueId>();
 
-        gameObject.layer = 8;
+        gameObject.layer = World.CONTROL_PHYS_LAYER;
     }
 
     public void Dig() {

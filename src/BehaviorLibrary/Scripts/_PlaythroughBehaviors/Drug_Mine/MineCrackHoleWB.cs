@@ -29,7 +29,7 @@ public class MineCrackHoleWB : WorldBehavior
 				hole.transform.localScale = UnityEngine.Vector3.one;
 				hole.spriteRenderer.color = ColorUtils.ColorAlpha(hole.spriteRenderer.color, 1f);
 				darkness.spriteRenderer.color = ColorUtils.ColorAlpha(darkness.spriteRenderer.color, 1f);
-				gameObject.layer = 0; // Default
+				gameObject.layer = World.DEFAULT_PHYS_LAYER;
 				canInteract = true;
 				break;
 		}
@@ -52,7 +52,7 @@ public class MineCrackHoleWB : WorldBehavior
 	
 	private void OnHoleAnimationComplete()
 	{
-		gameObject.layer = 0; // Default
+		gameObject.layer = World.DEFAULT_PHYS_LAYER;
 		canInteract = true;
 	}
 	
