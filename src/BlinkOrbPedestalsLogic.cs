@@ -45,14 +45,14 @@ public class BlinkOrbPedestalsLogic : MonoBehaviour
                     _inCycleDelay = true;
             }
 
-            if (Game.Session.Player.GetGlobalFlag(endGlobalFlag) != -1)
+            if (Game.Session.Player.GetGlobalFlag(endGlobalFlag) != GameFlag.VALUE_NOT_SET)
                 _blinkOrbs = false;
         }
     }
 
     private void Refresh()
     {
-        if (Game.Session.Player.GetGlobalFlag(startGlobalFlag) == -1 || Game.Session.Player.GetGlobalFlag(endGlobalFlag) != -1)
+        if (Game.Session.Player.GetGlobalFlag(startGlobalFlag) == GameFlag.VALUE_NOT_SET || Game.Session.Player.GetGlobalFlag(endGlobalFlag) != GameFlag.VALUE_NOT_SET)
             return;
 
         _blinkOrbs = true;

@@ -47,7 +47,7 @@ public class FoxShrineWB : WorldBehavior {
 	}
 
 	void OnArchwayWalkedUnder(WalkUnderArchwayWB walkUnderArchway) {
-		if (isSolved || Game.Session.Player.GetGlobalFlag(startGlobalFlag) == -1) {
+		if (isSolved || Game.Session.Player.GetGlobalFlag(startGlobalFlag) == GameFlag.VALUE_NOT_SET) {
 			return;
 		}
 

@@ -87,7 +87,7 @@ public class UiInventory : MonoBehaviour
 		Game.Session.Player.InventoryChangeEvent += OnInventoryChange;
 		Game.Session.World.SceneArriveEvent += OnSceneArrive;
 		
-		if(Game.Session.Player.GetGlobalFlag(GLOBAL_FLAG_INVENTORY_ROW) == -1)
+		if(Game.Session.Player.GetGlobalFlag(GLOBAL_FLAG_INVENTORY_ROW) == GameFlag.VALUE_NOT_SET)
 		{
 			Game.Session.Player.SetGlobalFlag(GLOBAL_FLAG_INVENTORY_ROW, 0);
 		}

@@ -41,7 +41,7 @@ public class WalkUnderArchwayWB : WorldBehavior
 
     protected override void OnCharacterEnter(Character character)
     {
-        if (Game.Session.Player.GetGlobalFlag(foxShrine.startGlobalFlag) == -1 || Game.Session.Player.GetGlobalFlag(foxShrine.endGlobalFlag) != -1)
+        if (Game.Session.Player.GetGlobalFlag(foxShrine.startGlobalFlag) == GameFlag.VALUE_NOT_SET || Game.Session.Player.GetGlobalFlag(foxShrine.endGlobalFlag) != GameFlag.VALUE_NOT_SET)
             return;
 
         if (_underArchway)
@@ -54,7 +54,7 @@ public class WalkUnderArchwayWB : WorldBehavior
 
     protected override void OnCharacterExit(Character character)
     {
-        if (Game.Session.Player.GetGlobalFlag(foxShrine.startGlobalFlag) == -1 || Game.Session.Player.GetGlobalFlag(foxShrine.endGlobalFlag) != -1)
+        if (Game.Session.Player.GetGlobalFlag(foxShrine.startGlobalFlag) == GameFlag.VALUE_NOT_SET || Game.Session.Player.GetGlobalFlag(foxShrine.endGlobalFlag) != GameFlag.VALUE_NOT_SET)
             return;
 
         if (!_underArchway)

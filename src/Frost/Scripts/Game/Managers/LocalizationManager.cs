@@ -290,7 +290,7 @@ public class LocalizationManager
 			}
 		}
 		result += ">" + tagValues[1] + "</color>";
-		if (tagValues[0] == "t-hint" && Game.Session.Player.GetGlobalFlag("tutorial_complete") != -1)
+		if (tagValues[0] == "t-hint" && Game.Session.Player.GetGlobalFlag("tutorial_complete") != GameFlag.VALUE_NOT_SET)
 		{
 			return tagValues[1];
 		}
